@@ -1,0 +1,42 @@
+using Group3d.Notifications;
+using UnityEngine;
+using UnityEngine.Localization.Settings;
+
+public class BillsUI : MonoBehaviour
+{
+    public GameObject uiObject;
+    public Transform content;
+
+    private void OnEnable()
+    {
+        RefreshBills();
+    }
+    void RefreshBills()
+    {
+        Extents.Clear(content);
+
+        for (int i = 0; i < BillsManager.bills.Count; i++)
+        {
+            BillsManager.Bill bill = BillsManager.bills[i];
+            var obj = Instantiate(uiObject, content);
+
+            obj.GetComponent<UIContent>().nameText.text = LocalizationSettings.StringDatabase.GetLocalizedString("Menu", bill.billType.ToString());
+            obj.GetComponent<UIContent>().descriptionText.text = bill.payout.ToString("N0") + "$";
+            obj.GetComponent<UIContent>().secondDescriptionText.text = bill.date.ToShortDateString();
+
+            obj.GetComponent<UIContent>().onClickEvent.AddListener(() =>
+            {
+                // A bill is paid only when the balance covers it in full; otherwise the click does
+                // nothing.
+                if (MoneyUI.instance.targetCount >= bill.payout)
+                {
+                    MoneyUI.instance.targetCount -= bill.payout;
+                    // Removes the bill object captured by this button, and the list is rebuilt
+                    // afterwards.
+                    BillsManager.bills.Remove(bill);
+                    RefreshBills();
+                }
+            });
+        }
+    }
+}

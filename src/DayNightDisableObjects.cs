@@ -1,0 +1,62 @@
+using UnityEngine;
+
+/// <summary>
+/// Toggles two object sets on day/night events; handlers are hooked once in Start.
+/// </summary>
+public class DayNightDisableObjects : MonoBehaviour
+{
+    public GameObject[] disableObjectsWhenNight;
+    public GameObject[] disableObjectsWhenDay;
+
+    void Start()
+    {
+        EnviroSkyMgr.instance.OnNightTime += İnstance_OnNightTime;
+        EnviroSkyMgr.instance.OnDayTime += Instance_OnDayTime;
+
+        SaveManager.OnLoad += OnLoad;
+    }
+
+    void OnLoad()
+    {
+        // Load only reapplies night, assuming objects already start in their day state.
+        if (EnviroSkyMgr.instance.IsNight())
+            İnstance_OnNightTime();
+    }
+
+    void Instance_OnDayTime()
+    {
+        Poker[] pokers = FindObjectsOfType<Poker>();
+        bool pk = false;
+
+        // Daytime is postponed while any poker table is within 15 units of the camera, retrying
+        // every 10 s until the player leaves.
+        foreach (Poker t in pokers)
+        {
+            if (Vector3.Distance(t.transform.position, Camera.main.transform.position) < 15)
+            {
+                pk = true;
+            }
+        }
+
+        if (pk)
+        {
+            Invoke("Instance_OnDayTime", 10);
+            return;
+        }
+
+        foreach (GameObject t in disableObjectsWhenNight)
+            t.SetActive(true);
+
+        foreach (GameObject t in disableObjectsWhenDay)
+            t.SetActive(false);
+    }
+
+    void İnstance_OnNightTime()
+    {
+        foreach (GameObject t in disableObjectsWhenNight)
+            t.SetActive(false);
+
+        foreach (GameObject t in disableObjectsWhenDay)
+            t.SetActive(true);
+    }
+}

@@ -1,0 +1,30 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class GroceryManager : MonoBehaviour
+{
+    public static GroceryManager instance;
+
+    public Shelf.GroceryData[] groceryDatas;
+
+    /// <summary>
+    /// Returns the first entry with the matching name; an unknown name gives the first entry, so
+    /// the array must not be empty.
+    /// </summary>
+    public Shelf.GroceryData GetGroceryData(string n)
+    {
+        for (int i = 0; i < groceryDatas.Length; i++)
+        {
+            if (groceryDatas[i].groceryName == n)
+            {
+                return groceryDatas[i];
+            }
+        }
+        return groceryDatas[0];
+    }
+
+    private void Awake()
+    {
+        instance = this;
+    }
+}

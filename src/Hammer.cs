@@ -1,0 +1,140 @@
+using EasyBuildSystem.Features.Runtime.Bases;
+using EasyBuildSystem.Features.Runtime.Buildings.Manager;
+using EasyBuildSystem.Features.Runtime.Buildings.Part;
+using TMPro;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.Localization;
+using UnityEngine.Localization.Settings;
+
+/// <summary>
+/// Packs a placed building part back into a pickable cardboard box when the player clicks it with
+/// the hammer equipped.
+/// </summary>
+public class Hammer : MonoBehaviour
+{
+    public static Hammer instance;
+
+    public Animator animator;
+
+    public LayerMask layerToHit;
+
+    /// <summary>
+    /// False when no hammer has registered in Awake or its object is inactive in the hierarchy.
+    /// </summary>
+    public static bool Active()
+    {
+        if ((bool)instance)
+        {
+            return instance.gameObject.activeInHierarchy;
+        }
+        return false;
+    }
+
+    private void Awake()
+    {
+        instance = this;
+        animator = GetComponentInParent<Animator>();
+    }
+
+    private void Update()
+    {
+        // Works only with nothing held and the cursor hidden, aiming from screen centre with a 3
+        // unit reach.
+        if (!(Pickable.current == null) || Cursor.visible || !Physics.Raycast(Camera.main.ScreenPointToRay(new Vector3(Screen.width / 2, Screen.height / 2, 10f)), out var hitInfo, 3f, layerToHit))
+        {
+            return;
+        }
+        BuildingPart component = hitInfo.collider.GetComponentInParent<BuildingPart>();
+        // Parts marked unbreakable or not yet in the PLACED state, such as previews, are ignored.
+        if (!component || component.GetGeneralSettings.CantBreakable || component.State != BuildingPart.StateType.PLACED)
+        {
+            return;
+        }
+        UIManager.instance.thirdInteractionText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Convert"), "Mouse 0");
+        if (IsInvoking("Hide"))
+        {
+            CancelInvoke("Hide");
+        }
+        // The prompt is cleared 0.1 s after the last frame the aim stayed on a valid part.
+        Invoke("Hide", 0.1f);
+        if (!Mouse.current.leftButton.wasPressedThisFrame)
+        {
+            return;
+        }
+        // A toilet or sink with a customer, or a register with any customer, blocks packing so the
+        // customer is not left bound to a removed object.
+        if ((bool)hitInfo.collider.GetComponentInParent<Toilet>() && (bool)hitInfo.collider.GetComponentInParent<Toilet>().customer)
+        {
+            Group3d.Notifications.Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Cannot be demolished while the customer is assigned"), Group3d.Notifications.NotificationType.Normal);
+        }
+        else if ((bool)hitInfo.collider.GetComponentInParent<Sink>() && (bool)hitInfo.collider.GetComponentInParent<Sink>().customer)
+        {
+            Group3d.Notifications.Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Cannot be demolished while the customer is assigned"), Group3d.Notifications.NotificationType.Normal);
+        }
+        else if ((bool)hitInfo.collider.GetComponentInParent<CashRegister>() && hitInfo.collider.GetComponentInParent<CashRegister>().IsAnyCustomer())
+        {
+            Group3d.Notifications.Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Cannot be demolished while the customer is assigned"), Group3d.Notifications.NotificationType.Normal);
+        }
+        else
+        {
+            if ((bool)animator)
+            {
+                animator.SetTrigger("Attack");
+            }
+            VFXManager.instance.OnHit(hitInfo.point, hitInfo.normal);
+            ConvertToBox(component);
+            if ((bool)PlayerEquipment.instance.GetCurrent())
+            {
+                PlayerEquipment.instance.GetCurrent().OnUse(3f);
+            }
+            // Navmesh is rebuilt because a part was removed and paths may have opened.
+            GameManager.instance.UpdateNavmesh();
+            UIManager.instance.interactText.text = "";
+            UIManager.instance.secondInteractText.text = "";
+            UIManager.instance.thirdInteractionText.text = "";
+        }
+    }
+
+    /// <summary>
+    /// Spawns a box one unit above the part, carries over its order, identifier, name, upgrade
+    /// level and durability, then destroys the part.
+    /// </summary>
+    public static void ConvertToBox(BuildingPart buildingPart)
+    {
+        Vector3 vector = buildingPart.transform.position + Vector3.up;
+        GameObject obj = Object.Instantiate(GameManager.instance.cardboardBoxObject, vector, Quaternion.identity);
+        Order order = OrderManager.instance.GetOrder(buildingPart.GetGeneralSettings.Name);
+        if (order != null)
+        {
+            // With no order for this name, no Box is added, so the upgrade and durability copies
+            // below are skipped.
+            obj.AddComponent<Box>().Initialize(order);
+        }
+        obj.GetComponent<Pickable>().buildingPart = Singleton<BuildingManager>.Instance.GetBuildingPartByIdentifier(buildingPart.GetGeneralSettings.Identifier);
+        obj.GetComponent<Pickable>().pickableName = buildingPart.GetGeneralSettings.Name;
+        if ((bool)buildingPart.GetComponent<Shelf>())
+        {
+            // Stored goods are dropped before the part is destroyed so they are not lost with it.
+            buildingPart.GetComponent<Shelf>().DropAll();
+        }
+        if ((bool)buildingPart.GetComponent<VendingMachine>())
+        {
+            buildingPart.GetComponent<VendingMachine>().DropAll();
+        }
+        if ((bool)buildingPart.GetComponent<UpgradeablePump>() && (bool)obj.GetComponent<Box>())
+        {
+            obj.GetComponent<Box>().upgradeLevel = buildingPart.GetComponent<UpgradeablePump>().currentUpgrade;
+        }
+        if ((bool)buildingPart.GetComponent<Durability>() && (bool)obj.GetComponent<Box>())
+        {
+            obj.GetComponent<Box>().durability = buildingPart.GetComponent<Durability>().durability;
+        }
+        Object.Destroy(buildingPart.gameObject);
+    }
+
+    private void Hide()
+    {
+        UIManager.instance.thirdInteractionText.text = "";
+    }
+}

@@ -1,0 +1,38 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class HandDryer : MonoBehaviour
+{
+    public static List<HandDryer> handDryers = new List<HandDryer>();
+
+    /// <summary>
+    /// Returns the closest dryer strictly nearer than tolerance, or null when none is or the list
+    /// is empty.
+    /// </summary>
+    public static HandDryer GetNearest(Vector3 p, float tolerance)
+    {
+        float num = tolerance;
+        HandDryer result = null;
+        for (int i = 0; i < handDryers.Count; i++)
+        {
+            HandDryer handDryer = handDryers[i];
+            float num2 = Vector3.Distance(p, handDryer.transform.position);
+            if (num2 < num)
+            {
+                num = num2;
+                result = handDryer;
+            }
+        }
+        return result;
+    }
+
+    private void OnEnable()
+    {
+        handDryers.Add(this);
+    }
+
+    private void OnDisable()
+    {
+        handDryers.Remove(this);
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace MibeRia
+{
+    /// <summary>
+    /// Project-level road type; all behaviour comes from RoadBase.
+    /// </summary>
+    public class Road : GleyUrbanAssets.RoadBase
+    {
+    }
+}

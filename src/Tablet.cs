@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class Tablet : MonoBehaviour
+{
+    void Start()
+    {
+        // The tablet starts hidden; other code must activate it.
+        gameObject.SetActive(false);
+    }
+}

@@ -1,0 +1,168 @@
+using Group3d.Notifications;
+using MTAssets.EasyMinimapSystem;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Localization.Settings;
+using UnityEngine.Localization.Tables;
+using UnityEngine.UI;
+
+public class TradeUI : MonoBehaviour
+{
+    public static TradeUI instance;
+    public Transform buyContent;
+    public Transform sellContent;
+    public GameObject uiObjectForBuy;
+    public GameObject uiObjectForSell;
+    public VehicleDetailUI vehicleDetailUI;
+
+    public Transform antiqueBuyContent;
+    public Transform antiqueSellContent;
+    public GameObject uiObjectForAntiqueBuy;
+    public GameObject uiObjectForAntiqueSell;
+
+    private void OnEnable()
+    {
+        instance = this;
+        Refresh();
+    }
+
+    /// <summary>
+    /// Rebuilds every list from scratch; callers call it again after any change of sale status so
+    /// row labels and colours stay current.
+    /// </summary>
+    public void Refresh()
+    {
+        Extents.Clear(buyContent);
+        Extents.Clear(sellContent);
+
+        foreach (var car in CarStatus.OnSellCars)
+        {
+            var gameObject = Instantiate(uiObjectForBuy, buyContent);
+            gameObject.GetComponent<UIContent>().nameText.text = car.brand + " " + car.model;
+            gameObject.GetComponent<UIContent>().secondNameText.text = car.year;
+            gameObject.GetComponent<UIContent>().descriptionText.text = car.price.ToString("N0") + "$";
+            gameObject.GetComponent<UIContent>().rawImage.texture = car.image;
+            
+            gameObject.GetComponent<UIContent>().onClickEvent.AddListener(delegate
+            {
+                // Buying only marks the car on the minimap; no money is taken here, so the funds
+                // check is just a gate.
+                if(MoneyUI.instance.targetCount >= car.price)
+                {
+                    car.minimapItem.enabled = true;
+                    GameController.instance.marker.transform.position = car.transform.position;
+                    GameController.instance.marker.gameObject.SetActive(true);
+                    Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString(new TableReference("UI"), new TableEntryReference("Car Marked On Minimap [M]", "")));
+                }
+                else
+                {
+                    Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString(new TableReference("UI"), new TableEntryReference("Not Enough Money", "")), NotificationType.Warning);
+                }
+            });
+        }
+
+        foreach(var car in CarStatus.AllCars)
+        {
+            if(car.ownedByPlayer)
+            {
+                var gameObject = Instantiate(uiObjectForSell, sellContent);
+                gameObject.GetComponent<UIContent>().nameText.text = car.brand + " " + car.model;
+                gameObject.GetComponent<UIContent>().secondNameText.text = car.year;
+                gameObject.GetComponent<UIContent>().descriptionText.text = car.overridePrice.ToString("N0") + "$";
+                gameObject.GetComponent<UIContent>().rawImage.texture = car.image;
+                gameObject.GetComponent<UIContent>().secondDescriptionText.text = CarStatus.OnSellCarsByPlayer.Contains(car) ? LocalizationSettings.StringDatabase.GetLocalizedString(new TableReference("UI"), new TableEntryReference("On Sale", "")) : LocalizationSettings.StringDatabase.GetLocalizedString(new TableReference("UI"), new TableEntryReference("Not On Sale", ""));
+                // Blue rows are listed for sale by the player, red rows are not.
+                gameObject.GetComponent<UIContent>().image.color = CarStatus.OnSellCarsByPlayer.Contains(car) ? new Color32(72, 154, 241, 255) : new Color32(241, 75, 72, 255);
+
+                gameObject.GetComponent<UIContent>().onClickEvent.AddListener(delegate
+                {
+                    // Selling is blocked until the tutorial is complete; the reminder shows at
+                    // most once every 5 seconds based on the shared timestamp.
+                    if(!TutorialManager.instance.IsCompleted())
+                    {
+                        if(Time.time > TutorialManager.lastTutorialNotificationTime + 5F)
+                        {
+                            Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString(new TableReference("UI"), new TableEntryReference("You need to complete tutorial first", "")));
+                        }
+
+                        return;
+                    }
+
+                    // A car with a positive price toggles its sale status directly; with no price
+                    // set, the detail panel opens instead so one can be chosen.
+                    if(car.overridePrice > 0)
+                    {
+                        car.ChangeSellStatus();
+                        Refresh();
+                    }
+                    else
+                    {
+                        vehicleDetailUI.Initizalize(car);
+                    }
+                });
+
+                gameObject.GetComponent<UIContent>().onSecondClickEvent.AddListener(delegate
+                {
+                    vehicleDetailUI.Initizalize(car);
+                });
+            }
+        }
+
+        Extents.Clear(antiqueBuyContent);
+        Extents.Clear(antiqueSellContent);
+
+        foreach (var sculpture in Antique.antiques)
+        {
+            // An owned antique counts as for sale only if a player-owned station within 200 units
+            // has its warehouse customer point under 10 units away; its on-sale visual follows the
+            // same test.
+            Vector3 warehouseCustomerPosition = sculpture.transform.position;
+
+            if (sculpture.ownedByPlayer)
+            {
+                StationManager station = StationManager.GetNearest(warehouseCustomerPosition, 200F);
+
+                if (station && station.ownedByPlayer && Vector3.Distance(station.warehouseCustomerPositionReference.position, warehouseCustomerPosition) < 10F)
+                {
+                    var gameObject = Instantiate(uiObjectForAntiqueSell, antiqueSellContent);
+                    gameObject.GetComponent<UIContent>().nameText.text = sculpture.GetComponent<Pickable>().pickableName;
+                    gameObject.GetComponent<UIContent>().descriptionText.text = sculpture.price.ToString("N0") + "$";
+
+                    gameObject.GetComponent<UIContent>().onClickEvent.AddListener(delegate
+                    {
+
+                    });
+
+                    sculpture.onSaleVisualObject.SetActive(true);
+                }
+                else
+                {
+                    sculpture.onSaleVisualObject.SetActive(false);
+                }
+            }
+            else
+            {
+                var gameObject = Instantiate(uiObjectForAntiqueBuy, antiqueBuyContent);
+                gameObject.GetComponent<UIContent>().nameText.text = sculpture.GetComponent<Pickable>().pickableName;
+                gameObject.GetComponent<UIContent>().descriptionText.text = sculpture.price.ToString("N0") + "$";
+
+                gameObject.GetComponent<UIContent>().onClickEvent.AddListener(delegate
+                {
+                    // Like cars, antiques are only marked on the minimap here; the money check
+                    // does not spend anything.
+                    if (MoneyUI.instance.targetCount >= sculpture.price)
+                    {
+                        sculpture.minimapItem.enabled = true;
+                        GameController.instance.marker.transform.position = sculpture.transform.position;
+                        GameController.instance.marker.gameObject.SetActive(true);
+                        Notifications.Send("Antique Marked On Minimap [M]");
+                    }
+                    else
+                    {
+                        Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString(new TableReference("UI"), new TableEntryReference("Not Enough Money", "")), NotificationType.Warning);
+                    }
+                });
+            }
+        }
+    }
+}
