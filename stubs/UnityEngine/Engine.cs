@@ -197,7 +197,10 @@ namespace UnityEngine
                 clone = CloneTree(src, map);
                 foreach (var pair in map.ToArray())
                     if (pair.Key is Component sc && !(sc is Transform))
+                    {
                         CopyFields(sc, pair.Value, map);
+                        ApplyDefaults(pair.Value);
+                    }
                 clone.name = src.name + "(Clone)";
                 if (parent != null) clone.transform.SetParent(parent, worldStays);
                 if (position.HasValue) clone.transform.position = position.Value;
@@ -320,6 +323,35 @@ namespace UnityEngine
                     : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
             CopyFields(v, copy, map, depth + 1);
             return copy;
+        }
+
+        // What deserializing gives a serialized field that holds nothing: an empty string, array or
+        // list, and a new instance of a serializable class (filled the same way).
+        internal static void ApplyDefaults(object obj, int depth = 0)
+        {
+            if (depth > 7) return;
+            foreach (var f in SerializedFields(obj.GetType()))
+            {
+                if (f.DeclaringType.Assembly == typeof(Engine).Assembly && depth == 0) continue;
+                Type t = f.FieldType;
+                if (!Serializable(t) || typeof(Object).IsAssignableFrom(t) || t.IsPrimitive || t.IsEnum) continue;
+                object v = f.GetValue(obj);
+                if (v == null)
+                {
+                    if (t == typeof(string)) v = "";
+                    else if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
+                    else if (!t.IsValueType) v = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                        ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+                    else continue;
+                    f.SetValue(obj, v);
+                }
+                if (v is IList list)
+                {
+                    foreach (var e in list)
+                        if (e != null && !(e is Object) && !(e is string) && !e.GetType().IsPrimitive && !e.GetType().IsEnum && !e.GetType().IsValueType) ApplyDefaults(e, depth + 1);
+                }
+                else if (!(v is string) && !t.IsValueType) ApplyDefaults(v, depth + 1);
+            }
         }
 
         // ---- destroy ----
@@ -663,6 +695,9 @@ namespace UnityEngine
             {
                 loading = false;
             }
+            foreach (var go in objects.Skip(first).ToArray())
+                foreach (var c in go.m_Components)
+                    if (!(c is Transform)) ApplyDefaults(c);
             foreach (var go in objects.Skip(first).ToArray())
             {
                 if (go.m_Destroyed || IsPrefab(go) || !go.activeInHierarchy) continue;
