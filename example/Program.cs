@@ -1,16 +1,21 @@
 using System;
+using System.IO;
+using UnityEngine;
 
 namespace Example
 {
     /// <summary>
-    /// The start of the program: plays the engine's part. The game's scenes are registered here once
-    /// the whole of src builds.
+    /// The start of the program: plays the engine's part.
     /// </summary>
     public static class Program
     {
         public static int Main(string[] args)
         {
-            Console.WriteLine("The game's scenes are not built yet.");
+            Host.dataPath = Path.Combine(Path.GetTempPath(), "GasStation");
+            Host.RegisterScene("Menu", MenuScene.Build);
+            Host.LoadScene("Menu");
+            Host.Run(3);
+            foreach (var line in Host.log) Console.WriteLine(line);
             return 0;
         }
     }

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Dreamteck.Splines;
 using EasyBuildSystem.Features.Runtime.Buildings.Part;
 using MTAssets.EasyMinimapSystem;
 using UnityEngine;

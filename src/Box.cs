@@ -59,7 +59,7 @@ public class Box : MonoBehaviour, IInteractable, NPCIInteractable
         animator = GetComponentInChildren<Animator>();
         rb = GetComponent<Rigidbody>();
     }
-    public void Initialize(Order order, int amount)
+    public void Initialize(Order order, int amount = 1)
     {
         this.order = order;
         this.amount = amount;

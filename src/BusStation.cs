@@ -1,6 +1,5 @@
 using UnityEngine;
 using TMPro;
-using Dreamteck.Splines;
 using SUPERCharacter;
 using Group3d.Notifications;
 using UnityEngine.Localization.Settings;

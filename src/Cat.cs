@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using EnviroSkyMgmt;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.Localization.Settings;

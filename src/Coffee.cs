@@ -1,4 +1,3 @@
-using Paroxe.PdfRenderer.WebGL;
 using SUPERCharacter;
 using TMPro;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Boxophobic.StyledGUI;
 using Group3d.Notifications;
 using TMPro;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using StraightSkeleton;
 using UnityEngine;
 /// <summary>
 /// Maps the chosen difficulty to the scale factors other systems read; any value outside the enum

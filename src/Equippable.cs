@@ -86,7 +86,7 @@ public class Equippable : MonoBehaviour, IInteractable
     /// Subtracts wear; at zero or below the current slot is emptied and the item is hidden,
     /// whichever slot index this item belongs to.
     /// </summary>
-    public void OnUse(float amount)
+    public void OnUse(float amount = 1f)
     {
         durability -= amount;
         if (durability <= 0)

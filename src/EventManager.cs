@@ -62,7 +62,7 @@ public class EventManager : MonoBehaviour
     /// Applies floatData as a percentage: 100 with 15 gives 115 when adding and 85 when
     /// subtracting. There must be a current event.
     /// </summary>
-    public float GetMultipliedValue(float value, bool add)
+    public float GetMultipliedValue(float value, bool add = false)
     {
         var mul = (value * currentEvent.floatData) / 100.0f;
         if (add) return value + mul;

@@ -3,7 +3,6 @@ using TMPro;
 using UnityEngine.UI;
 using Group3d.Notifications;
 using UnityEngine.Localization.Settings;
-using EasyRoads3Dv3;
 using SUPERCharacter;
 
 public class FuelPanel : MonoBehaviour

@@ -99,7 +99,7 @@ public class Hose : MonoBehaviour
                             hitInfo.collider.GetComponentInParent<Dirtyness>().foamObjects.Remove(nearest2);
                         }
                         Object.Destroy(nearest2);
-                        hitInfo.collider.GetComponentInParent<Dirtyness>().OnChanged(hitInfo.point, remove: true, 0.5f);
+                        hitInfo.collider.GetComponentInParent<Dirtyness>().OnChanged(hitInfo.point, decrease: true, 0.5f);
                         if (hitInfo.collider.GetComponentInParent<Dirtyness>().AllClear())
                         {
                             // Once everything is clear, remaining foam stops emitting and the list
@@ -125,7 +125,7 @@ public class Hose : MonoBehaviour
                     }
                     else
                     {
-                        hitInfo.collider.GetComponentInParent<Dirtyness>().OnChanged(hitInfo.point, remove: true, 0.02f);
+                        hitInfo.collider.GetComponentInParent<Dirtyness>().OnChanged(hitInfo.point, decrease: true, 0.02f);
                         if (hitInfo.collider.GetComponentInParent<Dirtyness>().AllClear())
                         {
                             foreach (GameObject foamObject2 in hitInfo.collider.GetComponentInParent<Dirtyness>().foamObjects)
@@ -146,11 +146,11 @@ public class Hose : MonoBehaviour
                 }
                 else if ((bool)componentInParent)
                 {
-                    componentInParent.dirtyness.OnChanged(hitInfo.point, remove: true, 0.01f);
+                    componentInParent.dirtyness.OnChanged(hitInfo.point, decrease: true, 0.01f);
                 }
                 else if ((bool)hitInfo.collider.GetComponentInParent<Toilet>())
                 {
-                    hitInfo.collider.GetComponentInParent<Toilet>().dirtyness.OnChanged(hitInfo.point, remove: true, 0.02f);
+                    hitInfo.collider.GetComponentInParent<Toilet>().dirtyness.OnChanged(hitInfo.point, decrease: true, 0.02f);
                 }
             }
             if ((bool)PlayerEquipment.instance.GetCurrent())

@@ -119,7 +119,7 @@ public class InflateHand : MonoBehaviour, IInteractable
         SoundManager.instance.PlaySound(SoundManager.SoundType.Pick, 1f);
     }
 
-    public void OnActived(Transform target, Inflatable inflatable, bool fromPlayer)
+    public void OnActived(Transform target, Inflatable inflatable, bool fromPlayer = true)
     {
         transform.position = target.position;
         // rotationOffset is applied in the target's local frame, after the target rotation.

@@ -5,7 +5,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Localization.Settings;
 using UnityEngine.UI;
-using VISUALS;
 
 /// <summary>
 /// One entry the player can order; maxOrderCount bounds the row slider and addAmount is how many

@@ -13,7 +13,6 @@ using SUPERCharacter;
 /// </summary>
 public class Pickable : MonoBehaviour, IInteractable, NPCIInteractable
 {
-    public enum PickableType {Grocery, Tool, Sellable, Buildable, Trash, Clothing, Droppable, Placeable, Decoration}
     /// <summary>
     /// Counts active Trash pickables within 10 units of point, not just whether one exists;
     /// destroyed entries are skipped by the Unity null check.

@@ -187,7 +187,7 @@ public class PlayerEquipment : MonoBehaviour
     /// obj is non-null only when picking an item up from the world: it is hidden and kept in the
     /// slot. A null obj re-equips what the slot already holds.
     /// </summary>
-    public void OnUse(int index, GameObject obj)
+    public void OnUse(int index, GameObject obj = null)
     {
         lastInteractTime = Time.time;
         // Puts any current item away first so only one in-hand model is ever active.

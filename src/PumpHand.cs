@@ -50,7 +50,7 @@ public class PumpHand : MonoBehaviour, SUPERCharacter.IInteractable
         return result;
     }
 
-    public void OnActived(Transform target, StationCar stationCar, bool fromPlayer)
+    public void OnActived(Transform target, StationCar stationCar, bool fromPlayer = true)
     {
         transform.position = target.position;
         transform.rotation = target.rotation * Quaternion.Euler(rotationOffset);
@@ -78,7 +78,7 @@ public class PumpHand : MonoBehaviour, SUPERCharacter.IInteractable
         }
     }
 
-    public void OnDeactived(bool fromPlayer)
+    public void OnDeactived(bool fromPlayer = false)
     {
         if (gasPump && transform.parent && transform.parent.GetComponentInParent<Rigidbody>())
         {

@@ -52,7 +52,7 @@ public class Sponge : MonoBehaviour
                     }
                     else
                     {
-                        hitInfo.collider.GetComponentInParent<Dirtyness>().OnChanged(hitInfo.point, forceAdd: true, 0.02f);
+                        hitInfo.collider.GetComponentInParent<Dirtyness>().OnChanged(hitInfo.point, decrease: true, 0.02f);
                         if (hitInfo.collider.GetComponentInParent<Dirtyness>().AllClear())
                         {
                             hitInfo.collider.GetComponentInParent<Dirtyness>().foamObjects.Clear();
@@ -70,11 +70,11 @@ public class Sponge : MonoBehaviour
                 {
                     // Car surfaces without their own Dirtyness scrub at half the rate, 0.01 versus
                     // 0.02.
-                    componentInParent.dirtyness.OnChanged(hitInfo.point, forceAdd: true, 0.01f);
+                    componentInParent.dirtyness.OnChanged(hitInfo.point, decrease: true, 0.01f);
                 }
                 else if ((bool)hitInfo.collider.GetComponentInParent<Toilet>())
                 {
-                    hitInfo.collider.GetComponentInParent<Toilet>().dirtyness.OnChanged(hitInfo.point, forceAdd: true, 0.02f);
+                    hitInfo.collider.GetComponentInParent<Toilet>().dirtyness.OnChanged(hitInfo.point, decrease: true, 0.02f);
                 }
             }
 

@@ -1,5 +1,3 @@
-using FS_Storage;
-using FS_ThirdPerson;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -407,7 +405,7 @@ public class StationCustomer : MonoBehaviour, SUPERCharacter.IInteractable, SUPE
         currentDestination = target;
     }
 
-    public bool Initialize(StationManager station, StationCar stationCar)
+    public bool Initialize(StationManager station, StationCar stationCar = null)
     {
         this.enabled = true;
         // enabled is set before the check, so the component is on even if the call fails because
@@ -2291,7 +2289,7 @@ public class StationCustomer : MonoBehaviour, SUPERCharacter.IInteractable, SUPE
 
     void MakeDirty()
     {
-        List<Cleanable> cleanables = station.GetCleanables();
+        Cleanable[] cleanables = station.GetCleanables();
         foreach (Cleanable cl in cleanables)
         {
             if (!cl.gameObject.activeSelf && Vector3.Distance(cl.transform.position, transform.position) < 10f)

@@ -1,11 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using DevloperPack.MeTime.Core;
-using DevloperPack.MeTime.Watch;
 using EasyBuildSystem.Features.Runtime.Buildings.Part;
 using Group3d.Notifications;
-using MilkSimulatorMarket;
 using ValneTix.ModernMenu;
 using SUPERCharacter;
 using TMPro;

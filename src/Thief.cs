@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.AI;
 using TMPro;
 using ValneTix.ModernMenu;
-using Pathfinding;
-using GoogleTTS.Demo;
 using UnityEngine.Localization.Tables;
 using UnityEngine.Localization.Settings;
 using Group3d.Notifications;

@@ -1,10 +1,9 @@
-using GoogleTTS.Demo;
 using Group3d.Notifications;
-using Pathfinding;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Localization.Settings;
 using UnityEngine.Localization.Tables;
+using ValneTix.ModernMenu;
 
 public class Trader : MonoBehaviour, SUPERCharacter.IInteractable
 {

@@ -1,4 +1,3 @@
-using ES3Internal;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using Cysharp.Threading.Tasks;
 using Group3d.Notifications;
 using TMPro;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using System;
-using CodeStage.AntiCheat.Storage;
 using Group3d.Notifications;
 using TMPro;
 using UnityEngine;

@@ -876,7 +876,7 @@ public class Worker : MonoBehaviour, IInteractable
         }
         else
         {
-            Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Not enough money to pay salary"), NotificationType.INFO);
+            Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Not enough money to pay salary"), NotificationType.Info);
             DoQuit();
         }
     }

@@ -190,7 +190,7 @@ public class WorkersPanel : MonoBehaviour
                     Refresh();
                 });
 
-                if(TutorialManager.instance.IsActive(TutorialType.HirePumper) && worker.workerType == Worker.WorkerType.Pumper)
+                if(TutorialManager.instance.IsActive(TutorialType.HirePumper) && worker.workerType == WorkerType.Pump)
                 {
                     instance.GetComponent<TabletTutorialFeedback>().tutorialType.Add(TutorialType.HirePumper);
                     instance.GetComponent<TabletTutorialFeedback>().enabled = true;
@@ -260,7 +260,7 @@ public class WorkersPanel : MonoBehaviour
         // Runs on GameManager so the spawn still finishes if this panel is turned off.
         GameManager.instance.StartCoroutine(SpawnWorker(hireableWorker, level, dailyPayment));
 
-        if(hireableWorker.worker.workerType == Worker.WorkerType.Pumper)
+        if(hireableWorker.worker.workerType == WorkerType.Pump)
         {
             TutorialManager.instance.Complete(TutorialType.HirePumper);
         }

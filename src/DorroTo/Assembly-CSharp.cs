@@ -591,7 +591,8 @@ public enum FuelType
 {
     Gasoline,
     Diesel,
-    LPG
+    LPG,
+    Electric
 }
 [global::System.Serializable]
 public struct GlobalEvent

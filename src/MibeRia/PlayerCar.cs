@@ -630,4 +630,17 @@ namespace MibeRia
 
         
     }
+
+    /// <summary>
+    /// One axle of a car: its two wheel colliders, and whether the engine drives them and the
+    /// steering turns them.
+    /// </summary>
+    [System.Serializable]
+    public class AxleInfo
+    {
+        public WheelCollider leftWheel;
+        public WheelCollider rightWheel;
+        public bool motor;
+        public bool steering;
+    }
 }

@@ -23,7 +23,7 @@ namespace UnityEngine
         internal static void Clear()
         {
             foreach (var go in objects.ToArray())
-                if (!go.m_Destroyed && go.transform.m_Parent == null) DestroyNow(go, false);
+                if (!go.m_Destroyed && go.transform.m_Parent == null) DestroyNow(go);
             objects.Clear();
             components.Clear();
             routines.Clear();
@@ -361,12 +361,12 @@ namespace UnityEngine
             destroyQueue.Add((obj, Time.time + t));
         }
 
-        internal static void DestroyNow(Object obj, bool messages = true)
+        internal static void DestroyNow(Object obj)
         {
             if (Object.IsNull(obj)) return;
             if (obj is GameObject go)
             {
-                bool live = messages && !IsPrefab(go);
+                bool live = !IsPrefab(go);
                 if (live && go.activeInHierarchy) OnActiveChanged(go, false);
                 foreach (var d in go.Descendants(true).ToArray())
                 {
@@ -384,8 +384,8 @@ namespace UnityEngine
             else if (obj is Component c)
             {
                 if (c is Transform) return;
-                if (messages && c.m_GameObject.activeInHierarchy) Deactivate(c, false);
-                if (messages && c.m_Awoken) Call(c, GetMessages(c.GetType()).onDestroy);
+                if (c.m_GameObject.activeInHierarchy) Deactivate(c, false);
+                if (c.m_Awoken) Call(c, GetMessages(c.GetType()).onDestroy);
                 if (c is MonoBehaviour mb) StopAllCoroutines(mb);
                 c.m_Destroyed = true;
                 c.m_GameObject.m_Components.Remove(c);
@@ -587,7 +587,7 @@ namespace UnityEngine
             {
                 if (c.m_Destroyed || !c.m_Awoken) continue;
                 if (c is Behaviour b && !b.m_Enabled) continue;
-                if (!c.m_GameObject.activeInHierarchy) continue;
+                if (!c.m_GameObject.activeInHierarchy || IsPrefab(c.m_GameObject)) continue;
                 yield return c;
             }
         }

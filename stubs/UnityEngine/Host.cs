@@ -40,6 +40,7 @@ namespace UnityEngine
             get { return Application.persistentDataPath; }
             set
             {
+                System.IO.Directory.CreateDirectory(value);
                 Application.persistentDataPath = value;
                 PlayerPrefs.Forget();
             }
