@@ -1,0 +1,9 @@
+namespace Example
+{
+    public static class Hud
+    {
+        public static void Build(Prefabs p)
+        {
+        }
+    }
+}

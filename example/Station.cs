@@ -1,0 +1,9 @@
+namespace Example
+{
+    public static class Station
+    {
+        public static void Build(Prefabs p)
+        {
+        }
+    }
+}

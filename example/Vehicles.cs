@@ -1,0 +1,9 @@
+namespace Example
+{
+    public static class Vehicles
+    {
+        public static void Build(Prefabs p)
+        {
+        }
+    }
+}
