@@ -1,9 +1,51 @@
+using UnityEngine;
+using static Example.Build;
+
 namespace Example
 {
+    public static partial class World
+    {
+        public static Transform home;
+    }
+
+    /// <summary>
+    /// The player's home at (60, 0, 40): the house (x 54..66, z 35..45, door at (60, 35)), the
+    /// bed that ends the day, where house goods are delivered, where car buyers first come from,
+    /// the driveway for the player's cars and the tutorial's points (home reached, left the house).
+    /// </summary>
     public static class Home
     {
         public static void Build(Prefabs p)
         {
+            var home = World.home = Go("Home", null, 60, 0, 40).transform;
+            var house = Go("House", home);
+            const float height = 3, t = 0.2f;
+            Parts.Body(house, new Vector3(12, height, t), new Vector3(0, 0, 5));
+            Parts.Body(house, new Vector3(t, height, 10), new Vector3(-6, 0, 0));
+            Parts.Body(house, new Vector3(t, height, 10), new Vector3(6, 0, 0));
+            Parts.Body(house, new Vector3(5, height, t), new Vector3(-3.5f, 0, -5));
+            Parts.Body(house, new Vector3(5, height, t), new Vector3(3.5f, 0, -5));
+            Parts.Body(house, new Vector3(12, t, 10), new Vector3(0, height, 0));
+
+            var bed = Go("Bed", home, new Vector3(3.5f, 0, 3.5f), 90);
+            Parts.Body(bed, new Vector3(1.6f, 0.6f, 2.1f));
+            World.bed = bed.Add<Bed>();
+
+            var game = Object.FindObjectOfType<GameManager>();
+            game.houseItemPositionReference = Go("Delivery Spot", home, new Vector3(-2, 0.5f, -3.5f)).transform;
+            game.houseBuyerSpawnPosition = Go("Buyer Spawn", home, new Vector3(-10, 0, -10)).transform;
+            game.carPositionReferences = new[]
+            {
+                Go("Driveway 1", home, new Vector3(9, 0, -6), 0).transform,
+                Go("Driveway 2", home, new Vector3(12, 0, -6), 0).transform
+            };
+
+            var arrive = Go("Arrival", home);
+            Parts.Volume(arrive, new Vector3(0, 1, 0), new Vector3(14, 2, 12));
+            arrive.Add<TutorialCompletePoint>().type = TutorialType.GoHome;
+            var outside = Go("Front Yard", home);
+            Parts.Volume(outside, new Vector3(0, 1, -8), new Vector3(8, 2, 3));
+            outside.Add<TutorialCompletePoint>().type = TutorialType.ExitBuilding;
         }
     }
 }

@@ -66,6 +66,25 @@ namespace Example
         /// <summary>Hands GameManager and the VFX manager the prefabs they spawn.</summary>
         public static void Wire(Prefabs p)
         {
+            var game = Object.FindObjectOfType<GameManager>();
+            game.happyEmote = p.happyEmote;
+            game.loveEmote = p.loveEmote;
+            game.grossEmote = p.grossEmote;
+            game.sadEmote = p.sadEmote;
+            game.cardboardBoxObject = p.box;
+            game.cargoMan = p.cargoMan;
+            game.thief = p.thief;
+            game.money = p.money;
+            game.fuelCan = p.fuelCan;
+            game.cigarette = p.cigarette;
+            game.fire = p.fire;
+            game.emptyStarIcon = new Sprite { name = "Empty Star" };
+            game.filledStarIcon = new Sprite { name = "Filled Star" };
+
+            var vfx = Object.FindObjectOfType<VFXManager>();
+            vfx.poofEffect = p.poofEffect;
+            vfx.breakEffect = p.breakEffect;
+            vfx.hitEffect = p.hitEffect;
         }
     }
 }

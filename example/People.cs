@@ -1,9 +1,326 @@
+using System.Collections.Generic;
+using EPOOutline;
+using TMPro;
+using UnityEngine;
+using UnityEngine.AI;
+using UnityEngine.Events;
+using static Example.Build;
+
 namespace Example
 {
+    /// <summary>
+    /// The people the game spawns: station customers (with or without a car), the police, the
+    /// thief, the courier, the workers the workers panel hires and the buyers that come for listed
+    /// cars and antiques. Each walks with its navigation agent (speed, stopping distance) and plays
+    /// its animator; the collider on the NPC layer is what the player looks at and cars stop for.
+    /// </summary>
     public static class People
     {
         public static void Build(Prefabs p)
         {
+            p.customers = new[]
+            {
+                Customer("Customer Man", 1.8f, p),
+                Customer("Customer Woman", 1.68f, p),
+                Customer("Customer Student", 1.74f, p),
+            };
+            p.police = Police();
+            p.thief = Thief();
+            p.cargoMan = CargoMan();
+            p.hireableWorkers = new[]
+            {
+                Hireable(WorkerType.Pump, "Sam", 60),
+                Hireable(WorkerType.Market, "Maya", 70),
+                Hireable(WorkerType.Wash, "Leo", 65),
+                Hireable(WorkerType.Repair, "Nina", 80),
+                Hireable(WorkerType.Clean, "Omar", 50),
+                Hireable(WorkerType.Manager, "Iris", 120),
+            };
+            p.buyers = new[] { Buyer("Buyer Man", 1.82f), Buyer("Buyer Woman", 1.7f) };
         }
+
+        /// <summary>
+        /// A person: capsule collider on the NPC layer with a kinematic body (so trigger areas such
+        /// as smell and heat notice it), a navigation agent, footsteps, and the animated model with
+        /// its mesh. The animator sits on the root for the people whose scripts read it there.
+        /// </summary>
+        static GameObject Person(string name, float height, float speed, bool animatorOnRoot, out Animator animator)
+        {
+            var go = Prefab(name);
+            go.layer = LayerMask.NameToLayer("NPC");
+            go.Add<CapsuleCollider>(c =>
+            {
+                c.center = new Vector3(0, height / 2, 0);
+                c.height = height;
+                c.radius = 0.3f;
+            });
+            go.Add<Rigidbody>(rb =>
+            {
+                rb.isKinematic = true;
+                rb.useGravity = false;
+            });
+            go.Add<NavMeshAgent>(a =>
+            {
+                a.speed = speed;
+                a.angularSpeed = 360;
+                a.acceleration = 8;
+                a.radius = 0.3f;
+                a.height = height;
+                a.stoppingDistance = 0.2f;
+            });
+            go.Add<AgentFootstep>();
+            var model = animatorOnRoot ? go : Go("Model", go.transform);
+            animator = model.Add<Animator>();
+            var mesh = Go("Body Mesh", model.transform);
+            mesh.layer = go.layer;
+            mesh.Add<SkinnedMeshRenderer>(r =>
+            {
+                r.sharedMesh = new Mesh { name = name };
+                r.sharedMaterial = new Material(new Shader()) { name = name + " Skin" };
+            });
+            return go;
+        }
+
+        /// <summary>
+        /// The floating tag above a head: a world-space canvas turned to the camera, with the name
+        /// on its own panel (hidden unless a chat viewer plays the person) and the comment line.
+        /// </summary>
+        static TextMeshProUGUI NameTag(Transform person, float height, out TextMeshProUGUI comment)
+        {
+            var canvas = Ui<Canvas>("Tag Canvas", person);
+            canvas.transform.localPosition = new Vector3(0, height + 0.35f, 0);
+            canvas.transform.localScale = Vector3.one * 0.01f;
+            canvas.renderMode = RenderMode.WorldSpace;
+            canvas.gameObject.Add<LookAtToCamera>();
+            var panel = Ui<RectTransform>("Name Tag", canvas.transform);
+            comment = MenuScene.Text("Comment", canvas.transform);
+            comment.transform.localPosition = new Vector3(0, 40, 0);
+            return MenuScene.Text("Name", panel);
+        }
+
+        /// <summary>
+        /// A station customer: drives in seated in a car or walks in, shops, queues and pays, then
+        /// leaves carrying the paper bag (held by both hands through the bag's hand points).
+        /// </summary>
+        static GameObject Customer(string name, float height, Prefabs p)
+        {
+            var go = Person(name, height, 1.9f, false, out var animator);
+            var model = animator.gameObject;
+            model.Add<HandIK>();
+            model.Add<LookAt>();
+
+            var bag = Go("Paper Bag", go.transform, 0, 0.8f, 0.35f);
+            bag.Add<MeshRenderer>(r => r.sharedMaterial = new Material(new Shader()) { name = "Paper" });
+            Go("Left Hand IK", bag.transform, -0.15f, 0.2f, 0);
+            Go("Right Hand IK", bag.transform, 0.15f, 0.2f, 0);
+
+            var cigarette = Go("Cigarette", model.transform, 0.25f, height * 0.78f, 0.15f);
+            cigarette.Add<MeshRenderer>(r => r.sharedMaterial = new Material(new Shader()) { name = "Cigarette" });
+            cigarette.SetActive(false);
+
+            // One of these is left off at random for each visit.
+            var extras = new List<GameObject>();
+            foreach (var (extra, at) in new[]
+            {
+                ("Cap", new Vector3(0, height, 0)),
+                ("Glasses", new Vector3(0, height - 0.12f, 0.1f)),
+                ("Backpack", new Vector3(0, height * 0.7f, -0.2f)),
+            })
+            {
+                var e = Go(extra, model.transform, at);
+                e.Add<MeshRenderer>(r => r.sharedMaterial = new Material(new Shader()) { name = extra });
+                extras.Add(e);
+            }
+
+            var nameText = NameTag(go.transform, height, out var comment);
+            go.Add<StationCustomer>(c =>
+            {
+                c.nameText = nameText;
+                c.commentText = comment;
+                c.cigaretteVisual = cigarette;
+                c.randomDisableObject = extras.ToArray();
+                c.spawnableTrashes = p.trash;
+                c.enterSound = new AudioClip { name = name + " Hello" };
+                c.goodMorningSound = new AudioClip { name = name + " Good Morning" };
+                c.waitingSound = new AudioClip { name = name + " Sigh" };
+                c.heySound = new AudioClip { name = name + " Hey" };
+                c.afterPaySound = new AudioClip { name = name + " Thanks" };
+                c.lookGrocerySound = new AudioClip { name = name + " Hmm" };
+            });
+            return go;
+        }
+
+        /// <summary>
+        /// The bones a bat hit knocks loose: kinematic bodies that fall once the person goes limp.
+        /// </summary>
+        static Ragdollable Ragdoll(GameObject person, Animator animator, float height)
+        {
+            var bones = new List<Rigidbody>();
+            foreach (var (bone, y, r) in new[] { ("Hips", height * 0.5f, 0.18f), ("Spine", height * 0.7f, 0.2f), ("Head", height * 0.92f, 0.12f) })
+            {
+                var b = Go(bone, person.transform, 0, y, 0);
+                b.layer = person.layer;
+                b.Add<SphereCollider>(s => s.radius = r);
+                bones.Add(b.Add<Rigidbody>(rb =>
+                {
+                    rb.isKinematic = true;
+                    rb.mass = 10;
+                }));
+            }
+            return person.Add<Ragdollable>(rd =>
+            {
+                rd.animator = animator;
+                rd.rigidbodies = bones.ToArray();
+            });
+        }
+
+        /// <summary>The box a person carries, with the icon plate its order's picture goes on.</summary>
+        static GameObject CarriedBox(Transform person, bool visible)
+        {
+            var box = Go("Box Visual", person, 0, 1.05f, 0.4f);
+            box.Add<MeshRenderer>(r => r.sharedMaterial = new Material(new Shader()) { name = "Cardboard" });
+            Go("SM_CargoBox_Icon", box.transform, 0, 0, 0.26f).Add<MeshRenderer>(r => r.sharedMaterial = new Material(new Shader()) { name = "Box Icon" });
+            box.SetActive(visible);
+            return box;
+        }
+
+        static GameObject Police()
+        {
+            const float height = 1.85f;
+            var go = Person("Police Officer", height, 2.2f, true, out var animator);
+            Ragdoll(go, animator, height);
+            var nameText = NameTag(go.transform, height, out _);
+            go.Add<Police>(c => c.nameText = nameText);
+            return go;
+        }
+
+        static GameObject Thief()
+        {
+            const float height = 1.75f;
+            var go = Person("Thief", height, 3.2f, true, out var animator);
+            Ragdoll(go, animator, height);
+            var nameText = NameTag(go.transform, height, out _);
+            var box = CarriedBox(go.transform, false);
+            go.Add<Thief>(c =>
+            {
+                c.nameText = nameText;
+                c.boxVisual = box;
+            });
+            return go;
+        }
+
+        static GameObject CargoMan()
+        {
+            const float height = 1.8f;
+            var go = Person("Courier", height, 1.9f, true, out var animator);
+            Ragdoll(go, animator, height);
+            var box = CarriedBox(go.transform, true);
+            go.Add<CargoMan>(c => c.boxVisual = box);
+            return go;
+        }
+
+        /// <summary>
+        /// A worker the workers panel hires, with the tools their jobs show in hand: the washer's
+        /// sponge and hose, the cleaner's broom, mop and plunger.
+        /// </summary>
+        static HireableWorker Hireable(WorkerType type, string workerName, int dailyPayment)
+        {
+            const float height = 1.78f;
+            var go = Person("Worker " + type, height, 2f, false, out var animator);
+            var model = animator.gameObject;
+            model.Add<HandIK>();
+            model.Add<LookAt>();
+            var hand = Go("Right Hand Target", model.transform, 0.3f, 1.1f, 0.4f).transform;
+
+            GameObject Tool(string tool)
+            {
+                var t = Go(tool, hand);
+                t.Add<MeshRenderer>(r => r.sharedMaterial = new Material(new Shader()) { name = tool });
+                t.SetActive(false);
+                return t;
+            }
+
+            var tools = type == WorkerType.Wash ? new[] { Tool("Sponge"), Tool("Hose") }
+                : type == WorkerType.Clean ? new[] { Tool("Broom"), Tool("Mop"), Tool("Plunger") }
+                : new GameObject[0];
+            var nameText = NameTag(go.transform, height, out _);
+            var worker = go.Add<Worker>(w =>
+            {
+                w.workerName = workerName;
+                w.workerType = type;
+                w.level = 1;
+                w.manualRightHandIk = hand;
+                w.nameText = nameText;
+                if (tools.Length > 0) w.firstVisualItem = tools[0];
+                if (tools.Length > 1) w.secondVisualItem = tools[1];
+                if (tools.Length > 2) w.thirdVisualItem = tools[2];
+            });
+            return new HireableWorker
+            {
+                worker = worker,
+                icon = new Sprite { name = "Worker " + type },
+                dailyPayment = dailyPayment,
+                available = true,
+            };
+        }
+
+        /// <summary>
+        /// A buyer who walks up to a listed car and makes an offer: accept, bargain (a refused ask
+        /// leads to the bargain replies), send them away, or pick a fight.
+        /// </summary>
+        static Buyer Buyer(string name, float height)
+        {
+            var go = Person(name, height, 1.9f, false, out var animator);
+            animator.gameObject.Add<LookAt>();
+            var outline = go.Add<Outlinable>(o => o.enabled = false);
+            var dialogue = go.Add<Dialogue>(d => d.npcName = name);
+            var buyer = go.Add<Buyer>(b =>
+            {
+                b.dialogue = dialogue;
+                b.bodyOutline = outline;
+            });
+
+            DialogueChoice Choice(string text, Object target, string method)
+            {
+                var choice = new DialogueChoice { text = text, onSelectedEvent = new UnityEvent() };
+                Wire(choice.onSelectedEvent, target, method);
+                return choice;
+            }
+
+            var bargain = Choice("Let's bargain", dialogue, nameof(global::Dialogue.OpenBargainPanel));
+            var leave = Choice("Not interested", buyer, nameof(global::Buyer.GoBack));
+            dialogue.dialogues = new[]
+            {
+                new DialogueMain
+                {
+                    text = "Offer",
+                    dialogueEntries = new[]
+                    {
+                        new DialogueEntry { text = "BuyerGreeting", choices = new DialogueChoice[0] },
+                        new DialogueEntry
+                        {
+                            text = "BuyerOffer",
+                            choices = new[]
+                            {
+                                Choice("Accept the offer", dialogue, nameof(global::Dialogue.OnPriceAccepted)),
+                                bargain,
+                                leave,
+                                Choice("Get lost", dialogue, nameof(global::Dialogue.OnFight)),
+                            },
+                        },
+                    },
+                },
+                Reply("BargainBad", new[] { bargain, leave }),
+                Reply("BargainAlmostExtraBad", new[] { bargain, leave }),
+                Reply("BargainExtraBad", new[] { Choice("Goodbye", buyer, nameof(global::Buyer.GoBack)) }),
+            };
+            return buyer;
+        }
+
+        static DialogueMain Reply(string branch, DialogueChoice[] choices) => new DialogueMain
+        {
+            text = branch,
+            dialogueEntries = new[] { new DialogueEntry { text = "Buyer" + branch, choices = choices } },
+        };
     }
 }

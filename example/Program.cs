@@ -8,7 +8,7 @@ namespace Example
 {
     /// <summary>
     /// The start of the program: plays the engine's part. It opens the menu, starts a new game as a
-    /// player would, runs it for the simulated seconds given (default 180, three in-game hours),
+    /// player would, runs it for the simulated seconds given (default 450: three in-game hours of a 60-minute day),
     /// then prints the log, the notifications, and the money, day and reputation.
     /// Arguments: [seconds] [data folder].
     /// </summary>
@@ -16,7 +16,7 @@ namespace Example
     {
         public static int Main(string[] args)
         {
-            float seconds = args.Length > 0 ? float.Parse(args[0], CultureInfo.InvariantCulture) : 180;
+            float seconds = args.Length > 0 ? float.Parse(args[0], CultureInfo.InvariantCulture) : 450;
             Host.dataPath = args.Length > 1 ? args[1] : Path.Combine(Path.GetTempPath(), "GasStation");
 
             Game.Register();
