@@ -51,7 +51,7 @@ namespace Example
         static bool EnterGame()
         {
             var load = Object.FindObjectOfType<LoadManager>();
-            if (!Host.RunUntil(() => load.loadPromptText.text.Length > 0, 10)) return false;
+            if (!Host.RunUntil(() => load.loadingBar.value >= 1, 10)) return false;
             Host.Press(load.userPromptKey);
             if (!Host.RunUntil(() => SceneManagerActive() == "Test", 5)) return false;
             Host.Run(10);

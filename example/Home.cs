@@ -30,6 +30,7 @@ namespace Example
             var bed = Go("Bed", home, new Vector3(3.5f, 0, 3.5f), 90);
             Parts.Body(bed, new Vector3(1.6f, 0.6f, 2.1f));
             World.bed = bed.Add<Bed>();
+            Station.Highlight(TutorialType.Sleep, bed);
 
             var game = Object.FindObjectOfType<GameManager>();
             game.houseItemPositionReference = Go("Delivery Spot", home, new Vector3(-2, 0.5f, -3.5f)).transform;

@@ -271,8 +271,8 @@ namespace Example
             fire.Add<BoxCollider>(c =>
             {
                 c.isTrigger = true;
-                c.center = new Vector3(0, 0.5f, 0);
-                c.size = new Vector3(1, 1, 1);
+                c.center = new Vector3(0, 1, 0);
+                c.size = new Vector3(1.2f, 2, 1.2f);
             });
             fire.Add<global::Fire>().fireAmount = 0.05f;
             Particles("Flames", fire.transform, Vector3.zero).Play();

@@ -21,6 +21,7 @@ namespace Example
         public static void Build(Prefabs p)
         {
             var manager = Object.FindObjectOfType<BuildingManager>();
+
             // Station: forecourt, market and outdoor pieces.
             Part(p, manager, "Gas Pump", "Station", 800, go => GasPump(go, true, 2, StationCar.FuelType.Regular, StationCar.FuelType.MidGrade, StationCar.FuelType.Premium));
             Part(p, manager, "Electric Charger", "Station", 900, go => GasPump(go, true, 1, StationCar.FuelType.Electric));
@@ -38,6 +39,7 @@ namespace Example
             Part(p, manager, "Arcade Machine", "Station", 350, go => ArcadeMachine(go));
             Part(p, manager, "Ceiling Lamp", "Station", 40, go => Lamp(go, 2.8f));
             Part(p, manager, "Street Lamp", "Station", 90, go => Lamp(go, 4.5f));
+            Part(p, manager, "Spot Light", "Station", 35, go => Lamp(go, 0.6f));
 
             // Restroom.
             Part(p, manager, "Toilet", "Toilet", 120, go => Toilet(go));
@@ -175,12 +177,15 @@ namespace Example
         /// <summary>
         /// A checkout counter. The customer stands at the origin facing +z (line 0 is 0.4 m in
         /// front of it, the queue runs back along -z), the counter is ahead of them and the cashier
-        /// behind it; the scanner is a trigger on the register's own object.
+        /// behind it; the scanner is a trigger on the register's own object, at the counter's
+        /// right end. Twelve grocery spots cover the largest basket (3 x shelf level 3).
         /// </summary>
         public static CashRegister CashRegister(GameObject go)
         {
-            Body(go, new Vector3(1.6f, 1f, 0.8f), new Vector3(0, 0, 0.8f));
-            Volume(go, new Vector3(0.55f, 1.1f, 0.8f), new Vector3(0.35f, 0.25f, 0.35f));
+            // The counter is on the Utility layer: the grocery ray (Default only) passes it and
+            // finds the goods, which the plain physics lets fall through it to the floor.
+            Body(go, new Vector3(1.6f, 1f, 0.8f), new Vector3(0, 0, 0.8f)).gameObject.layer = LayerMask.NameToLayer("Utility");
+            Volume(go, new Vector3(0.6f, 1.1f, 0.8f), new Vector3(0.3f, 0.25f, 0.35f));
             var register = go.Add<CashRegister>();
             register.outlinable = Outline(go);
             register.priceText = Text("Price Text", go.transform, new Vector3(0, 1.5f, 0.8f), 180);
@@ -189,11 +194,12 @@ namespace Example
             register.cameraPositionReference.localRotation = Quaternion.Euler(50, 180, 0);
             register.cashierPositionReference = Go("Cashier Position", go.transform, new Vector3(0, 0, 1.6f), 180).transform;
             register.carryYReference = Go("Carry Height", go.transform, new Vector3(0, 1.2f, 0.8f)).transform;
-            register.groceryObjectLayer = ~LayerMask.GetMask("Ignore Raycast", "Player");
+            register.groceryObjectLayer = LayerMask.GetMask("Default");
             register.enterPositionsParent = Go("Grocery Points", go.transform).transform;
-            for (int i = 0; i < 8; i++)
+            // Two rows of six on the counter, clear of the scanner at its right end.
+            for (int i = 0; i < 12; i++)
             {
-                Go("Grocery Point " + i, register.enterPositionsParent, new Vector3(-0.7f + 0.15f * i, 1.1f, 0.65f));
+                Go("Grocery Point " + i, register.enterPositionsParent, new Vector3(-0.7f + 0.15f * (i % 6), 1.1f, i < 6 ? 0.6f : 0.95f));
             }
             var lines = Go("Queue", go.transform).transform;
             register.groceryLines = new GroceryLine[4];

@@ -22,7 +22,6 @@ namespace Example
             {
                 Customer("Customer Man", 1.8f, p),
                 Customer("Customer Woman", 1.68f, p),
-                Customer("Customer Student", 1.74f, p),
             };
             p.police = Police();
             p.thief = Thief();
@@ -37,7 +36,14 @@ namespace Example
                 Hireable(WorkerType.Manager, "Iris", 120),
             };
             p.buyers = new[] { Buyer("Buyer Man", 1.82f), Buyer("Buyer Woman", 1.7f) };
+            Object.FindObjectOfType<BuyerManager>().buyers = p.buyers;
         }
+
+        // The people's animator controller: seated in a car is tagged "Sit".
+        static readonly RuntimeAnimatorController Controller = new RuntimeAnimatorController
+        {
+            tags = { new RuntimeAnimatorController.StateTag { state = "Sitting", tag = "Sit" } }
+        };
 
         /// <summary>
         /// A person: capsule collider on the NPC layer with a kinematic body (so trigger areas such
@@ -71,6 +77,7 @@ namespace Example
             go.Add<AgentFootstep>();
             var model = animatorOnRoot ? go : Go("Model", go.transform);
             animator = model.Add<Animator>();
+            animator.runtimeAnimatorController = Controller;
             var mesh = Go("Body Mesh", model.transform);
             mesh.layer = go.layer;
             mesh.Add<SkinnedMeshRenderer>(r =>
@@ -83,19 +90,25 @@ namespace Example
 
         /// <summary>
         /// The floating tag above a head: a world-space canvas turned to the camera, with the name
-        /// on its own panel (hidden unless a chat viewer plays the person) and the comment line.
+        /// on its own panel (hidden unless a chat viewer plays the person).
         /// </summary>
-        static TextMeshProUGUI NameTag(Transform person, float height, out TextMeshProUGUI comment)
+        static TextMeshProUGUI NameTag(Transform person, float height)
         {
             var canvas = Ui<Canvas>("Tag Canvas", person);
             canvas.transform.localPosition = new Vector3(0, height + 0.35f, 0);
             canvas.transform.localScale = Vector3.one * 0.01f;
             canvas.renderMode = RenderMode.WorldSpace;
             canvas.gameObject.Add<LookAtToCamera>();
-            var panel = Ui<RectTransform>("Name Tag", canvas.transform);
-            comment = MenuScene.Text("Comment", canvas.transform);
-            comment.transform.localPosition = new Vector3(0, 40, 0);
-            return MenuScene.Text("Name", panel);
+            return MenuScene.Text("Name", Ui<RectTransform>("Name Tag", canvas.transform));
+        }
+
+        /// <summary>A plain object with its look: a renderer with its own material.</summary>
+        static GameObject Visual(string name, Transform parent, Vector3 position, bool active = true)
+        {
+            var go = Go(name, parent, position);
+            go.Add<MeshRenderer>(r => r.sharedMaterial = new Material(new Shader()) { name = name });
+            go.SetActive(active);
+            return go;
         }
 
         /// <summary>
@@ -109,14 +122,10 @@ namespace Example
             model.Add<HandIK>();
             model.Add<LookAt>();
 
-            var bag = Go("Paper Bag", go.transform, 0, 0.8f, 0.35f);
-            bag.Add<MeshRenderer>(r => r.sharedMaterial = new Material(new Shader()) { name = "Paper" });
+            var bag = Visual("Paper Bag", go.transform, new Vector3(0, 0.8f, 0.35f));
             Go("Left Hand IK", bag.transform, -0.15f, 0.2f, 0);
             Go("Right Hand IK", bag.transform, 0.15f, 0.2f, 0);
-
-            var cigarette = Go("Cigarette", model.transform, 0.25f, height * 0.78f, 0.15f);
-            cigarette.Add<MeshRenderer>(r => r.sharedMaterial = new Material(new Shader()) { name = "Cigarette" });
-            cigarette.SetActive(false);
+            var cigarette = Visual("Cigarette", model.transform, new Vector3(0.25f, height * 0.78f, 0.15f), false);
 
             // One of these is left off at random for each visit.
             var extras = new List<GameObject>();
@@ -127,12 +136,13 @@ namespace Example
                 ("Backpack", new Vector3(0, height * 0.7f, -0.2f)),
             })
             {
-                var e = Go(extra, model.transform, at);
-                e.Add<MeshRenderer>(r => r.sharedMaterial = new Material(new Shader()) { name = extra });
-                extras.Add(e);
+                extras.Add(Visual(extra, model.transform, at));
             }
 
-            var nameText = NameTag(go.transform, height, out var comment);
+            // The name tag, and above it the line a chat viewer comments with.
+            var nameText = NameTag(go.transform, height);
+            var comment = MenuScene.Text("Comment", nameText.transform.parent.parent);
+            comment.transform.localPosition = new Vector3(0, 40, 0);
             go.Add<StationCustomer>(c =>
             {
                 c.nameText = nameText;
@@ -177,10 +187,8 @@ namespace Example
         /// <summary>The box a person carries, with the icon plate its order's picture goes on.</summary>
         static GameObject CarriedBox(Transform person, bool visible)
         {
-            var box = Go("Box Visual", person, 0, 1.05f, 0.4f);
-            box.Add<MeshRenderer>(r => r.sharedMaterial = new Material(new Shader()) { name = "Cardboard" });
-            Go("SM_CargoBox_Icon", box.transform, 0, 0, 0.26f).Add<MeshRenderer>(r => r.sharedMaterial = new Material(new Shader()) { name = "Box Icon" });
-            box.SetActive(visible);
+            var box = Visual("Box Visual", person, new Vector3(0, 1.05f, 0.4f), visible);
+            Visual("SM_CargoBox_Icon", box.transform, new Vector3(0, 0, 0.26f));
             return box;
         }
 
@@ -189,7 +197,7 @@ namespace Example
             const float height = 1.85f;
             var go = Person("Police Officer", height, 2.2f, true, out var animator);
             Ragdoll(go, animator, height);
-            var nameText = NameTag(go.transform, height, out _);
+            var nameText = NameTag(go.transform, height);
             go.Add<Police>(c => c.nameText = nameText);
             return go;
         }
@@ -199,7 +207,7 @@ namespace Example
             const float height = 1.75f;
             var go = Person("Thief", height, 3.2f, true, out var animator);
             Ragdoll(go, animator, height);
-            var nameText = NameTag(go.transform, height, out _);
+            var nameText = NameTag(go.transform, height);
             var box = CarriedBox(go.transform, false);
             go.Add<Thief>(c =>
             {
@@ -232,18 +240,12 @@ namespace Example
             model.Add<LookAt>();
             var hand = Go("Right Hand Target", model.transform, 0.3f, 1.1f, 0.4f).transform;
 
-            GameObject Tool(string tool)
-            {
-                var t = Go(tool, hand);
-                t.Add<MeshRenderer>(r => r.sharedMaterial = new Material(new Shader()) { name = tool });
-                t.SetActive(false);
-                return t;
-            }
+            GameObject Tool(string tool) => Visual(tool, hand, Vector3.zero, false);
 
             var tools = type == WorkerType.Wash ? new[] { Tool("Sponge"), Tool("Hose") }
                 : type == WorkerType.Clean ? new[] { Tool("Broom"), Tool("Mop"), Tool("Plunger") }
                 : new GameObject[0];
-            var nameText = NameTag(go.transform, height, out _);
+            var nameText = NameTag(go.transform, height);
             var worker = go.Add<Worker>(w =>
             {
                 w.workerName = workerName;

@@ -1,4 +1,5 @@
 using EasyBuildSystem.Examples.Bases.Scripts.FirstPerson;
+using MibeRia;
 using SUPERCharacter;
 using UnityEngine;
 using UnityEngine.Rendering.Universal;
@@ -9,8 +10,8 @@ namespace Example
     /// <summary>
     /// The player: a character controller walked and turned by the first-person controller and
     /// camera, the interaction controller, the minimap camera, the camera (tagged MainCamera) with
-    /// the UI camera, the hold points for carried things, the third-person body, and the equipment
-    /// slots with the in-hand tools.
+    /// the UI and photo cameras, the car camera, the hold points for carried things, the
+    /// third-person body, and the equipment slots with the in-hand tools.
     /// </summary>
     public static class PlayerRig
     {
@@ -39,7 +40,17 @@ namespace Example
             cameraObject.tag = "MainCamera";
             var camera = cameraObject.Add<Camera>();
             cameraObject.Add<UniversalAdditionalCameraData>();
-            Go("UI Camera", cameraObject.transform).Add<Camera>();
+            World.ui.UICamera = Go("UI Camera", cameraObject.transform).Add<Camera>();
+            World.photoCamera.transform.SetParent(cameraObject.transform, false);
+            World.photoCamera.transform.localPosition = Vector3.zero;
+
+            var carCamera = Go("Car Camera");
+            var carView = carCamera.Add<Camera>();
+            carView.enabled = false;
+            var follow = carCamera.Add<CameraFollow>();
+            follow.playerCamera = camera;
+            follow.carCamera = carView;
+            carCamera.Add<ClampedCamera>();
 
             player.Add<PlayerPicking>(pp =>
             {

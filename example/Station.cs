@@ -77,6 +77,29 @@ namespace Example
             Bays(station, root);
             Trucks(station, root);
             Neglect(p, root);
+
+            // What the tutorial's station steps outline.
+            Highlight(TutorialType.BuyStation, World.forSaleSign);
+            Highlight(TutorialType.RepairMarket, World.market.gameObject);
+            Highlight(TutorialType.RepairRoof, World.roof.gameObject);
+            Highlight(TutorialType.RepairWC, World.wc.gameObject);
+            Highlight(TutorialType.UpgradeWC, World.wc.gameObject);
+            Highlight(TutorialType.RepairPump, World.gasPump.gameObject);
+            Highlight(TutorialType.UpgradePump, World.gasPump.gameObject);
+        }
+
+        /// <summary>
+        /// Gives a tutorial step the outline of the object it is about (the step switches it on
+        /// while it runs); the restroom's also tells the tutorial whether it still needs upgrading.
+        /// </summary>
+        public static void Highlight(TutorialType type, GameObject go)
+        {
+            var step = Object.FindObjectOfType<TutorialManager>().tutorials?.FirstOrDefault(t => t.tutorialType == type);
+            if (step != null && step.outlinable == null)
+            {
+                var outline = go.GetComponent<Outlinable>();
+                step.outlinable = outline ? outline : Parts.Outline(go);
+            }
         }
 
         /// <summary>The ground under everything: what parts are placed on.</summary>

@@ -24,15 +24,10 @@ namespace Example
 
         public static void Build(Prefabs p)
         {
-            p.stationCars = new[]
-            {
-                Spawnable(CustomerCar("Sedan", StationCar.FuelType.Regular, new Vector3(1.8f, 1.2f, 4.5f), 2.7f), 0),
-                Spawnable(CustomerCar("Pickup", StationCar.FuelType.Premium, new Vector3(1.9f, 1.4f, 5.2f), 3.1f), 1),
-            };
-            p.electricCars = new[]
-            {
-                Spawnable(CustomerCar("Electric Hatchback", StationCar.FuelType.Electric, new Vector3(1.75f, 1.25f, 4.1f), 2.6f), 0),
-            };
+            // One model each: the game keeps 15 of every petrol model and 20 of every electric
+            // one ready in its pools.
+            p.stationCars = new[] { Spawnable(CustomerCar("Sedan", StationCar.FuelType.Regular, new Vector3(1.8f, 1.2f, 4.5f), 2.7f), 0) };
+            p.electricCars = new[] { Spawnable(CustomerCar("Electric Hatchback", StationCar.FuelType.Electric, new Vector3(1.75f, 1.25f, 4.1f), 2.6f), 0) };
             p.fuelCar = Truck<FuelCar>("Fuel Truck", new Vector3(2.4f, 2.6f, 8f)).gameObject;
             p.trashCar = Truck<TrashCar>("Trash Truck", new Vector3(2.4f, 2.8f, 7.5f)).gameObject;
         }
@@ -81,13 +76,10 @@ namespace Example
             car.Add<Dirtyness>(d => d.random = true);
 
             var body = Part("Body", t, new Vector3(0, 0.3f + size.y / 2, 0), Paint(name), Glass(), Trim());
-            Part("Cabin", t, new Vector3(0, 0.3f + size.y + 0.3f, -0.3f), Glass());
             foreach (var (part, at) in new[]
             {
                 ("Hood", new Vector3(0, size.y + 0.35f, halfL - 0.7f)),
                 ("Roof", new Vector3(0, size.y + 0.65f, -0.3f)),
-                ("Left Side", new Vector3(-halfW, 0.9f, 0)),
-                ("Right Side", new Vector3(halfW, 0.9f, 0)),
                 ("Trunk", new Vector3(0, size.y + 0.3f, -halfL + 0.4f)),
             })
             {
@@ -108,8 +100,7 @@ namespace Example
             var frontTriggerSmall = Trigger("Front Trigger Small", t, new Vector3(0, 1, halfL + 0.6f), new Vector3(size.x - 0.4f, 1, 1.2f));
 
             // The driver's door, seat and steering wheel (the car finds it by name).
-            var door = Go("Door", t, new Vector3(-halfW, 0.8f, 0.4f));
-            Part("Door Panel", door.transform, new Vector3(0, 0, -0.5f), Paint(name));
+            var door = Part("Door", t, new Vector3(-halfW, 0.8f, 0.4f), Paint(name)).gameObject;
             var seat = Go("Driver Seat", t, new Vector3(-0.4f, 0, 0.1f)).transform;
             var wheel = Go("Steering Wheel", t, new Vector3(-0.4f, 1.05f, 0.6f));
             var leftHand = Go("Left Hand IK", wheel.transform, -0.17f, 0, 0).transform;
@@ -129,10 +120,7 @@ namespace Example
             var pumpPosition = Go("Pump Position", t, new Vector3(-halfW - 0.7f, 0, -halfL + 1.1f), 90).transform;
 
             var lights = Go("Lights", t);
-            foreach (float x in new[] { -halfW + 0.3f, halfW - 0.3f })
-            {
-                Go("Headlight", lights.transform, new Vector3(x, 0.8f, halfL)).Add<Light>(l => l.type = LightType.Spot);
-            }
+            Go("Headlights", lights.transform, new Vector3(0, 0.8f, halfL)).Add<Light>(l => l.type = LightType.Spot);
 
             car.Add<StationCar>(c =>
             {
@@ -176,9 +164,7 @@ namespace Example
                 w.mass = 20;
                 w.suspensionDistance = 0.2f;
             });
-            var tyre = Go("Tyre", collider.transform);
-            tyre.Add<MeshFilter>(f => f.sharedMesh = new Mesh { name = "Tyre" });
-            tyre.Add<MeshRenderer>(r => r.sharedMaterial = Rubber());
+            var tyre = Part("Tyre", collider.transform, Vector3.zero, Rubber()).gameObject;
             if (!tyreService) return collider;
 
             // The tyre the player unscrews and refits (its wheel nuts poke out of the wheel's outer
@@ -187,7 +173,7 @@ namespace Example
             tyre.Add<SphereCollider>(s => s.radius = radius);
             tyre.Add<Outlinable>();
             var screws = new List<Repairable.Screw>();
-            foreach (var (y, z) in new[] { (0.08f, 0f), (0f, 0.08f), (-0.08f, 0f), (0f, -0.08f) })
+            foreach (var (y, z) in new[] { (0.08f, 0f), (-0.04f, 0.07f), (-0.04f, -0.07f) })
             {
                 var nut = Go("Wheel Nut", tyre.transform, new Vector3(side * 0.12f, y, z));
                 nut.transform.localRotation = Quaternion.Euler(0, 0, -side * 90);
@@ -293,12 +279,8 @@ namespace Example
             });
         }
 
-        static MeshRenderer Part(string name, Transform parent, Vector3 position, params Material[] materials)
-        {
-            var go = Go(name, parent, position);
-            go.Add<MeshFilter>(f => f.sharedMesh = new Mesh { name = name });
-            return go.Add<MeshRenderer>(r => r.sharedMaterials = materials);
-        }
+        static MeshRenderer Part(string name, Transform parent, Vector3 position, params Material[] materials) =>
+            Go(name, parent, position).Add<MeshRenderer>(r => r.sharedMaterials = materials);
 
         static Material Paint(string name) => new Material(new Shader()) { name = name + " Paint" };
         static Material Glass() => new Material(new Shader()) { name = "Glass" };

@@ -24,6 +24,19 @@ namespace Tests
             Host.LoadScene("Menu");
         }
 
+        /// <summary>
+        /// A new game with the tooltips off (so every tutorial step counts as done), the station
+        /// bought and its dispenser unlocked: the station's own loop runs.
+        /// </summary>
+        protected void OpenStation()
+        {
+            PlayerPrefs.SetInt("ToolTips", 0);
+            Assert.True(Game.NewGame("Test", DifficultyManager.Difficulty.Medium));
+            World.station.ownedByPlayer = true;
+            World.station.purchaseable = false;
+            World.gasPump.OnUnlocked();
+        }
+
         public void Dispose()
         {
             Host.Reset();

@@ -31,11 +31,14 @@ namespace UnityEngine.AI
     {
         public const int AllAreas = -1;
 
-        /// <summary>Every point is on the walkable ground, so the nearest one is the point itself.</summary>
+        /// <summary>The ground (height 0) is walkable everywhere, so the nearest point is the one on the
+        /// ground at the same place, when it is within reach.</summary>
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
-            hit = new NavMeshHit { position = sourcePosition, distance = 0, hit = true };
-            return true;
+            float distance = Math.Abs(sourcePosition.y);
+            bool found = distance <= maxDistance;
+            hit = new NavMeshHit { position = found ? new Vector3(sourcePosition.x, 0, sourcePosition.z) : Vector3.zero, distance = found ? distance : 0, hit = found };
+            return found;
         }
 
         public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, int areaMask, NavMeshPath path)
@@ -147,8 +150,11 @@ namespace UnityEngine.AI
             return NavMesh.CalculatePath(transform.position, targetPosition, NavMesh.AllAreas, path);
         }
 
+        internal override bool EngineLoop => true;
+
         // Each frame the agent walks straight toward its destination until it is within its stopping
-        // distance; it turns to face where it walks.
+        // distance (it stops just inside it, keeping its path); it turns to face where it walks. An
+        // agent that reaches the destination itself has no path left.
         internal override void EngineUpdate()
         {
             if (!m_HasPath || m_IsStopped)
@@ -166,7 +172,7 @@ namespace UnityEngine.AI
                 if (dist <= 0.01f) m_HasPath = false;
                 return;
             }
-            float move = Math.Min(step, dist - stoppingDistance);
+            float move = Math.Min(step, dist - Math.Max(0, stoppingDistance - 0.01f));
             Vector3 dir = d / dist;
             m_Velocity = Time.deltaTime > 0 ? dir * (move / Time.deltaTime) : Vector3.zero;
             if (updatePosition) transform.position = pos + dir * move;

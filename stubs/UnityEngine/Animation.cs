@@ -1,5 +1,6 @@
 // Stand-in for Unity's Animator, kept plain: it stores parameters, Play sets a layer's current state
-// (the default state is "Idle", which is also its tag), and triggers last until the end of the frame.
+// (the default state is "Idle"), a state's tag comes from the controller (else it is the state's
+// name), and a trigger plays its one-shot animation, which ends back in the default state.
 using System;
 using System.Collections.Generic;
 
@@ -27,13 +28,34 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         internal string m_State;
+        internal string m_Tag;
 
         public bool IsName(string name) => m_State == name;
-        public bool IsTag(string tag) => m_State == tag;
+        public bool IsTag(string tag) => m_Tag == tag;
         public float normalizedTime => 1;
     }
 
-    public class RuntimeAnimatorController : Object { }
+    /// <summary>
+    /// The animator controller asset, plainly: the tags of its states.
+    /// </summary>
+    public class RuntimeAnimatorController : Object
+    {
+        [Serializable]
+        public class StateTag
+        {
+            public string state;
+            public string tag;
+        }
+
+        public List<StateTag> tags = new List<StateTag>();
+
+        internal string TagOf(string state)
+        {
+            foreach (var t in tags)
+                if (t.state == state) return t.tag;
+            return state;
+        }
+    }
 
     public class Animator : Behaviour
     {
@@ -72,8 +94,11 @@ namespace UnityEngine
             states[Math.Max(layer, 0)] = stateName;
         }
 
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>
-            new AnimatorStateInfo { m_State = states.TryGetValue(layerIndex, out var s) ? s : "Idle" };
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            string state = states.TryGetValue(layerIndex, out var s) ? s : "Idle";
+            return new AnimatorStateInfo { m_State = state, m_Tag = runtimeAnimatorController != null ? runtimeAnimatorController.TagOf(state) : state };
+        }
 
         public void SetLayerWeight(int layerIndex, float weight) { }
         public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { }
@@ -86,11 +111,16 @@ namespace UnityEngine
         /// <summary>No skeleton: the animator's own transform stands for every bone.</summary>
         public Transform GetBoneTransform(HumanBodyBones humanBoneId) => transform;
 
-        // A trigger is consumed by the state machine in the frame it is set.
+        internal override bool EngineLoop => true;
+
+        // A trigger is consumed in the frame it is set: its one-shot animation ends back in the
+        // default state.
         internal override void EngineUpdate()
         {
+            if (triggers.Count == 0) return;
             foreach (var t in triggers) parameters.Remove(t);
             triggers.Clear();
+            states.Remove(0);
         }
     }
 }

@@ -26,6 +26,7 @@ namespace UnityEngine
                 if (!go.m_Destroyed && go.transform.m_Parent == null) DestroyNow(go);
             objects.Clear();
             components.Clear();
+            changed = true;
             routines.Clear();
             invocations.Clear();
             destroyQueue.Clear();
@@ -34,7 +35,37 @@ namespace UnityEngine
 
         internal static void Register(GameObject go) => objects.Add(go);
 
-        internal static void RegisterComponent(Component c) => components.Add(c);
+        internal static void RegisterComponent(Component c)
+        {
+            components.Add(c);
+            changed = true;
+        }
+
+        // The components the loop calls (scripts with loop messages, built-ins with engine work),
+        // the colliders and the bodies, kept until a component comes or goes.
+        static bool changed = true;
+        static Component[] looping, colliders, bodies;
+
+        static void Refresh()
+        {
+            if (!changed) return;
+            changed = false;
+            looping = components.Where(c => c.EngineLoop || GetMessages(c.GetType()).loop).ToArray();
+            colliders = components.Where(c => c is Collider).ToArray();
+            bodies = components.Where(c => c is Rigidbody).ToArray();
+        }
+
+        internal static Component[] Colliders()
+        {
+            Refresh();
+            return colliders;
+        }
+
+        internal static Component[] Bodies()
+        {
+            Refresh();
+            return bodies;
+        }
 
         internal static bool IsPrefab(GameObject go) => go.transform.root.gameObject.m_IsPrefab;
 
@@ -67,6 +98,7 @@ namespace UnityEngine
         {
             public MethodInfo awake, onEnable, start, fixedUpdate, update, lateUpdate, onDisable, onDestroy, onAnimatorIK;
             public MethodInfo onTriggerEnter, onTriggerStay, onTriggerExit, onCollisionEnter, onApplicationFocus;
+            public bool loop;
         }
 
         static readonly Dictionary<Type, Messages> messageCache = new Dictionary<Type, Messages>();
@@ -91,6 +123,7 @@ namespace UnityEngine
                 m.onTriggerExit = Find(t, "OnTriggerExit", typeof(Collider));
                 m.onCollisionEnter = Find(t, "OnCollisionEnter", typeof(Collision));
                 m.onApplicationFocus = Find(t, "OnApplicationFocus", typeof(bool));
+                m.loop = m.start != null || m.fixedUpdate != null || m.update != null || m.lateUpdate != null || m.onAnimatorIK != null;
             }
             messageCache[t] = m;
             return m;
@@ -128,7 +161,8 @@ namespace UnityEngine
 
         internal static void SendApplicationFocus(bool focus)
         {
-            foreach (var c in LiveBehaviours()) Call(c, GetMessages(c.GetType()).onApplicationFocus, focus);
+            foreach (var c in components.ToArray())
+                if (Live(c)) Call(c, GetMessages(c.GetType()).onApplicationFocus, focus);
         }
 
         // Awake (once) and OnEnable for a component of an object that is active in the world.
@@ -396,7 +430,7 @@ namespace UnityEngine
         static void Compact()
         {
             objects.RemoveAll(o => o.m_Destroyed);
-            components.RemoveAll(c => c.m_Destroyed);
+            if (components.RemoveAll(c => c.m_Destroyed) > 0) changed = true;
         }
 
         // ---- coroutines and invoke ----
@@ -581,15 +615,18 @@ namespace UnityEngine
 
         // ---- the frame ----
 
+        static bool Live(Component c)
+        {
+            if (c.m_Destroyed || !c.m_Awoken) return false;
+            if (c is Behaviour b && !b.m_Enabled) return false;
+            return c.m_GameObject.activeInHierarchy && !IsPrefab(c.m_GameObject);
+        }
+
         static IEnumerable<Component> LiveBehaviours()
         {
-            foreach (var c in components.ToArray())
-            {
-                if (c.m_Destroyed || !c.m_Awoken) continue;
-                if (c is Behaviour b && !b.m_Enabled) continue;
-                if (!c.m_GameObject.activeInHierarchy || IsPrefab(c.m_GameObject)) continue;
-                yield return c;
-            }
+            Refresh();
+            foreach (var c in looping)
+                if (Live(c)) yield return c;
         }
 
         static float fixedAccumulator;

@@ -345,6 +345,7 @@ namespace UnityEngine
 
         // Engine hooks for built-in components; scripts use the usual messages instead.
         [NonSerialized] internal bool m_Awoken;
+        internal virtual bool EngineLoop => false;
         internal virtual void EngineUpdate() { }
         internal virtual void EngineFixedUpdate() { }
         internal virtual void EngineAwake() { }

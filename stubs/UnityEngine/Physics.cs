@@ -310,7 +310,7 @@ namespace UnityEngine
         {
             if (isKinematic)
             {
-                force = torque = Vector3.zero;
+                force = torque = velocity = angularVelocity = Vector3.zero;
                 return;
             }
             var wheels = GetComponentsInChildren<WheelCollider>().Where(w => w.Live).ToArray();
@@ -415,9 +415,10 @@ namespace UnityEngine
         static IEnumerable<Collider> Live(int layerMask, QueryTriggerInteraction q)
         {
             bool triggers = q == QueryTriggerInteraction.Collide || (q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
-            foreach (var c in Engine.components.ToArray())
+            foreach (var c in Engine.Colliders())
             {
-                if (!(c is Collider col) || !col.Live) continue;
+                var col = (Collider)c;
+                if (!col.Live) continue;
                 if (col.isTrigger && !triggers) continue;
                 if ((layerMask & (1 << col.gameObject.layer)) == 0) continue;
                 yield return col;
@@ -497,11 +498,11 @@ namespace UnityEngine
         // in which one side has a body (or is a character controller).
         internal static void Step(float dt)
         {
-            foreach (var c in Engine.components.ToArray())
-                if (c is Rigidbody rb && !rb.m_Destroyed && rb.gameObject.activeInHierarchy && !Engine.IsPrefab(rb.gameObject))
+            foreach (Rigidbody rb in Engine.Bodies())
+                if (!rb.m_Destroyed && rb.gameObject.activeInHierarchy && !Engine.IsPrefab(rb.gameObject))
                     rb.Integrate(dt);
 
-            var live = Engine.components.OfType<Collider>().Where(c => c.Live && !(c is WheelCollider)).ToArray();
+            var live = Engine.Colliders().Cast<Collider>().Where(c => c.Live && !(c is WheelCollider)).ToArray();
             var boxes = live.Select(c => c.bounds).ToArray();
             var now = new HashSet<(Collider, Collider)>();
             var order = Enumerable.Range(0, live.Length).OrderBy(i => boxes[i].min.x).ToArray();

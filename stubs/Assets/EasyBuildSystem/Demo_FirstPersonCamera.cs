@@ -1,8 +1,10 @@
 // Stand-in for the Easy Build System first-person demo camera as the game changed it
 // (Demo_FirstPersonCamera): mouse look. The mouse axes turn the target rotations of the player's
 // body (yaw) and of its camera (pitch), with the menu's sensitivity and inversion, while the cursor
-// is locked; each frame the body and the camera are set to them. lookDown tips the view down (the
-// hammer swing) and lookCenter brings it back to returnRotation.
+// is locked; each frame the body and the camera are set to them, and the camera eases back to its
+// place on the body. lookDown tips the view down (the hammer swing) and lookCenter brings it back
+// to returnRotation. While the cursor is free and no scripted look runs, the camera is left to
+// whatever drives it (the register, the tyre minigame, a monitor).
 using UnityEngine;
 using ValneTix.ModernMenu;
 
@@ -35,6 +37,7 @@ namespace EasyBuildSystem.Examples.Bases.Scripts.FirstPerson
         const float ScriptedLookSpeed = 10f;
 
         Transform m_Camera;
+        Vector3 m_CameraPosition;
 
         private void Awake()
         {
@@ -47,6 +50,7 @@ namespace EasyBuildSystem.Examples.Bases.Scripts.FirstPerson
             m_Camera = camera ? camera.transform : null;
             m_CharacterTargetRot = transform.localRotation;
             m_CameraTargetRot = m_Camera ? m_Camera.localRotation : Quaternion.identity;
+            m_CameraPosition = m_Camera ? m_Camera.localPosition : Vector3.zero;
             returnRotation = m_CameraTargetRot;
         }
 
@@ -60,7 +64,11 @@ namespace EasyBuildSystem.Examples.Bases.Scripts.FirstPerson
             {
                 m_CameraTargetRot = Quaternion.Slerp(m_CameraTargetRot, returnRotation, Time.deltaTime * ScriptedLookSpeed);
             }
-            else if (Cursor.lockState == CursorLockMode.Locked)
+            else if (Cursor.lockState != CursorLockMode.Locked)
+            {
+                return;
+            }
+            else
             {
                 float yaw = Input.GetAxis("Mouse X") * Speed * UISettingsManager.sliderValueSensitivity;
                 float pitch = Input.GetAxis("Mouse Y") * Speed * UISettingsManager.sliderValueSensitivity;
@@ -74,6 +82,7 @@ namespace EasyBuildSystem.Examples.Bases.Scripts.FirstPerson
             if (m_Camera)
             {
                 m_Camera.localRotation = m_CameraTargetRot;
+                m_Camera.localPosition = Vector3.Lerp(m_Camera.localPosition, m_CameraPosition, Time.deltaTime * 10);
             }
         }
 

@@ -1,0 +1,27 @@
+using System.Linq;
+using Example;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class StationLoopTests : GameTest
+    {
+        [Fact]
+        public void CarsDriveToTheirPumpsAndWalkInsQueueAtTheRegister()
+        {
+            OpenStation();
+
+            Assert.True(Host.RunUntil(() => World.station.pumps.Any(p => p.currentCar && p.currentCar.Stable()
+                && Vector3.Distance(p.currentCar.transform.position, p.pointReference.position) < 1
+                && p.currentCar.customer.stationCustomerStatus == StationCustomerStatus.WaitingFuel), 90));
+            var pump = World.station.pumps.First(p => p.currentCar && p.currentCar.Stable());
+            Assert.Contains(pump.currentCar.fuelType, pump.gasPump.fuelTypes);
+            Assert.Null(pump.currentCar.customer.transform.parent);
+
+            Assert.True(Host.RunUntil(() => World.register.groceryLines.Any(l => l.stationCustomer && !l.stationCustomer.stationCar), 90));
+            var walkIn = World.register.groceryLines.First(l => l.stationCustomer).stationCustomer;
+            Assert.NotEmpty(walkIn.selectedGroceries);
+        }
+    }
+}
