@@ -6,6 +6,7 @@ namespace Example
     public static partial class World
     {
         public static Transform home;
+        public static Door homeDoor;
     }
 
     /// <summary>
@@ -26,6 +27,15 @@ namespace Example
             Parts.Body(house, new Vector3(5, height, t), new Vector3(-3.5f, 0, -5));
             Parts.Body(house, new Vector3(5, height, t), new Vector3(3.5f, 0, -5));
             Parts.Body(house, new Vector3(12, t, 10), new Vector3(0, height, 0));
+
+            // The front door, hinged at its left post: shut until the first mails are read.
+            var door = Go("Front Door", home, new Vector3(-1, 0, -5));
+            door.Add<BoxCollider>(c =>
+            {
+                c.center = new Vector3(1, 1.1f, 0);
+                c.size = new Vector3(2, 2.2f, 0.1f);
+            });
+            World.homeDoor = door.Add<Door>();
 
             var bed = Go("Bed", home, new Vector3(3.5f, 0, 3.5f), 90);
             Parts.Body(bed, new Vector3(1.6f, 0.6f, 2.1f));

@@ -58,6 +58,7 @@ namespace Example
             Go("Achievement Manager", root).Add<AchievementManager>();
             Go("Density Manager", root).Add<DensityManager>();
             Go("Main Thread", root).Add<MainThread>();
+            Go("Performance Calculator", root).Add<PerformanceCalculator>();
 
             var irc = Go("Twitch", root).Add<ExampleIRCListener>();
             irc.IRC = Go("TwitchIRC", root).Add<TwitchIRC>();

@@ -38,6 +38,8 @@ namespace Example
         public static Sellable[] junk;
         public static Cleanable[] dirt;
         public static Collider ground;
+        public static Equippable hammer;
+        public static GameObject canopyLights;
     }
 
     /// <summary>
@@ -77,6 +79,19 @@ namespace Example
             Bays(station, root);
             Trucks(station, root);
             Neglect(p, root);
+
+            // The hammer the tutorial has the player pick up, by the market door; it saves itself.
+            var hammer = World.hammer = Object.Instantiate(p.items["Hammer"], root).GetComponent<Equippable>();
+            hammer.name = "Hammer";
+            hammer.transform.localPosition = new Vector3(-1, 0, 7.5f);
+            hammer.manualSave = true;
+            Highlight(TutorialType.EquipHammer, hammer.gameObject);
+
+            // The canopy's lights, switched on at night.
+            var lights = World.canopyLights = Go("Canopy Lights", World.roof.transform, 0, 4.8f, 0);
+            lights.Add<Light>();
+            lights.SetActive(false);
+            root.gameObject.Add<DayNightDisableObjects>().disableObjectsWhenDay = new[] { lights };
 
             // What the tutorial's station steps outline.
             Highlight(TutorialType.BuyStation, World.forSaleSign);

@@ -24,6 +24,7 @@ public class BusStation : MonoBehaviour, IInteractable
             if(Time.time > TutorialManager.lastTutorialNotificationTime + 5f)
             {
                 Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "You need to complete tutorial first"), NotificationType.Info);
+                TutorialManager.lastTutorialNotificationTime = Time.time;
             }
             return;
         }

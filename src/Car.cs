@@ -90,15 +90,14 @@ public class Car : MonoBehaviour
         {
             float magnitude = (this.rb.position - this.targetTransform.position).magnitude;
 
-            // The higher limit below can never be reached, because every distance above 9 is also
-            // above 4, so the rate is 6 above 4 units and 3 otherwise.
-            if (magnitude > 4f)
-            {
-                fixedDeltaTime = 6f;
-            }
-            else if (magnitude > 9f)
+            // Steering eases faster far from the target: 11 above 9 units, 6 above 4, 3 otherwise.
+            if (magnitude > 9f)
             {
                 fixedDeltaTime = 11f;
+            }
+            else if (magnitude > 4f)
+            {
+                fixedDeltaTime = 6f;
             }
             else
             {

@@ -310,6 +310,7 @@ public class CarStatus : MonoBehaviour, IInteractable
             if (Time.time > TutorialManager.lastTutorialNotificationTime + 5f)
             {
                 Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "You need to complete tutorial first"), NotificationType.Default);
+                TutorialManager.lastTutorialNotificationTime = Time.time;
             }
             return;
         }
@@ -320,6 +321,7 @@ public class CarStatus : MonoBehaviour, IInteractable
                 if (Time.time > TutorialManager.lastTutorialNotificationTime + 5f)
                 {
                     Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "You need to complete tutorial first"), NotificationType.Default);
+                    TutorialManager.lastTutorialNotificationTime = Time.time;
                 }
                 return;
             }

@@ -594,14 +594,12 @@ public class CashRegister : MonoBehaviour, IInteractable, NPCIInteractable
                 Destroy(rb.gameObject);
                 continue;
             }
-            // The check uses ">" against childCount, so index can reach childCount before
-            // wrapping; a customer with more groceries than enter positions makes GetChild fail on
-            // the next spawn.
-            if (index > enterPositionsParent.childCount)
+            // After the last enter position the next grocery goes back to the first.
+            index++;
+            if (index >= enterPositionsParent.childCount)
             {
                 index = 0;
             }
-            index++;
         }
     }
 
@@ -615,6 +613,7 @@ public class CashRegister : MonoBehaviour, IInteractable, NPCIInteractable
             if(Time.time > TutorialManager.lastTutorialNotificationTime + 5)
             {
                 Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI","You need to complete tutorial first"), NotificationType.TutorialUIWarn);
+                TutorialManager.lastTutorialNotificationTime = Time.time;
             }
             return;
         }

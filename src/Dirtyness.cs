@@ -31,10 +31,7 @@ public class Dirtyness : MonoBehaviour, SUPERCharacter.NPCIInteractable
     public List<GameObject> foamObjects = new List<GameObject>();
     private bool canTakeMoneyForClear;
 
-    /// <summary>
-    /// The getter always returns false, whatever was set.
-    /// </summary>
-    public bool CanTakeMoneyForClear { get => false; set => canTakeMoneyForClear = value; }
+    public bool CanTakeMoneyForClear { get => canTakeMoneyForClear; set => canTakeMoneyForClear = value; }
 
     Worker _assignedWorker;
     public Worker AssignedWorker { get => _assignedWorker; set => _assignedWorker = value; }

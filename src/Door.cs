@@ -37,6 +37,7 @@ public class Door : MonoBehaviour, IInteractable, NPCIInteractable
             if(Time.time > TutorialManager.lastTutorialNotificationTime + 5)
             {
                 Group3d.Notifications.Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "You need to complete tutorial first"));
+                TutorialManager.lastTutorialNotificationTime = Time.time;
             }
             return;
         }

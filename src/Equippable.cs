@@ -12,8 +12,8 @@ using EPOOutline;
 public class Equippable : MonoBehaviour, IInteractable
 {
     /// <summary>
-    /// Instances add themselves in Start and remove themselves in OnDisable, so an object disabled
-    /// and enabled again is not listed a second time.
+    /// Instances add themselves in OnEnable and remove themselves in OnDisable, so an object
+    /// disabled and enabled again is listed once.
     /// </summary>
     public static List<Equippable> equippables = new List<Equippable>();
     public string itemName = "Item";
@@ -100,7 +100,7 @@ public class Equippable : MonoBehaviour, IInteractable
         }
     }
 
-    private void Start()
+    private void OnEnable()
     {
         DisableOutline();
         equippables.Add(this);
@@ -115,8 +115,7 @@ public class Equippable : MonoBehaviour, IInteractable
     }
 
     /// <summary>
-    /// Removes itself from the list and the save events, so once the item is hidden it is no longer
-    /// saved on later saves.
+    /// Removes itself from the list and the save events while it is hidden (held or broken).
     /// </summary>
     private void OnDisable()
     {

@@ -175,6 +175,7 @@ public class FuelCar : Car, IInteractable, SUPERCharacter.NPCIInteractable
     {
         base.OnEnterComplete();
         string s = LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Fuel Tank Reached To Station");
+        Notifications.Send(s);
         GetComponent<Outlinable>().enabled = true;
     }
 

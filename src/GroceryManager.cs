@@ -8,8 +8,7 @@ public class GroceryManager : MonoBehaviour
     public Shelf.GroceryData[] groceryDatas;
 
     /// <summary>
-    /// Returns the first entry with the matching name; an unknown name gives the first entry, so
-    /// the array must not be empty.
+    /// Returns the first entry with the matching name; an unknown name gives null.
     /// </summary>
     public Shelf.GroceryData GetGroceryData(string n)
     {
@@ -20,7 +19,7 @@ public class GroceryManager : MonoBehaviour
                 return groceryDatas[i];
             }
         }
-        return groceryDatas[0];
+        return null;
     }
 
     private void Awake()

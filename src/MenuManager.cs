@@ -255,7 +255,8 @@ public class MenuManager : MonoBehaviour
             });
         }
 
-        // Selects the newest save automatically; with none left, it only refreshes the highlight.
+        // Selects the newest save automatically; with none left, nothing is selected (the old
+        // rows are destroyed only at the end of the frame, so the highlight pass still sees them).
         if (saves.Count > 0)
         {
             SaveSlotSelected(saves[0].save);
@@ -263,6 +264,7 @@ public class MenuManager : MonoBehaviour
         else
         {
             UpdateSelectedSaveSlot();
+            saveSelected = false;
         }
     }
 

@@ -136,11 +136,10 @@ public class OrderPanel : MonoBehaviour
             ui.onClickEvent.AddListener(()=> {
                 SoundManager.instance.PlaySound(SoundManager.SoundType.UIClick, 1);
 
-                // The slider value is read but the cart grows by addAmount (at least one) per
-                // click.
+                // The cart grows by the slider's count times addAmount (at least one) per click.
                 int addedCount = Mathf.RoundToInt(ui.slider.value);
 
-                for (int i = 0; i < Mathf.Max(order.addAmount, 1); i++)
+                for (int i = 0; i < Mathf.Max(order.addAmount, 1) * addedCount; i++)
                 {
                     shoppingCart.Add(order.name);
                 }
@@ -421,7 +420,7 @@ public class OrderPanel : MonoBehaviour
     void OnOrdered(Order order, int orderAmount, int index)
     {
         // Runs on the player object so the coroutine outlives this panel being disabled.
-        SUPERCharacter.SUPERCharacterAIO.instance.StartCoroutine(OnOrderCoroutine(order, orderAmount, StationManager.GetNearest(SUPERCharacter.SUPERCharacterAIO.instance.transform.position), index));
+        SUPERCharacter.SUPERCharacterAIO.instance.StartCoroutine(OnOrderCoroutine(order, orderAmount, StationManager.GetNearest(SUPERCharacter.SUPERCharacterAIO.instance.transform.position, Mathf.Infinity), index));
 
     }
 

@@ -20,9 +20,9 @@ public class PerformanceCalculator : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        // A saved "Textures" key means quality was already chosen on an earlier run, so
+        // A saved "QualityLevel" key means quality was already chosen on an earlier run, so
         // auto-tuning is skipped and only the low-fps hint remains.
-        if (PlayerPrefs.HasKey("Textures"))
+        if (PlayerPrefs.HasKey("QualityLevel"))
         {
             calculated = true;
         }
@@ -78,7 +78,7 @@ public class PerformanceCalculator : MonoBehaviour
         if (fps > 80f)
         {
             QualitySettings.SetQualityLevel(2);
-            PlayerPrefs.SetInt("Textures", 2);
+            PlayerPrefs.SetInt("QualityLevel", 2);
             // Errors from a missing main camera are swallowed so the quality choice and saved key
             // still apply.
             try
@@ -95,7 +95,7 @@ public class PerformanceCalculator : MonoBehaviour
         else if (fps < 60f)
         {
             QualitySettings.SetQualityLevel(0);
-            PlayerPrefs.SetInt("Textures", 0);
+            PlayerPrefs.SetInt("QualityLevel", 0);
             try
             {
                 UniversalAdditionalCameraData data;

@@ -209,6 +209,8 @@ public class PumpHand : MonoBehaviour, SUPERCharacter.IInteractable
         UIManager.instance.interactionSlider.value = 0;
         if (t >= 1)
         {
+            // Taken off a car: its collisions with the pump come back before the nozzle leaves it.
+            if (activated) OnDeactived();
             transform.SetParent(null, true);
             current = this;
             activated = false;

@@ -327,8 +327,9 @@ public class Shelf : MonoBehaviour, IInteractable, NPCIInteractable
 
     public bool Usable()
     {
-        // Only works on a placed building part, and not while the hammer is active.
-        return enabled && GetComponentInParent<BuildingPart>().State == BuildingPart.StateType.PLACED && !Hammer.Active();
+        // Only works on a placed building part (or a shelf that is no part), and not while the
+        // hammer is active.
+        return enabled && (!GetComponentInParent<BuildingPart>() || GetComponentInParent<BuildingPart>().State == BuildingPart.StateType.PLACED) && !Hammer.Active();
     }
 
     public void Interact()
@@ -425,6 +426,8 @@ public class Shelf : MonoBehaviour, IInteractable, NPCIInteractable
     /// </summary>
     public void AddCarryingObject(Rigidbody carryingObject)
     {
+        // Cleared first, so the worker is released from this shelf even when delivery stops early.
+        AssignedWorker = null;
         if (carryingObject)
         {
             var box = carryingObject.GetComponent<Box>();
@@ -464,7 +467,5 @@ public class Shelf : MonoBehaviour, IInteractable, NPCIInteractable
                 }
             }
         }
-        // Cleared even when delivery stops early, so the worker is released from this shelf.
-        AssignedWorker = null;
     }
 }

@@ -215,7 +215,7 @@ public class StationCar : MonoBehaviour, IInteractable, NPCIInteractable
         // A car with a damaged tyre drives with half the torque.
         if (!AllInflated())
         {
-            maxMotorTorque /= 2f;
+            maxMotorTorque = baseMaxMotorTorque / 2f;
         }
         else
         {
@@ -321,7 +321,10 @@ public class StationCar : MonoBehaviour, IInteractable, NPCIInteractable
                 }
             }
         }
-
+    }
+    private void OnDestroy()
+    {
+        // Subscribed once in Start, so a pooled car keeps its handlers until it is destroyed.
         if (TutorialManager.instance)
         {
             TutorialManager.instance.GetTutorial(TutorialType.PutPumpToVehicle).OnStartAction -= OnTutorialStart;

@@ -495,6 +495,9 @@ public class StationCustomer : MonoBehaviour, SUPERCharacter.IInteractable, SUPE
         enterExitCoroutine = null;
         currentDestination = Vector3.zero;
         stationCustomerStatus = StationCustomerStatus.Idle;
+        ratingMessages.Clear();
+        selectedGroceries = new List<string>();
+        selectedRealGroceries = new List<string>();
 
         // The starting rating depends on difficulty. Easy is level + 6 and Medium is level + 4,
         // which leaves headroom above the 5-star clamp. Hard always starts at exactly 5, so any
@@ -876,7 +879,9 @@ public class StationCustomer : MonoBehaviour, SUPERCharacter.IInteractable, SUPE
             stopTime -= Time.deltaTime;
             if (stopTime <= 0)
             {
-                if (OnStopTimeFinished != null) OnStopTimeFinished();
+                System.Action finished = OnStopTimeFinished;
+                OnStopTimeFinished = null;
+                if (finished != null) finished();
             }
             return;
         }
@@ -1326,9 +1331,10 @@ public class StationCustomer : MonoBehaviour, SUPERCharacter.IInteractable, SUPE
                 return;
             }
 
+        // A customer who has already shopped goes back to pay; the others start over from Idle.
         if (station.GetCashRegister(this))
         {
-            this.stationCustomerStatus = StationCustomerStatus.Idle;
+            this.stationCustomerStatus = buy ? StationCustomerStatus.Idle : StationCustomerStatus.ToPaying;
             animator.SetBool("Leaning", false);
         }
 
@@ -1663,10 +1669,11 @@ public class StationCustomer : MonoBehaviour, SUPERCharacter.IInteractable, SUPE
                 SoundManager.PlaySound(heySound, transform.position + Vector3.up);
         }
         // Waiting time is counted only for customers on foot, or once the car's payout has been
-        // added. The fuelling time at the pump therefore does not count as waiting in line.
+        // added. The fuelling time at the pump therefore does not count as waiting in line. The
+        // state runs once per 0.2-second tick, so each tick counts 0.2 seconds.
         if (stationCar == null || stationCar.payoutAdded == true)
         {
-            inLineTimer += Time.deltaTime;
+            inLineTimer += 0.2f;
         }
     }
 
@@ -2420,7 +2427,7 @@ public class StationCustomer : MonoBehaviour, SUPERCharacter.IInteractable, SUPE
 
             // The chatter is looked up by rating amount before the Twitch check, so the lookup
             // runs even when Twitch is off. Its result is only used inside the branch.
-            Chatter ctter = ExampleIRCListener.instance.GetRandomChatter(r.ratingAmount);
+            Chatter ctter = ExampleIRCListener.instance ? ExampleIRCListener.instance.GetRandomChatter(r.ratingAmount) : null;
             if (ValneTix.ModernMenu.UISettingsManager.twitchActive && ExampleIRCListener.instance && ctter != null)
             {
                 r.from = ctter.tags.displayName;

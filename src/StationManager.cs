@@ -812,6 +812,11 @@ public class StationManager : MonoBehaviour, IInteractable
             OnLoad();
         }
 
+        // The repair lifts run even while spawning is paused, so a repaired car can still leave.
+        foreach (RepairingPoint repairingPoint in repairingPoints)
+        {
+            repairingPoint.OnUpdate();
+        }
 
         // Timers keep resetting while spawning is paused, so reopening or finishing the tutorial
         // does not spawn a burst at once.
@@ -891,7 +896,7 @@ public class StationManager : MonoBehaviour, IInteractable
 
         if (EventManager.instance.IsEventActive(EventManager.EventType.CustomerRain))
         {
-            minCustomerSpawnRate = EventManager.instance.GetMultipliedValue(minCarSpawnRate);
+            minCustomerSpawnRate = EventManager.instance.GetMultipliedValue(minCustomerSpawnRate);
         }
 
         minCustomerSpawnRate /= (ReputationManager.instance.level + 1);
@@ -918,11 +923,6 @@ public class StationManager : MonoBehaviour, IInteractable
             lastCustomerSpawnTime = Time.time;
             SpawnCustomer();
         }
-
-        foreach (RepairingPoint repairingPoint in repairingPoints)
-        {
-            repairingPoint.OnUpdate();
-        }
     }
 
     /// <summary>
@@ -943,8 +943,7 @@ public class StationManager : MonoBehaviour, IInteractable
             return;
         }
 
-        // When Initialize reports false, another random prefab is spawned without being
-        // initialized.
+        // When Initialize reports false, another random prefab is spawned and initialized.
         if (!GameManager.instance.Spawn(
                     stationCustomerObjects[Random.Range(0, stationCustomerObjects.Length)],
                     customerSpawnPointReference.position,
@@ -954,7 +953,7 @@ public class StationManager : MonoBehaviour, IInteractable
         {
             GameManager.instance.Spawn(stationCustomerObjects[Random.Range(0, stationCustomerObjects.Length)],
                 customerSpawnPointReference.position,
-                customerSpawnPointReference.rotation);
+                customerSpawnPointReference.rotation).GetComponent<StationCustomer>().Initialize(this);
         }
 
         SoundManager.instance.PlaySound(SoundManager.SoundType.Portal, customerSpawnPointReference.position, 1f);
@@ -980,18 +979,19 @@ public class StationManager : MonoBehaviour, IInteractable
     }
 
     private Coroutine fuelCarSpawnCoroutine;
+    private bool fuelCarPending;
 
     /// <summary>
-    /// Only one fuel car may exist at a time. If the existing one is already exiting, it is
-    /// destroyed so the next request can succeed, but this call still returns false.
+    /// Only one fuel car may exist or wait to spawn at a time. If the existing one is already
+    /// exiting, it is destroyed so the next request can succeed, but this call still returns false.
     /// </summary>
     public bool SpawnFuelCar(float amount)
     {
-        if (FuelCar.instance)
+        if (FuelCar.instance || fuelCarPending)
         {
             Notifications.Send(
                 LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Already In Progress"));
-            if (FuelCar.instance.carStatus == Car.CarStatus.Exiting)
+            if (FuelCar.instance && FuelCar.instance.carStatus == Car.CarStatus.Exiting)
             {
                 Destroy(FuelCar.instance.gameObject);
             }
@@ -1002,12 +1002,7 @@ public class StationManager : MonoBehaviour, IInteractable
         Notifications.Send(
             LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Fuel Car On The Way"));
 
-        // Restarting replaces any pending spawn, so only one car waits to spawn.
-        if (fuelCarSpawnCoroutine != null)
-        {
-            StopCoroutine(fuelCarSpawnCoroutine);
-        }
-
+        fuelCarPending = true;
         fuelCarSpawnCoroutine = StartCoroutine(TryToSpawnFuelCar(amount));
 
         return true;
@@ -1025,6 +1020,7 @@ public class StationManager : MonoBehaviour, IInteractable
             yield return new WaitForSeconds(0.5f);
         }
 
+        fuelCarPending = false;
         FuelCar f = Instantiate(fuelCar, carSpawnPointReference.position,
             carSpawnPointReference.rotation).GetComponent<FuelCar>();
         if (f)
@@ -1135,9 +1131,9 @@ public class StationManager : MonoBehaviour, IInteractable
         GameObject stationCarObject = GameManager.instance.Spawn(chosenVehicle.vehicle,
             carSpawnPointReference.position + Vector3.up,
             carSpawnPointReference.rotation);
-        // fuelType is assigned after Initialize, so Initialize sees the prefab's default type.
-        stationCarObject.GetComponent<StationCar>().Initialize(this);
+        // fuelType is assigned before Initialize, which claims a pump of that type.
         stationCarObject.GetComponent<StationCar>().fuelType = chosenType;
+        stationCarObject.GetComponent<StationCar>().Initialize(this);
 
         spawnedStationCars.Add(stationCarObject);
     }

@@ -83,6 +83,7 @@ public class TradeUI : MonoBehaviour
                         if(Time.time > TutorialManager.lastTutorialNotificationTime + 5F)
                         {
                             Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString(new TableReference("UI"), new TableEntryReference("You need to complete tutorial first", "")));
+                            TutorialManager.lastTutorialNotificationTime = Time.time;
                         }
 
                         return;

@@ -233,7 +233,7 @@ public class TutorialManager : MonoBehaviour
     {
         // A current step with a future required day counts as done, which unlocks the rest of the
         // game between tutorial days.
-        if (GetTutorial(current).requiredDay > 0)
+        if (GetTutorial(current).requiredDay > EnviroSkyMgr.instance.GetCurrentDay())
             return true;
 
         return UIManager.instance && UIManager.instance.tutorialCanvasGroup && UIManager.instance.tutorialCanvasGroup.alpha <= 0;

@@ -162,9 +162,9 @@ public class UpgradeablePump : MonoBehaviour, IInteractable
     }
     public bool Usable()
     {
-        bool _canTakeFuel = showFuel;
+        bool _canTakeFuel = showFuel && canTakeFuel();
 
-        return !Pickable.current && (canUse() || _canTakeFuel || GetComponentInChildren<GasPump>());
+        return _canTakeFuel || !Pickable.current && (canUse() || GetComponentInChildren<GasPump>());
     }
     bool Occupied()
     {
@@ -406,7 +406,7 @@ public class UpgradeablePump : MonoBehaviour, IInteractable
 
             }
 
-            if (PlayerEquipment.instance.GetCurrent())
+            if (!fromsave && PlayerEquipment.instance.GetCurrent())
                 PlayerEquipment.instance.GetCurrent().OnUse();
         }
         catch (System.Exception e)
