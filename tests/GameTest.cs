@@ -19,6 +19,7 @@ namespace Tests
         protected GameTest()
         {
             Host.Reset();
+            Group3d.Notifications.Notifications.sent.Clear();
             Host.dataPath = dataPath;
             Game.Register();
             Host.LoadScene("Menu");
