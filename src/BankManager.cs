@@ -171,8 +171,8 @@ public class BankManager : MonoBehaviour
         LoanSaveData loanSaveData = GetLoanSaveData(index);
         float interest = GetInterest(index);
         // Closing early waives the interest, e.g. 1100 total with 500 left and 100 interest costs
-        // 400. If more interest than remains is waived the amount goes negative, adding money.
-        float num = loanSaveData.remainingLoan - interest;
+        // 400; with less than the interest left it costs nothing.
+        float num = Mathf.Max(loanSaveData.remainingLoan - interest, 0f);
         if (MoneyUI.instance.targetCount >= num)
         {
             MoneyUI.instance.targetCount -= num;

@@ -85,13 +85,11 @@ public class ConvertToTrash : MonoBehaviour, IInteractable
         {
             // Pickable children are released into the parent so they stay active after this pile
             // is hidden.
-            for (int i = 0; i < transform.childCount; i++)
+            for (int i = transform.childCount - 1; i >= 0; i--)
             {
                 if (transform.GetChild(i).GetComponent<Pickable>())
                 {
                     transform.GetChild(i).gameObject.SetActive(true);
-                    // Reparenting removes the child from this transform, so the next child shifts
-                    // into index i and is skipped this pass.
                     transform.GetChild(i).SetParent(transform.parent, true);
                 }
             }

@@ -115,9 +115,7 @@ public class HeatArea : MonoBehaviour
         }
         else if ((bool)other.GetComponentInParent<StationCustomer>())
         {
-            // The component is looked up on the parent but read from the collider itself; the two
-            // may differ.
-            other.GetComponent<StationCustomer>().heatArea = this;
+            other.GetComponentInParent<StationCustomer>().heatArea = this;
         }
     }
 

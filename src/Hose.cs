@@ -78,7 +78,7 @@ public class Hose : MonoBehaviour
                 }
                 // A fire within 6 units of the hit takes priority over cleaning; it loses 0.3 per
                 // second and is destroyed at zero or below.
-                Fire nearest = Fire.GetNearest(hitInfo.point, 6f);
+                Fire nearest = Fire.GetNearest(hitInfo.point, 6f, 0f);
                 if ((bool)nearest)
                 {
                     nearest.fireAmount -= Time.deltaTime * 0.3f;

@@ -90,7 +90,7 @@ public class SmellArea : MonoBehaviour
         }
         else if (other.GetComponentInParent<StationCustomer>())
         {
-            other.GetComponent<StationCustomer>().smellArea = this;
+            other.GetComponentInParent<StationCustomer>().smellArea = this;
         }
     }
 

@@ -50,7 +50,7 @@ public class Sprinkler : MonoBehaviour
         if (!extinguishing && Time.time > lastCheckTime + 2f)
         {
             lastCheckTime = Time.time;
-            var nearest = Fire.GetNearest(transform.position, 0f, 0.25f);
+            var nearest = Fire.GetNearest(transform.position, 25f, 0.25f);
             // An outstanding water bill disables extinguishing.
             if ((bool)nearest && !BillsManager.instance.HasWaterBill())
                 StartCoroutine(Extinguish(nearest));
