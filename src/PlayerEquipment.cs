@@ -127,6 +127,7 @@ public class PlayerEquipment : MonoBehaviour
                 if (Input.GetKeyDown(KeyCode.G) || Input.GetKeyDown(KeyCode.X))
                 {
                     OnDeselect(true);
+                    return;
                 }
                 UIManager.instance.pressToDropCanvasGroup.alpha = 1;
                 if (equipments[current].realWorldObject && equipments[current].realWorldObject.GetComponent<Equippable>())

@@ -166,7 +166,7 @@ public class SecurityPanel : MonoBehaviour
                 camera.securityCamera.cam.gameObject.SetActive(false);
             }
 
-            camera.rawImage.GetComponentInChildren<Image>().enabled = true;
+            camera.rawImage.GetComponentInChildren<Image>(true).enabled = true;
         }
 
         playCameraPanel.SetActive(false);
