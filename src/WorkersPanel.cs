@@ -223,6 +223,7 @@ public class WorkersPanel : MonoBehaviour
         {
             MoneyUI.instance.targetCount -= 100f;
             station.ResetHireableWorkers();
+            hireableWorkers.Clear();
             Refresh();
         }    
         else
