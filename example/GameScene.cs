@@ -22,6 +22,7 @@ namespace Example
             PlayerRig.Build(p);
             Station.Build(p);
             Home.Build(p);
+            Town.Build(p);
             Managers.Wire(p);
         }
     }

@@ -7,6 +7,10 @@ namespace Example
     {
         public static Transform home;
         public static Door homeDoor;
+        public static Television homeTv;
+        public static CarStatus familyCar;
+        public static Mother mother;
+        public static Girlfriend girlfriend;
     }
 
     /// <summary>
@@ -37,6 +41,9 @@ namespace Example
             });
             World.homeDoor = door.Add<Door>();
 
+            // The television on the living room's east wall.
+            World.homeTv = Parts.Television(Go("Television", home, new Vector3(5.8f, 0, -2), 270));
+
             var bed = Go("Bed", home, new Vector3(3.5f, 0, 3.5f), 90);
             Parts.Body(bed, new Vector3(1.6f, 0.6f, 2.1f));
             World.bed = bed.Add<Bed>();
@@ -50,6 +57,16 @@ namespace Example
                 Go("Driveway 1", home, new Vector3(9, 0, -6), 0).transform,
                 Go("Driveway 2", home, new Vector3(12, 0, -6), 0).transform
             };
+
+            // The family car on the first driveway, sold in the tutorial; the mother and the
+            // girlfriend at home.
+            var car = Object.Instantiate(p.playerCars[0], game.carPositionReferences[0].position, game.carPositionReferences[0].rotation);
+            car.name = "Family Car";
+            car.ownedByPlayer = true;
+            car.save = true;
+            World.familyCar = car;
+            World.mother = People.Mother(home, new Vector3(-3.5f, 0, 3), 180);
+            World.girlfriend = People.Girlfriend(home, new Vector3(-3.5f, 0, 0), 90);
 
             var arrive = Go("Arrival", home);
             Parts.Volume(arrive, new Vector3(0, 1, 0), new Vector3(14, 2, 12));

@@ -363,5 +363,14 @@ namespace Example
             Body(go, new Vector3(0.3f, 0.3f, 0.2f), new Vector3(0, 1.2f, 0));
             return go.Add<HandDryer>();
         }
+
+        /// <summary>A wall television: E opens its panel (video url, play or stop, volume, sync).</summary>
+        public static Television Television(GameObject go)
+        {
+            Body(go, new Vector3(1.2f, 0.7f, 0.1f), new Vector3(0, 1.2f, 0));
+            go.Add<AudioSource>();
+            go.Add<UnityEngine.Video.VideoPlayer>();
+            return go.Add<Television>();
+        }
     }
 }

@@ -324,5 +324,168 @@ namespace Example
             text = branch,
             dialogueEntries = new[] { new DialogueEntry { text = "Buyer" + branch, choices = choices } },
         };
+
+        // The people who keep to one place in the scene: sellers, traders, the robot, the
+        // bartenders, the mother and the girlfriend.
+
+        /// <summary>
+        /// A person standing at a spot: capsule on the NPC layer, the animator on the root (the
+        /// traders and bartenders play it there) and the mesh.
+        /// </summary>
+        static GameObject Resident(string name, float height, Transform parent, Vector3 position, float yaw)
+        {
+            var go = Go(name, parent, position, yaw);
+            go.layer = LayerMask.NameToLayer("NPC");
+            go.Add<CapsuleCollider>(c =>
+            {
+                c.center = new Vector3(0, height / 2, 0);
+                c.height = height;
+                c.radius = 0.3f;
+            });
+            go.Add<Animator>().runtimeAnimatorController = Controller;
+            var mesh = Go("Body Mesh", go.transform);
+            mesh.layer = go.layer;
+            mesh.Add<SkinnedMeshRenderer>(r =>
+            {
+                r.sharedMesh = new Mesh { name = name };
+                r.sharedMaterial = new Material(new Shader()) { name = name + " Skin" };
+            });
+            return go;
+        }
+
+        // A choice; one without a handler goes on to the next line, past the last it ends the talk.
+        static DialogueChoice Option(string text, Object target = null, string method = null)
+        {
+            var choice = new DialogueChoice { text = text, onSelectedEvent = new UnityEvent() };
+            if (target) Wire(choice.onSelectedEvent, target, method);
+            return choice;
+        }
+
+        static DialogueMain Branch(string branch, string line, params DialogueChoice[] choices) => new DialogueMain
+        {
+            text = branch,
+            dialogueEntries = new[] { new DialogueEntry { text = line, choices = choices } },
+        };
+
+        /// <summary>
+        /// A private seller with a car parked beside them or an antique in hand: take it at the
+        /// asking price, bargain (a refused offer leads to the bargain replies), or leave.
+        /// </summary>
+        public static Seller Seller(string name, Transform parent, Vector3 position, float yaw)
+        {
+            var go = Resident(name, 1.8f, parent, position, yaw);
+            var dialogue = go.Add<Dialogue>(d => d.npcName = name);
+            var seller = go.Add<Seller>(s =>
+            {
+                s.dialogue = dialogue;
+                s.holdPositionReference = Go("Hold Position", go.transform, 0.4f, 1, 0.3f).transform;
+            });
+            var bargain = Option("Let's bargain", dialogue, nameof(global::Dialogue.OpenBargainPanel));
+            var leave = Option("No thanks");
+            dialogue.dialogues = new[]
+            {
+                Branch("Offer", "SellerOffer", Option("I'll take it", dialogue, nameof(global::Dialogue.OnPriceAccepted)), bargain, leave),
+                Branch("BargainBad", "SellerBargainBad", bargain, leave),
+                Branch("BargainAlmostExtraBad", "SellerBargainAlmostExtraBad", bargain, leave),
+                Branch("BargainExtraBad", "SellerBargainExtraBad", leave),
+            };
+            return seller;
+        }
+
+        /// <summary>A trader at a stall: each purchase puts the goods on the counter.</summary>
+        public static Trader Trader(string name, Transform parent, Vector3 position, float yaw, GameObject goods, int price, bool illegal)
+        {
+            var go = Resident(name, 1.75f, parent, position, yaw);
+            return go.Add<Trader>(t =>
+            {
+                t.objectToSale = goods;
+                t.price = price;
+                t.isIllegal = illegal;
+                t.spawnPointReference = Go("Counter", go.transform, 0, 1, 0.8f).transform;
+            });
+        }
+
+        /// <summary>
+        /// The robot that follows a player near it and buys what they carry (hold F); its offer
+        /// shows on the plate above it.
+        /// </summary>
+        public static RobotNpc Robot(Transform parent, Vector3 position)
+        {
+            var go = Go("Robot", parent, position);
+            go.layer = LayerMask.NameToLayer("NPC");
+            go.Add<CapsuleCollider>(c =>
+            {
+                c.center = new Vector3(0, 0.7f, 0);
+                c.height = 1.4f;
+                c.radius = 0.35f;
+            });
+            go.Add<NavMeshAgent>(a =>
+            {
+                a.speed = 1.5f;
+                a.angularSpeed = 360;
+                a.radius = 0.35f;
+                a.height = 1.4f;
+                a.stoppingDistance = 1.5f;
+            });
+            Visual("Model", go.transform, Vector3.zero).Add<Animator>();
+            return go.Add<RobotNpc>(r => r.priceText = Parts.Text("Price", go.transform, new Vector3(0, 1.7f, 0)));
+        }
+
+        public static Bartender Bartender(string name, Transform parent, Vector3 position, float yaw, bool coffee, int price)
+        {
+            var go = Resident(name, 1.8f, parent, position, yaw);
+            return go.Add<Bartender>(b =>
+            {
+                b.isCoffee = coffee;
+                b.price = price;
+            });
+        }
+
+        /// <summary>
+        /// The mother: her line follows her mood (normal, bad, sick); pills in hand lift it.
+        /// </summary>
+        public static Mother Mother(Transform parent, Vector3 position, float yaw)
+        {
+            var go = Resident("Mother", 1.62f, parent, position, yaw);
+            var dialogue = go.Add<Dialogue>(d => d.npcName = "Mother");
+            var mother = go.Add<Mother>(m =>
+            {
+                m.dialogue = dialogue;
+                m.animator = go.GetComponent<Animator>();
+            });
+            var pills = Option("Here are your pills", mother, nameof(global::Mother.OnPillsChoice));
+            var bye = Option("Goodbye");
+            dialogue.dialogues = new[]
+            {
+                Branch("Normal", "MotherNormal", pills, bye),
+                Branch("Bad", "MotherBad", pills, bye),
+                Branch("Sick", "MotherSick", pills, bye),
+                Branch("Have Pills", "MotherHavePills"),
+                Branch("No Pills", "MotherNoPills", bye),
+            };
+            return mother;
+        }
+
+        /// <summary>The girlfriend: her line follows her love; a gift in hand raises it.</summary>
+        public static Girlfriend Girlfriend(Transform parent, Vector3 position, float yaw)
+        {
+            var go = Resident("Girlfriend", 1.68f, parent, position, yaw);
+            var dialogue = go.Add<Dialogue>(d => d.npcName = "Girlfriend");
+            var girlfriend = go.Add<Girlfriend>(g =>
+            {
+                g.dialogue = dialogue;
+                g.animator = go.GetComponent<Animator>();
+            });
+            var gift = Option("I brought you something", girlfriend, nameof(global::Girlfriend.OnGiftChoice));
+            var bye = Option("Goodbye");
+            dialogue.dialogues = new[]
+            {
+                Branch("Normal", "GirlfriendNormal", gift, bye),
+                Branch("Sex", "GirlfriendInLove", gift, bye),
+                Branch("Have Gift", "GirlfriendHaveGift"),
+                Branch("No Gift", "GirlfriendNoGift", bye),
+            };
+            return girlfriend;
+        }
     }
 }

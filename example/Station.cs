@@ -40,6 +40,12 @@ namespace Example
         public static Collider ground;
         public static Equippable hammer;
         public static GameObject canopyLights;
+        public static Cat cat;
+        public static Ladder ladder;
+        public static Door restroomDoor;
+        public static Door[] marketDoors;
+        public static Cart cart;
+        public static Television marketTv;
     }
 
     /// <summary>
@@ -79,6 +85,11 @@ namespace Example
             Bays(station, root);
             Trucks(station, root);
             Neglect(p, root);
+            Cat(root);
+            Ladder(root);
+            Doors(root);
+            Cart(root);
+            World.marketTv = Parts.Television(Go("Television", root, new Vector3(-7.8f, 0, 17), 90));
 
             // The hammer the tutorial has the player pick up, by the market door; it saves itself.
             var hammer = World.hammer = Object.Instantiate(p.items["Hammer"], root).GetComponent<Equippable>();
@@ -429,6 +440,114 @@ namespace Example
                 go.Add<DecalProjector>();
                 return go.Add<Cleanable>();
             }).ToArray();
+        }
+
+        /// <summary>
+        /// The station's cat: sleeps at night, sits or lies about by day, gets hungry once the
+        /// tutorial is done and eats the cat food held out to it; petted when fed.
+        /// </summary>
+        static void Cat(Transform root)
+        {
+            var go = Go("Cat", root, new Vector3(-4, 0, 25), 90);
+            go.layer = LayerMask.NameToLayer("NPC");
+            go.Add<BoxCollider>(c =>
+            {
+                c.center = new Vector3(0, 0.15f, 0);
+                c.size = new Vector3(0.25f, 0.3f, 0.5f);
+            });
+            go.Add<UnityEngine.AI.NavMeshAgent>(a =>
+            {
+                a.speed = 1.2f;
+                a.radius = 0.15f;
+                a.height = 0.3f;
+                a.stoppingDistance = 0.2f;
+            });
+            go.Add<Animator>();
+            World.cat = go.Add<global::Cat>(c =>
+            {
+                c.catName = "Station Cat";
+                c.wantItemNames = new List<string> { "Cat Food" };
+            });
+        }
+
+        /// <summary>
+        /// The ladder up the market's east wall: E with empty hands climbs it (faster with its
+        /// upgrades) and sets the player on the roof.
+        /// </summary>
+        static void Ladder(Transform root)
+        {
+            var go = Go("Ladder", root, new Vector3(8.3f, 0, 12), 90);
+            Parts.Body(go, new Vector3(0.6f, 3.8f, 0.1f));
+            Parts.Upgradeable(go, "Ladder", 3, false, 0, 100, true);
+            World.ladder = go.Add<global::Ladder>(l =>
+            {
+                l.lowerPoint = Go("Lower Point", go.transform, new Vector3(0, 1.6f, 0.5f)).transform;
+                l.upperPoint = Go("Upper Point", go.transform, new Vector3(0, 4.4f, 0.3f), 180).transform;
+                l.raycastPoint = Go("Roof Point", go.transform, new Vector3(0, 5, -1.5f)).transform;
+            });
+        }
+
+        /// <summary>
+        /// The doors, opening inward and shut by E too: the market's two leaves open by themselves
+        /// for the people and the loaded player coming through; the restroom's stays shut while the
+        /// toilet is in use.
+        /// </summary>
+        static void Doors(Transform root)
+        {
+            World.marketDoors = new[]
+            {
+                Door(Go("Market Door Left", root, new Vector3(-1.5f, 0, 10)), 1.5f, false),
+                Door(Go("Market Door Right", root, new Vector3(1.5f, 0, 10), 180), 1.5f, true)
+            };
+            // Hinged at the post by the toilet, so a seated customer holds it.
+            World.restroomDoor = Door(Go("Restroom Door", root, new Vector3(16, 0, 9), 180), 2, true);
+        }
+
+        // A leaf hinged at its frame's origin, reaching along the frame's +x; it is closed at rest
+        // in the frame (reverse swings it the other way).
+        static Door Door(GameObject frame, float width, bool reverse)
+        {
+            var go = Go("Leaf", frame.transform);
+            go.Add<BoxCollider>(c =>
+            {
+                c.center = new Vector3(width / 2, 1.1f, 0);
+                c.size = new Vector3(width, 2.2f, 0.1f);
+            });
+            var door = go.Add<global::Door>(d => d.reverse = reverse);
+            go.Add<AutoDoor>();
+            return door;
+        }
+
+        /// <summary>
+        /// The cart parked by the market's west wall: held E drives it with the boxes beside it,
+        /// held F sends the boxes beside it to the warehouse (and brings them back within 15 s).
+        /// </summary>
+        static void Cart(Transform root)
+        {
+            var go = Go("Cart", root, new Vector3(-11, 0, 16));
+            go.Add<Rigidbody>(rb =>
+            {
+                rb.mass = 60;
+                rb.isKinematic = true;
+            });
+            go.Add<BoxCollider>(c =>
+            {
+                c.center = new Vector3(0, 0.7f, 0);
+                c.size = new Vector3(1.2f, 0.9f, 2.2f);
+            });
+            var front = new List<WheelCollider>();
+            foreach (var (x, z) in new[] { (-0.55f, 0.8f), (0.55f, 0.8f), (-0.55f, -0.8f), (0.55f, -0.8f) })
+            {
+                var wheel = Go("Wheel", go.transform, x, 0.25f, z).Add<WheelCollider>(w => w.radius = 0.25f);
+                if (z > 0) front.Add(wheel);
+            }
+            World.cart = go.Add<global::Cart>(c =>
+            {
+                c.sitPosition = Go("Seat", go.transform, 0, 1.6f, -0.3f).transform;
+                c.centerOfMass = Go("Center Of Mass", go.transform, 0, 0.4f, 0).transform;
+                c.steerWheels = front;
+            });
+            go.Add<CartSendToWarehouse>();
         }
 
         // ---- helpers ----

@@ -30,10 +30,95 @@ namespace Example
             p.electricCars = new[] { Spawnable(CustomerCar("Electric Hatchback", StationCar.FuelType.Electric, new Vector3(1.75f, 1.25f, 4.1f), 2.6f), 0) };
             p.fuelCar = Truck<FuelCar>("Fuel Truck", new Vector3(2.4f, 2.6f, 8f)).gameObject;
             p.trashCar = Truck<TrashCar>("Trash Truck", new Vector3(2.4f, 2.8f, 7.5f)).gameObject;
+
+            // The cars a player can own, one of each model; the gallery restores saved cars from them.
+            p.playerCars = new[]
+            {
+                OwnCar("Family Car", "Volta", "Familia", "2009", 2500, new Vector3(1.75f, 1.3f, 4.3f), 2.6f),
+                OwnCar("Coupe", "Arrow", "GT", "2016", 6000, new Vector3(1.8f, 1.1f, 4.4f), 2.6f),
+                OwnCar("Pickup", "Ridge", "Hauler", "2012", 4000, new Vector3(1.9f, 1.5f, 5.2f), 3.1f),
+            };
+            Object.FindObjectOfType<GalleryManager>().galleryCars = System.Array.ConvertAll(p.playerCars, c => new GalleryManager.GalleryCar { spawnObject = c });
         }
 
         static VehicleForSpawn Spawnable(GameObject car, int level) =>
             new VehicleForSpawn { vehicle = car, minimumReputationLevel = level };
+
+        /// <summary>
+        /// A car the player can own: bought or sold (F, its for-sale sign behind the windscreen)
+        /// and driven (E) on its front-wheel drive; its "FPS" point is the driver's eye for the car
+        /// camera's first-person view.
+        /// </summary>
+        static CarStatus OwnCar(string name, string brand, string model, string year, int price, Vector3 size, float wheelBase)
+        {
+            var car = Prefab(name);
+            car.layer = LayerMask.NameToLayer("Utility");
+            var t = car.transform;
+            float halfW = size.x / 2, halfL = size.z / 2;
+            car.Add<Rigidbody>(rb =>
+            {
+                rb.mass = CarMass;
+                rb.drag = CarDrag;
+                rb.angularDrag = 0.5f;
+            });
+            car.Add<BoxCollider>(b =>
+            {
+                b.center = new Vector3(0, 0.3f + size.y / 2, 0);
+                b.size = size;
+            });
+            car.Add<VehicleLightsComponent>();
+            car.Add<EngineSoundComponent>();
+            car.Add<MTAssets.EasyMinimapSystem.MinimapItem>().enabled = false;
+            Part("Body", t, new Vector3(0, 0.3f + size.y / 2, 0), Paint(name), Glass(), Trim());
+
+            float axleX = halfW - 0.1f, axleZ = wheelBase / 2;
+            var axles = new List<AxleInfo>
+            {
+                new AxleInfo
+                {
+                    leftWheel = Wheel("Wheel FL", t, new Vector3(-axleX, CarWheelRadius, axleZ), CarWheelRadius, true, false),
+                    rightWheel = Wheel("Wheel FR", t, new Vector3(axleX, CarWheelRadius, axleZ), CarWheelRadius, false, false),
+                    motor = true,
+                    steering = true
+                },
+                new AxleInfo
+                {
+                    leftWheel = Wheel("Wheel RL", t, new Vector3(-axleX, CarWheelRadius, -axleZ), CarWheelRadius, true, false),
+                    rightWheel = Wheel("Wheel RR", t, new Vector3(axleX, CarWheelRadius, -axleZ), CarWheelRadius, false, false)
+                },
+            };
+            var sign = Part("For Sale Sign", t, new Vector3(0, size.y, halfL - 1.2f), Paint("For Sale")).gameObject;
+            sign.SetActive(false);
+            var headlights = Go("Headlights", t, new Vector3(0, 0.8f, halfL));
+            headlights.Add<Light>(l => l.type = LightType.Spot);
+            headlights.SetActive(false);
+            var driver = Part("Driver", t, new Vector3(-0.4f, 0.9f, 0.1f), Paint("Driver")).gameObject;
+            driver.SetActive(false);
+            Go("FPS", t, new Vector3(-0.4f, 1.25f, 0.1f));
+
+            car.Add<PlayerCar>(c =>
+            {
+                c.axleInfos = axles;
+                c.centerOfMass = Go("Center Of Mass", t, 0, 0.45f, 0.1f).transform;
+                c.maxMotorTorque = 900;
+                c.maxSteeringAngle = 35;
+                c.topSpeed = 120;
+                c.brakeTorque = 3000;
+                c.driverVisual = driver;
+                c.lightObject = headlights;
+                c.brakeAudio = Go("Brake Audio", t).Add<AudioSource>(a => a.clip = new AudioClip { name = "Brake" });
+                c.skidAudio = Go("Skid Audio", t).Add<AudioSource>(a => a.clip = new AudioClip { name = "Skid" });
+            });
+            return car.Add<CarStatus>(c =>
+            {
+                c.carName = name;
+                c.brand = brand;
+                c.model = model;
+                c.year = year;
+                c.price = price;
+                c.onSaleVisualObject = sign;
+            });
+        }
 
         /// <summary>
         /// A customer car: size is width, body height and length; the front axle steers and drives.
@@ -74,6 +159,8 @@ namespace Example
             car.Add<VehicleLightsComponent>();
             var outline = car.Add<Outlinable>(o => o.enabled = false);
             car.Add<Dirtyness>(d => d.random = true);
+            // Held F pushes a car that is stuck on its way (a parked one is kinematic).
+            car.Add<PushCar>();
 
             var body = Part("Body", t, new Vector3(0, 0.3f + size.y / 2, 0), Paint(name), Glass(), Trim());
             foreach (var (part, at) in new[]

@@ -89,8 +89,9 @@ public class Buyer : MonoBehaviour, IInteractable
             return;
         }
 
-        // The car was sold, removed or taken off sale, so the buyer heads back to its start point.
-        if (!this.lookingCarForBuy || !CarStatus.OnSellCarsByPlayer.Contains(lookingCarForBuy))
+        // The car or antique was sold, removed or taken off sale, so the buyer heads back to its
+        // start point.
+        if (this.lookingAntiqueForBuy ? !this.lookingAntiqueForBuy.onSaleVisualObject.activeSelf : !this.lookingCarForBuy || !CarStatus.OnSellCarsByPlayer.Contains(lookingCarForBuy))
         {
             // Replacing the callback only once the buyer is standing still lets a buyer still
             // walking in finish arriving first; once moving back, the callback is cleared each
@@ -133,7 +134,7 @@ public class Buyer : MonoBehaviour, IInteractable
     }
     public void Interact()
     {
-        if (this.lookingCarForBuy)
+        if (this.lookingCarForBuy || this.lookingAntiqueForBuy)
         {
             // During the wait tutorial, the first interaction only advances the tutorial, and no
             // dialogue opens.
@@ -143,20 +144,23 @@ public class Buyer : MonoBehaviour, IInteractable
                 return;
             }
             
+            // The asking price is the one the player posted, else the car's or antique's price.
+            int price = !this.lookingCarForBuy ? this.lookingAntiqueForBuy.price : this.lookingCarForBuy.overridePrice > 0 ? this.lookingCarForBuy.overridePrice : this.lookingCarForBuy.price;
+
             // Discount of 2 to 9 percent, because the upper bound of Random.Range for ints is
             // exclusive. With a price of 1000 and a roll of 5: 1000*5/100 = 50, so the offer is
             // 950. Integer division rounds the discount down, so cheap cars may get no discount at
             // all.
-            int num = this.lookingCarForBuy.price * UnityEngine.Random.Range(2, 10) / 100;
-            int num2 = this.lookingCarForBuy.price - num;
+            int num = price * UnityEngine.Random.Range(2, 10) / 100;
+            int num2 = price - num;
 
             // A negative price gives a negative offer; in that case the offer falls back to the
             // listed price.
             if (num2 < 0)
             {
-                num2 = this.lookingCarForBuy.price;
+                num2 = price;
             }
-            UIManager.instance.dialoguePanelUI.arg0 = this.lookingCarForBuy.price;
+            UIManager.instance.dialoguePanelUI.arg0 = price;
             UIManager.instance.dialoguePanelUI.arg1 = num2;
             this.dialogue.currentPrice = UIManager.instance.dialoguePanelUI.arg1;
             this.dialogue.OnDialogueStarted();
@@ -189,6 +193,17 @@ public class Buyer : MonoBehaviour, IInteractable
     
     public void OnBuy()
     {
+        if (this.lookingAntiqueForBuy)
+        {
+            // An antique is paid for and taken away with the buyer.
+            MoneyUI.instance.AddMoney(this.dialogue.currentPrice > 0 ? this.dialogue.currentPrice : this.lookingAntiqueForBuy.price);
+            VFXManager.instance.OnPoof(this.lookingAntiqueForBuy.transform.position + Vector3.up);
+            Destroy(this.lookingAntiqueForBuy.gameObject);
+            VFXManager.instance.OnPoof(base.transform.position + Vector3.up);
+            Destroy(base.gameObject);
+            return;
+        }
+
         if (this.lookingCarForBuy)
         {
             this.lookingCarForBuy.OnSell();

@@ -138,7 +138,7 @@ public class Chair : MonoBehaviour, SUPERCharacter.IInteractable, SUPERCharacter
             GetComponent<Rigidbody>().isKinematic = true;
         }
 
-        if (PlayerEquipment.instance.current > 0)
+        if (PlayerEquipment.instance.current >= 0)
         {
             PlayerEquipment.instance.OnDeselect(false);
         }

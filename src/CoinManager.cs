@@ -45,11 +45,11 @@ public class CoinManager : MonoBehaviour
         while(true)
         {
             // selectedCoinToMine is 1-based; 0 means nothing is mined. The wait grows with the
-            // coin's value, e.g. value 0.5 needs 200 seconds past lastMineTime. Once that passes,
-            // one coin is added every second.
+            // coin's value, e.g. value 0.5 needs 200 seconds past lastMineTime, the last coin mined.
             if (selectedCoinToMine > 0 && Time.time > (lastMineTime + (coins[selectedCoinToMine - 1].value * 400)))
             {
                 coins[selectedCoinToMine - 1].haveAmount++;
+                lastMineTime = Time.time;
             }
 
             yield return new WaitForSeconds(1);

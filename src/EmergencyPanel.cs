@@ -51,9 +51,8 @@ public class EmergencyPanel : MonoBehaviour
             DensityManager densityManager = FindObjectOfType<DensityManager>();
             if (densityManager)
             {
-                // The list is read again each pass; if RemoveVehicle shrinks it, every other
-                // vehicle is skipped.
-                for (int i = 0; i < densityManager.trafficVehicles.GetVehicleList().Count; i++)
+                // Walks the list from its end, since RemoveVehicle shrinks it.
+                for (int i = densityManager.trafficVehicles.GetVehicleList().Count - 1; i >= 0; i--)
                 {
                     densityManager.RemoveVehicle(densityManager.trafficVehicles.GetVehicleList()[i].GetIndex());
                 }

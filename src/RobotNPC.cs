@@ -51,9 +51,8 @@ public class RobotNpc : MonoBehaviour, IInteractable
                     }
                     else
                     {
-                        // This branch only runs when order is null, so reading order.name here
-                        // dereferences null.
-                        order = OrderManager.instance.GetOrder(Pickable.current.GetComponent<Box>().order.name);
+                        // A box without its order is looked up by the name it carries.
+                        order = OrderManager.instance.GetOrder(Pickable.current.pickableName);
                     }
                 }
                 else

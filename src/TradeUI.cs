@@ -131,7 +131,9 @@ public class TradeUI : MonoBehaviour
 
                     gameObject.GetComponent<UIContent>().onClickEvent.AddListener(delegate
                     {
-
+                        // Shows where the antique waits for its buyers.
+                        GameController.instance.marker.transform.position = sculpture.transform.position;
+                        GameController.instance.marker.gameObject.SetActive(true);
                     });
 
                     sculpture.onSaleVisualObject.SetActive(true);

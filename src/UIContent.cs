@@ -112,11 +112,11 @@ public class UIContent : MonoBehaviour
     }
 
     /// <summary>
-    /// Only a change to true raises the event; turning a toggle off does nothing here.
+    /// Raised on every change, ticking and unticking alike.
     /// </summary>
     public void OnValueChanged(bool val)
     {
-        if (onValueChangedEvent != null && val)
+        if (onValueChangedEvent != null)
         {
             onValueChangedEvent.Invoke();
         }

@@ -42,10 +42,10 @@ public class VehicleDetailUI : MonoBehaviour
         // A listing with an empty header is not posted.
         if (headerText.text.Length < 1) return;
 
-        var result = 0;
+        int.TryParse(priceText.text, out var result);
 
         carStatus.header = headerText.text;
-        // result stays 0, so posting always sets overridePrice to 0; priceText is not read here.
+        // The asking price a buyer's offer starts from; 0 when the field holds no number.
         carStatus.overridePrice = result;
         carStatus.details = detailsText.text;
 

@@ -291,7 +291,7 @@ namespace Tests
             Assert.False(Physics.GetIgnoreCollision(car.GetComponent<Collider>(), World.gasPump.GetComponentInChildren<Collider>()));
 
             // The driver pays for the fuel and whatever they picked at the register (after the
-            // walk-ins ahead of them), then drives off.
+            // walk-ins ahead of them).
             var driver = car.customer;
             while (Host.RunUntil(World.register.Usable, 90) && World.register.groceryLines[0].stationCustomer != driver) Serve();
             Assert.Equal(driver, World.register.groceryLines[0].stationCustomer);
@@ -299,7 +299,8 @@ namespace Tests
             Money = 100;
             Serve();
             Assert.Equal(100 + payout + Price(driver.selectedRealGroceries), Money, 2);
-            Assert.True(Host.RunUntil(() => car.stationCarStatus == StationCarStatus.Exiting, 60));
+            // It drives off, out or on to a service it wants.
+            Assert.True(Host.RunUntil(() => car.stationCarStatus > StationCarStatus.Idle, 60));
         }
 
         [Fact]
