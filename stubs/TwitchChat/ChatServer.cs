@@ -92,17 +92,6 @@ namespace TwitchChat
         }
 
         /// <summary>
-        /// Sends PING to every client, as Twitch does now and then; a client answers PONG.
-        /// </summary>
-        public void Ping()
-        {
-            foreach (Client client in Snapshot())
-            {
-                client.Write("PING :" + Host);
-            }
-        }
-
-        /// <summary>
         /// Waits until a client has joined the channel; answers whether one did in time.
         /// </summary>
         public bool WaitForJoin(string channel, int timeoutMilliseconds)

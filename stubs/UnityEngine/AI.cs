@@ -49,28 +49,17 @@ namespace UnityEngine.AI
         }
     }
 
-    public enum ObstacleAvoidanceType
-    {
-        NoObstacleAvoidance,
-        LowQualityObstacleAvoidance,
-        MedQualityObstacleAvoidance,
-        GoodQualityObstacleAvoidance,
-        HighQualityObstacleAvoidance
-    }
-
     public class NavMeshAgent : Behaviour
     {
         public float speed { get; set; } = 3.5f;
         public float angularSpeed { get; set; } = 120;
         public float acceleration { get; set; } = 8;
         public float stoppingDistance { get; set; }
-        public bool autoBraking { get; set; } = true;
         public bool updatePosition { get; set; } = true;
         public bool updateRotation { get; set; } = true;
         public int avoidancePriority { get; set; } = 50;
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2;
-        public ObstacleAvoidanceType obstacleAvoidanceType { get; set; }
 
         [NonSerialized] Vector3 m_Destination;
         [NonSerialized] bool m_HasPath;
@@ -209,8 +198,6 @@ namespace Unity.AI.Navigation
     public class NavMeshSurface : MonoBehaviour
     {
         public NavMeshData navMeshData { get; set; }
-
-        public void BuildNavMesh() { }
 
         /// <summary>The whole ground is walkable: nothing to rebuild.</summary>
         public AsyncOperation UpdateNavMesh(NavMeshData data)

@@ -30,9 +30,7 @@ namespace UnityEngine
         internal string m_State;
         internal string m_Tag;
 
-        public bool IsName(string name) => m_State == name;
         public bool IsTag(string tag) => m_Tag == tag;
-        public float normalizedTime => 1;
     }
 
     /// <summary>
@@ -65,13 +63,11 @@ namespace UnityEngine
 
         public int layerCount { get; set; } = 2;
         public float speed { get; set; } = 1;
-        public bool applyRootMotion { get; set; }
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
         public void SetBool(string name, bool value) => parameters[name] = value;
         public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;
         public void SetInteger(string name, int value) => parameters[name] = value;
-        public int GetInteger(string name) => parameters.TryGetValue(name, out var v) && v is int i ? i : 0;
         public void SetFloat(string name, float value) => parameters[name] = value;
         public float GetFloat(string name) => parameters.TryGetValue(name, out var v) && v is float f ? f : 0;
 
@@ -79,12 +75,6 @@ namespace UnityEngine
         {
             parameters[name] = true;
             triggers.Add(name);
-        }
-
-        public void ResetTrigger(string name)
-        {
-            parameters.Remove(name);
-            triggers.Remove(name);
         }
 
         public void Play(string stateName) => Play(stateName, 0);

@@ -17,8 +17,6 @@ namespace UnityEngine
         public float pitch { get; set; } = 1;
         public bool loop { get; set; }
         public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
-        public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
 
         public bool isPlaying => m_Playing && isActiveAndEnabled;
 

@@ -196,8 +196,6 @@ namespace UnityEngine
 
         public static bool HasKey(string key) => Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key);
 
-        public static void DeleteKey(string key) { Remove(key); Save(); }
-
         public static void DeleteAll()
         {
             store = new Store();
@@ -253,8 +251,6 @@ namespace UnityEngine
         public static implicit operator LayerMask(int mask) => new LayerMask { m_Mask = mask };
 
         public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName);
-
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? names[layer] : "";
 
         public static int GetMask(params string[] layerNames)
         {

@@ -67,10 +67,6 @@ namespace UnityEngine.Events
 
         public int GetPersistentEventCount() => m_PersistentCalls.Count;
 
-        public Object GetPersistentTarget(int index) => m_PersistentCalls[index].target;
-
-        public string GetPersistentMethodName(int index) => m_PersistentCalls[index].methodName;
-
         public void RemoveAllListeners() => Calls.Clear();
 
         protected void InvokeAll(params object[] args)

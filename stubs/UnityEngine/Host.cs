@@ -114,9 +114,6 @@ namespace UnityEngine
 
         public static void SetMousePosition(Vector2 position) => Input.mousePosition = position;
 
-        /// <summary>Tells the game that the window gained or lost focus.</summary>
-        public static void Focus(bool focus) => Engine.SendApplicationFocus(focus);
-
         /// <summary>Destroys every object and starts time, input and the log afresh.</summary>
         public static void Reset()
         {
@@ -142,12 +139,6 @@ namespace UnityEngine.SceneManagement
         internal int m_BuildIndex;
 
         public string name => m_Name;
-        public int buildIndex => m_BuildIndex;
-        public bool isLoaded => m_Name != null;
-        public bool IsValid() => m_Name != null;
-
-        public GameObject[] GetRootGameObjects() =>
-            Engine.SceneObjects().Where(go => go.transform.parent == null).ToArray();
     }
 
     public enum LoadSceneMode
@@ -163,8 +154,6 @@ namespace UnityEngine.SceneManagement
         static Scene active;
         static string pending;
         static (string name, AsyncOperation op)? pendingAsync;
-
-        public static int sceneCountInBuildSettings => names.Count;
 
         public static event Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
 

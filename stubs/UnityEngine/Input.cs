@@ -33,17 +33,10 @@ namespace UnityEngine
 
         public static Vector3 mousePosition { get; internal set; } = new Vector3(960, 540, 0);
 
-        public static bool anyKey => held.Count > 0;
-        public static bool anyKeyDown => down.Count > 0;
-
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => up.Contains(key);
-        public static bool GetMouseButton(int button) => held.Contains(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonDown(int button) => down.Contains(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => up.Contains(KeyCode.Mouse0 + button);
         public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0;
-        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
 
         internal static void Queue(KeyCode key, bool press, bool tap) => pending.Add((key, press, tap));
 
@@ -90,9 +83,7 @@ namespace UnityEngine.InputSystem
 
         internal ButtonControl(KeyCode key) { this.key = key; }
 
-        public bool isPressed => Input.GetKey(key);
         public bool wasPressedThisFrame => Input.GetKeyDown(key);
-        public bool wasReleasedThisFrame => Input.GetKeyUp(key);
     }
 
     public class Keyboard

@@ -45,14 +45,6 @@ namespace UnityEngine
         Extrapolate
     }
 
-    public enum CollisionDetectionMode
-    {
-        Discrete,
-        Continuous,
-        ContinuousDynamic,
-        ContinuousSpeculative
-    }
-
     public struct RaycastHit
     {
         internal Collider m_Collider;
@@ -170,7 +162,6 @@ namespace UnityEngine
     {
         public Vector3 point { get; set; }
         public float sidewaysSlip { get; set; }
-        public float forwardSlip { get; set; }
         public Collider collider { get; set; }
     }
 
@@ -210,8 +201,6 @@ namespace UnityEngine
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2;
-        public float stepOffset { get; set; } = 0.3f;
-        public float slopeLimit { get; set; } = 45;
         [field: NonSerialized] public Vector3 velocity { get; private set; }
 
         public bool isGrounded => transform.position.y - height * 0.5f + center.y <= 0.05f;
@@ -234,12 +223,6 @@ namespace UnityEngine
             transform.position = p;
             return flags;
         }
-
-        public bool SimpleMove(Vector3 speed)
-        {
-            Move(speed * Time.deltaTime);
-            return isGrounded;
-        }
     }
 
     [Flags]
@@ -260,7 +243,6 @@ namespace UnityEngine
         public bool isKinematic { get; set; }
         public RigidbodyConstraints constraints { get; set; }
         public RigidbodyInterpolation interpolation { get; set; }
-        public CollisionDetectionMode collisionDetectionMode { get; set; }
         public Vector3 centerOfMass { get; set; }
         [field: NonSerialized] public Vector3 velocity { get; set; }
         [field: NonSerialized] public Vector3 angularVelocity { get; set; }
@@ -303,8 +285,6 @@ namespace UnityEngine
         public void AddTorque(Vector3 t, ForceMode mode) => torque += t;
 
         public void Sleep() { velocity = Vector3.zero; angularVelocity = Vector3.zero; }
-
-        public void WakeUp() { }
 
         internal void Integrate(float dt)
         {

@@ -85,7 +85,6 @@ namespace UnityEngine
         public Texture mainTexture { get; set; }
 
         public void SetColor(string name, Color value) => properties[name] = value;
-        public Color GetColor(string name) => properties.TryGetValue(name, out var v) && v is Color c ? c : Color.white;
         public void SetFloat(string name, float value) => properties[name] = value;
         public void SetTexture(string name, Texture value) => properties[name] = value;
         public void EnableKeyword(string keyword) => properties[keyword] = true;
@@ -166,14 +165,10 @@ namespace UnityEngine
 
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) { }
 
-        public Color GetPixel(int x, int y) => m_Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
-
         public void SetPixel(int x, int y, Color color)
         {
             if (x >= 0 && y >= 0 && x < width && y < height) m_Pixels[y * width + x] = color;
         }
-
-        public Color32[] GetPixels32() => (Color32[])m_Pixels.Clone();
 
         public void Apply() { }
 
@@ -189,8 +184,6 @@ namespace UnityEngine
         public byte[] EncodeToJPG() => Encode();
 
         public byte[] EncodeToJPG(int quality) => Encode();
-
-        public byte[] EncodeToPNG() => Encode();
 
         byte[] Encode()
         {
@@ -250,7 +243,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float fieldOfView { get; set; } = 60;
-        public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000;
         public RenderTexture targetTexture { get; set; }
         public int targetDisplay { get; set; }

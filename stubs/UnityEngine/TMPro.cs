@@ -8,13 +8,6 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    public enum FontStyles
-    {
-        Normal = 0,
-        Bold = 1,
-        Italic = 2
-    }
-
     public class TMP_FontAsset : ScriptableObject { }
 
     public class TMP_Text : MaskableGraphic
@@ -26,12 +19,6 @@ namespace TMPro
             get { return m_Text; }
             set { m_Text = value; }
         }
-
-        public float fontSize { get; set; } = 36;
-        public FontStyles fontStyle { get; set; }
-        public TMP_FontAsset font { get; set; }
-
-        public void SetText(string sourceText) => text = sourceText;
     }
 
     public class TextMeshProUGUI : TMP_Text { }

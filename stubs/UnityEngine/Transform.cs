@@ -113,8 +113,6 @@ namespace UnityEngine
 
         public int childCount => m_Children.Count;
 
-        public bool hasChanged { get; set; }
-
         public Transform GetChild(int index)
         {
             if (index < 0 || index >= m_Children.Count) throw new UnityException("Transform child out of bounds");
@@ -148,11 +146,6 @@ namespace UnityEngine
             if (!wasPrefab && wasActive != nowActive) Engine.OnActiveChanged(m_GameObject, nowActive);
         }
 
-        public void DetachChildren()
-        {
-            foreach (var c in m_Children.ToArray()) c.SetParent(null, true);
-        }
-
         public Transform Find(string n)
         {
             Transform t = this;
@@ -176,17 +169,6 @@ namespace UnityEngine
 
         public int GetSiblingIndex() => m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this);
 
-        public void SetSiblingIndex(int index)
-        {
-            if (m_Parent == null) return;
-            m_Parent.m_Children.Remove(this);
-            m_Parent.m_Children.Insert(Mathf.Clamp(index, 0, m_Parent.m_Children.Count), this);
-        }
-
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
         public Vector3 TransformPoint(Vector3 p)
         {
             Vector3 local = m_LocalRotation * Vector3.Scale(m_LocalScale, p) + m_LocalPosition;
@@ -204,18 +186,10 @@ namespace UnityEngine
 
         public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
-        public Vector3 TransformVector(Vector3 v) => rotation * Vector3.Scale(lossyScale, v);
-
         public void SetPositionAndRotation(Vector3 p, Quaternion r)
         {
             position = p;
             rotation = r;
-        }
-
-        public void SetLocalPositionAndRotation(Vector3 p, Quaternion r)
-        {
-            m_LocalPosition = p;
-            localRotation = r;
         }
 
         public void Translate(Vector3 translation) => Translate(translation, Space.Self);
@@ -270,10 +244,7 @@ namespace UnityEngine
 
     public sealed class RectTransform : Transform
     {
-        public Vector2 anchoredPosition { get; set; }
         public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
-        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
 
         public Rect rect => new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y);

@@ -21,7 +21,6 @@ namespace UnityEngine.EventSystems
 
         public InputButton button { get; set; }
         public Vector2 position { get; set; }
-        public int clickCount { get; set; } = 1;
     }
 
     public interface IEventSystemHandler { }
@@ -46,9 +45,7 @@ namespace UnityEngine.UI
             set { m_Color = value; }
         }
 
-        public bool raycastTarget { get; set; } = true;
         public Material material { get; set; }
-        public RectTransform rectTransform => transform as RectTransform;
     }
 
     public class MaskableGraphic : Graphic { }
@@ -64,7 +61,6 @@ namespace UnityEngine.UI
         }
 
         public Sprite sprite { get; set; }
-        public float fillAmount { get; set; } = 1;
         public Type type { get; set; }
     }
 
@@ -86,7 +82,6 @@ namespace UnityEngine.UI
     {
         public SpriteState spriteState { get; set; }
         public bool interactable { get; set; } = true;
-        public Graphic targetGraphic { get; set; }
     }
 
     public class Button : Selectable
@@ -134,7 +129,6 @@ namespace UnityEngine.UI
 
         [SerializeField] float m_MinValue;
         [SerializeField] float m_MaxValue = 1;
-        [SerializeField] bool m_WholeNumbers;
         [SerializeField] float m_Value;
         public SliderEvent onValueChanged = new SliderEvent();
 
@@ -150,22 +144,10 @@ namespace UnityEngine.UI
             set { m_MaxValue = value; Set(m_Value, true); }
         }
 
-        public bool wholeNumbers
-        {
-            get { return m_WholeNumbers; }
-            set { m_WholeNumbers = value; Set(m_Value, true); }
-        }
-
         public float value
         {
-            get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; }
+            get { return m_Value; }
             set { Set(value, true); }
-        }
-
-        public float normalizedValue
-        {
-            get { return Mathf.Approximately(m_MinValue, m_MaxValue) ? 0 : Mathf.InverseLerp(m_MinValue, m_MaxValue, value); }
-            set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
         }
 
         public void SetValueWithoutNotify(float input) => Set(input, false);
@@ -173,7 +155,6 @@ namespace UnityEngine.UI
         void Set(float input, bool notify)
         {
             float v = Mathf.Clamp(input, Math.Min(m_MinValue, m_MaxValue), Math.Max(m_MinValue, m_MaxValue));
-            if (m_WholeNumbers) v = Mathf.Round(v);
             if (m_Value == v) return;
             m_Value = v;
             if (notify) onValueChanged.Invoke(v);
@@ -205,7 +186,6 @@ namespace UnityEngine.UI
     {
         public RectTransform content { get; set; }
         public Scrollbar verticalScrollbar { get; set; }
-        public float verticalNormalizedPosition { get; set; } = 1;
     }
 
     public class GraphicRaycaster : BaseRaycaster { }
@@ -223,7 +203,6 @@ namespace UnityEngine
     public class Canvas : Behaviour
     {
         public RenderMode renderMode { get; set; }
-        public int sortingOrder { get; set; }
         public Camera worldCamera { get; set; }
     }
 
