@@ -44,17 +44,11 @@ namespace Example
         static VehicleForSpawn Spawnable(GameObject car, int level) =>
             new VehicleForSpawn { vehicle = car, minimumReputationLevel = level };
 
-        /// <summary>
-        /// A car the player can own: bought or sold (F, its for-sale sign behind the windscreen)
-        /// and driven (E) on its front-wheel drive; its "FPS" point is the driver's eye for the car
-        /// camera's first-person view.
-        /// </summary>
-        static CarStatus OwnCar(string name, string brand, string model, string year, int price, Vector3 size, float wheelBase)
+        /// <summary>A car's prefab on the Utility layer: its body and box, size being width, body height and length.</summary>
+        static GameObject Chassis(string name, Vector3 size)
         {
             var car = Prefab(name);
             car.layer = LayerMask.NameToLayer("Utility");
-            var t = car.transform;
-            float halfW = size.x / 2, halfL = size.z / 2;
             car.Add<Rigidbody>(rb =>
             {
                 rb.mass = CarMass;
@@ -66,6 +60,19 @@ namespace Example
                 b.center = new Vector3(0, 0.3f + size.y / 2, 0);
                 b.size = size;
             });
+            return car;
+        }
+
+        /// <summary>
+        /// A car the player can own: bought or sold (F, its for-sale sign behind the windscreen)
+        /// and driven (E) on its front-wheel drive; its "FPS" point is the driver's eye for the car
+        /// camera's first-person view.
+        /// </summary>
+        static CarStatus OwnCar(string name, string brand, string model, string year, int price, Vector3 size, float wheelBase)
+        {
+            var car = Chassis(name, size);
+            var t = car.transform;
+            float halfW = size.x / 2, halfL = size.z / 2;
             car.Add<VehicleLightsComponent>();
             car.Add<EngineSoundComponent>();
             car.Add<MTAssets.EasyMinimapSystem.MinimapItem>().enabled = false;
@@ -127,23 +134,10 @@ namespace Example
         /// </summary>
         static GameObject CustomerCar(string name, StationCar.FuelType fuelType, Vector3 size, float wheelBase)
         {
-            var car = Prefab(name);
-            car.layer = LayerMask.NameToLayer("Utility");
+            var car = Chassis(name, size);
             var t = car.transform;
             float halfW = size.x / 2, halfL = size.z / 2;
-
-            car.Add<Rigidbody>(rb =>
-            {
-                rb.mass = CarMass;
-                rb.drag = CarDrag;
-                rb.angularDrag = 0.5f;
-                rb.interpolation = RigidbodyInterpolation.Interpolate;
-            });
-            car.Add<BoxCollider>(b =>
-            {
-                b.center = new Vector3(0, 0.3f + size.y / 2, 0);
-                b.size = size;
-            });
+            car.GetComponent<Rigidbody>().interpolation = RigidbodyInterpolation.Interpolate;
             car.Add<NavMeshObstacle>(o =>
             {
                 o.center = new Vector3(0, 0.8f, 0);
