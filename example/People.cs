@@ -53,13 +53,7 @@ namespace Example
         static GameObject Person(string name, float height, float speed, bool animatorOnRoot, out Animator animator)
         {
             var go = Prefab(name);
-            go.layer = LayerMask.NameToLayer("NPC");
-            go.Add<CapsuleCollider>(c =>
-            {
-                c.center = new Vector3(0, height / 2, 0);
-                c.height = height;
-                c.radius = 0.3f;
-            });
+            animator = Figure(go, animatorOnRoot ? go : Go("Model", go.transform), name, height);
             go.Add<Rigidbody>(rb =>
             {
                 rb.isKinematic = true;
@@ -75,8 +69,23 @@ namespace Example
                 a.stoppingDistance = 0.2f;
             });
             go.Add<AgentFootstep>();
-            var model = animatorOnRoot ? go : Go("Model", go.transform);
-            animator = model.Add<Animator>();
+            return go;
+        }
+
+        /// <summary>
+        /// A person's figure: the capsule on the NPC layer, the animator and the skinned mesh on the
+        /// model (the root or its "Model" child).
+        /// </summary>
+        static Animator Figure(GameObject go, GameObject model, string name, float height)
+        {
+            go.layer = LayerMask.NameToLayer("NPC");
+            go.Add<CapsuleCollider>(c =>
+            {
+                c.center = new Vector3(0, height / 2, 0);
+                c.height = height;
+                c.radius = 0.3f;
+            });
+            var animator = model.Add<Animator>();
             animator.runtimeAnimatorController = Controller;
             var mesh = Go("Body Mesh", model.transform);
             mesh.layer = go.layer;
@@ -85,7 +94,7 @@ namespace Example
                 r.sharedMesh = new Mesh { name = name };
                 r.sharedMaterial = new Material(new Shader()) { name = name + " Skin" };
             });
-            return go;
+            return animator;
         }
 
         /// <summary>
@@ -282,15 +291,8 @@ namespace Example
                 b.bodyOutline = outline;
             });
 
-            DialogueChoice Choice(string text, Object target, string method)
-            {
-                var choice = new DialogueChoice { text = text, onSelectedEvent = new UnityEvent() };
-                Wire(choice.onSelectedEvent, target, method);
-                return choice;
-            }
-
-            var bargain = Choice("Let's bargain", dialogue, nameof(global::Dialogue.OpenBargainPanel));
-            var leave = Choice("Not interested", buyer, nameof(global::Buyer.GoBack));
+            var bargain = Option("Let's bargain", dialogue, nameof(global::Dialogue.OpenBargainPanel));
+            var leave = Option("Not interested", buyer, nameof(global::Buyer.GoBack));
             dialogue.dialogues = new[]
             {
                 new DialogueMain
@@ -304,26 +306,20 @@ namespace Example
                             text = "BuyerOffer",
                             choices = new[]
                             {
-                                Choice("Accept the offer", dialogue, nameof(global::Dialogue.OnPriceAccepted)),
+                                Option("Accept the offer", dialogue, nameof(global::Dialogue.OnPriceAccepted)),
                                 bargain,
                                 leave,
-                                Choice("Get lost", dialogue, nameof(global::Dialogue.OnFight)),
+                                Option("Get lost", dialogue, nameof(global::Dialogue.OnFight)),
                             },
                         },
                     },
                 },
-                Reply("BargainBad", new[] { bargain, leave }),
-                Reply("BargainAlmostExtraBad", new[] { bargain, leave }),
-                Reply("BargainExtraBad", new[] { Choice("Goodbye", buyer, nameof(global::Buyer.GoBack)) }),
+                Branch("BargainBad", "BuyerBargainBad", bargain, leave),
+                Branch("BargainAlmostExtraBad", "BuyerBargainAlmostExtraBad", bargain, leave),
+                Branch("BargainExtraBad", "BuyerBargainExtraBad", Option("Goodbye", buyer, nameof(global::Buyer.GoBack))),
             };
             return buyer;
         }
-
-        static DialogueMain Reply(string branch, DialogueChoice[] choices) => new DialogueMain
-        {
-            text = branch,
-            dialogueEntries = new[] { new DialogueEntry { text = "Buyer" + branch, choices = choices } },
-        };
 
         // The people who keep to one place in the scene: sellers, traders, the robot, the
         // bartenders, the mother and the girlfriend.
@@ -335,21 +331,7 @@ namespace Example
         static GameObject Resident(string name, float height, Transform parent, Vector3 position, float yaw)
         {
             var go = Go(name, parent, position, yaw);
-            go.layer = LayerMask.NameToLayer("NPC");
-            go.Add<CapsuleCollider>(c =>
-            {
-                c.center = new Vector3(0, height / 2, 0);
-                c.height = height;
-                c.radius = 0.3f;
-            });
-            go.Add<Animator>().runtimeAnimatorController = Controller;
-            var mesh = Go("Body Mesh", go.transform);
-            mesh.layer = go.layer;
-            mesh.Add<SkinnedMeshRenderer>(r =>
-            {
-                r.sharedMesh = new Mesh { name = name };
-                r.sharedMaterial = new Material(new Shader()) { name = name + " Skin" };
-            });
+            Figure(go, go, name, height);
             return go;
         }
 

@@ -1,4 +1,3 @@
-using EPOOutline;
 using MTAssets.EasyMinimapSystem;
 using UnityEngine;
 using static Example.Build;
@@ -148,7 +147,7 @@ namespace Example
                 pk.pickableType = PickableType.Sellable;
                 pk.pickableName = name;
             });
-            go.Add<Outlinable>().enabled = false;
+            Parts.Outline(go);
             var item = go.Add<MinimapItem>();
             item.enabled = false;
             var tag = Go("On Sale Tag", go.transform, 0, 0.7f, 0);

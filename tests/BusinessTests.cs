@@ -11,12 +11,6 @@ namespace Tests
     /// <summary>The station business: buying it, ordering, stocking, refuelling, checkout, ratings, till.</summary>
     public class BusinessTests : GameTest
     {
-        static float Money
-        {
-            get => MoneyUI.instance.targetCount;
-            set => MoneyUI.instance.targetCount = value;
-        }
-
         /// <summary>A new game with the tooltips off: the station is still for sale.</summary>
         static void NewGame(DifficultyManager.Difficulty difficulty = DifficultyManager.Difficulty.Medium)
         {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Example;
 using UnityEngine;
 using Xunit;
@@ -36,6 +37,21 @@ namespace Tests
             World.station.ownedByPlayer = true;
             World.station.purchaseable = false;
             World.gasPump.OnUnlocked();
+        }
+
+        protected static float Money
+        {
+            get => MoneyUI.instance.targetCount;
+            set => MoneyUI.instance.targetCount = value;
+        }
+
+        protected static bool Sent(string text) => Group3d.Notifications.Notifications.sent.Any(n => n.text == text);
+
+        /// <summary>Types into the field and leaves it, as the player ends an edit.</summary>
+        protected static void Type(TMPro.TMP_InputField field, string text)
+        {
+            field.text = text;
+            field.onEndEdit.Invoke(text);
         }
 
         public void Dispose()

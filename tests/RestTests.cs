@@ -26,14 +26,6 @@ namespace Tests
             }
         }
 
-        static float Money
-        {
-            get => MoneyUI.instance.targetCount;
-            set => MoneyUI.instance.targetCount = value;
-        }
-
-        static bool Sent(string text) => Notifications.sent.Any(n => n.text == text);
-
         static bool Achieved(string name) => SteamUserStats.GetAchievement(name, out bool done) && done;
 
         static int Stat(string name) => SteamUserStats.GetStat(name, out int value) ? value : 0;
@@ -55,13 +47,6 @@ namespace Tests
         }
 
         static GameObject Item(string name) => World.prefabs.items[name];
-
-        /// <summary>Types into the field and leaves it, as the player ends an edit.</summary>
-        static void Type(TMP_InputField field, string text)
-        {
-            field.text = text;
-            field.onEndEdit.Invoke(text);
-        }
 
         static T Place<T>(string part, Vector3 at, float yaw = 0) where T : Component =>
             BuildingManager.Instance.PlaceBuildingPart(World.prefabs.parts[part], at, Quaternion.Euler(0, yaw, 0), Vector3.one, false).GetComponent<T>();

@@ -15,14 +15,6 @@ namespace Tests
     {
         public SecurityTests() => Notifications.sent.Clear();
 
-        static float Money
-        {
-            get => MoneyUI.instance.targetCount;
-            set => MoneyUI.instance.targetCount = value;
-        }
-
-        static bool Sent(string text) => Notifications.sent.Any(n => n.text == text);
-
         static PlayerEquipment Equipment => PlayerEquipment.instance;
 
         /// <summary>The station open, with thieves off in the settings (loose boxes stay put).</summary>

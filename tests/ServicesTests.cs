@@ -14,15 +14,7 @@ namespace Tests
         // The toasts sent by earlier tests are kept with the stand-in's static list.
         public ServicesTests() => Notifications.sent.Clear();
 
-        static float Money
-        {
-            get => MoneyUI.instance.targetCount;
-            set => MoneyUI.instance.targetCount = value;
-        }
-
         static float Multiplier(Price type) => PriceManager.instance.GetPrice(type).multiplier;
-
-        static bool Sent(string text) => Notifications.sent.Any(n => n.text == text);
 
         static void OpenApp(string app)
         {

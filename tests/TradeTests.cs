@@ -23,14 +23,6 @@ namespace Tests
             Poker.IsUsing = null;
         }
 
-        static float Money
-        {
-            get => MoneyUI.instance.targetCount;
-            set => MoneyUI.instance.targetCount = value;
-        }
-
-        static bool Sent(string text) => Notifications.sent.Any(n => n.text == text);
-
         /// <summary>A new game with the tooltips (so the tutorial counts as done) and thieves off.</summary>
         static void NewGame()
         {
@@ -879,12 +871,6 @@ namespace Tests
                 System.Threading.Thread.Sleep(5);
             }
             return true;
-        }
-
-        static void Type(TMPro.TMP_InputField field, string text)
-        {
-            field.text = text;
-            field.onEndEdit.Invoke(text);
         }
 
         /// <summary>

@@ -12,15 +12,7 @@ namespace Tests
     {
         public UpkeepTests() => Notifications.sent.Clear();
 
-        static float Money
-        {
-            get => MoneyUI.instance.targetCount;
-            set => MoneyUI.instance.targetCount = value;
-        }
-
         static int Exp => ReputationManager.instance.exp;
-
-        static bool Sent(string text) => Notifications.sent.Any(n => n.text == text);
 
         /// <summary>The station open, with thieves off in the settings (loose boxes stay put).</summary>
         void Open()

@@ -15,12 +15,6 @@ namespace Tests
         // The toasts sent by earlier tests are kept with the stand-in's static list.
         public WorkersTests() => Notifications.sent.Clear();
 
-        static float Money
-        {
-            get => MoneyUI.instance.targetCount;
-            set => MoneyUI.instance.targetCount = value;
-        }
-
         static StationManager Station => World.station;
 
         static string LastToast => Notifications.sent.Last().text;
