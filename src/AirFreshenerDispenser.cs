@@ -62,13 +62,13 @@ public class AirFreshenerDispenser : MonoBehaviour, SUPERCharacter.IInteractable
 
     private void Update()
     {
-        // Once a minute it adds 10 smell to an area within 20 units, capped at 100, and uses a
-        // charge even when no area is found.
+        // Once a minute, while it has charges, it adds 10 smell to an area within 20 units, capped
+        // at 100, and uses a charge even when no area is found.
         if (Time.time > lastUsedTime + 60f)
         {
             lastUsedTime = Time.time;
             var smell = SmellArea.GetNearest(transform.position, 20f);
-            if (smell)
+            if (smell && remaining > 0)
             {
                 smell.smell += 10f;
                 if (smell.smell > 100f)
@@ -127,8 +127,8 @@ public class AirFreshenerDispenser : MonoBehaviour, SUPERCharacter.IInteractable
             else
             {
                 remaining = max;
-                // A box with amount 0 is destroyed; otherwise one unit is taken.
-                if (Pickable.current.GetComponent<Box>().amount > 0)
+                // A box at its last unit is destroyed; otherwise one unit is taken.
+                if (Pickable.current.GetComponent<Box>().amount > 1)
                 {
                     Pickable.current.GetComponent<Box>().amount--;
                 }

@@ -30,8 +30,6 @@ public class AutoEmission : MonoBehaviour
     {
         if ((bool)emissionMesh)
         {
-            // The material is cached only from the day path, so night emission does nothing until
-            // a daytime check has run once.
             if (!(bool)mat)
             {
                 mat = emissionMesh.sharedMaterials[materialIndex];
@@ -43,8 +41,9 @@ public class AutoEmission : MonoBehaviour
 
     private void OnNightTime()
     {
-        if ((bool)emissionMesh && (bool)mat)
+        if ((bool)emissionMesh)
         {
+            if (!(bool)mat) mat = emissionMesh.sharedMaterials[materialIndex];
             // With checkBill set, an unpaid electric bill keeps emission off at night.
             if (!checkBill || !BillsManager.instance.HasElectricBill())
             {

@@ -135,6 +135,7 @@ public class BankPanel : MonoBehaviour
                 date = System.DateTime.Now,
                 message = "Your apply has been rejected, you can reach higher loans by increasing your income level or status.",
             });
+            Refresh();
         }
     }
 

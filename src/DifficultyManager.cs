@@ -106,10 +106,12 @@ public class DifficultyManager : MonoBehaviour
     private void Awake()
     {
         instance = this;
+        // Subscribed in Awake, before TutorialManager (in Start), so the difficulty is loaded
+        // before the day length is read from it.
+        SaveManager.OnLoad += OnLoad;
     }
     private void Start()
     {
-        SaveManager.OnLoad += OnLoad;
         SaveManager.OnSave += OnSave;
     }
     private void OnDestroy()

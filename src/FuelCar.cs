@@ -41,7 +41,7 @@ public class FuelCar : Car, IInteractable, SUPERCharacter.NPCIInteractable
         enterTransform = stationManager.fuelCarEnter;
         exitTransform = stationManager.fuelCarExit;
         targetTransform = enterTransform.GetChild(0);
-        // Only the last initialized fuel car is kept; it is cleared when the car is disabled or
+        // Only the last initialized fuel car is kept; it is cleared when that car is disabled or
         // the player finishes unloading.
         instance = this;
         AssignedWorker = null;
@@ -66,7 +66,7 @@ public class FuelCar : Car, IInteractable, SUPERCharacter.NPCIInteractable
 
     private void OnDisable()
     {
-        instance = null;
+        if (instance == this) instance = null;
     }
 
     /// <summary>

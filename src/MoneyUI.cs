@@ -132,25 +132,24 @@ public class MoneyUI : MonoBehaviour
 
         animator.SetTrigger("Add");
 
-        // Only the highest threshold reached is set on each call; lower ones depend on having been
-        // crossed by an earlier call.
+        // Every threshold reached is set, so a gain that crosses two sets both.
         if (targetCount >= 50000)
         {
             AchievementManager.instance.SetAchievement("Earn Your First 50K");
         }
-        else if (targetCount >= 40000)
+        if (targetCount >= 40000)
         {
             AchievementManager.instance.SetAchievement("Earn Your First 40K");
         }
-        else if (targetCount >= 30000)
+        if (targetCount >= 30000)
         {
             AchievementManager.instance.SetAchievement("Earn Your First 30K");
         }
-        else if (targetCount >= 20000)
+        if (targetCount >= 20000)
         {
             AchievementManager.instance.SetAchievement("Earn Your First 20K");
         }
-        else if (targetCount >= 10000)
+        if (targetCount >= 10000)
         {
             AchievementManager.instance.SetAchievement("Earn Your First 10K");
         }

@@ -11,9 +11,11 @@ public class MusicPlayer : MonoBehaviour
 
     void Start()
     {
-        // Only the first player survives scene loads; later copies destroy themselves.
+        // Only the first player survives scene loads; later copies switch off, so their Update
+        // does not run this frame, and destroy themselves.
         if (instance)
         {
+            enabled = false;
             Destroy(gameObject);
             return;
         }

@@ -112,9 +112,9 @@ public class PaperTowelDispenser : MonoBehaviour, IInteractable, NPCIInteractabl
                     }
                     else
                     {
-                        // The box is destroyed only when its amount is already 0, so a box with
-                        // amount 1 gives two refills.
-                        if (Pickable.current.GetComponent<Box>().amount > 0)
+                        // A box at its last unit is used up by this refill, as on the worker's
+                        // path.
+                        if (Pickable.current.GetComponent<Box>().amount > 1)
                         {
                             Pickable.current.GetComponent<Box>().amount -= 1;
                         }

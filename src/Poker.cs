@@ -44,9 +44,9 @@ public class Poker : MonoBehaviour, SUPERCharacter.IInteractable
 
     void OnNightEnded()
     {
-        // Resets wins at daybreak, but playCount is never reset here, so after the limit one win
-        // again blocks play.
+        // Resets wins and plays at daybreak, so each night starts a fresh limit.
         winCount = 0;
+        playCount = 0;
     }
 
     public static float maxBet 

@@ -368,12 +368,14 @@ public class SaveManager : MonoBehaviour
         if (OnSave != null) OnSave.Invoke();
 
         // The flush to disk is delayed by a quarter second so keys written by OnSave subscribers
-        // in that window are included.
-        Invoke(nameof(Store), 0.25f);
+        // in that window are included. The wait is in real time, so a save from the pause menu,
+        // where the time scale is 0, still reaches disk.
+        StartCoroutine(Store());
     }
 
-    void Store()
+    IEnumerator Store()
     {
+        yield return new WaitForSecondsRealtime(0.25f);
         ES3.StoreCachedFile();
     }
     private byte[] SaveCameraView(Camera cam)

@@ -117,6 +117,7 @@ public class Seller : MonoBehaviour, IInteractable
                 // icon before the reference is cleared.
                 CarStatus.OnSellCars.Remove(carForSale);
                 carForSale.ownedByPlayer = true;
+                carForSale.purchasePrice = targetPrice;
                 carForSale.onSaleVisualObject.SetActive(false);
                 carForSale.minimapItem.enabled = false;
                 MoneyUI.instance.targetCount -= targetPrice;

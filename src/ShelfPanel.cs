@@ -117,7 +117,9 @@ public class ShelfPanel : MonoBehaviour
         for (int i = 0; i < GroceryObject.groceryObjects.Count; i++)
         {
             GroceryObject obj = GroceryObject.groceryObjects[i];
-            if (obj.draggable == false)
+            // A shelf's display copies keep their GroceryObject until the end of the frame they
+            // were made in; they are not stock.
+            if (obj.draggable == false && !obj.GetComponentInParent<Shelf>())
             {
                 string str = obj.groceryName.Replace("(Clone)", "");
                 int index = Contains(stock, str);

@@ -108,7 +108,8 @@ public class SoapDispenser : MonoBehaviour, IInteractable, NPCIInteractable
                 }
                 else
                 {
-                    if(Pickable.current.GetComponent<Box>().amount > 0)
+                    // A box at its last unit is used up by this refill, as on the worker's path.
+                    if(Pickable.current.GetComponent<Box>().amount > 1)
                     {
                         Pickable.current.GetComponent<Box>().amount--;
                     }

@@ -31,12 +31,10 @@ public class SprayCan : MonoBehaviour
         {
             if (!particle.isPlaying) particle.Play();
             if (!audioSource.isPlaying) audioSource.Play();
-            // Uses fixedDeltaTime inside Update, so the gain per frame is fixed and the total rate
-            // depends on frame rate rather than wall time.
-            if ((bool)SmellArea.current) SmellArea.current.smell += Time.fixedDeltaTime * 10f;
+            if ((bool)SmellArea.current) SmellArea.current.smell += Time.deltaTime * 10f;
 
             if ((bool)PlayerEquipment.instance.GetCurrent())
-                PlayerEquipment.instance.GetCurrent().OnUse(Time.fixedDeltaTime * 1f);
+                PlayerEquipment.instance.GetCurrent().OnUse(Time.deltaTime * 1f);
         }
         else
         {

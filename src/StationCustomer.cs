@@ -1437,9 +1437,8 @@ public class StationCustomer : MonoBehaviour, SUPERCharacter.IInteractable, SUPE
             animator.SetBool("Leaning", false);
         }
 
-        // cigaretteDelay counts down only while the customer is leaning at the car, and only
-        // during the 0.2-second state ticks. It uses Time.deltaTime of that frame, so the real
-        // wait is much longer than the 5 to 10 seconds rolled.
+        // cigaretteDelay counts down only while the customer is leaning at the car. The state
+        // runs once per 0.2-second tick, so each tick counts 0.2 seconds.
         if (this.cigarette)
         {
             if (this.cigaretteDelay <= 0)
@@ -1459,7 +1458,7 @@ public class StationCustomer : MonoBehaviour, SUPERCharacter.IInteractable, SUPE
             }
             else
             {
-                cigaretteDelay -= Time.deltaTime;
+                cigaretteDelay -= 0.2f;
             }
 
         }

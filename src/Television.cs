@@ -79,7 +79,7 @@ public class Television : MonoBehaviour, IInteractable
         // A set created while syncing is on joins in with the sync source's url.
         if (current && sync)
         {
-            Play(current.url);
+            Play(sync.url);
         }
     }
 

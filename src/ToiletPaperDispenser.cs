@@ -98,9 +98,9 @@ public class ToiletPaperDispenser : MonoBehaviour, IInteractable, SUPERCharacter
                 }
                 else
                 {
-                    // A box at amount 0 is destroyed; otherwise one unit is taken and the box
+                    // A box at its last unit is destroyed; otherwise one unit is taken and the box
                     // stays.
-                    if (Pickable.current.GetComponent<Box>().amount > 0) Pickable.current.GetComponent<Box>().amount--;
+                    if (Pickable.current.GetComponent<Box>().amount > 1) Pickable.current.GetComponent<Box>().amount--;
                     else Destroy(Pickable.current.GetComponent<Box>().gameObject);
 
                 }
@@ -155,8 +155,7 @@ public class ToiletPaperDispenser : MonoBehaviour, IInteractable, SUPERCharacter
             Box b = carryingObject.GetComponent<Box>();
             if (b != null)
             {
-                // Staff use destroys the box at amount 1 or less, unlike the player path, which
-                // keeps it at amount 1.
+                // Staff use destroys the box at amount 1 or less, as the player path does.
                 if (b.amount <= 1)
                 {
                     Destroy(b.gameObject);

@@ -25,6 +25,7 @@ public class TutorialManager : MonoBehaviour
         // first day.
         GetTutorial(TutorialType.PlaceCloset).OnCompleteAction += () => StartCoroutine(OnNeedToEndDay());
         EnviroSkyMgr.instance.OnDayPassed += OnDayPassed;
+        SaveManager.OnLoad += OnLoad;
     }
 
     private void OnDayPassed()
@@ -63,7 +64,6 @@ public class TutorialManager : MonoBehaviour
         instance = this;
 
         SaveManager.OnSave += OnSave;
-        SaveManager.OnLoad += OnLoad;
 
     }
     private void OnDestroy()

@@ -231,6 +231,7 @@ namespace Tests
             Click(Row(panel.content, "Candy"), "Take");
             Host.Release(KeyCode.LeftShift);
             Assert.Equal(0, OnShelf("Candy"));
+            Assert.Equal("(2)", Row(panel.content, "Candy").secondDescriptionText.text);
             Assert.Equal(3, GroceryObject.groceryObjects.Count(g => g.GetComponent<Pickable>()));
 
             Click(Row(panel.content, "Chips"), "Add");

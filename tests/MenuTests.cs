@@ -177,7 +177,10 @@ namespace Tests
             Player.Click("ToolTips");
             settings.qualityDropdown.value = 1;
             settings.mainSlider.value = 0.4f;
+            settings.sensitivitySlider.GetComponent<Slider>().value = 2.5f;
+            settings.mouseSmoothSlider.GetComponent<Slider>().value = 0.3f;
             Assert.Equal((0, 0, 1, 0.4f), (PlayerPrefs.GetInt("Fog"), PlayerPrefs.GetInt("ToolTips"), PlayerPrefs.GetInt("QualityLevel"), PlayerPrefs.GetFloat("Volume")));
+            Assert.Equal((2.5f, 0.3f), (PlayerPrefs.GetFloat("Sensitivity"), PlayerPrefs.GetFloat("MouseSmoothing")));
             Assert.Equal(0.4f, AudioListener.volume);
 
             // In the game, past the performance check's first measure (15 s of play).

@@ -294,6 +294,13 @@ namespace Tests
             Assert.Equal("Start", panel.playOrStopText.text);
             Click(panel, "Close");
             Assert.False(panel.gameObject.activeSelf);
+
+            // A set put up while syncing plays the sync source's url, not the one last edited.
+            Player.Use(home);
+            Type(panel.tMP_InputField, "https://www.youtube.com/watch?v=def");
+            var added = Parts.Television(new GameObject("Television"));
+            Host.Frame();
+            Assert.Equal(url, added.videoPlayer.url);
         }
 
         [Fact]
@@ -375,7 +382,9 @@ namespace Tests
             Assert.True(Host.RunUntil(() => !source.isPlaying, 5));
 
             // The menu's own player goes; the one kept across scenes plays on.
+            int exceptions = Host.exceptions.Count;
             MainMenu();
+            Assert.Equal(exceptions, Host.exceptions.Count);
             Assert.Same(music, Object.FindObjectsOfType<MusicPlayer>().Single());
             Assert.True(source.isPlaying);
             Assert.Equal("Station Theme", source.clip.name);
@@ -456,17 +465,14 @@ namespace Tests
             PlayerPrefs.SetInt("ToolTips", 0);
             Assert.True(Game.NewGame("Hard", DifficultyManager.Difficulty.Hard));
             Assert.True(Achieved("Hard Mode"));
+            Assert.Equal(50, EnviroSkyMgr.instance.Time.cycleLengthInMinutes);
             Money = 1000;
             Player.Face(World.forSaleSign.transform);
             Player.Hold(KeyCode.E, 2.5f);
             Assert.True(World.station.ownedByPlayer);
             Assert.Equal(1000 - 500 * 1.5f, Money);
 
-            // Saved from the pause menu (the menu's own save is lost: time stands still there).
-            Player.Press(KeyCode.Escape);
-            Player.Click("Save");
-            Player.Press(KeyCode.Escape);
-            Host.Run(1);
+            // Main Menu saves the paused game on the way out.
             MainMenu();
             Assert.True(Game.Continue());
             Assert.Equal(DifficultyManager.Difficulty.Hard, DifficultyManager.instance.difficulty);
@@ -497,12 +503,13 @@ namespace Tests
             Player.Press(KeyCode.Tab);
 
             Assert.False(Achieved("Earn Your First 10K"));
-            World.station.moneyInCash = 2000;
+            World.station.moneyInCash = 12000;
             Player.Stand(World.register.cashierPositionReference.position);
             Player.LookAt(Player.Centre(World.till));
             Player.Hold(KeyCode.F, 1.5f);
-            Assert.Equal(10520, Money, 1);
+            Assert.Equal(20520, Money, 1);
             Assert.True(Achieved("Earn Your First 10K"));
+            Assert.True(Achieved("Earn Your First 20K"));
         }
 
         // ---- X13 admin panel ----

@@ -142,6 +142,16 @@ namespace Tests
 
             Assert.Equal(100, World.station.fuel, 2);
             Assert.Equal(Car.CarStatus.Exiting, truck.carStatus);
+
+            // The next truck, ordered while this one drives off, is still known once it has gone.
+            World.station.fuel = 40;
+            OpenApp("Fuel");
+            World.fuelPanel.fuelSlider.value = 100;
+            Host.Frame();
+            Player.Click("Order Fuel");
+            Assert.True(Host.RunUntil(() => truck == null, 60));
+            Assert.True(FuelCar.instance);
+            Assert.Same(Object.FindObjectOfType<FuelCar>(), FuelCar.instance);
         }
 
         [Fact]

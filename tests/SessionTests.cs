@@ -19,16 +19,12 @@ namespace Tests
         }
 
         /// <summary>
-        /// Esc, "Save", Esc (the save is written once time runs again), then Esc, "Main Menu" and
-        /// the loading screen's key: the menu is open.
+        /// Esc, "Save", "Main Menu" and the loading screen's key: the menu is open.
         /// </summary>
         static void SaveAndQuitToMenu()
         {
             Player.Press(KeyCode.Escape);
             Player.Click("Save");
-            Player.Press(KeyCode.Escape);
-            Host.Run(1);
-            Player.Press(KeyCode.Escape);
             Player.Click("Main Menu");
             var load = LoadManager.instance;
             Assert.True(Host.RunUntil(() => load.loadingBar.value >= 1, 10));

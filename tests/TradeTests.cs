@@ -201,7 +201,12 @@ namespace Tests
         {
             PlayerPrefs.SetInt("Thief", 0);
             OpenStation();
-            Money = 1000;
+            // The seller's pickup keeps what it cost, for its listing.
+            var pickup = World.carSeller.carForSale;
+            Money = 1000 + pickup.price;
+            UseFromFront(World.carSeller);
+            Choose("I'll take it");
+            Assert.Equal((1000f, pickup.price), (Money, pickup.purchasePrice));
             var antique = World.antique;
             UseFromFront(World.antiqueSeller);
             Assert.Equal(300, Talk.arg0);
@@ -476,10 +481,11 @@ namespace Tests
             NewGame();
             Money = 5000;
             var seen = new System.Collections.Generic.List<string>();
-            // Night after night until a win and a draw have come up; each night ends at the
-            // table's limit (five games once one is won).
-            for (int night = 0; night < 4 && !(seen.Contains("You Win") && seen.Contains("Draw")); night++)
+            // Two nights at least, and on until a win and a draw have come up; each night ends at
+            // the table's limit (five games once one is won).
+            for (int night = 0; night < 4 && (night < 2 || !(seen.Contains("You Win") && seen.Contains("Draw"))); night++)
             {
+                int start = seen.Count;
                 var panel = SitAtTheTable();
                 Assert.True(panel.gameObject.activeSelf);
                 while (panel.gameObject.activeSelf)
@@ -489,8 +495,8 @@ namespace Tests
                     seen.Add(result);
                     Assert.Equal(before + (result == "You Win" ? 100 : result == "Draw" ? 0 : -100), Money);
                 }
-                Assert.Contains("You Win", seen);
-                Assert.True(seen.Count >= 5);
+                Assert.Contains("You Win", seen.Skip(start));
+                Assert.True(seen.Count - start >= 5);
                 Player.Use(World.blackjack);
                 Assert.True(Sent("They don't want to play no more tonight"));
                 EnviroSkyMgr.instance.SetTimeOfDay(7);

@@ -118,13 +118,18 @@ namespace Tests
             Assert.True(soap == null);
             Assert.Null(Pickable.current);
 
-            var box = PickUpBox("Toilet Paper", 5);
+            var box = PickUpBox("Toilet Paper", 2);
             UseInRestroom(World.toiletPaperDispenser);
             Assert.Equal(100, World.toiletPaperDispenser.remaining);
-            Assert.Equal(4, box.amount);
+            Assert.Equal(1, box.amount);
+            // The box's last roll is its last refill.
+            World.toiletPaperDispenser.remaining = 0;
+            UseInRestroom(World.toiletPaperDispenser);
+            Host.Frame();
+            Assert.Equal(100, World.toiletPaperDispenser.remaining);
+            Assert.True(box == null);
 
             // The air freshener takes what is left in a spray can, which is used up.
-            box.GetComponent<Pickable>().OnThrow(0, false);
             PickUp(World.prefabs.items["Fragrance Spray"]);
             var spray = PlayerEquipment.instance.GetCurrent();
             spray.durability = 64.5f;
@@ -338,6 +343,7 @@ namespace Tests
             var smell = World.wcSmell;
             var heat = World.wcHeat;
             smell.smell = 30;
+            World.airFreshener.remaining = 1;
             float start = Time.time;
             // The room's heat is worked out every 30 s: by day about 20.
             Assert.True(Host.RunUntil(() => Time.time > 31, 40));
@@ -360,9 +366,10 @@ namespace Tests
             Assert.True(Host.RunUntil(() => Time.time > 121, 40));
             Assert.InRange(heat.heat, -5, 5);
 
-            // The smell drained slowly, and the air freshener added 10 with a charge each minute.
-            Assert.Equal(30 + 2 * 10 - 0.02f * (Time.time - start), smell.smell, 1);
-            Assert.Equal(28, World.airFreshener.remaining);
+            // The smell drained slowly, and the air freshener added 10 with its last charge, then
+            // nothing.
+            Assert.Equal(30 + 10 - 0.02f * (Time.time - start), smell.smell, 1);
+            Assert.Equal(0, World.airFreshener.remaining);
             EnterRestroom();
             Assert.Same(smell, SmellArea.current);
             Assert.True(Sent("This Place Smells Bad"));
@@ -373,7 +380,7 @@ namespace Tests
             Host.Hold(KeyCode.Mouse0);
             Host.Run(1);
             Host.Release(KeyCode.Mouse0);
-            Assert.InRange(smell.smell - before, 5, 7);
+            Assert.InRange(smell.smell - before, 9, 11);
             Assert.Equal(smell.smell, World.ui.smellSlider.value, 1);
         }
 
@@ -590,6 +597,7 @@ namespace Tests
             ClickLoan(0);
             Assert.True(Host.RunUntil(() => MailManager.emails.Any(m => m.from == "Corner Bank"), 60));
             Assert.StartsWith("Your apply has been rejected", MailManager.emails.Last(m => m.from == "Corner Bank").message);
+            Assert.Equal("Apply", Loan(0).secondNameText.text);
             Assert.Equal(3000, Money);
             Assert.Empty(BankManager.instance.activeLoans);
 

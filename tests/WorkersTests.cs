@@ -442,8 +442,8 @@ namespace Tests
             // A driver lights up by the car: put out before the 30.5 s smoke would end.
             var smoker = CarsWaiting(1).Single().customer;
             Build.Set(smoker, "cigarette", true);
-            Build.Set(smoker, "cigaretteDelay", 0f);
-            Assert.True(Host.RunUntil(() => smoker.isUsingCigarette, 5));
+            Build.Set(smoker, "cigaretteDelay", 5f);
+            Assert.True(Host.RunUntil(() => smoker.isUsingCigarette, 6));
             Assert.True(Host.RunUntil(() => !smoker.isUsingCigarette, 28));
         }
     }

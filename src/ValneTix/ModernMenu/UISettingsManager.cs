@@ -429,9 +429,7 @@ namespace ValneTix.ModernMenu{
 		}
 
         /// <summary>
-        /// Copies the slider values into the statics every frame while the menu is active. The
-        /// Sensitivity… methods save these copies, so they must run after Update has seen the new
-        /// value.
+        /// Copies the slider values into the statics every frame while the menu is active.
         /// </summary>
         public void Update()
         {
@@ -486,12 +484,12 @@ namespace ValneTix.ModernMenu{
 
         public void SensitivitySlider()
         {
-            PlayerPrefs.SetFloat("Sensitivity", sliderValueSensitivity);
+            PlayerPrefs.SetFloat("Sensitivity", sensitivitySlider.GetComponent<Slider>().value);
         }
 
         public void SensitivitySmoothing()
         {
-            PlayerPrefs.SetFloat("MouseSmoothing", sliderValueSmoothing);
+            PlayerPrefs.SetFloat("MouseSmoothing", mouseSmoothSlider.GetComponent<Slider>().value);
         }
 
         /// <summary>
