@@ -14,7 +14,7 @@ namespace Example
     }
 
     /// <summary>
-    /// The player's home at (60, 0, 40): the house (x 54..66, z 35..45, door at (60, 35)), the
+    /// The player's home at (48, 0, 20): the house (x 42..54, z 15..25, door at (48, 15)), the
     /// bed that ends the day, where house goods are delivered, where car buyers first come from,
     /// the driveway for the player's cars and the tutorial's points (home reached, left the house).
     /// </summary>
@@ -22,7 +22,7 @@ namespace Example
     {
         public static void Build(Prefabs p)
         {
-            var home = World.home = Go("Home", null, 60, 0, 40).transform;
+            var home = World.home = Go("Home", null, 48, 0, 20).transform;
             var house = Go("House", home);
             const float height = 3, t = 0.2f;
             Parts.Body(house, new Vector3(12, height, t), new Vector3(0, 0, 5));
@@ -50,6 +50,8 @@ namespace Example
             Station.Highlight(TutorialType.Sleep, bed);
 
             var game = Object.FindObjectOfType<GameManager>();
+            // House goods are left about 51 m from the station's delivery spot: a box opens only
+            // within 60 m of it.
             game.houseItemPositionReference = Go("Delivery Spot", home, new Vector3(-2, 0.5f, -3.5f)).transform;
             game.houseBuyerSpawnPosition = Go("Buyer Spawn", home, new Vector3(-10, 0, -10)).transform;
             game.carPositionReferences = new[]

@@ -258,7 +258,8 @@ namespace Example
             World.shelf = Shelf(root, "Shelf", new Vector3(-5, 0, 15), 90, false, groceries.Where(g => !g.isDrink));
             World.cooler = Shelf(root, "Cooler", new Vector3(0, 0, 19), 180, true, groceries.Where(g => g.isDrink));
 
-            var can = Go("Trash Can", root, new Vector3(-8, 0, 5));
+            // The truck takes everything within 6 m of the can, so it stands 9 m from the delivery spot.
+            var can = Go("Trash Can", root, new Vector3(-10, 0, 0));
             Parts.Body(can, new Vector3(0.6f, 0.9f, 0.6f));
             Parts.Volume(can, new Vector3(0, 1.05f, 0), new Vector3(0.6f, 0.3f, 0.6f));
             Parts.Outline(can);

@@ -32,11 +32,13 @@ namespace Example
             p.trashCar = Truck<TrashCar>("Trash Truck", new Vector3(2.4f, 2.8f, 7.5f)).gameObject;
 
             // The cars a player can own, one of each model; the gallery restores saved cars from them.
+            // They are short: a buyer waits 2 m ahead of the car's centre, so a front under 1.7 m
+            // from it leaves him standing clear of the car, where the player can talk to him.
             p.playerCars = new[]
             {
-                OwnCar("Family Car", "Volta", "Familia", "2009", 2500, new Vector3(1.75f, 1.3f, 4.3f), 2.6f),
-                OwnCar("Coupe", "Arrow", "GT", "2016", 6000, new Vector3(1.8f, 1.1f, 4.4f), 2.6f),
-                OwnCar("Pickup", "Ridge", "Hauler", "2012", 4000, new Vector3(1.9f, 1.5f, 5.2f), 3.1f),
+                OwnCar("Family Car", "Volta", "Familia", "2009", 2500, new Vector3(1.75f, 1.3f, 3.2f), 2f),
+                OwnCar("Coupe", "Arrow", "GT", "2016", 6000, new Vector3(1.8f, 1.1f, 3.1f), 2f),
+                OwnCar("Pickup", "Ridge", "Hauler", "2012", 4000, new Vector3(1.9f, 1.5f, 3.3f), 2.1f),
             };
             Object.FindObjectOfType<GalleryManager>().galleryCars = System.Array.ConvertAll(p.playerCars, c => new GalleryManager.GalleryCar { spawnObject = c });
         }

@@ -137,6 +137,11 @@ namespace Tests
             Assert.Equal(1000 - 2 * 249.99f - price, Money, 2);
             Player.Click("Cancel Zonama Extra");
             Assert.False(OrderManager.instance.zanamaExtra);
+
+            // With the tablet put away, F on the box at home takes the flowers out.
+            Player.Press(KeyCode.Escape);
+            Player.Use(Box.boxes.Single(b => b.order.name == "Flowers"), KeyCode.F);
+            Assert.Contains(Object.FindObjectsOfType<Pickable>(), p => p.pickableType == PickableType.Gift);
         }
 
         [Fact]

@@ -121,11 +121,14 @@ namespace Tests
             Assert.Equal(car.price - 1, Money);
         }
 
-        /// <summary>Lists the family car with a header and an asking price on the trade panel.</summary>
-        static void ListFamilyCar(string header, string price)
+        /// <summary>
+        /// Lists the family car, or the owned car of the brand given, with a header and an asking
+        /// price on the trade panel.
+        /// </summary>
+        static void ListFamilyCar(string header, string price, string brand = "Volta")
         {
             OpenApp("Trade");
-            Click(Row(World.tradePanel.sellContent, "Volta"));
+            Click(Row(World.tradePanel.sellContent, brand));
             var detail = World.tradePanel.vehicleDetailUI;
             Assert.True(detail.gameObject.activeSelf);
             detail.headerText.text = header;
@@ -174,6 +177,13 @@ namespace Tests
             Assert.False(car.ownedByPlayer);
             Assert.False(car.gameObject.activeSelf);
             Assert.Null(Object.FindObjectOfType<Buyer>());
+
+            // A bought pickup sells too: its buyer waits clear of it and is talked to from outside.
+            var pickup = World.carLot[1];
+            Money = pickup.price;
+            Player.Use(pickup, KeyCode.F);
+            ListFamilyCar("Work pickup", "3800", "Ridge");
+            TalkToBuyer(pickup);
         }
 
         [Fact]

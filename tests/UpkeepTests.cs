@@ -206,6 +206,8 @@ namespace Tests
             var can = World.trashCan;
             var litter = World.litter.Take(2).ToList();
             foreach (var l in litter) l.transform.position = can.transform.position + new Vector3(1, 0, 1);
+            // A box left at the delivery spot is not the truck's to take.
+            var box = Object.Instantiate(GameManager.instance.cardboardBoxObject, World.station.orderSpawnPointReference.position, Quaternion.identity);
             Host.RunUntil(() => Time.time > 61, 60); // the can calls once a minute from the start
             Player.Face(can);
             Player.Hold(KeyCode.E, 1.2f);
@@ -220,6 +222,7 @@ namespace Tests
 
             Assert.True(Sent("Trash Can Cleared"));
             Assert.All(litter, l => Assert.False(l.gameObject.activeSelf));
+            Assert.True(box.activeSelf);
             Assert.Equal(exp + 2, Exp);
             Assert.Equal(Car.CarStatus.Exiting, truck.carStatus);
         }
