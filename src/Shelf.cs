@@ -146,7 +146,9 @@ public class Shelf : MonoBehaviour, IInteractable, NPCIInteractable
                 {
                     var newModel = Instantiate(spawnObject.spawnObject, fakeVisualPoints[i].transform.position, fakeVisualPoints[i].transform.rotation, fakeVisualPoints[i]);
                     // The copy is visual only. Removing the grocery, pickable, physics and
-                    // collider components keeps it from being picked up or simulated.
+                    // collider components keeps it from being picked up or simulated. The grocery
+                    // is switched off first, so it leaves the loose-grocery list at once.
+                    newModel.GetComponent<GroceryObject>().enabled = false;
                     Destroy(newModel.GetComponent<GroceryObject>());
                     Destroy(newModel.GetComponent<Pickable>());
                     Destroy(newModel.GetComponent<Rigidbody>());

@@ -117,9 +117,7 @@ public class ShelfPanel : MonoBehaviour
         for (int i = 0; i < GroceryObject.groceryObjects.Count; i++)
         {
             GroceryObject obj = GroceryObject.groceryObjects[i];
-            // A shelf's display copies keep their GroceryObject until the end of the frame they
-            // were made in; they are not stock.
-            if (obj.draggable == false && !obj.GetComponentInParent<Shelf>())
+            if (obj.draggable == false)
             {
                 string str = obj.groceryName.Replace("(Clone)", "");
                 int index = Contains(stock, str);
