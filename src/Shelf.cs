@@ -264,7 +264,8 @@ public class Shelf : MonoBehaviour, IInteractable, NPCIInteractable
 
         groceryObjects.Add(groceryObject.groceryName);
         // The held object is destroyed only after its name is stored. A rejected add leaves it in
-        // the player's hand.
+        // the player's hand. It is switched off first, so it leaves the loose-grocery list at once.
+        groceryObject.enabled = false;
         Destroy(groceryObject.gameObject);
         TutorialManager.instance.Complete(TutorialType.PlaceGroceryToShelf);
 

@@ -241,6 +241,7 @@ namespace Tests
 
             Click(Row(panel.content, "Chips"), "Add");
             Assert.Equal(2, OnShelf("Chips"));
+            Assert.Equal("(0)", Row(panel.content, "Chips").secondDescriptionText.text);
             Assert.Equal("6/18", panel.storageText.text);
 
             panel.itemSelectionDropdown.value = 3;
