@@ -76,7 +76,7 @@ public class AirFreshenerDispenser : MonoBehaviour, SUPERCharacter.IInteractable
                     smell.smell = 100f;
                 }
             }
-            if (GetComponentInChildren<ParticleSystem>())
+            if (remaining > 0 && GetComponentInChildren<ParticleSystem>())
             {
                 GetComponentInChildren<ParticleSystem>().Play();
             }

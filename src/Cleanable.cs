@@ -13,10 +13,12 @@ using UnityEngine.SceneManagement;
 public class Cleanable : MonoBehaviour, NPCIInteractable
 {
     private DecalProjector decalProjector;
+    private Vector3 startScale;
     private Worker _assignedWorker;
     private void Awake()
     {
         decalProjector = GetComponent<DecalProjector>();
+        startScale = transform.localScale;
     }
     public Worker AssignedWorker
     {
@@ -29,6 +31,7 @@ public class Cleanable : MonoBehaviour, NPCIInteractable
     }
     public void NPCInteract()
     {
+        SUPERCharacterAIO.instance.StartCoroutine(Respawn());
         gameObject.SetActive(false);
         AssignedWorker = null;
     }
@@ -46,6 +49,8 @@ public class Cleanable : MonoBehaviour, NPCIInteractable
                 SUPERCharacterAIO.instance.StartCoroutine(Respawn());
                 VFXManager.instance.OnPoof(transform.position);
                 gameObject.SetActive(false);
+                // Hidden, it takes its full look back for whenever it returns.
+                decalProjector.fadeFactor = 1;
             }
         }
         else
@@ -57,6 +62,7 @@ public class Cleanable : MonoBehaviour, NPCIInteractable
                 SUPERCharacterAIO.instance.StartCoroutine(Respawn());
                 VFXManager.instance.OnPoof(transform.position);
                 gameObject.SetActive(false);
+                transform.localScale = startScale;
             }
         }
     }

@@ -173,9 +173,9 @@ public class Dirtyness : MonoBehaviour, SUPERCharacter.NPCIInteractable
                     dirts[i].dirtyness -= decreaseRate * multiplier * (UpgradeManager.instance.GetUpgradeLevel("Working Speed") + 1);
                 }
 
-                // Values under 0.05 snap to 0 so cleaning can finish, and values above 1 are
-                // capped.
-                if (dirts[i].dirtyness < 0.05f)
+                // Cleaned values under 0.05 snap to 0 so cleaning can finish, and values above 1
+                // are capped.
+                if (decrease && dirts[i].dirtyness < 0.05f)
                     dirts[i].dirtyness = 0;
                 else if (dirts[i].dirtyness > 1)
                     dirts[i].dirtyness = 1;

@@ -164,9 +164,9 @@ public class HeatArea : MonoBehaviour
         {
             current = null;
         }
-        else if ((bool)other.GetComponent<StationCustomer>() && other.GetComponent<StationCustomer>().heatArea == this)
+        else if ((bool)other.GetComponentInParent<StationCustomer>() && other.GetComponentInParent<StationCustomer>().heatArea == this)
         {
-            other.GetComponent<StationCustomer>().heatArea = null;
+            other.GetComponentInParent<StationCustomer>().heatArea = null;
         }
     }
 

@@ -108,9 +108,9 @@ public class SmellArea : MonoBehaviour
         {
             current = null;
         }
-        else if (other.GetComponent<StationCustomer>() && other.GetComponent<StationCustomer>().smellArea == this)
+        else if (other.GetComponentInParent<StationCustomer>() && other.GetComponentInParent<StationCustomer>().smellArea == this)
         {
-            other.GetComponent<StationCustomer>().smellArea = null;
+            other.GetComponentInParent<StationCustomer>().smellArea = null;
         }
     }
 

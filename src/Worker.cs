@@ -2074,7 +2074,10 @@ public class Worker : MonoBehaviour, IInteractable
                             workerState = WorkerState.Warning;
                             OnDestinationReached = () =>
                             {
-                                StartWarning(npc);
+                                if (npc)
+                                {
+                                    StartWarning(npc);
+                                }
                             };
                             SetDestination(npc.transform.position);
                             return;
@@ -2219,7 +2222,7 @@ public class Worker : MonoBehaviour, IInteractable
             {
                 // The stale-task timer only counts down while the base layer plays an
                 // "Idle"-tagged state, so a walking or animating worker is not reset.
-                resetTimer -= Time.deltaTime;
+                resetTimer -= updateDelay;
             }
             // A lost target or an expired timer returns the worker to Idle and drops anything
             // carried. This is how interrupted or unreachable jobs are abandoned.

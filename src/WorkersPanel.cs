@@ -137,9 +137,9 @@ public class WorkersPanel : MonoBehaviour
 
         Extents.Clear(contentForHire);
 
-        // The shuffled list is kept until it is empty or ten minutes have passed, so reopening the
-        // panel does not reorder it.
-        if (hireableWorkers.Count <= 0 || Time.time > lastHireRefreshTime + 600f)
+        // The shuffled list is kept until it is empty, ten minutes have passed or the panel is
+        // opened at another station, so reopening the panel does not reorder it.
+        if (hireableWorkers.Count <= 0 || Time.time > lastHireRefreshTime + 600f || !station.hireableWorkers.Contains(hireableWorkers[0]))
         {
             hireableWorkers = station.hireableWorkers.ToList().Shuffle().ToList();
             lastHireRefreshTime = Time.time;
@@ -269,6 +269,8 @@ public class WorkersPanel : MonoBehaviour
 
     private IEnumerator SpawnWorker(HireableWorker hireableWorker, int level, float dailyPayment)
     {
+        // The station hired at, kept should the panel be opened at another one before the spawn.
+        StationManager station = this.station;
         extraWorkerCount++;
 
         // The int overload of Random.Range gives a delay of 10 to 34 whole seconds.

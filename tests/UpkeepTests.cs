@@ -3,6 +3,7 @@ using EasyBuildSystem.Features.Runtime.Buildings.Manager;
 using Example;
 using Group3d.Notifications;
 using UnityEngine;
+using UnityEngine.Rendering.Universal;
 using Xunit;
 
 namespace Tests
@@ -103,6 +104,10 @@ namespace Tests
             Assert.False(World.toilet.plungerVisual.activeSelf);
             Assert.Equal(exp + 2, Exp);
             Assert.Equal(99, plunger.durability);
+
+            // A toilet set to dirty over time gets dirty again on its own.
+            World.toilet.dirtyness.dirtyOverTime = true;
+            Assert.True(Host.RunUntil(() => !World.toilet.dirtyness.AllClear(), 15));
         }
 
         [Fact]
@@ -295,6 +300,17 @@ namespace Tests
             Host.Run(1.1f);
 
             Assert.Equal(dirty - 1, World.station.dirtyCount);
+
+            // A spot without a decal shrinks away instead, and is put by at its full size for
+            // when it comes back.
+            var spot = World.dirt[1];
+            Object.Destroy(spot.GetComponent<DecalProjector>());
+            Player.Stand(spot.transform.position - Vector3.forward * 1.5f);
+            Player.LookAt(spot.transform.position + Vector3.forward * 1.5f + Vector3.up * 1.6f);
+            Host.Hold(KeyCode.Mouse0);
+            Assert.True(Host.RunUntil(() => !spot.gameObject.activeSelf, 5));
+            Host.Release(KeyCode.Mouse0);
+            Assert.Equal(Vector3.one, spot.transform.localScale);
         }
 
         [Fact]
@@ -366,13 +382,16 @@ namespace Tests
             // ...but not while the electricity bill is unpaid.
             BillsManager.instance.OnBill(BillsManager.BillType.Electric, 20);
             PickUp(World.prefabs.items["Fragrance Spray"]);
+            var spray = World.airFreshener.GetComponentInChildren<ParticleSystem>();
+            spray.Stop();
             Assert.True(Host.RunUntil(() => Time.time > 121, 40));
             Assert.InRange(heat.heat, -5, 5);
 
             // The smell drained slowly, and the air freshener added 10 with its last charge, then
-            // nothing.
+            // nothing: empty, it no longer sprays.
             Assert.Equal(30 + 10 - 0.02f * (Time.time - start), smell.smell, 1);
             Assert.Equal(0, World.airFreshener.remaining);
+            Assert.False(spray.isPlaying);
             EnterRestroom();
             Assert.Same(smell, SmellArea.current);
             Assert.True(Sent("This Place Smells Bad"));

@@ -136,6 +136,7 @@ namespace Tests
         public void HiringAWorkerInTheWorkersAppBringsThemAfterADelay()
         {
             OpenStation();
+            var other = Object.Instantiate(Station.gameObject, new Vector3(150, 0, 0), Quaternion.identity).GetComponent<StationManager>();
             OpenWorkers();
             Assert.Equal(6, HireRows.Length);
             Click(Row(HireRows, "Sam"), "Hire");
@@ -145,7 +146,20 @@ namespace Tests
             Assert.DoesNotContain("Sam", HireRows.Select(r => r.nameText.text));
             Host.Run(9.5f);
             Assert.Empty(Station.workers);
+
+            // At another station the app lists that station's own people, and Sam still comes here.
+            Vector3 here = World.player.transform.position;
+            Player.Press(KeyCode.Tab);
+            Player.Press(KeyCode.Tab);
+            Player.Stand(other.transform.position);
+            OpenWorkers();
+            Assert.Contains("Sam", HireRows.Select(r => r.nameText.text));
             Assert.True(Host.RunUntil(() => Station.workers.Count > 0, 26));
+            Assert.Empty(other.workers);
+            Player.Press(KeyCode.Tab);
+            Player.Press(KeyCode.Tab);
+            Player.Stand(here);
+            OpenWorkers();
             var sam = Station.workers.Single();
             Assert.Equal((WorkerType.Pump, 1, 60f), (sam.workerType, sam.level, sam.dailyPayment));
             Assert.Equal("60.0$", Row(StaffRows, "Sam").secondDescriptionText.text);
@@ -393,7 +407,7 @@ namespace Tests
             foreach (var d in World.dirt.Skip(1)) d.gameObject.SetActive(false);
             Station.SpawnTrashCar(World.trashCan);
             TrainedCrew();
-            Hire("Omar");
+            var omar = Hire("Omar");
 
             Assert.True(Host.RunUntil(() => TrashCar.instance && TrashCar.instance.carStatus == Car.CarStatus.Exiting, 90));
             Assert.Contains(Notifications.sent, n => n.text == "Trash Can Cleared");
@@ -407,6 +421,14 @@ namespace Tests
                 return toilet && bin && floor && soap.amount == 4 && !litter;
             }, 120));
             Assert.Equal(World.soapDispenser.max, World.soapDispenser.remaining);
+
+            // The floor gets dirty again later; held up on the way to it, the cleaner gives up
+            // after 20 s.
+            Assert.True(Host.RunUntil(() => dirt.gameObject.activeSelf, 20 * 60));
+            Assert.True(Host.RunUntil(() => omar.currentTarget == (SUPERCharacter.NPCIInteractable)dirt, 10));
+            omar.navMeshAgent.isStopped = true;
+            Assert.True(Host.RunUntil(() => omar.workerState == WorkerState.Idle, 22));
+            Assert.True(dirt.gameObject.activeSelf);
         }
 
         [Fact]
@@ -426,7 +448,7 @@ namespace Tests
             World.shelf.groceryObjects.Clear();
             World.soapDispenser.remaining = 0;
             TrainedCrew();
-            Hire("Iris");
+            var iris = Hire("Iris");
             // The couriers sent (one may come again with the next order).
             var sent = new HashSet<(CargoMan, Order)>();
             Assert.True(Host.RunUntil(() =>
@@ -445,6 +467,15 @@ namespace Tests
             Build.Set(smoker, "cigaretteDelay", 5f);
             Assert.True(Host.RunUntil(() => smoker.isUsingCigarette, 6));
             Assert.True(Host.RunUntil(() => !smoker.isUsingCigarette, 28));
+
+            // One who lights up again and is gone for good before the manager gets there is not
+            // warned.
+            Build.Set(smoker, "cigarette", true);
+            Build.Set(smoker, "cigaretteDelay", 0f);
+            Assert.True(Host.RunUntil(() => iris.currentTarget == (SUPERCharacter.NPCIInteractable)smoker, 40));
+            Object.Destroy(smoker.gameObject);
+            Assert.True(Host.RunUntil(() => Build.Get<System.Action>(iris, "OnDestinationReached") == null, 20));
+            Assert.True(Build.Get<float>(iris, "stopTime") <= 0);
         }
     }
 }
