@@ -23,6 +23,8 @@ public class Antique : MonoBehaviour
     public GameObject onSaleVisualObject;
     private float lastBuyerSpawnTime;
     private float npcDelay = 30;
+    private Camera photoCamera;
+    private RenderTexture photoTexture;
     private void Awake() {
         rb = GetComponent<Rigidbody>();
         antiques.Add(this);
@@ -30,11 +32,11 @@ public class Antique : MonoBehaviour
     }
     IEnumerator TakeCarPhotos()
     {
-        Camera cam = new GameObject("Cam for ss").AddComponent<Camera>();
+        Camera cam = photoCamera = new GameObject("Cam for ss").AddComponent<Camera>();
         cam.transform.position = transform.position + Vector3.up * 0.5f + transform.right * 3f;
         cam.transform.LookAt(transform, Vector3.up);
         cam.GetUniversalAdditionalCameraData().SetRenderer(1);
-        RenderTexture rt = new RenderTexture(500, 400, 24);
+        RenderTexture rt = photoTexture = new RenderTexture(500, 400, 24);
         yield return new WaitForSeconds(1f);
         // The int overload excludes the maximum, so this takes 2 to 4 shots. At 360 / 3 = 120
         // degrees apart, the shots circle the object evenly.
@@ -56,6 +58,17 @@ public class Antique : MonoBehaviour
     }
     private void OnDestroy() {
         antiques.Remove(this);
+        // The photo camera and texture of an unfinished shoot, and the photos taken, go with the
+        // antique.
+        if (photoCamera)
+        {
+            Destroy(photoCamera.gameObject);
+        }
+        Destroy(photoTexture);
+        foreach (Texture2D image in images)
+        {
+            Destroy(image);
+        }
     }
 
     private void Update() {

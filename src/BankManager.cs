@@ -74,6 +74,12 @@ public class BankManager : MonoBehaviour
         SetLoanDays();
     }
 
+    private void OnDestroy()
+    {
+        SaveManager.OnSave -= OnSave;
+        SaveManager.OnLoad -= OnLoad;
+    }
+
     private void OnDayPassed()
     {
         // Finished loans are collected first and removed afterwards, since removing during foreach
@@ -81,10 +87,11 @@ public class BankManager : MonoBehaviour
         List<LoanSaveData> list = new List<LoanSaveData>();
         foreach (LoanSaveData item in activeLoans)
         {
-            // Payments are taken whole, so the last one can overshoot; money may go negative since
-            // no balance is checked.
-            MoneyUI.instance.targetCount -= item.dailyPayment;
-            item.remainingLoan -= item.dailyPayment;
+            // The last payment takes only what remains; money may go negative since no balance is
+            // checked.
+            float payment = Mathf.Min(item.dailyPayment, item.remainingLoan);
+            MoneyUI.instance.targetCount -= payment;
+            item.remainingLoan -= payment;
             if (item.remainingLoan <= 0f)
             {
                 list.Add(item);

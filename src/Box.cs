@@ -18,6 +18,7 @@ public class Box : MonoBehaviour, IInteractable, NPCIInteractable
     public float durability;
 
     private Worker _assignedWorker;
+    private Material iconMaterial;
 
     public static bool HasNearests(Vector3 point, float range)
     {
@@ -54,6 +55,11 @@ public class Box : MonoBehaviour, IInteractable, NPCIInteractable
         if (IsInvoking("Hide"))
             UIManager.instance.secondInteractText.text = "";
     }
+    private void OnDestroy()
+    {
+        // The icon material made in Initialize goes with the box.
+        Destroy(iconMaterial);
+    }
     void Start()
     {
         animator = GetComponentInChildren<Animator>();
@@ -68,7 +74,7 @@ public class Box : MonoBehaviour, IInteractable, NPCIInteractable
         {
             // A new material copy keeps the icon change on this box only, not on every box sharing
             // the material.
-            Material objectMaterial = new Material(transform.Find("SM_CargoBox_Icon").GetComponent<MeshRenderer>().sharedMaterial);
+            Material objectMaterial = iconMaterial = new Material(transform.Find("SM_CargoBox_Icon").GetComponent<MeshRenderer>().sharedMaterial);
             objectMaterial.SetTexture("_BaseMap", order.icon.texture);
             transform.Find("SM_CargoBox_Icon").GetComponent<MeshRenderer>().sharedMaterial = objectMaterial;
         }

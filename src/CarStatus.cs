@@ -38,6 +38,8 @@ public class CarStatus : MonoBehaviour, IInteractable
     private float lastBuyerSpawnTime;
     private float npcDelay = 150;
     private List<Buyer> buyers = new List<Buyer>();
+    private Camera photoCamera;
+    private RenderTexture photoTexture;
     private void Awake()
     {
         minimapItem = GetComponent<MinimapItem>();
@@ -144,13 +146,13 @@ public class CarStatus : MonoBehaviour, IInteractable
     {
         // A temporary camera 5 units to the car's side and 1.25 up renders 4 to 7 photos, rotating
         // around the car by 360 / count degrees between shots.
-        Camera cam = new GameObject("Cam for ss").AddComponent<Camera>();
+        Camera cam = photoCamera = new GameObject("Cam for ss").AddComponent<Camera>();
         cam.transform.position = transform.position + Vector3.up * 1.25f + transform.right * 5;
         cam.transform.LookAt(transform, Vector3.up);
         cam.targetDisplay = 5;
         UniversalAdditionalCameraData urcData = cam.GetUniversalAdditionalCameraData();
         urcData.SetRenderer(1);
-        RenderTexture rt = new RenderTexture(500, 400, 24);
+        RenderTexture rt = photoTexture = new RenderTexture(500, 400, 24);
         yield return new WaitForSeconds(1);
         int rng = UnityEngine.Random.Range(4, 8);
         // Integer division before conversion, so 7 shots give 51 degrees and the last step falls
@@ -176,6 +178,18 @@ public class CarStatus : MonoBehaviour, IInteractable
         if (OnSellCars.Contains(this))
         {
             OnSellCars.Remove(this);
+        }
+        OnSellCarsByPlayer.Remove(this);
+        // The photo camera and texture of an unfinished shoot, and the photos taken, go with the
+        // car.
+        if (photoCamera)
+        {
+            Destroy(photoCamera.gameObject);
+        }
+        Destroy(photoTexture);
+        foreach (Texture2D carImage in carImages)
+        {
+            Destroy(carImage);
         }
         if (save)
         {
@@ -243,12 +257,14 @@ public class CarStatus : MonoBehaviour, IInteractable
                 {
                     lastBuyerSpawnTime = Time.time;
                     npcDelay = UnityEngine.Random.Range(150, 340);
-                    // Buyers more than 100 units from the camera are destroyed and dead or
-                    // inactive ones pruned, so at most one tracked buyer exists per car.
+                    // Buyers more than 100 units from the camera are switched off and destroyed,
+                    // and dead or inactive ones pruned, so at most one tracked buyer exists per
+                    // car.
                     foreach (var item in buyers)
                     {
                         if (item && Vector3.Distance(item.transform.position, Camera.main.transform.position) > 100)
                         {
+                            item.gameObject.SetActive(false);
                             Destroy(item.gameObject);
                         }
                     }
@@ -270,6 +286,7 @@ public class CarStatus : MonoBehaviour, IInteractable
                 {
                     if (item && Vector3.Distance(item.transform.position, Camera.main.transform.position) > 100)
                     {
+                        item.gameObject.SetActive(false);
                         Destroy(item.gameObject);
                     }
                 }

@@ -21,6 +21,7 @@ public class CargoMan : MonoBehaviour
     private bool completed;
     private StationManager toStation;
     private float layerWeight;
+    private Material iconMaterial;
     /// <summary>
     /// Runs on every re-enable, so a pooled instance starts each trip carrying a visible box with
     /// completed reset and its current position as the return point.
@@ -71,6 +72,9 @@ public class CargoMan : MonoBehaviour
             Material material = new Material(transform.GetComponent<MeshRenderer>().sharedMaterial);
             material.SetTexture("_BaseMap", this.order.icon.texture);
             transform.GetComponent<MeshRenderer>().sharedMaterial = material;
+            // The previous trip's copy is released, so a pooled worker keeps only one.
+            Destroy(iconMaterial);
+            iconMaterial = material;
         }
         catch
         {

@@ -104,9 +104,9 @@ public class CaseDropPanel : MonoBehaviour
             colorImage.color = curCase.color;
             iconImage.sprite = curCase.icon;
             winPanel.SetActive(true);
-            // The big sound plays when the payout is at least double the fee, e.g. a fee of 100
-            // and a sell price of 200.
-            if(sellPrice >= enterPrice * 2)
+            // The big sound plays when the payout is at least double the fee paid for the spin,
+            // e.g. a fee of 100 and a sell price of 200.
+            if(sellPrice >= (enteredIndex + 1) * 50 * 2)
             {
                 SoundManager.instance.PlaySound(SoundManager.SoundType.CaseOpenBig, 0.5f);
             }

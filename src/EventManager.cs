@@ -114,9 +114,9 @@ public class EventManager : MonoBehaviour
             // ended.
             if (EnviroSkyMgr.instance.GetCurrentDay() >= lastEventDay + eventDelay)
             {
-                // While the IRC connection is up, the next event is handed to the listener instead
-                // of being picked at random.
-                if (!ExampleIRCListener.instance.IRC.connected)
+                // While the IRC connection is up and Twitch is on, the next event is handed to the
+                // listener instead of being picked at random.
+                if (!ExampleIRCListener.instance.IRC.connected || !ValneTix.ModernMenu.UISettingsManager.twitchActive)
                 {
                     // Get event count 
                     Array values = Enum.GetNames(typeof(EventType));

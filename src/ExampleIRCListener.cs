@@ -276,8 +276,8 @@ public class ExampleIRCListener : MonoBehaviour
     public void NewMessage( Chatter chatter )
     {
         // "!review <stars> <text>" takes text of 2 to 35 characters, counting inner spaces. A
-        // non-numeric star gives a random 0 to 5. With text only, the star is random. A bare
-        // "!review" is registered with its star unchanged.
+        // non-numeric star gives a random 0 to 5, and a number outside 0 to 5 is held to it. With
+        // text only, the star is random. A bare "!review" is registered with its star unchanged.
         if(chatter.message.StartsWith("!review") || chatter.message.StartsWith("!REVIEW"))
         {
             var strings = chatter.message.Split(' ');
@@ -306,7 +306,7 @@ public class ExampleIRCListener : MonoBehaviour
                     }
                     else
                     {
-                        chatter.star = x;
+                        chatter.star = Mathf.Clamp(x, 0, 5);
                     }
                 }
             }

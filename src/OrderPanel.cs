@@ -360,9 +360,8 @@ public class OrderPanel : MonoBehaviour
 
         priceText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Total Price"), totalPrice.ToString("N1"));
 
-        // Red when money is at most the total; exactly equal still shows red though OnOrder would
-        // allow it.
-        if (MoneyUI.instance.targetCount > totalPrice)
+        // Red when money is below the total, as OnOrder refuses it then.
+        if (MoneyUI.instance.targetCount >= totalPrice)
         {
             priceText.color = Color.black;
         }

@@ -193,6 +193,13 @@ public class Poker : MonoBehaviour, SUPERCharacter.IInteractable
                 Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "House Won"));
                 ended = true;
             }
+            else if (player == cashier && cashier >= 16 && !playerCall)
+            {
+                // A stay on a tie the dealer no longer draws on is a draw.
+                Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Draw"));
+                MoneyUI.instance.AddMoney(bet);
+                ended = true;
+            }
         }
 
         if (ended)

@@ -55,6 +55,11 @@ public class PriceManager : MonoBehaviour
         SaveManager.OnLoad += OnLoad;
         SaveManager.OnSave += OnSave;
     }
+    private void OnDestroy()
+    {
+        SaveManager.OnLoad -= OnLoad;
+        SaveManager.OnSave -= OnSave;
+    }
     private void OnLoad()
     {
         // The current list is the default when no save exists; a loaded list replaces it,

@@ -40,6 +40,12 @@ public class ReputationManager : MonoBehaviour
         SaveManager.OnSave += OnSave;
     }
 
+    private void OnDestroy()
+    {
+        SaveManager.OnLoad -= OnLoad;
+        SaveManager.OnSave -= OnSave;
+    }
+
     public bool IsMaxLevel()
     {
         // Level 6 is the top star level; no exp is gained there.

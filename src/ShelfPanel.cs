@@ -319,9 +319,9 @@ public class ShelfPanel : MonoBehaviour
                     }
                     for (int i3 = 0; i3 < count; i3++)
                     {
-                        // s is the snapshot taken when this row was built and isn't updated inside
-                        // this loop. A Shift or Ctrl batch therefore relies on IsFull to stop.
-                        if (s.Count() >= maxCount)
+                        // The shelf is counted again on each pass, so a Shift or Ctrl batch stops
+                        // at the type's cap.
+                        if (GetFromStock(GetStock(shelf), data.groceryName).Count() >= maxCount)
                         {
                             Group3d.Notifications.Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "You cannot add more of this product"));
                             return;

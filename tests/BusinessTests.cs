@@ -244,6 +244,17 @@ namespace Tests
             Assert.Equal("(0)", Row(panel.content, "Chips").secondDescriptionText.text);
             Assert.Equal("6/18", panel.storageText.text);
 
+            // Ctrl adds up to the product's cap (6) and stops there with one notice.
+            Delivered("Chips", 10);
+            panel.Initialize(shelf);
+            int sent = Group3d.Notifications.Notifications.sent.Count;
+            Host.Hold(KeyCode.LeftControl);
+            Host.Frame();
+            Click(Row(panel.content, "Chips"), "Add");
+            Host.Release(KeyCode.LeftControl);
+            Assert.Equal(6, OnShelf("Chips"));
+            Assert.Single(Group3d.Notifications.Notifications.sent.Skip(sent));
+
             panel.itemSelectionDropdown.value = 3;
             panel.cashierCanFillToggle.isOn = false;
             Assert.Equal(3, shelf.selectedItemIndex);

@@ -184,6 +184,10 @@ namespace Tests
             Player.Use(pickup, KeyCode.F);
             ListFamilyCar("Work pickup", "3800", "Ridge");
             TalkToBuyer(pickup);
+
+            // Leaving for the menu takes the listed car off the player's listings.
+            Host.LoadScene("Menu");
+            Assert.Empty(CarStatus.OnSellCarsByPlayer);
         }
 
         [Fact]
@@ -461,8 +465,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// Bets, hits below 17 (or on a tie, which staying never settles) and stays otherwise,
-        /// until the round is told; answers how.
+        /// Bets, hits below 17 and stays otherwise, until the round is told; answers how.
         /// </summary>
         static string PlayRound(PokerUIPanel panel, int bet)
         {
@@ -475,8 +478,8 @@ namespace Tests
                 result = new[] { "You Win", "House Won", "Draw" }.FirstOrDefault(Sent);
                 if (result == null && panel.GetComponent<CanvasGroup>().interactable && panel.playPanel.activeSelf)
                 {
-                    int player = int.Parse(panel.playerCurrentText.text), dealer = int.Parse(panel.cashierCurrentText.text);
-                    Click(panel.playPanel.transform, player < 17 || player == dealer ? "Hit" : "Stay");
+                    int player = int.Parse(panel.playerCurrentText.text);
+                    Click(panel.playPanel.transform, player < 17 ? "Hit" : "Stay");
                 }
                 return result != null;
             }, 60));
@@ -513,6 +516,13 @@ namespace Tests
                 Host.Run(1);
             }
             Assert.Contains("Draw", seen);
+
+            // A deck of nines: 18 against 18, and staying on the tie is a draw.
+            var table = SitAtTheTable();
+            World.blackjack.pokerCards = World.blackjack.pokerCards.Where(c => c.name == "9").ToArray();
+            float money = Money;
+            Assert.Equal("Draw", PlayRound(table, 100));
+            Assert.Equal(money, Money);
         }
 
         [Fact]
