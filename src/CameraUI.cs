@@ -26,7 +26,7 @@ public class CameraUI : MonoBehaviour
         {
             downgrade = PlayerPrefs.GetInt("Camera Quality", 8);
         }
-        // A new texture is made on every enable, and the earlier one is never released here.
+        // A new texture is made on every enable; OnDisable destroys it.
         this.renderTexture = new RenderTexture(1920/downgrade, 1080/downgrade, 0);
         this.renderTexture.depthStencilFormat = UnityEngine.Experimental.Rendering.GraphicsFormat.D16_UNorm;
         this.rawImage.texture = this.renderTexture;
@@ -36,6 +36,7 @@ public class CameraUI : MonoBehaviour
     private void OnDisable()
     {
         this.ssCamera.enabled = false;
+        Destroy(this.renderTexture);
         // Stored so the next session without an UpgradeManager uses the same divisor.
         PlayerPrefs.SetInt("Camera Quality", downgrade);
     }

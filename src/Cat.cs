@@ -39,11 +39,17 @@ public class Cat : MonoBehaviour, SUPERCharacter.IInteractable
     
     void Start()
     {
-        // Subscribed in Start and never unsubscribed in this class.
+        // Subscribed in Start and unsubscribed in OnDestroy.
         SaveManager.OnSave += OnSave;
         SaveManager.OnLoad += OnLoad;
         navMeshAgent = GetComponent<NavMeshAgent>();
         animator = GetComponent<Animator>();
+    }
+
+    void OnDestroy()
+    {
+        SaveManager.OnSave -= OnSave;
+        SaveManager.OnLoad -= OnLoad;
     }
 
     void OnSave()
@@ -179,7 +185,8 @@ public class Cat : MonoBehaviour, SUPERCharacter.IInteractable
         if (t >= 1f)
         {
             
-            if (Pickable.current&&wantItemNames.Contains(Pickable.current.pickableName))
+            // Only a cat under 80 hunger eats; a full one is petted whatever the player holds.
+            if (hunger < 80 && Pickable.current&&wantItemNames.Contains(Pickable.current.pickableName))
             {
                 animator.SetTrigger("Eat");
 

@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Toggles two object sets on day/night events; handlers are hooked once in Start.
+/// Toggles two object sets on day/night events; handlers are hooked once in Start and unhooked in
+/// OnDestroy.
 /// </summary>
 public class DayNightDisableObjects : MonoBehaviour
 {
@@ -14,6 +15,18 @@ public class DayNightDisableObjects : MonoBehaviour
         EnviroSkyMgr.instance.OnDayTime += Instance_OnDayTime;
 
         SaveManager.OnLoad += OnLoad;
+    }
+
+    void OnDestroy()
+    {
+        // The sky manager may already be gone during scene teardown.
+        if (EnviroSkyMgr.instance != null)
+        {
+            EnviroSkyMgr.instance.OnNightTime -= İnstance_OnNightTime;
+            EnviroSkyMgr.instance.OnDayTime -= Instance_OnDayTime;
+        }
+
+        SaveManager.OnLoad -= OnLoad;
     }
 
     void OnLoad()
@@ -53,6 +66,9 @@ public class DayNightDisableObjects : MonoBehaviour
 
     void İnstance_OnNightTime()
     {
+        // A postponed day retry no longer applies once night has begun.
+        CancelInvoke("Instance_OnDayTime");
+
         foreach (GameObject t in disableObjectsWhenNight)
             t.SetActive(false);
 

@@ -22,6 +22,17 @@ public class DayTimeUI : MonoBehaviour
         OnDayPassed();
     }
 
+    void OnDestroy()
+    {
+        SaveManager.OnLoad -= OnLoad;
+        LocalizationSettings.Instance.OnSelectedLocaleChanged -= Instance_OnSelectedLocaleChanged;
+        // The sky manager may already be gone during scene teardown.
+        if (EnviroSkyMgr.instance != null)
+        {
+            EnviroSkyMgr.instance.OnDayPassed -= OnDayPassed;
+        }
+    }
+
     void OnLoad()
     {
         EnviroSkyMgr.instance.OnDayPassed += OnDayPassed;

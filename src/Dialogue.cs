@@ -39,8 +39,9 @@ public class Dialogue : MonoBehaviour
 
         UIManager.instance.OnDialogueEnded();
 
-        // badCounter stays in effect for 360 s after the talk ends; each ending schedules another
-        // reset.
+        // badCounter stays in effect for 360 s after the talk ends; each ending restarts that
+        // wait.
+        CancelInvoke("ResetBadCounter");
         Invoke("ResetBadCounter", 360);
     }
 
@@ -68,6 +69,7 @@ public class Dialogue : MonoBehaviour
     public void GoToDialogueWithIndex(int index)
     {
         curIndex = index;
+        dialogues[curIndex].curIndex = 0;
         UIManager.instance.dialoguePanelUI.ShowDialogue(this, curIndex, 0);
     }
 
@@ -86,6 +88,7 @@ public class Dialogue : MonoBehaviour
             }
         }
 
+        dialogues[curIndex].curIndex = 0;
         UIManager.instance.dialoguePanelUI.ShowDialogue(this, curIndex, 0);
     }
 

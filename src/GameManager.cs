@@ -395,16 +395,16 @@ public class GameManager : MonoBehaviour
         switch (emoteType)
         {
             case EmoteType.Happy:
-                Destroy(Instantiate(happyEmote, target.transform.position + ofsett, Quaternion.LookRotation(Camera.main.transform.position - target.transform.position + ofsett), target), 3f);
+                Destroy(Instantiate(happyEmote, target.transform.position + ofsett, Quaternion.LookRotation(Camera.main.transform.position - target.transform.position - ofsett), target), 3f);
                 break;
             case EmoteType.Love:
-                Destroy(Instantiate(loveEmote, target.transform.position + ofsett, Quaternion.LookRotation(Camera.main.transform.position - target.transform.position + ofsett), target), 3f);
+                Destroy(Instantiate(loveEmote, target.transform.position + ofsett, Quaternion.LookRotation(Camera.main.transform.position - target.transform.position - ofsett), target), 3f);
                 break;
             case EmoteType.Gross:
-                Destroy(Instantiate(grossEmote, target.transform.position + ofsett, Quaternion.LookRotation(Camera.main.transform.position - target.transform.position + ofsett), target), 3f);
+                Destroy(Instantiate(grossEmote, target.transform.position + ofsett, Quaternion.LookRotation(Camera.main.transform.position - target.transform.position - ofsett), target), 3f);
                 break;
             case EmoteType.Sad:
-                Destroy(Instantiate(sadEmote, target.transform.position + ofsett, Quaternion.LookRotation(Camera.main.transform.position - target.transform.position + ofsett), target), 3f);
+                Destroy(Instantiate(sadEmote, target.transform.position + ofsett, Quaternion.LookRotation(Camera.main.transform.position - target.transform.position - ofsett), target), 3f);
                 break;
             default:
                 break;

@@ -48,6 +48,16 @@ public class Girlfriend : MonoBehaviour, IInteractable
         SaveManager.OnLoad += OnLoad;
     }
 
+    private void OnDestroy()
+    {
+        // The sky manager may already be gone during scene teardown.
+        if (EnviroSkyMgr.instance != null)
+            EnviroSkyMgr.instance.OnDayPassed -= İnstance_OnDayPassed;
+
+        SaveManager.OnSave -= OnSave;
+        SaveManager.OnLoad -= OnLoad;
+    }
+
     private void OnSave()
     {
         ES3.Save("Girlfriend_Love", love);

@@ -24,5 +24,7 @@ public class MainThread : MonoBehaviour {
         lock (taskQueue) { taskQueue.Enqueue(a); }
     }
 
-    public void Clear() => taskQueue.Clear();
+    public void Clear() {
+        lock (taskQueue) { taskQueue.Clear(); }
+    }
 }

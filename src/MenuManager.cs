@@ -167,11 +167,19 @@ public class MenuManager : MonoBehaviour
     {
         Extents.Clear(saveSlotContent);
 
+        // The screenshots of the rows being rebuilt go with them.
+        foreach (var s in saves)
+        {
+            if (s.ss)
+            {
+                Destroy(s.ss);
+            }
+        }
         saves.Clear();
-        DirectoryInfo dir = new DirectoryInfo(Application.persistentDataPath);
-        // Every .es3 file under the persistent data path is listed, though the loads below read
-        // each one through "Saves/" plus only its file name.
-        FileInfo[] info = dir.GetFiles("*.es3", SearchOption.AllDirectories);
+        DirectoryInfo dir = new DirectoryInfo(Path.Combine(Application.persistentDataPath, "Saves"));
+        // Only the .es3 files in the Saves folder are listed, as the loads below read each one
+        // through "Saves/" plus its file name; with no folder yet there are none.
+        FileInfo[] info = dir.Exists ? dir.GetFiles("*.es3") : new FileInfo[0];
         foreach (FileInfo f in info)
         {
             DateTime lastSaveDate = DateTime.Now;
@@ -211,6 +219,10 @@ public class MenuManager : MonoBehaviour
             {
                 ss.LoadImage(bytes);
                 slot.ss = ss;
+            }
+            else
+            {
+                Destroy(ss);
             }
 
             saves.Add(slot);

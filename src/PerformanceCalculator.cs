@@ -40,13 +40,13 @@ public class PerformanceCalculator : MonoBehaviour
         }
         frameCount++;
         dt += Time.deltaTime;
-        // The fps sample refreshes 4 times a second; subtracting the window instead of zeroing
-        // keeps leftover time, e.g. dt 0.27 becomes 0.02.
+        // The fps sample refreshes 4 times a second; the frame count and the time both restart,
+        // so each sample divides the frames of one window by that window's time.
         if (dt > 1f / updateRate)
         {
             fps = frameCount / dt;
             frameCount = 0;
-            dt -= 1f / updateRate;
+            dt = 0f;
         }
         calculateTimer += Time.deltaTime;
         if (calculateTimer > 10f)

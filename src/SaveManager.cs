@@ -382,7 +382,7 @@ public class SaveManager : MonoBehaviour
     {
         // Renders the camera into an off-screen texture sized to the screen, then reads the pixels
         // back. The camera's target and the active render texture are cleared afterwards so normal
-        // rendering resumes.
+        // rendering resumes, and both textures are destroyed once the JPG is encoded.
         RenderTexture rt = new RenderTexture(Screen.width, Screen.height, 16);
         cam.targetTexture = rt;
         RenderTexture.active = rt;
@@ -392,7 +392,10 @@ public class SaveManager : MonoBehaviour
         RenderTexture.active = null;
         cam.targetTexture = null;
         // JPG quality 25 keeps the stored preview small.
-        return Image.EncodeToJPG(25);
+        byte[] jpg = Image.EncodeToJPG(25);
+        Destroy(rt);
+        Destroy(Image);
+        return jpg;
     }
 
     private void LoadGlobal()

@@ -107,6 +107,13 @@ public class SecurityPanel : MonoBehaviour
                 camera.securityCamera.cam.gameObject.SetActive(true);
                 yield return new WaitForEndOfFrame();
 
+                // The thumbnail from the previous opening is destroyed before a new one replaces
+                // it.
+                if (camera.rawImage.texture is RenderTexture)
+                {
+                    Destroy(camera.rawImage.texture);
+                }
+
                 var renderTextureRef = new RenderTexture(camera.renderTexture);
                 camera.securityCamera.cam.targetTexture = renderTextureRef;
                 camera.rawImage.texture = renderTextureRef;

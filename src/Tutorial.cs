@@ -62,11 +62,11 @@ public class Tutorial
     }
 
     /// <summary>
-    /// Uses the raw header key, not the localized text shown by OnStart.
+    /// Shows the same localized header as OnStart, with the progress below it.
     /// </summary>
     public void OnUpdate(string description)
     {
-        UIManager.instance.tutorialNameText.text = header + "\n" + description;
+        UIManager.instance.tutorialNameText.text = LocalizationSettings.StringDatabase.GetLocalizedString(new TableReference("Tutorial"), new TableEntryReference(header, "")) + "\n" + description;
     }
 
     /// <summary>

@@ -270,7 +270,7 @@ public class TutorialManager : MonoBehaviour
     {
         // With the tutorial on, only the current step can complete, unless the current step waits
         // on a later day.
-        if (ValneTix.ModernMenu.UISettingsManager.tutorial && (current != tutorialType && GetTutorial(current).requiredDay <= 0))
+        if (ValneTix.ModernMenu.UISettingsManager.tutorial && (current != tutorialType && GetTutorial(current).requiredDay <= EnviroSkyMgr.instance.GetCurrentDay()))
             return;
 
         foreach (var t in tutorials)

@@ -77,7 +77,18 @@ namespace Tests
         [Fact]
         public void NewGameOpensTheGameWithThatDifficultyAndSavesUnderThatName()
         {
-            Assert.True(Game.NewGame("Alpha", Difficulty.Hard));
+            // At 61 frames a second the performance check (15 s in) keeps the quality as it is.
+            Host.frameTime = 1f / 61;
+            try
+            {
+                Assert.True(Game.NewGame("Alpha", Difficulty.Hard));
+                Host.Run(7);
+            }
+            finally
+            {
+                Host.frameTime = 1f / 30;
+            }
+            Assert.False(PlayerPrefs.HasKey("QualityLevel"));
             Assert.Equal("Test", SceneManager.GetActiveScene().name);
             Assert.Equal(Difficulty.Hard, DifficultyManager.instance.difficulty);
 
@@ -175,6 +186,8 @@ namespace Tests
             var settings = UnityEngine.Object.FindObjectOfType<UISettingsManager>();
             Player.Click("Fog");
             Player.Click("ToolTips");
+            QualitySettings.vSyncCount = 1;
+            Player.Click("vsync");
             settings.qualityDropdown.value = 1;
             settings.mainSlider.value = 0.4f;
             settings.sensitivitySlider.GetComponent<Slider>().value = 2.5f;
@@ -182,13 +195,17 @@ namespace Tests
             Assert.Equal((0, 0, 1, 0.4f), (PlayerPrefs.GetInt("Fog"), PlayerPrefs.GetInt("ToolTips"), PlayerPrefs.GetInt("QualityLevel"), PlayerPrefs.GetFloat("Volume")));
             Assert.Equal((2.5f, 0.3f), (PlayerPrefs.GetFloat("Sensitivity"), PlayerPrefs.GetFloat("MouseSmoothing")));
             Assert.Equal(0.4f, AudioListener.volume);
+            Assert.Equal(0, PlayerPrefs.GetInt("VSync"));
 
+            // A new run starts with the engine's own count; the saved one is applied again.
+            QualitySettings.vSyncCount = 1;
             // In the game, past the performance check's first measure (15 s of play).
             Assert.True(Game.NewGame("Tuned", Difficulty.Medium));
             Host.Run(8);
             Assert.Equal((1200f, false), (Camera.main.farClipPlane, GameManager.instance.heightFogGlobal.enabled));
             Assert.False(UISettingsManager.tutorial);
             Assert.Equal(1, QualitySettings.GetQualityLevel());
+            Assert.Equal(0, QualitySettings.vSyncCount);
             Assert.Equal((1, 0.4f), (World.settings.qualityDropdown.value, World.settings.mainSlider.value));
         }
     }

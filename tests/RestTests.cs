@@ -72,6 +72,12 @@ namespace Tests
 
             Player.Hold(KeyCode.E, 1.3f);
             Assert.True(Achieved("Cat"));
+
+            // Full, it is petted and leaves its food in hand.
+            var more = Carry(Item("Cat Food"), new Vector3(-4, 0, 23));
+            Player.Face(cat);
+            Player.Hold(KeyCode.E, 1.3f);
+            Assert.True(more);
         }
 
         [Fact]
@@ -410,8 +416,10 @@ namespace Tests
             Player.Press(KeyCode.Space);
             var photo = CameraUI.savedImages.Single();
             Assert.True(Sent("Saved to Gallery"));
+            var view = World.photoCamera.targetTexture;
             Player.Press(KeyCode.Tab);
             Assert.False(World.photoCamera.enabled);
+            Assert.True(view == null);
 
             Player.Click("Gallery");
             var gallery = World.galleryPanel;

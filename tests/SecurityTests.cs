@@ -119,6 +119,12 @@ namespace Tests
             Assert.False(panel.gameObject.activeSelf);
             Assert.False(panel.playCameraPanel.activeSelf);
             Assert.False(camera.cam.gameObject.activeSelf);
+
+            // Opened again, the new thumbnail replaces the old one, which is destroyed.
+            Player.Click("Security");
+            Host.Run(1.5f);
+            Assert.NotSame(thumbnail, slot.rawImage.texture);
+            Assert.True(thumbnail == null);
         }
 
         [Fact]

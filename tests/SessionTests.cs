@@ -222,6 +222,8 @@ namespace Tests
             sky.SetTimeOfDay(23.9f);
             Assert.True(Host.RunUntil(() => sky.GetCurrentDay() == 2, 5));
             Assert.Equal(TutorialType.OrderShelf, tutorial.current);
+            tutorial.Complete(TutorialType.HirePumper);
+            Assert.False(tutorial.GetTutorial(TutorialType.HirePumper).completed);
             Player.Click("OK");
             Player.Press(KeyCode.Tab);
             Assert.True(Game.Button("Shop").transform.Find("Tutorial Arrow").gameObject.activeSelf);

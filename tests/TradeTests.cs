@@ -258,6 +258,15 @@ namespace Tests
             Assert.Equal("SellerBargainBad", LastLine);
             Assert.False(World.antique.ownedByPlayer);
 
+            // A reply of two lines, come back to in the same talk, is played from its first line.
+            var talk = World.antiqueSeller.dialogue;
+            talk.dialogues[3].dialogueEntries = new[] { new DialogueEntry { text = "SellerBargainExtraBad", choices = new DialogueChoice[0] }, talk.dialogues[1].dialogueEntries[0] };
+            Bargain(200);
+            Bargain(200);
+            Bargain(200);
+            Assert.True(Talk.gameObject.activeSelf);
+            Assert.Equal("SellerBargainBad", LastLine);
+
             Choose("No thanks");
             Assert.False(Talk.gameObject.activeSelf);
             Money = 100;

@@ -174,8 +174,10 @@ namespace ValneTix.ModernMenu{
 				tooltipstext.GetComponent<TMP_Text>().text = LocalizationSettings.StringDatabase.GetLocalizedString("Menu", "ON");
 				tutorial = true;
             }
-            // Only vSyncCount 0 and 1 get a label. Other counts keep whatever text the label
-            // already has.
+            // The saved vSyncCount is applied first; without one the engine's count stays. Only
+            // vSyncCount 0 and 1 get a label. Other counts keep whatever text the label already
+            // has.
+            QualitySettings.vSyncCount = PlayerPrefs.GetInt("VSync", QualitySettings.vSyncCount);
             if (QualitySettings.vSyncCount == 0){
 				vsynctext.GetComponent<TMP_Text>().text = LocalizationSettings.StringDatabase.GetLocalizedString("Menu", "OFF");
             }
@@ -528,7 +530,7 @@ namespace ValneTix.ModernMenu{
 
 		/// <summary>
 		/// This only flips between 0 and 1. Any other vSyncCount is left as it is and the label
-		/// does not change.
+		/// does not change. The count in effect is saved.
 		/// </summary>
 		public void vsync()
 		{
@@ -540,6 +542,7 @@ namespace ValneTix.ModernMenu{
 				QualitySettings.vSyncCount = 0;
 				vsynctext.GetComponent<TMP_Text>().text = LocalizationSettings.StringDatabase.GetLocalizedString("Menu", "OFF");
 			}
+			PlayerPrefs.SetInt("VSync", QualitySettings.vSyncCount);
 		}
 
         /// <summary>
