@@ -117,13 +117,14 @@ public class AutoDoor : MonoBehaviour
     }
 
     /// <summary>
-    /// Uses a wider 4-unit radius than opening, so people in the doorway keep it open.
+    /// Uses a wider 4-unit radius than opening, so people in the doorway keep it open; while the
+    /// player's camera is within 10 units it tries again 2 seconds later.
     /// </summary>
     private void Close()
     {
         StationCustomer stationCustomer = StationCustomer.Nearest(base.transform.position, 4f);
         Worker worker = StationManager.GetNearest(base.transform.position).NearestWorker(base.transform.position, 4f);
-        if ((stationCustomer != null) || (worker != null))
+        if ((stationCustomer != null) || (worker != null) || (Vector3.Distance(Camera.main.transform.position, base.transform.position) < 10f))
         {
             if (IsInvoking("Close"))
             {
@@ -131,7 +132,7 @@ public class AutoDoor : MonoBehaviour
             }
             Invoke("Close", 2f);
         }
-        else if (!(Vector3.Distance(Camera.main.transform.position, base.transform.position) < 10f))
+        else
         {
             if ((opencloseDoor != null) && opencloseDoor.open)
             {

@@ -91,9 +91,10 @@ public class Door : MonoBehaviour, IInteractable, NPCIInteractable
     IEnumerator OpenDoor()
     {
         var alpha = 0f;
-        // The target is measured from the yaw when opening begins. Reverse flips the direction,
-        // e.g. -105 becomes +105.
-        var newY = transform.localEulerAngles.y + (reverse ? -openAngle : openAngle);
+        // The target is measured from the closed yaw of 0 that CloseDoor returns to, so a swing
+        // begun partway still ends at the open angle. Reverse flips the direction, e.g. -105
+        // becomes +105.
+        var newY = reverse ? -openAngle : openAngle;
         if (GetComponent<Collider>()) { GetComponent<Collider>().enabled = false; }
         while (alpha < 1)
         {
@@ -112,16 +113,18 @@ public class Door : MonoBehaviour, IInteractable, NPCIInteractable
     public void NPCInteract()
     {
         doorOpen = !doorOpen;
+        // Stops an unfinished swing, the player's or a character's, as Interact does.
+        StopAllCoroutines();
         if(doorOpen)
         {
             SoundManager.instance.PlaySound(SoundManager.SoundType.DoorOpen, transform.position + Vector3.up, 1f);
-            // Runs on GameManager, so this door's StopAllCoroutines does not cancel it. The
-            // tutorial check does not apply to characters.
-            GameManager.instance.StartCoroutine(OpenDoor());
+            // Runs on this door, so either StopAllCoroutines cancels it. The tutorial check does
+            // not apply to characters.
+            StartCoroutine(OpenDoor());
         }
         else {
             SoundManager.instance.PlaySound(SoundManager.SoundType.DoorClose, transform.position + Vector3.up, 1f);
-            GameManager.instance.StartCoroutine(CloseDoor());
+            StartCoroutine(CloseDoor());
         }
     }
 }

@@ -103,7 +103,7 @@ public class Durability : MonoBehaviour, IInteractable
     float t;
     public void Interact()
     {
-        // Money is only checked at the start; the price is taken again after the hold at the
+        // Money is checked at the start and again after the hold, at the price for the
         // durability then.
         if (Hammer.Active() && MoneyUI.instance.targetCount >= GetRepairPrice())
         {
@@ -122,7 +122,7 @@ public class Durability : MonoBehaviour, IInteractable
             yield return new WaitForEndOfFrame();
         }
         UIManager.instance.interactionSlider.value = 0;
-        if (t >= 1)
+        if (t >= 1 && MoneyUI.instance.targetCount >= GetRepairPrice())
         {
             MoneyUI.instance.targetCount -= GetRepairPrice();
             VFXManager.instance.OnPoof(transform.position + Vector3.up);

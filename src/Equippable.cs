@@ -100,27 +100,34 @@ public class Equippable : MonoBehaviour, IInteractable
         }
     }
 
-    private void OnEnable()
+    private void Awake()
     {
-        DisableOutline();
-        equippables.Add(this);
-
         if (manualSave)
         {
-            // Only manualSave items hook into the save events; the same flag guards the
-            // unsubscribe in OnDisable.
+            // Only manualSave items hook into the save events, once and until destroyed, so a
+            // hidden (held or broken) item still saves its durability; the same flag guards the
+            // unsubscribe in OnDestroy.
             SaveManager.OnSave += OnSave;
             SaveManager.OnLoad += OnLoad;
         }
     }
 
+    private void OnEnable()
+    {
+        DisableOutline();
+        equippables.Add(this);
+    }
+
     /// <summary>
-    /// Removes itself from the list and the save events while it is hidden (held or broken).
+    /// Removes itself from the list while it is hidden (held or broken).
     /// </summary>
     private void OnDisable()
     {
         equippables.Remove(this);
+    }
 
+    private void OnDestroy()
+    {
         if (manualSave)
         {
             SaveManager.OnSave -= OnSave;

@@ -72,8 +72,12 @@ public class Pickable : MonoBehaviour, IInteractable, NPCIInteractable
     }
     private void OnDisable() {
         pickables.Remove(this);
-        // Trash outlines are cleared here because a held item that is disabled never reaches
-        // OnThrow.
+        // A held item that is disabled (e.g. by a trash vehicle) is let go, so current is free
+        // for the next pickup.
+        if (current == this) {
+            OnThrow(0f, false);
+        }
+        // Trash outlines are cleared here as well, for an item disabled while not held.
         HideTrashCans();
     }
     /// <summary>

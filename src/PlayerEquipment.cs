@@ -226,12 +226,13 @@ public class PlayerEquipment : MonoBehaviour
                 else SoundManager.instance.PlaySound(SoundManager.SoundType.Drop);
                 equipments[current].realWorldObject.transform.position = equipments[current].visualObject.transform.position;
                 equipments[current].realWorldObject.transform.rotation = equipments[current].visualObject.transform.rotation;
+                // Shown before the push, as an inactive body takes no force.
+                equipments[current].realWorldObject.SetActive(true);
                 if (equipments[current].realWorldObject.GetComponent<Rigidbody>())
                 {
                     // Small upward push of 2 units/s so the dropped item pops out of the hand.
                     equipments[current].realWorldObject.GetComponent<Rigidbody>().AddForce(Vector3.up * 2, ForceMode.VelocityChange);
                 }
-                equipments[current].realWorldObject.SetActive(true);
                 equipments[current].realWorldObject = null;
             }
             else if (equipments[current].selectButton && notificationTime < 7)

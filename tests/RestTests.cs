@@ -165,12 +165,32 @@ namespace Tests
             Host.Run(2.5f);
             Assert.False(door.doorOpen);
             Assert.Equal(0, Mathf.DeltaAngle(0, door.transform.localEulerAngles.y), 0);
+
+            // A character opens it again while it is still swinging shut: it opens as far as ever.
+            Player.Use(door);
+            Host.Run(2.5f);
+            door.NPCInteract();
+            Host.Run(0.5f);
+            door.NPCInteract();
+            Host.Run(2.5f);
+            Assert.Equal(255, door.transform.localEulerAngles.y, 0);
         }
 
         [Fact]
         public void DoorsOpenForACustomerPassingAndTheRestroomDoorShutsWhileTheToiletIsInUse()
         {
             Open();
+            // Carrying something up to the market's doors opens them; they shut once the player,
+            // still near when they were to shut, has gone.
+            var doors = World.marketDoors;
+            Carry(Item("Cola"), new Vector3(0, 0, 6));
+            Player.Stand(new Vector3(0, 0, 6));
+            Assert.True(Host.RunUntil(() => doors.Any(d => d.doorOpen), 1));
+            Player.Stand(new Vector3(0, 0, 3));
+            Host.Run(3);
+            Player.Stand(new Vector3(0, 0, -15));
+            Assert.True(Host.RunUntil(() => !doors.Any(d => d.doorOpen), 6));
+
             var restroom = World.restroomDoor;
             Player.Stand(new Vector3(15, 0, 7));
             Player.Use(restroom);
@@ -184,7 +204,6 @@ namespace Tests
             var customer = StationCustomer.stationCustomers.First(walkIn);
             customer.stationCustomerStatus = StationCustomerStatus.ToPeeing;
 
-            var doors = World.marketDoors;
             Assert.True(Host.RunUntil(() => doors.Any(d => d.doorOpen), 15));
             Assert.True(Vector3.Distance(customer.transform.position, doors.First(d => d.doorOpen).transform.position) < 2.5f);
             Assert.True(Host.RunUntil(() => !doors.Any(d => d.doorOpen), 10));

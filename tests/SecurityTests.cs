@@ -290,6 +290,18 @@ namespace Tests
             Assert.Null(Equipment.equipments[5].realWorldObject);
             Assert.False(Equipment.equipments[5].visualObject.activeSelf);
             Assert.False(bat.gameObject.activeSelf);
+
+            // The hammer saves itself: broken in use, it is saved broken.
+            var hammer = World.hammer;
+            Player.Use(hammer);
+            hammer.durability = 2;
+            var shelf = Place<Shelf>("Shelf", new Vector3(6, 0, 0));
+            Player.Face(shelf, 2);
+            Player.Press(KeyCode.Mouse0);
+            Assert.False(hammer.gameObject.activeSelf);
+            Player.Press(KeyCode.Escape);
+            Player.Click("Save");
+            Assert.Equal(-1, ES3.Load("Equippable_Hammer", 100f));
         }
 
         [Fact]
@@ -352,6 +364,16 @@ namespace Tests
             Assert.InRange(cola.rb.velocity.z, 9.5f, 10.5f);
             Host.Run(2);
             Assert.InRange(cola.transform.position.z, 8, 12);
+
+            // Carried into a trash truck, it is gone from the hands, and the next item is picked up.
+            Player.Use(cola);
+            Assert.Same(cola, Pickable.current);
+            Object.Instantiate(World.prefabs.trashCar, Vector3.Scale(cola.transform.position, new Vector3(1, 0, 1)), Quaternion.identity);
+            Host.Run(0.1f);
+            Assert.False(cola.gameObject.activeSelf);
+            var chips = Put("Chips", spot).GetComponent<Pickable>();
+            Player.Use(chips);
+            Assert.Same(chips, Pickable.current);
         }
 
         [Fact]

@@ -291,6 +291,15 @@ namespace Tests
             Assert.Equal(CameraFollow.instance.carCamera, Camera.main);
             Assert.True(dashboard.gameObject.activeSelf);
 
+            // The mouse orbits the chase view by the same step for each frame it moves.
+            float orbit = Build.Get<float>(CameraFollow.instance, "rightOffset");
+            int frame = Time.frameCount;
+            Host.SetAxis("Mouse X", 1);
+            Host.Run(1);
+            Host.SetAxis("Mouse X", 0);
+            float step = Time.fixedDeltaTime * 70 * ValneTix.ModernMenu.UISettingsManager.sliderValueSensitivity;
+            Assert.Equal(orbit + (Time.frameCount - frame) * step, Build.Get<float>(CameraFollow.instance, "rightOffset"), 2);
+
             var start = car.transform.position;
             Host.SetAxis("Vertical", 1);
             Host.Run(4);
@@ -316,6 +325,11 @@ namespace Tests
             Assert.True(Host.RunUntil(() => drive.rb.velocity.magnitude < 0.1f, 5));
             Assert.True(Lights<bool>(car, "brakeLights"));
             Host.Release(KeyCode.Space);
+
+            // Holding R levels a car rolled a little the short way, not over its roof.
+            car.transform.eulerAngles = new Vector3(0, car.transform.eulerAngles.y, -5);
+            Player.Hold(KeyCode.R, 0.2f);
+            Assert.InRange(Mathf.DeltaAngle(0, car.transform.eulerAngles.z), -5, 0);
 
             Player.Press(KeyCode.E);
             Assert.False(CameraFollow.instance.enabled);

@@ -165,17 +165,18 @@ namespace DorroTo
 
         private global::System.Collections.IEnumerator opening()
         {
-            // Either Play call may throw; the empty catch swallows it so the door still counts as
-            // open. The second call names a clip with a trailing space.
+            // Either Play call may throw; the empty catch swallows it, and the door counts as open
+            // only when both calls went through. The second call names a clip with a trailing
+            // space.
             try
             {
                 animation.Play("Open");
                 animation.Play("Open ");
+                open = true;
             }
             catch
             {
             }
-            open = true;
             yield return new global::UnityEngine.WaitForSeconds(0.5f);
         }
 
@@ -246,6 +247,13 @@ namespace DorroTo
             // speed 5.
             global::UnityEngine.Vector3 val = ((global::UnityEngine.Component)this).transform.right * axis + ((global::UnityEngine.Component)this).transform.forward * axis2;
             controller.Move(val * speed * global::UnityEngine.Time.deltaTime);
+            // On the ground the fall speed starts again from a small downward push, so it does not
+            // build up while standing.
+            isGrounded = controller.isGrounded;
+            if (isGrounded && velocity.y < 0f)
+            {
+                velocity.y = -2f;
+            }
             // Gravity adds to velocity.y every frame. At -15, one second of falling gives -15
             // units per second.
             velocity.y += gravity * global::UnityEngine.Time.deltaTime;

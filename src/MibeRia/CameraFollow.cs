@@ -72,6 +72,19 @@ namespace MibeRia
             {
                 fps = !fps;
             }
+
+            // The mouse delta is per frame, so it is read here, once for each frame, and not in
+            // the physics step; as there, the chase view only, and not while the game is paused.
+            if (target && !(fpsTarget && fps) && Time.timeScale > 0f)
+            {
+                float _lookHor = Input.GetAxis("Mouse X");
+                if (UISettingsManager.invertMouseX)
+                    _lookHor *= -1;
+
+                // Mouse X builds up rightOffset, which orbits the camera around the car and is
+                // kept between entries.
+                rightOffset += _lookHor * Time.fixedDeltaTime * 70f * UISettingsManager.sliderValueSensitivity;
+            }
         }
 
         void FixedUpdate()
@@ -101,14 +114,6 @@ namespace MibeRia
                 transform.position = target.position;
                 transform.position -= currentRotation * Vector3.forward * distance;
                 transform.position = new Vector3(transform.position.x, currentHeight, transform.position.z);
-
-                float _lookHor = Input.GetAxis("Mouse X");
-                if (UISettingsManager.invertMouseX)
-                    _lookHor *= -1;
-
-                // Mouse X builds up rightOffset, which orbits the camera around the car and is
-                // kept between entries.
-                rightOffset += _lookHor * Time.fixedDeltaTime * 70f * UISettingsManager.sliderValueSensitivity;
 
                 if (shouldRotate)
                 {

@@ -342,7 +342,7 @@ namespace MibeRia
                 else
                 {
                     f = Mathf.Lerp(f, 0, Time.fixedDeltaTime * fSpeed * 5f);
-                    sf = Mathf.Lerp(f, 0, Time.fixedDeltaTime * fSpeed * 10f);
+                    sf = Mathf.Lerp(sf, 0, Time.fixedDeltaTime * fSpeed * 10f);
                 }
 
                 motor = maxMotorTorque * f;
@@ -560,8 +560,9 @@ namespace MibeRia
 
             if (Input.GetKey(KeyCode.R))
             {
-                // Holding R eases the car's roll (z angle) toward zero at rate 3 per second.
-                transform.eulerAngles = Vector3.Lerp(transform.eulerAngles, new Vector3(transform.eulerAngles.x, transform.eulerAngles.y, 0), Time.deltaTime * 3f);
+                // Holding R eases the car's roll (z angle) toward zero at rate 3 per second, the
+                // short way round, so a roll that reads near 360 goes up to it and not through 180.
+                transform.eulerAngles = new Vector3(transform.eulerAngles.x, transform.eulerAngles.y, Mathf.LerpAngle(transform.eulerAngles.z, 0, Time.deltaTime * 3f));
             }
 
             // Accumulated only while driving, so the blinker timing passed to UpdateLights pauses

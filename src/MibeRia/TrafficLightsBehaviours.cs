@@ -24,7 +24,7 @@ namespace MibeRia
                 case TrafficLightsColor.Yellow:
                     SetLight(false, redLightObjects, name);
                     SetLight(true, yellowLightObjects, name);
-                    SetLight(true, greenLightObjects, name);
+                    SetLight(false, greenLightObjects, name);
                     break;
                 case TrafficLightsColor.Green:
                     SetLight(false, redLightObjects, name);
