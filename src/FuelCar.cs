@@ -129,13 +129,15 @@ public class FuelCar : Car, IInteractable, SUPERCharacter.NPCIInteractable
         }
 
         UIManager.instance.interactionSlider.value = 0;
-        if (t >= 1)
+        // A worker may have unloaded the car during the hold; it is then already leaving.
+        if (t >= 1 && carStatus == CarStatus.Idle)
         {
             stationManager.fuel += orderAmount;
             Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Fuel Tank Filled"));
             GetComponent<Outlinable>().enabled = false;
             SoundManager.instance.PlaySound(SoundManager.SoundType.FuelCarComplete, 1);
-            TutorialManager.instance.Complete(TutorialType.InteractWithFuelVehicle);
+            if (TutorialManager.instance != null)
+                TutorialManager.instance.Complete(TutorialType.InteractWithFuelVehicle);
             Exit();
             instance = null;
         }
@@ -150,7 +152,8 @@ public class FuelCar : Car, IInteractable, SUPERCharacter.NPCIInteractable
     {
         // The worker path delivers fuel at once with no hold, and does not clear instance.
         stationManager.fuel += orderAmount;
-        TutorialManager.instance.Complete(TutorialType.InteractWithFuelVehicle);
+        if (TutorialManager.instance != null)
+            TutorialManager.instance.Complete(TutorialType.InteractWithFuelVehicle);
         GetComponent<Outlinable>().enabled = false;
         Exit();
         AssignedWorker = null;

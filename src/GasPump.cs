@@ -297,6 +297,9 @@ public class GasPump : MonoBehaviour, IInteractable
     }
 
     float t;
+    // Set once a hold has paid for the unlock, so a second hold in the half second before it
+    // applies pays nothing.
+    bool unlockPaid;
     IEnumerator Hold()
     {
         t = 0;
@@ -310,8 +313,9 @@ public class GasPump : MonoBehaviour, IInteractable
         }
 
         UIManager.instance.interactionSlider.value = 0;
-        if (t >= 1)
+        if (t >= 1 && !unlockPaid)
         {
+            unlockPaid = true;
             MoneyUI.instance.targetCount -= unlockPrice;
             if (VFXManager.instance)
             {

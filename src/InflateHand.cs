@@ -33,8 +33,8 @@ public class InflateHand : MonoBehaviour, IInteractable
         // for that before using it.
         inflateTool = GetComponentInParent<InflateTool>();
 
-        // The pose is captured once at start, so moving the tool later leaves the nozzle returning
-        // to its first spot.
+        // The pose is captured at start and again whenever the nozzle is taken from its rest (see
+        // Take), so a tool moved later still gets its nozzle back where it now rests.
         baseNozzlePos = transform.position;
         baseNozzleRot = transform.rotation;
         baseNozzleParent = transform.parent;
@@ -111,6 +111,12 @@ public class InflateHand : MonoBehaviour, IInteractable
 
     public void Take()
     {
+        // Not on an inflatable, the nozzle is at rest on its tool.
+        if (!inflatable)
+        {
+            baseNozzlePos = transform.position;
+            baseNozzleRot = transform.rotation;
+        }
         // Unparented while held; OnActived or OnDeactived parents it again.
         transform.SetParent(null);
 

@@ -305,6 +305,15 @@ public class StationCar : MonoBehaviour, IInteractable, NPCIInteractable
             curPumpHand.OnDeactived();
             curPumpHand = null;
         }
+        // A forced move cut short by the removal gives the colliders it switched off back.
+        if (movedColliders != null)
+        {
+            foreach (Collider col in movedColliders)
+            {
+                col.enabled = true;
+            }
+            movedColliders = null;
+        }
         // An automatic wash that this car was running is stopped (animation and sound) so it does
         // not keep going with no car inside.
         if(autoClearingPoint != null)
@@ -357,9 +366,12 @@ public class StationCar : MonoBehaviour, IInteractable, NPCIInteractable
                 customer.gameObject.SetActive(false);
             }
             gameObject.SetActive(false);
+            yield break;
         }
         TutorialManager.instance.Complete(TutorialType.WaitForCustomer);
     }
+    // The colliders a forced move has switched off, until it switches them on again.
+    List<Collider> movedColliders;
     /// <summary>
     /// Moves the car straight to a point over about one second with all its colliders off, so it
     /// passes through whatever is blocking it. Lerp clamps t at 1, so for the second half of the
@@ -367,7 +379,7 @@ public class StationCar : MonoBehaviour, IInteractable, NPCIInteractable
     /// </summary>
     IEnumerator MoveTarget(Vector3 target)
     {
-        List<Collider> cols = new List<Collider>();
+        List<Collider> cols = movedColliders = new List<Collider>();
         foreach (Collider col in GetComponentsInChildren<Collider>())
         {
             col.enabled = false;
@@ -396,6 +408,7 @@ public class StationCar : MonoBehaviour, IInteractable, NPCIInteractable
         {
             col.enabled = true;
         }
+        movedColliders = null;
     }
     /// <summary>
     /// Runs every physics step. It drives the status machine and sets motor, steering and brake for
@@ -502,7 +515,7 @@ public class StationCar : MonoBehaviour, IInteractable, NPCIInteractable
                         }
                     }
                 }
-                if (requiredFuel <= 0f)
+                if (requiredFuel <= 0f && TutorialManager.instance)
                 {
                     TutorialManager.instance.Complete(TutorialType.WaitForVehicleToFillUp);
                 }

@@ -795,7 +795,8 @@ public class StationCustomer : MonoBehaviour, SUPERCharacter.IInteractable, SUPE
                     if (this.bench != null)
                         this.bench.customer = null;
                     this.navMeshAgent.enabled = true;
-                    this.navMeshAgent.Warp(this.bench.NavmeshPosition());
+                    if (this.bench != null)
+                        this.navMeshAgent.Warp(this.bench.NavmeshPosition());
                     return;
                 }
             }
@@ -1927,9 +1928,12 @@ public class StationCustomer : MonoBehaviour, SUPERCharacter.IInteractable, SUPE
 
     void ToVendingMachineState()
     {
-        // An empty vending machine is abandoned even after it was claimed.
+        // An empty vending machine is abandoned even after it was claimed, and the claim is given
+        // back.
         if (!vendingMachine || (vendingMachine.customer != null && vendingMachine.customer != this) || vendingMachine.itemsInside.Count <= 0)
         {
+            if (vendingMachine && vendingMachine.customer == this)
+                vendingMachine.customer = null;
             this.stationCustomerStatus = StationCustomerStatus.Idle;
             return;
         }
@@ -2044,7 +2048,8 @@ public class StationCustomer : MonoBehaviour, SUPERCharacter.IInteractable, SUPE
     {
         this.vendingUsed = true;
         string item = vendingMachine.GetItem();
-        // An empty item string means the machine gave nothing, and the customer returns to Idle.
+        // An empty item string means the machine gave nothing, and the customer gives it back and
+        // returns to Idle.
         if (item.Length > 0)
         {
             this.stationCustomerStatus = StationCustomerStatus.VendingMachine;
@@ -2078,6 +2083,7 @@ public class StationCustomer : MonoBehaviour, SUPERCharacter.IInteractable, SUPE
         }
         else
         {
+            vendingMachine.customer = null;
             this.stationCustomerStatus = StationCustomerStatus.Idle;
         }
     }

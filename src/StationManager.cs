@@ -535,7 +535,7 @@ public class StationManager : MonoBehaviour, IInteractable
 
         // Banner priority is fire, then closed, then the night warning. The night warning is shown
         // only during the first days.
-        if (UIManager.instance.nearestStation)
+        if (UIManager.instance.nearestStation == this)
         {
             if (Fire.GetNearest(transform.position, 100f, 0.5f))
             {
@@ -584,7 +584,7 @@ public class StationManager : MonoBehaviour, IInteractable
                 UIManager.instance.stationDirtyCanvasGroup.alpha = 0f;
             }
         }
-        else
+        else if (!UIManager.instance.nearestStation)
         {
             UIManager.instance.dirtyText.text = "";
             UIManager.instance.stationDirtyCanvasGroup.alpha = 0f;
@@ -781,6 +781,8 @@ public class StationManager : MonoBehaviour, IInteractable
         stationManagers.Remove(this);
         SaveManager.OnSave -= OnSave;
         SaveManager.OnLoad -= OnLoad;
+        if (EnviroSkyMgr.instance)
+            EnviroSkyMgr.instance.OnDayPassed -= İnstance_OnDayPassed;
     }
 
     public bool stationLoaded = false;

@@ -355,8 +355,7 @@ public class UpgradeablePump : MonoBehaviour, IInteractable
                 i++;
             }
 
-            // Throws if currentUpgrade is outside pumpUpgrades. The catch below only logs the
-            // error, and only in debug builds.
+            // Throws if currentUpgrade is outside pumpUpgrades. The catch below logs the error.
             foreach (var item in pumpUpgrades[currentUpgrade].enableObjects)
             {
                 item.SetActive(true);
@@ -411,8 +410,7 @@ public class UpgradeablePump : MonoBehaviour, IInteractable
         }
         catch (System.Exception e)
         {
-            if (Debug.isDebugBuild)
-                Debug.LogError(e.StackTrace + " " + e.Message);
+            Debug.LogError(e.StackTrace + " " + e.Message);
         }
     }
 

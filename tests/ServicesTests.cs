@@ -138,7 +138,11 @@ namespace Tests
             Assert.True(Sent("Fuel Tank Reached To Station"));
             var truck = FuelCar.instance;
             Player.Face(truck, 2.5f);
+            // In a scene without a tutorial manager the truck is unloaded and leaves all the same.
+            var tutorial = TutorialManager.instance;
+            TutorialManager.instance = null;
             Player.Hold(KeyCode.E, 2);
+            TutorialManager.instance = tutorial;
 
             Assert.Equal(100, World.station.fuel, 2);
             Assert.Equal(Car.CarStatus.Exiting, truck.carStatus);
@@ -152,6 +156,14 @@ namespace Tests
             Assert.True(Host.RunUntil(() => truck == null, 60));
             Assert.True(FuelCar.instance);
             Assert.Same(Object.FindObjectOfType<FuelCar>(), FuelCar.instance);
+
+            // A worker unloads that one, still without a tutorial manager: it leaves too.
+            truck = FuelCar.instance;
+            Assert.True(Host.RunUntil(() => truck.carStatus == Car.CarStatus.Idle, 60));
+            TutorialManager.instance = null;
+            truck.NPCInteract();
+            TutorialManager.instance = tutorial;
+            Assert.Equal(Car.CarStatus.Exiting, truck.carStatus);
         }
 
         [Fact]
@@ -190,6 +202,12 @@ namespace Tests
         public void TheFuelPanelToggleClosesTheStation()
         {
             OpenStation();
+            // A second, open station far off does not write over this one's banner.
+            var far = new GameObject("Far Station");
+            far.SetActive(false);
+            far.transform.position = new Vector3(0, 0, 1000);
+            far.Add<StationManager>(s => { s.purchaseable = false; s.repairingPoints = new RepairingPoint[0]; });
+            far.SetActive(true);
             OpenApp("Fuel");
             World.fuelPanel.stationOpenToggle.isOn = false;
             Player.Press(KeyCode.Tab);
@@ -199,6 +217,7 @@ namespace Tests
             Assert.False(World.station.isOpen);
             Assert.Equal("Station Closed", World.fuelPanel.stationOpenText.text);
             Assert.Equal("Station Closed", World.ui.dirtyText.text);
+            Assert.False(Host.RunUntil(() => World.ui.dirtyText.text != "Station Closed", 2));
         }
 
         // ---- B10 building up the station ----
@@ -386,12 +405,20 @@ namespace Tests
         {
             OpenStation();
             var car = CarLeavingThePump(0, flat: "Wheel FR");
-            Assert.True(Host.RunUntil(() => car.stationCarStatus == StationCarStatus.Inflate, 60));
+            // Without a tutorial manager in the scene the car still leaves its pump.
+            var tutorial = TutorialManager.instance;
+            TutorialManager.instance = null;
+            bool atBay = Host.RunUntil(() => car.stationCarStatus == StationCarStatus.Inflate, 60);
+            TutorialManager.instance = tutorial;
+            Assert.True(atBay);
             Assert.Same(car, World.tyreBay.current);
             var tyre = car.GetComponentsInChildren<Inflatable>().First(i => i.isDamaged);
             var hose = World.inflateTool.GetComponentInChildren<InflateHand>();
             var rest = hose.transform.parent;
             float money = Money;
+            // The inflator is moved after the hose has started on it; the hose goes back onto it.
+            Vector3 onTool = hose.transform.localPosition;
+            World.inflateTool.transform.position += new Vector3(0, 0, 1);
 
             Player.Face(hose);
             Player.Hold(KeyCode.E, 1.5f);
@@ -407,6 +434,7 @@ namespace Tests
 
             Assert.Null(InflateHand.current);
             Assert.Same(rest, hose.transform.parent);
+            Assert.True(Vector3.Distance(onTool, hose.transform.localPosition) < 0.01f);
             Assert.Null(World.tyreBay.current);
             Assert.Equal(15 * Multiplier(Price.Inflate), Money - money, 2);
         }

@@ -12,6 +12,16 @@ namespace Tests
         {
             OpenStation();
 
+            // The second car is held up behind the first and moved past it; removed during that
+            // move, it has its colliders back for its next visit.
+            StationCar[] cars = null;
+            Assert.True(Host.RunUntil(() => (cars = Object.FindObjectsOfType<StationCar>()).Length == 2, 60));
+            var mover = cars.OrderBy(c => c.transform.position.x).First();
+            mover.obstacle = cars.First(c => c != mover).GetComponent<Collider>();
+            Assert.True(Host.RunUntil(() => !mover.GetComponent<Collider>().enabled, 15));
+            mover.gameObject.SetActive(false);
+            Assert.All(mover.GetComponentsInChildren<Collider>(true), c => Assert.True(c.enabled));
+
             Assert.True(Host.RunUntil(() => World.station.pumps.Any(p => p.currentCar && p.currentCar.Stable()
                 && Vector3.Distance(p.currentCar.transform.position, p.pointReference.position) < 1
                 && p.currentCar.customer.stationCustomerStatus == StationCustomerStatus.WaitingFuel), 90));
