@@ -32,7 +32,8 @@ public class CaseDropPanel : MonoBehaviour
     /// <summary>
     /// Entry fee rises by 50 per tier: index 0 costs 50 and index 2 costs 150.
     /// </summary>
-    public int enterPrice { get { return (selectedIndex + 1) * 50; } }
+    public int enterPrice { get { return EnterPrice(selectedIndex); } }
+    public static int EnterPrice(int index) { return (index + 1) * 50; }
     Case curCase;
     float sellPrice;
     private void OnEnable()
@@ -106,7 +107,7 @@ public class CaseDropPanel : MonoBehaviour
             winPanel.SetActive(true);
             // The big sound plays when the payout is at least double the fee paid for the spin,
             // e.g. a fee of 100 and a sell price of 200.
-            if(sellPrice >= (enteredIndex + 1) * 50 * 2)
+            if(sellPrice >= EnterPrice(enteredIndex) * 2)
             {
                 SoundManager.instance.PlaySound(SoundManager.SoundType.CaseOpenBig, 0.5f);
             }
