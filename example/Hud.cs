@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.Rendering;
 using UnityEngine.Rendering.Universal;
 using UnityEngine.UI;
-using ValneTix.ModernMenu;
+using SlimUI.ModernMenu;
 using static Example.Build;
 using static Example.MenuScene;
 

@@ -1,7 +1,7 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using ValneTix.ModernMenu;
+using SlimUI.ModernMenu;
 using static Example.Build;
 
 namespace Example

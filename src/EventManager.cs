@@ -105,7 +105,7 @@ public class EventManager : MonoBehaviour
 
     void OnDayPassed()
     {
-        if (!TutorialManager.instance.IsCompleted() || !ValneTix.ModernMenu.UISettingsManager.events)
+        if (!TutorialManager.instance.IsCompleted() || !SlimUI.ModernMenu.UISettingsManager.events)
             return;
 
         if (!IsEventActive())
@@ -116,7 +116,7 @@ public class EventManager : MonoBehaviour
             {
                 // While the IRC connection is up and Twitch is on, the next event is handed to the
                 // listener instead of being picked at random.
-                if (!ExampleIRCListener.instance.IRC.connected || !ValneTix.ModernMenu.UISettingsManager.twitchActive)
+                if (!ExampleIRCListener.instance.IRC.connected || !SlimUI.ModernMenu.UISettingsManager.twitchActive)
                 {
                     // Get event count 
                     Array values = Enum.GetNames(typeof(EventType));

@@ -137,7 +137,7 @@ public class ExampleIRCListener : MonoBehaviour
     {
         // Only one vote can run at a time, and only while the Twitch setting is on and the panel
         // is hidden.
-        if(!IsEventActive && IRC && IRC.connected && ValneTix.ModernMenu.UISettingsManager.twitchActive && !eventUIParent.activeSelf)
+        if(!IsEventActive && IRC && IRC.connected && SlimUI.ModernMenu.UISettingsManager.twitchActive && !eventUIParent.activeSelf)
         {
             GlobalEvent _event = new GlobalEvent();
             _event.globalEventTypes = new List<EventManager.EventType>();

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Group3d.Notifications;
-using ValneTix.ModernMenu;
+using SlimUI.ModernMenu;
 using Steamworks;
 using TMPro;
 using UnityEngine;

@@ -1,5 +1,5 @@
 using Group3d.Notifications;
-using ValneTix.ModernMenu;
+using SlimUI.ModernMenu;
 using System;
 using System.Collections;
 using TMPro;

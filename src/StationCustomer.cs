@@ -432,7 +432,7 @@ public class StationCustomer : MonoBehaviour, SUPERCharacter.IInteractable, SUPE
             if (ExampleIRCListener.instance.registeredNames.Count > 10 || stationCar)
             {
                 Chatter chatter = ExampleIRCListener.instance.GetRandomChatter();
-                if (ValneTix.ModernMenu.UISettingsManager.twitchActive && chatter != null)
+                if (SlimUI.ModernMenu.UISettingsManager.twitchActive && chatter != null)
                 {
                     nameText.transform.parent.gameObject.SetActive(true);
                     nameText.text = (chatter.tags.displayName);
@@ -2433,7 +2433,7 @@ public class StationCustomer : MonoBehaviour, SUPERCharacter.IInteractable, SUPE
             // The chatter is looked up by rating amount before the Twitch check, so the lookup
             // runs even when Twitch is off. Its result is only used inside the branch.
             Chatter ctter = ExampleIRCListener.instance ? ExampleIRCListener.instance.GetRandomChatter(r.ratingAmount) : null;
-            if (ValneTix.ModernMenu.UISettingsManager.twitchActive && ExampleIRCListener.instance && ctter != null)
+            if (SlimUI.ModernMenu.UISettingsManager.twitchActive && ExampleIRCListener.instance && ctter != null)
             {
                 r.from = ctter.tags.displayName;
                 string[] split = ctter.message.Split(' ');

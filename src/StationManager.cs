@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using EasyBuildSystem.Features.Runtime.Buildings.Part;
 using Group3d.Notifications;
-using ValneTix.ModernMenu;
+using SlimUI.ModernMenu;
 using SUPERCharacter;
 using TMPro;
 using UnityEngine;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using ValneTix.ModernMenu;
+using SlimUI.ModernMenu;
 
 public class Stolenable : MonoBehaviour
 {

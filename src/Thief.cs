@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.AI;
 using TMPro;
-using ValneTix.ModernMenu;
+using SlimUI.ModernMenu;
 using UnityEngine.Localization.Tables;
 using UnityEngine.Localization.Settings;
 using Group3d.Notifications;

@@ -3,7 +3,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Localization.Settings;
 using UnityEngine.Localization.Tables;
-using ValneTix.ModernMenu;
+using SlimUI.ModernMenu;
 
 public class Trader : MonoBehaviour, SUPERCharacter.IInteractable
 {

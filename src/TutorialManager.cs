@@ -34,7 +34,7 @@ public class TutorialManager : MonoBehaviour
         if (UIManager.instance.tutorialCanvasGroup.alpha > 0)
             return;
 
-        if (!ValneTix.ModernMenu.UISettingsManager.tutorial)
+        if (!SlimUI.ModernMenu.UISettingsManager.tutorial)
             return;
 
         bool IsNextDayAction = false;
@@ -105,7 +105,7 @@ public class TutorialManager : MonoBehaviour
         }
         bool IsNextDayAction = false;
 
-        if (ValneTix.ModernMenu.UISettingsManager.tutorial)
+        if (SlimUI.ModernMenu.UISettingsManager.tutorial)
         {
             foreach (var tutorial in tutorials)
             {
@@ -163,7 +163,7 @@ public class TutorialManager : MonoBehaviour
 
     public void Next()
     {
-        if (ValneTix.ModernMenu.UISettingsManager.tutorial)
+        if (SlimUI.ModernMenu.UISettingsManager.tutorial)
         {
             //loop foreach and find first incomplete tutorial
             foreach (var t in tutorials)
@@ -240,7 +240,7 @@ public class TutorialManager : MonoBehaviour
     }
     public bool IsCompleted(TutorialType tutorialType)
     {
-        if (ValneTix.ModernMenu.UISettingsManager.tutorial)
+        if (SlimUI.ModernMenu.UISettingsManager.tutorial)
         {
             if (GetTutorial(current).requiredDay > 0)
                 return true;
@@ -270,7 +270,7 @@ public class TutorialManager : MonoBehaviour
     {
         // With the tutorial on, only the current step can complete, unless the current step waits
         // on a later day.
-        if (ValneTix.ModernMenu.UISettingsManager.tutorial && (current != tutorialType && GetTutorial(current).requiredDay <= EnviroSkyMgr.instance.GetCurrentDay()))
+        if (SlimUI.ModernMenu.UISettingsManager.tutorial && (current != tutorialType && GetTutorial(current).requiredDay <= EnviroSkyMgr.instance.GetCurrentDay()))
             return;
 
         foreach (var t in tutorials)

@@ -6,7 +6,7 @@ using System.Text;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.Events;
-using ValneTix.ModernMenu;
+using SlimUI.ModernMenu;
 
 /// <summary>
 /// Twitch chat client on the object named "TwitchIRC". While Twitch is on in the settings and the

@@ -5,7 +5,7 @@ using Example;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using ValneTix.ModernMenu;
+using SlimUI.ModernMenu;
 using Xunit;
 using Difficulty = DifficultyManager.Difficulty;
 

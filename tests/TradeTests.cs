@@ -310,7 +310,7 @@ namespace Tests
             Host.SetAxis("Mouse X", 1);
             Host.Run(1);
             Host.SetAxis("Mouse X", 0);
-            float step = Time.fixedDeltaTime * 70 * ValneTix.ModernMenu.UISettingsManager.sliderValueSensitivity;
+            float step = Time.fixedDeltaTime * 70 * SlimUI.ModernMenu.UISettingsManager.sliderValueSensitivity;
             Assert.Equal(orbit + (Time.frameCount - frame) * step, Build.Get<float>(CameraFollow.instance, "rightOffset"), 2);
 
             var start = car.transform.position;
@@ -665,7 +665,7 @@ namespace Tests
             Assert.Equal(1, Count("Drug"));
             Assert.Equal(70, Money);
 
-            Setting(nameof(ValneTix.ModernMenu.UISettingsManager.OnIllegalActivities));
+            Setting(nameof(SlimUI.ModernMenu.UISettingsManager.OnIllegalActivities));
             UseFromFront(World.dealer);
             Assert.Equal(1, Count("Drug"));
             Assert.Equal(70, Money);
@@ -936,7 +936,7 @@ namespace Tests
             Type(World.settings.oauthInputField, "oauth:secret");
             Type(World.settings.nickInputField, "StationBot");
             Type(World.settings.channelInputField, "MyChannel");
-            Player.Click(nameof(ValneTix.ModernMenu.UISettingsManager.OnTwitchIntegration));
+            Player.Click(nameof(SlimUI.ModernMenu.UISettingsManager.OnTwitchIntegration));
             Player.Press(KeyCode.Escape);
             Assert.True(WaitFor(() => irc.connected && chat.WaitForJoin("mychannel", 0)));
             Host.Frame();

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 using EasyBuildSystem.Examples.Bases.Scripts.FirstPerson;
-using ValneTix.ModernMenu;
+using SlimUI.ModernMenu;
 
 namespace MibeRia
 {

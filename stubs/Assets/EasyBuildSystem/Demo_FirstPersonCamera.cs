@@ -6,7 +6,7 @@
 // to returnRotation. While the cursor is free and no scripted look runs, the camera is left to
 // whatever drives it (the register, the tyre minigame, a monitor).
 using UnityEngine;
-using ValneTix.ModernMenu;
+using SlimUI.ModernMenu;
 
 namespace EasyBuildSystem.Examples.Bases.Scripts.FirstPerson
 {

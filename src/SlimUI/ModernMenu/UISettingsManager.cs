@@ -11,7 +11,7 @@ using UnityEngine.Localization.Settings;
 using UnityEngine.Localization.Tables;
 using UnityEngine.Rendering.Universal;
 
-namespace ValneTix.ModernMenu{
+namespace SlimUI.ModernMenu{
 	/// <summary>
 	/// Drives the settings menu. It reads every saved choice from PlayerPrefs in Start, applies it
 	/// to the engine, scene objects and labels, and then hides its own GameObject. Each handler

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace ValneTix.ModernMenu{
+namespace SlimUI.ModernMenu{
 	/// <summary>
 	/// The main menu's scene switch: MenuManager asks it to load the game scene, and it hands the
 	/// load to the loading screen, which shows the bar and the key prompt and fades the switch.
