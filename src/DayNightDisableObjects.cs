@@ -11,7 +11,7 @@ public class DayNightDisableObjects : MonoBehaviour
 
     void Start()
     {
-        EnviroSkyMgr.instance.OnNightTime += İnstance_OnNightTime;
+        EnviroSkyMgr.instance.OnNightTime += Instance_OnNightTime;
         EnviroSkyMgr.instance.OnDayTime += Instance_OnDayTime;
 
         SaveManager.OnLoad += OnLoad;
@@ -22,7 +22,7 @@ public class DayNightDisableObjects : MonoBehaviour
         // The sky manager may already be gone during scene teardown.
         if (EnviroSkyMgr.instance != null)
         {
-            EnviroSkyMgr.instance.OnNightTime -= İnstance_OnNightTime;
+            EnviroSkyMgr.instance.OnNightTime -= Instance_OnNightTime;
             EnviroSkyMgr.instance.OnDayTime -= Instance_OnDayTime;
         }
 
@@ -33,7 +33,7 @@ public class DayNightDisableObjects : MonoBehaviour
     {
         // Load only reapplies night, assuming objects already start in their day state.
         if (EnviroSkyMgr.instance.IsNight())
-            İnstance_OnNightTime();
+            Instance_OnNightTime();
     }
 
     void Instance_OnDayTime()
@@ -64,7 +64,7 @@ public class DayNightDisableObjects : MonoBehaviour
             t.SetActive(false);
     }
 
-    void İnstance_OnNightTime()
+    void Instance_OnNightTime()
     {
         // A postponed day retry no longer applies once night has begun.
         CancelInvoke("Instance_OnDayTime");

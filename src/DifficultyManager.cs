@@ -42,7 +42,7 @@ public class DifficultyManager : MonoBehaviour
         }
         return 1f;
     }
-    public float GetReputatitonExpMultiplier() {
+    public float GetReputationExpMultiplier() {
         if (difficulty == Difficulty.Easy) {
             return 0.75f;
         }

@@ -390,21 +390,21 @@ public class GameManager : MonoBehaviour
     {
         // Icons appear 2 units above the target, are parented to it, face the camera, and are
         // destroyed after 3 s.
-        Vector3 ofsett = Vector3.up * 2;
+        Vector3 offset = Vector3.up * 2;
 
         switch (emoteType)
         {
             case EmoteType.Happy:
-                Destroy(Instantiate(happyEmote, target.transform.position + ofsett, Quaternion.LookRotation(Camera.main.transform.position - target.transform.position - ofsett), target), 3f);
+                Destroy(Instantiate(happyEmote, target.transform.position + offset, Quaternion.LookRotation(Camera.main.transform.position - target.transform.position - offset), target), 3f);
                 break;
             case EmoteType.Love:
-                Destroy(Instantiate(loveEmote, target.transform.position + ofsett, Quaternion.LookRotation(Camera.main.transform.position - target.transform.position - ofsett), target), 3f);
+                Destroy(Instantiate(loveEmote, target.transform.position + offset, Quaternion.LookRotation(Camera.main.transform.position - target.transform.position - offset), target), 3f);
                 break;
             case EmoteType.Gross:
-                Destroy(Instantiate(grossEmote, target.transform.position + ofsett, Quaternion.LookRotation(Camera.main.transform.position - target.transform.position - ofsett), target), 3f);
+                Destroy(Instantiate(grossEmote, target.transform.position + offset, Quaternion.LookRotation(Camera.main.transform.position - target.transform.position - offset), target), 3f);
                 break;
             case EmoteType.Sad:
-                Destroy(Instantiate(sadEmote, target.transform.position + ofsett, Quaternion.LookRotation(Camera.main.transform.position - target.transform.position - ofsett), target), 3f);
+                Destroy(Instantiate(sadEmote, target.transform.position + offset, Quaternion.LookRotation(Camera.main.transform.position - target.transform.position - offset), target), 3f);
                 break;
             default:
                 break;

@@ -42,7 +42,7 @@ public class Girlfriend : MonoBehaviour, IInteractable
         instance = this;
 
         // The singleton is set in Start, so other scripts must not read it in their Awake.
-        EnviroSkyMgr.instance.OnDayPassed += İnstance_OnDayPassed;
+        EnviroSkyMgr.instance.OnDayPassed += Instance_OnDayPassed;
 
         SaveManager.OnSave += OnSave;
         SaveManager.OnLoad += OnLoad;
@@ -52,7 +52,7 @@ public class Girlfriend : MonoBehaviour, IInteractable
     {
         // The sky manager may already be gone during scene teardown.
         if (EnviroSkyMgr.instance != null)
-            EnviroSkyMgr.instance.OnDayPassed -= İnstance_OnDayPassed;
+            EnviroSkyMgr.instance.OnDayPassed -= Instance_OnDayPassed;
 
         SaveManager.OnSave -= OnSave;
         SaveManager.OnLoad -= OnLoad;
@@ -89,7 +89,7 @@ public class Girlfriend : MonoBehaviour, IInteractable
         return KeyCode.E;
     }
 
-    private void İnstance_OnDayPassed()
+    private void Instance_OnDayPassed()
     {
         if (love <= 0)
             return;

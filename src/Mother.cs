@@ -13,7 +13,7 @@ public class Mother : MonoBehaviour, SUPERCharacter.IInteractable
     void Start()
     {
         instance = this;
-        EnviroSkyMgr.instance.OnDayPassed += İnstance_OnDayPassed;
+        EnviroSkyMgr.instance.OnDayPassed += Instance_OnDayPassed;
         SaveManager.OnSave += OnSave;
         SaveManager.OnLoad += OnLoad;
     }
@@ -40,7 +40,7 @@ public class Mother : MonoBehaviour, SUPERCharacter.IInteractable
         return KeyCode.E;
     }
 
-    private void İnstance_OnDayPassed()
+    private void Instance_OnDayPassed()
     {
         // Every passing day costs 2 mental until she reaches 0, and it also allows one more talk.
         if (mental > 0)

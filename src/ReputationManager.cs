@@ -103,7 +103,7 @@ public class ReputationManager : MonoBehaviour
             exp = 0;
             // Requirement triples then scales by difficulty: 400 with multiplier 1 becomes 1200.
             requiredExp *= 3;
-            requiredExp = Mathf.RoundToInt(requiredExp * DifficultyManager.instance.GetReputatitonExpMultiplier());
+            requiredExp = Mathf.RoundToInt(requiredExp * DifficultyManager.instance.GetReputationExpMultiplier());
             SoundManager.instance.PlaySound(SoundManager.SoundType.ReputationLevelUp);
             ReputationStarsUI.instance.CheckStars();
             Group3d.Notifications.Notifications.Send(UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Maximum number of employees increased"));

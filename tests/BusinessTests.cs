@@ -432,7 +432,7 @@ namespace Tests
             Assert.InRange(rating.ratingAmount, 1, 5);
             Assert.InRange(rating.exp, rating.ratingAmount * 4, rating.ratingAmount * 6);
             Assert.Equal((1, 0), (reputation.level, reputation.exp));
-            Assert.Equal(Mathf.RoundToInt(required * 3 * DifficultyManager.instance.GetReputatitonExpMultiplier()), reputation.requiredExp);
+            Assert.Equal(Mathf.RoundToInt(required * 3 * DifficultyManager.instance.GetReputationExpMultiplier()), reputation.requiredExp);
             Assert.Equal(2, World.station.MaxWorkerCount());
             Assert.Contains(("Maximum number of employees increased", Group3d.Notifications.NotificationType.Default), Group3d.Notifications.Notifications.sent);
 
