@@ -163,11 +163,10 @@ public class DialoguePanelUI : MonoBehaviour
                 if (carStatus.ownedByPlayer)
                     amountTolerance = (arg1 * tolerance) / 100;
 
-                // Despite the name, true here means the offer is refused.
-                bool tolerated = false;
-                if (carStatus.ownedByPlayer) tolerated = i > arg1 + amountTolerance;
-                else tolerated = i < carStatus.price - amountTolerance;
-                if (tolerated)
+                bool refused = false;
+                if (carStatus.ownedByPlayer) refused = i > arg1 + amountTolerance;
+                else refused = i < carStatus.price - amountTolerance;
+                if (refused)
                 {
                     if (dialogue.badCounter >= 2)
                     {

@@ -412,12 +412,11 @@ public class MenuManager : MonoBehaviour
 
     public void SaveSlotTryToDelete(string str)
     {
-        // Despite the name, this field holds a file name, not an index.
-        deletingSaveSlotIndex = str;
+        deletingSaveName = str;
         saveSlotDeletePanel.SetActive(true);
     }
 
-    string deletingSaveSlotIndex;
+    string deletingSaveName;
     public void SaveSlotDelete()
     {
         if (selectedSaveSlot == null)
@@ -426,13 +425,13 @@ public class MenuManager : MonoBehaviour
         }
 
         // Deletes the currently selected slot rather than the one whose button was clicked.
-        deletingSaveSlotIndex = selectedSaveSlot.save;
+        deletingSaveName = selectedSaveSlot.save;
         saveSlotDeletePanel.SetActive(true);
     }
 
     public void SaveSlotDeleted()
     {
-        SaveSlot slot = GetSlot(deletingSaveSlotIndex);
+        SaveSlot slot = GetSlot(deletingSaveName);
 
         if (slot != null)
         {

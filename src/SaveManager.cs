@@ -387,14 +387,14 @@ public class SaveManager : MonoBehaviour
         cam.targetTexture = rt;
         RenderTexture.active = rt;
         cam.Render();
-        Texture2D Image = new Texture2D(Screen.width, Screen.height);
-        Image.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
+        Texture2D screenshot = new Texture2D(Screen.width, Screen.height);
+        screenshot.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
         RenderTexture.active = null;
         cam.targetTexture = null;
         // JPG quality 25 keeps the stored preview small.
-        byte[] jpg = Image.EncodeToJPG(25);
+        byte[] jpg = screenshot.EncodeToJPG(25);
         Destroy(rt);
-        Destroy(Image);
+        Destroy(screenshot);
         return jpg;
     }
 
@@ -562,10 +562,10 @@ public class SaveManager : MonoBehaviour
                 Order order = OrderManager.instance.GetOrder(data.name);
                 if (order != null)
                 {
-                    GameObject scriptable = Instantiate(order.spawnObject, data.position, Quaternion.identity);
+                    GameObject spawned = Instantiate(order.spawnObject, data.position, Quaternion.identity);
                     // Groceries restored onto a register's queue spots are moved to the cashier
                     // after physics settles.
-                    StartCoroutine(CheckGroceryPosition(scriptable));
+                    StartCoroutine(CheckGroceryPosition(spawned));
                 }
             }
             catch (Exception e)
@@ -582,8 +582,8 @@ public class SaveManager : MonoBehaviour
                 Order order = OrderManager.instance.GetOrder(eData.name);
                 if (order != null)
                 {
-                    GameObject scriptable = Instantiate(order.spawnObject, eData.position, Quaternion.identity);
-                    scriptable.GetComponent<Equippable>().durability = eData.durability;
+                    GameObject spawned = Instantiate(order.spawnObject, eData.position, Quaternion.identity);
+                    spawned.GetComponent<Equippable>().durability = eData.durability;
                 }
             }
             catch (Exception e)
@@ -597,24 +597,24 @@ public class SaveManager : MonoBehaviour
         {
             try
             {
-                var scriptable = GalleryManager.instance.GetGalleryCar(carData.name);
-                if (scriptable != null)
+                var galleryCar = GalleryManager.instance.GetGalleryCar(carData.name);
+                if (galleryCar != null)
                 {
-                    CarStatus instance = Instantiate(scriptable.spawnObject.gameObject, carData.position, carData.rotation).GetComponent<CarStatus>();
-                    instance.ownedByPlayer = true;
-                    instance.header = carData.header;
-                    instance.overridePrice = carData.price;
+                    CarStatus car = Instantiate(galleryCar.spawnObject.gameObject, carData.position, carData.rotation).GetComponent<CarStatus>();
+                    car.ownedByPlayer = true;
+                    car.header = carData.header;
+                    car.overridePrice = carData.price;
                     if(carData.isOnSale)
                     {
                         // Sale status is switched on after the price override is set, and only for
                         // cars saved as on sale.
-                        instance.ChangeSellStatus();
+                        car.ChangeSellStatus();
                     }
-                    instance.details = carData.details;
-                    instance.purchasePrice = carData.purchasePrice;
-                    if (instance.GetComponent<PlayerCar>())
+                    car.details = carData.details;
+                    car.purchasePrice = carData.purchasePrice;
+                    if (car.GetComponent<PlayerCar>())
                     {
-                        instance.GetComponent<PlayerCar>().fuel = carData.fuel;
+                        car.GetComponent<PlayerCar>().fuel = carData.fuel;
                     }
                 }
             }
@@ -634,12 +634,12 @@ public class SaveManager : MonoBehaviour
                 {
                     if (order.spawnObject)
                     {
-                        GameObject scriptable = Instantiate(order.spawnObject, data.position, data.rotation);
-                        if (scriptable.GetComponent<Rigidbody>())
+                        GameObject spawned = Instantiate(order.spawnObject, data.position, data.rotation);
+                        if (spawned.GetComponent<Rigidbody>())
                         {
                             // Rigidbody computer parts are held in place for a moment so physics
                             // doesn't push them off their saved pose while the scene settles.
-                            StartCoroutine(StableTo(scriptable.GetComponent<Rigidbody>(), data.position, data.rotation));
+                            StartCoroutine(StableTo(spawned.GetComponent<Rigidbody>(), data.position, data.rotation));
                         }
                     }
                     else
@@ -664,7 +664,7 @@ public class SaveManager : MonoBehaviour
                 {
                     if (order.spawnObject)
                     {
-                        GameObject scriptable = Instantiate(order.spawnObject, data.position, data.rotation);
+                        GameObject spawned = Instantiate(order.spawnObject, data.position, data.rotation);
                     }
                     else
                     {
@@ -701,7 +701,7 @@ public class SaveManager : MonoBehaviour
                 {
                     if (order.spawnObject)
                     {
-                        GameObject scriptable = Instantiate(order.spawnObject, data.position, data.rotation);
+                        GameObject spawned = Instantiate(order.spawnObject, data.position, data.rotation);
                     }
                     else
                     {
@@ -740,23 +740,23 @@ public class SaveManager : MonoBehaviour
     /// After a one-second delay, a grocery lying within one unit of any register enter point at the
     /// nearest station within 200 units is moved one unit above that register's cashier spot.
     /// </summary>
-    IEnumerator CheckGroceryPosition(GameObject obj)
+    IEnumerator CheckGroceryPosition(GameObject grocery)
     {
         yield return new WaitForSeconds(1);
-        if (obj)
+        if (grocery)
         {
-            StationManager near = StationManager.GetNearest(obj.transform.position, 200);
+            StationManager near = StationManager.GetNearest(grocery.transform.position, 200);
             if (near)
             {
-                foreach (var pair in near.cashRegisters)
+                foreach (var cashRegister in near.cashRegisters)
                 {
-                    for (int i = 0; i < pair.enterPositionsParent.childCount; i++)
+                    for (int i = 0; i < cashRegister.enterPositionsParent.childCount; i++)
                     {
-                        if (Vector3.Distance(pair.enterPositionsParent.GetChild(i).position, obj.transform.position) < 1)
+                        if (Vector3.Distance(cashRegister.enterPositionsParent.GetChild(i).position, grocery.transform.position) < 1)
                         {
                             // Only the first matching enter point counts; the coroutine stops
                             // after moving the object.
-                            obj.GetComponent<Rigidbody>().MovePosition(pair.cashierPositionReference.position + Vector3.up);
+                            grocery.GetComponent<Rigidbody>().MovePosition(cashRegister.cashierPositionReference.position + Vector3.up);
                             yield break;
                         }
                     }

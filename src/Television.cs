@@ -24,13 +24,13 @@ public class Television : MonoBehaviour, IInteractable
 
         for (int i = 0; i < televisions.Count; i++)
         {
-            Television point = televisions[i];
-            if (point.videoPlayer.isPlaying)
+            Television television = televisions[i];
+            if (television.videoPlayer.isPlaying)
             {
-                float d = Vector3.Distance(p, point.transform.position);
+                float d = Vector3.Distance(p, television.transform.position);
                 if (d < distance)
                 {
-                    nearest = point;
+                    nearest = television;
                     distance = d;
                 }
             }
