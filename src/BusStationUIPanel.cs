@@ -34,20 +34,20 @@ public class BusStationUIPanel : MonoBehaviour
 
         foreach (Station station in stations)
         {
-            var obj = Instantiate(uiObject, content);
+            var stationObject = Instantiate(uiObject, content);
 
-            obj.GetComponent<UIContent>().nameText.text = LocalizationSettings.StringDatabase.GetLocalizedString("UI", station.stationName);
-            obj.GetComponent<UIContent>().descriptionText.text = price.ToString() + "$";
-            obj.GetComponent<UIContent>().image.sprite = station.icon;
+            stationObject.GetComponent<UIContent>().nameText.text = LocalizationSettings.StringDatabase.GetLocalizedString("UI", station.stationName);
+            stationObject.GetComponent<UIContent>().descriptionText.text = price.ToString() + "$";
+            stationObject.GetComponent<UIContent>().image.sprite = station.icon;
             SpriteState sp = new SpriteState();
             sp.pressedSprite = station.clickIcon;
             sp.selectedSprite = station.hoverIcon;
             sp.disabledSprite = station.icon;
             sp.highlightedSprite = station.hoverIcon;
-            obj.GetComponent<Button>().spriteState = sp;
+            stationObject.GetComponent<Button>().spriteState = sp;
 
 
-            obj.GetComponent<UIContent>().onClickEvent.AddListener(() =>
+            stationObject.GetComponent<UIContent>().onClickEvent.AddListener(() =>
             {
                 // Clicks within 10 seconds of the last trip are ignored, which covers the
                 // 7.5-second fade and teleport.
@@ -106,18 +106,18 @@ public class BusStationUIPanel : MonoBehaviour
             // Highlights the stop the active tutorial step expects.
             if (TutorialManager.instance.IsActive(TutorialType.GoHome) && station.stationName == "Home")
             {
-                obj.GetComponent<TabletTutorialFeedback>().tutorialType.Add(TutorialType.GoHome);
-                obj.GetComponent<TabletTutorialFeedback>().enabled = true;
+                stationObject.GetComponent<TabletTutorialFeedback>().tutorialType.Add(TutorialType.GoHome);
+                stationObject.GetComponent<TabletTutorialFeedback>().enabled = true;
             }
             else if (TutorialManager.instance.IsActive(TutorialType.GoStation) && station.stationName == "Station")
             {
-                obj.GetComponent<TabletTutorialFeedback>().tutorialType.Add(TutorialType.GoStation);
-                obj.GetComponent<TabletTutorialFeedback>().enabled = true;
+                stationObject.GetComponent<TabletTutorialFeedback>().tutorialType.Add(TutorialType.GoStation);
+                stationObject.GetComponent<TabletTutorialFeedback>().enabled = true;
             }
             else if (TutorialManager.instance.IsActive(TutorialType.ReachToStation) && station.stationName == "Station")
             {
-                obj.GetComponent<TabletTutorialFeedback>().tutorialType.Add(TutorialType.ReachToStation);
-                obj.GetComponent<TabletTutorialFeedback>().enabled = true;
+                stationObject.GetComponent<TabletTutorialFeedback>().tutorialType.Add(TutorialType.ReachToStation);
+                stationObject.GetComponent<TabletTutorialFeedback>().enabled = true;
             }
         }
         SoundManager.instance.PlaySound(SoundManager.SoundType.BusPanelOpen, 0.5f);

@@ -57,8 +57,8 @@ public class CameraUI : MonoBehaviour
 
     public void Save()
     {
-        Texture2D item = this.renderTexture.toTexture2D();
-        CameraUI.savedImages.Add(item);
+        Texture2D snapshot = this.renderTexture.toTexture2D();
+        CameraUI.savedImages.Add(snapshot);
         SoundManager.instance.PlaySound(SoundManager.SoundType.CameraShoot);
         Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Saved to Gallery", null, FallbackBehavior.UseProjectSettings, global::System.Array.Empty<object>()), NotificationType.Normal);
     }

@@ -39,7 +39,7 @@ public class DayNightDisableObjects : MonoBehaviour
     void Instance_OnDayTime()
     {
         Poker[] pokers = FindObjectsOfType<Poker>();
-        bool pk = false;
+        bool pokerNearby = false;
 
         // Daytime is postponed while any poker table is within 15 units of the camera, retrying
         // every 10 s until the player leaves.
@@ -47,11 +47,11 @@ public class DayNightDisableObjects : MonoBehaviour
         {
             if (Vector3.Distance(t.transform.position, Camera.main.transform.position) < 15)
             {
-                pk = true;
+                pokerNearby = true;
             }
         }
 
-        if (pk)
+        if (pokerNearby)
         {
             Invoke("Instance_OnDayTime", 10);
             return;

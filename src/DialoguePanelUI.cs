@@ -110,11 +110,11 @@ public class DialoguePanelUI : MonoBehaviour
         bargainContent.GetComponent<UIContent>().inputField.text = antique.ownedByPlayer ? antique.price.ToString() : arg0.ToString();
         bargainContent.GetComponent<UIContent>().onClickEvent.AddListener(() =>
         {
-            if (int.TryParse(bargainContent.GetComponent<UIContent>().inputField.text, out int i))
+            if (int.TryParse(bargainContent.GetComponent<UIContent>().inputField.text, out int offer))
             {
                 var amountTolerance = (antique.price * tolerance) / 100;
 
-                if (antique.ownedByPlayer ? i > antique.price + amountTolerance : i < antique.price - amountTolerance)
+                if (antique.ownedByPlayer ? offer > antique.price + amountTolerance : offer < antique.price - amountTolerance)
                 {
                     // Refusals escalate on badCounter: the first gives BargainBad, the second
                     // BargainAlmostExtraBad, and from the third on BargainExtraBad without raising
@@ -138,7 +138,7 @@ public class DialoguePanelUI : MonoBehaviour
                 }
                 else
                 {
-                    dialogue.currentPrice = i;
+                    dialogue.currentPrice = offer;
                     dialogue.OnPriceAccepted();
                 }
             }
@@ -155,7 +155,7 @@ public class DialoguePanelUI : MonoBehaviour
         bargainContent.GetComponent<UIContent>().inputField.text = carStatus.ownedByPlayer ? carStatus.price.ToString() : arg0.ToString();
         bargainContent.GetComponent<UIContent>().onClickEvent.AddListener(() =>
         {
-            if (int.TryParse(bargainContent.GetComponent<UIContent>().inputField.text, out int i))
+            if (int.TryParse(bargainContent.GetComponent<UIContent>().inputField.text, out int offer))
             {
                 // For a car the player owns, the limit is based on arg1 rather than the car's
                 // price. arg1 of 1000 with tolerance 5 refuses asks above 1050.
@@ -164,8 +164,8 @@ public class DialoguePanelUI : MonoBehaviour
                     amountTolerance = (arg1 * tolerance) / 100;
 
                 bool refused = false;
-                if (carStatus.ownedByPlayer) refused = i > arg1 + amountTolerance;
-                else refused = i < carStatus.price - amountTolerance;
+                if (carStatus.ownedByPlayer) refused = offer > arg1 + amountTolerance;
+                else refused = offer < carStatus.price - amountTolerance;
                 if (refused)
                 {
                     if (dialogue.badCounter >= 2)
@@ -187,7 +187,7 @@ public class DialoguePanelUI : MonoBehaviour
                 }
                 else
                 {
-                    dialogue.currentPrice = i;
+                    dialogue.currentPrice = offer;
                     dialogue.OnPriceAccepted();
                 }
             }

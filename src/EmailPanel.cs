@@ -43,13 +43,13 @@ public class EmailPanel : MonoBehaviour
         for (int i = 0; i < MailManager.emails.Count; i++)
         {
             var email = MailManager.emails[i];
-            var obj = Instantiate(uiObject, content);
-            obj.GetComponent<UIContent>().nameText.text = LocalizationSettings.StringDatabase.GetLocalizedString("Conversations", email.from);
-            obj.GetComponent<UIContent>().descriptionText.text = email.date.ToShortDateString();
+            var mailObject = Instantiate(uiObject, content);
+            mailObject.GetComponent<UIContent>().nameText.text = LocalizationSettings.StringDatabase.GetLocalizedString("Conversations", email.from);
+            mailObject.GetComponent<UIContent>().descriptionText.text = email.date.ToShortDateString();
             // The unread dot stays visible after reading until the list is rebuilt.
             if (!email.isReaded)
-                obj.GetComponent<UIContent>().image.enabled = true;
-            obj.GetComponent<UIContent>().onClickEvent.AddListener(
+                mailObject.GetComponent<UIContent>().image.enabled = true;
+            mailObject.GetComponent<UIContent>().onClickEvent.AddListener(
                 () =>
                 {
                     SoundManager.instance.PlaySound(SoundManager.SoundType.UIClick, 1f);
@@ -59,7 +59,7 @@ public class EmailPanel : MonoBehaviour
                     readingPanelObject.SetActive(true);
                 }
                 );
-            obj.GetComponent<UIContent>().onValueChangedEvent.AddListener(() =>
+            mailObject.GetComponent<UIContent>().onValueChangedEvent.AddListener(() =>
             {
                 // Each value change flips membership, so the list follows the toggle only if it
                 // fires once per flip.

@@ -13,11 +13,11 @@ public class GalleryManager : MonoBehaviour
     /// <summary>
     /// Returns the first entry whose car name matches; null if none does.
     /// </summary>
-    public GalleryCar GetGalleryCar(string n)
+    public GalleryCar GetGalleryCar(string carName)
     {
         for (int i = 0; i < galleryCars.Length; i++)
         {
-            if (galleryCars[i].spawnObject.carName == n)
+            if (galleryCars[i].spawnObject.carName == carName)
             {
                 return galleryCars[i];
             }

@@ -77,21 +77,21 @@ public class HandIK : MonoBehaviour
         }
         else if (stationCustomer && stationCustomer.ikActived)
         {
-            StationCar sc = stationCustomer.GetComponentInParent<StationCar>();
+            StationCar stationCar = stationCustomer.GetComponentInParent<StationCar>();
 
-            if (sc && sc.steeringWheel && sc.steeringWheelLeftIK && sc.steeringWheelRightIK)
+            if (stationCar && stationCar.steeringWheel && stationCar.steeringWheelLeftIK && stationCar.steeringWheelRightIK)
             {
                 t += Time.deltaTime * 1;
                 t = Mathf.Clamp(t, 0, 1f);
 
-                animator.SetIKPosition(AvatarIKGoal.LeftHand, sc.steeringWheelLeftIK.position);
+                animator.SetIKPosition(AvatarIKGoal.LeftHand, stationCar.steeringWheelLeftIK.position);
                 animator.SetIKPositionWeight(AvatarIKGoal.LeftHand, t);
-                animator.SetIKRotation(AvatarIKGoal.LeftHand, sc.steeringWheelLeftIK.rotation);
+                animator.SetIKRotation(AvatarIKGoal.LeftHand, stationCar.steeringWheelLeftIK.rotation);
                 animator.SetIKRotationWeight(AvatarIKGoal.LeftHand, t);
 
-                animator.SetIKPosition(AvatarIKGoal.RightHand, sc.steeringWheelRightIK.position);
+                animator.SetIKPosition(AvatarIKGoal.RightHand, stationCar.steeringWheelRightIK.position);
                 animator.SetIKPositionWeight(AvatarIKGoal.RightHand, t);
-                animator.SetIKRotation(AvatarIKGoal.RightHand, sc.steeringWheelRightIK.rotation);
+                animator.SetIKRotation(AvatarIKGoal.RightHand, stationCar.steeringWheelRightIK.rotation);
                 animator.SetIKRotationWeight(AvatarIKGoal.RightHand, t);
             }
         }

@@ -190,10 +190,10 @@ public class MenuManager : MonoBehaviour
             catch (Exception e)
             {
                 Debug.LogError(e.StackTrace + " " + e.Message);
-                var obj = Instantiate(saveSlotUIObject, saveSlotContent);
-                var i = obj.GetComponent<UIContent>();
-                i.nameText.text = "[BROKEN SAVE]" + f.Name;
-                i.GetComponent<UnityEngine.UI.Button>().interactable = false;
+                var slotObject = Instantiate(saveSlotUIObject, saveSlotContent);
+                var slotUI = slotObject.GetComponent<UIContent>();
+                slotUI.nameText.text = "[BROKEN SAVE]" + f.Name;
+                slotUI.GetComponent<UnityEngine.UI.Button>().interactable = false;
 
                 continue;
             }
@@ -234,13 +234,13 @@ public class MenuManager : MonoBehaviour
         //Kayıtları UI objelere dönüştürüp aktarma
         foreach (var s in saves)
         {
-            var obj = Instantiate(saveSlotUIObject, saveSlotContent);
-            var i = obj.GetComponent<UIContent>();
+            var slotObject = Instantiate(saveSlotUIObject, saveSlotContent);
+            var slotUI = slotObject.GetComponent<UIContent>();
             // stringData must have the same "Saves/name.es3" shape that SaveSlotSelected writes to
             // the default path, because UpdateSelectedSaveSlot compares the two to highlight a
             // row.
-            i.stringData = string.Format("Saves/{0}", s.save);
-            i.nameText.text = s.save.Replace(".es3", "");
+            slotUI.stringData = string.Format("Saves/{0}", s.save);
+            slotUI.nameText.text = s.save.Replace(".es3", "");
 
             DifficultyManager.Difficulty difficulty = DifficultyManager.Difficulty.Medium;
             try
@@ -253,15 +253,15 @@ public class MenuManager : MonoBehaviour
             }
 
 
-            i.descriptionText.text = s.date.ToShortDateString() + " " + s.date.ToShortTimeString() + "\n" + UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("Menu", "Difficulty_" + difficulty.ToString());
-            i.rawImage.texture = s.ss;
+            slotUI.descriptionText.text = s.date.ToShortDateString() + " " + s.date.ToShortTimeString() + "\n" + UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("Menu", "Difficulty_" + difficulty.ToString());
+            slotUI.rawImage.texture = s.ss;
 
-            i.onClickEvent.AddListener(() =>
+            slotUI.onClickEvent.AddListener(() =>
             {
                 SaveSlotSelected(s.save);
             });
 
-            i.onSecondClickEvent.AddListener(() =>
+            slotUI.onSecondClickEvent.AddListener(() =>
             {
                 SaveSlotTryToDelete(s.save);
             });

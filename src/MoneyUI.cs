@@ -161,13 +161,13 @@ public class MoneyUI : MonoBehaviour
 
         if (onMoneyAddOrRemoveObject)
         {
-            var obj = Instantiate(onMoneyAddOrRemoveObject, transform);
-            obj.SetActive(true);
+            var popup = Instantiate(onMoneyAddOrRemoveObject, transform);
+            popup.SetActive(true);
             // The popup shows the base amount without the bonus.
-            obj.GetComponentInChildren<TextMeshProUGUI>().text = "+" + amount.ToString("N2") + "$";
-            obj.GetComponentInChildren<TextMeshProUGUI>().color = Color.green;
+            popup.GetComponentInChildren<TextMeshProUGUI>().text = "+" + amount.ToString("N2") + "$";
+            popup.GetComponentInChildren<TextMeshProUGUI>().color = Color.green;
 
-            Destroy(obj, 4f);
+            Destroy(popup, 4f);
         }
     }
 }

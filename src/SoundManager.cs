@@ -151,11 +151,11 @@ public class SoundManager : MonoBehaviour
     /// </summary>
     private IEnumerator ChangeAmbiance()
     {
-        var num = 1f;
-        while (num > 0f)
+        var volume = 1f;
+        while (volume > 0f)
         {
-            num -= Time.deltaTime * 0.5f;
-            ambianceAudioSource.volume = num;
+            volume -= Time.deltaTime * 0.5f;
+            ambianceAudioSource.volume = volume;
             yield return new WaitForEndOfFrame();
         }
 
@@ -163,11 +163,11 @@ public class SoundManager : MonoBehaviour
         // actually happens.
         ambianceAudioSource.clip = EnviroSkyMgr.instance.IsNight() ? nightAmbient : dayAmbient;
         ambianceAudioSource.Play();
-        num = 0f;
-        while (num < 1f)
+        volume = 0f;
+        while (volume < 1f)
         {
-            num += Time.deltaTime;
-            ambianceAudioSource.volume = num;
+            volume += Time.deltaTime;
+            ambianceAudioSource.volume = volume;
             yield return new WaitForEndOfFrame();
         }
     }
@@ -199,8 +199,8 @@ public class SoundManager : MonoBehaviour
             {
                 // The stored SFX setting is treated as decibels from -80 to 0, mapped to a 0 to 1
                 // volume; for example -40 gives 0.5 before scaling.
-                var num = PlayerPrefs.GetFloat("SFXVolume", 0f);
-                var volume = Mathf.InverseLerp(-80f, 0f, num) * volumeScale;
+                var sfxVolume = PlayerPrefs.GetFloat("SFXVolume", 0f);
+                var volume = Mathf.InverseLerp(-80f, 0f, sfxVolume) * volumeScale;
                 AudioSource.PlayClipAtPoint(
                     sounds[i].clips [UnityEngine.Random.Range(0, sounds[i].clips.Length)],
                     point, volume);
@@ -216,8 +216,8 @@ public class SoundManager : MonoBehaviour
     {
         if (Vector3.Distance(point, Camera.main.transform.position) > 50f)
             return;
-        var num = PlayerPrefs.GetFloat("SFXVolume", 0f);
-        var volume = Mathf.InverseLerp(-80f, 0f, num) * volumeScale;
+        var sfxVolume = PlayerPrefs.GetFloat("SFXVolume", 0f);
+        var volume = Mathf.InverseLerp(-80f, 0f, sfxVolume) * volumeScale;
         AudioSource.PlayClipAtPoint(clip, point, volume);
     }
 }

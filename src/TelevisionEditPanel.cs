@@ -30,7 +30,7 @@ public class TelevisionEditPanel : MonoBehaviour
         }
     }
 
-    public void SetUrl(string n)
+    public void SetUrl(string url)
     {
         // While an electric bill is open no set may start, and the url is left unchanged.
         if (BillsManager.instance.HasElectricBill())
@@ -41,9 +41,9 @@ public class TelevisionEditPanel : MonoBehaviour
 
         if (Television.current)
         {
-            Television.current.Play(n);
+            Television.current.Play(url);
             // The url is stored after Play so later-created sets and sync can replay it.
-            Television.current.url = n;
+            Television.current.url = url;
 
             playOrStopText.text = UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Stop");
 
@@ -54,7 +54,7 @@ public class TelevisionEditPanel : MonoBehaviour
                 {
                     if (tel != Television.sync)
                     {
-                        tel.Play(n);
+                        tel.Play(url);
                     }
                 }
             }

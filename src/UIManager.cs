@@ -263,8 +263,8 @@ public class UIManager : MonoBehaviour
         if (!focus && !menuObject.activeSelf && FadeController.Instance && FadeController.Instance.IsFinish)
         {
             // Minutes since the last save, rounded; for example 150 seconds shows as 3 minutes.
-            var m = Mathf.RoundToInt((Time.fixedTime - SaveManager.instance.lastSaveTime) / 60);
-            lastSaveText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Last Save"), m.ToString());
+            var minutes = Mathf.RoundToInt((Time.fixedTime - SaveManager.instance.lastSaveTime) / 60);
+            lastSaveText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Last Save"), minutes.ToString());
             menuObject.SetActive(true);
         }
     }
@@ -463,20 +463,20 @@ public class UIManager : MonoBehaviour
             drunk = Mathf.Lerp(drunk, 0, Time.deltaTime * 0.5f);
         }
         
-        if (volume.TryGet<MotionBlur>(out var m))
+        if (volume.TryGet<MotionBlur>(out var motionBlur))
         {
             // Motion blur never goes below 0.15, so some blur stays even when sober.
-            m.intensity.value = Mathf.Max(drunk, .15f);
+            motionBlur.intensity.value = Mathf.Max(drunk, .15f);
         }
 
-        if (volume.TryGet<ChromaticAberration>(out var c))
+        if (volume.TryGet<ChromaticAberration>(out var chromaticAberration))
         {
-            c.intensity.value = drunk;
+            chromaticAberration.intensity.value = drunk;
         }
 
-        if (volume.TryGet<Vignette>(out var v))
+        if (volume.TryGet<Vignette>(out var vignette))
         {
-            v.intensity.value = drunk * 0.6f;
+            vignette.intensity.value = drunk * 0.6f;
         }
     }
 
