@@ -28,9 +28,9 @@ public class AutoEmission : MonoBehaviour
 
     private void OnDayTime()
     {
-        if ((bool)emissionMesh)
+        if (emissionMesh)
         {
-            if (!(bool)mat)
+            if (!mat)
             {
                 mat = emissionMesh.sharedMaterials[materialIndex];
                 emissionMesh.sharedMaterials[materialIndex] = mat;
@@ -41,9 +41,9 @@ public class AutoEmission : MonoBehaviour
 
     private void OnNightTime()
     {
-        if ((bool)emissionMesh)
+        if (emissionMesh)
         {
-            if (!(bool)mat) mat = emissionMesh.sharedMaterials[materialIndex];
+            if (!mat) mat = emissionMesh.sharedMaterials[materialIndex];
             // With checkBill set, an unpaid electric bill keeps emission off at night.
             if (!checkBill || !BillsManager.instance.HasElectricBill())
             {

@@ -23,7 +23,7 @@ public class Bartender : MonoBehaviour, IInteractable
 
     public bool Usable()
     {
-        if (base.enabled)
+        if (enabled)
         {
             // While a drink is being prepared, the bartender cannot be used again.
             return !IsInvoking("OnReady");
@@ -34,7 +34,7 @@ public class Bartender : MonoBehaviour, IInteractable
     public void Interact()
     {
         // The IsInvoking check also blocks repeat purchases within the 3-second preparation.
-        if (MoneyUI.instance.targetCount >= (float)price && !IsInvoking("OnReady"))
+        if (MoneyUI.instance.targetCount >= price && !IsInvoking("OnReady"))
         {
             // Payment is taken up front; the drink is handed over by OnReady after the animation
             // delay.

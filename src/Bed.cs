@@ -17,7 +17,7 @@ public class Bed : MonoBehaviour, IInteractable
 
     public bool Usable()
     {
-        if (base.enabled)
+        if (enabled)
         {
             return !sleeping;
         }
@@ -28,7 +28,7 @@ public class Bed : MonoBehaviour, IInteractable
     {
         // Sleep has a cooldown of 120 seconds, or 5 in debug builds; Show uses the same test for
         // its prompt.
-        if (Time.time > lastInteractTime + (float)(Debug.isDebugBuild ? 5 : 120))
+        if (Time.time > lastInteractTime + (Debug.isDebugBuild ? 5 : 120))
         {
             lastInteractTime = Time.time;
             sleeping = true;
@@ -42,7 +42,7 @@ public class Bed : MonoBehaviour, IInteractable
 
     private void CheckBlackScreen()
     {
-        if ((bool)FadeController.Instance && !FadeController.Instance.IsFinish)
+        if (FadeController.Instance && !FadeController.Instance.IsFinish)
         {
             FadeController.Instance.ForceDisable();
         }
@@ -50,7 +50,7 @@ public class Bed : MonoBehaviour, IInteractable
 
     private IEnumerator Sleeping()
     {
-        if ((bool)FadeController.Instance)
+        if (FadeController.Instance)
         {
             FadeController.Instance.FadeOut(1f);
         }
@@ -58,7 +58,7 @@ public class Bed : MonoBehaviour, IInteractable
         // coroutine, which would leave sleeping true and the bed unusable.
         try
         {
-            if ((bool)SoundManager.instance)
+            if (SoundManager.instance)
             {
                 SoundManager.instance.PlaySound(SoundManager.SoundType.Sleeping, 0.5f);
             }
@@ -69,11 +69,11 @@ public class Bed : MonoBehaviour, IInteractable
         yield return new WaitForSecondsRealtime(1f);
         try
         {
-            if ((bool)OrderManager.instance)
+            if (OrderManager.instance)
             {
                 OrderManager.instance.lastSleepDay = 0;
             }
-            if ((bool)UIManager.instance)
+            if (UIManager.instance)
             {
                 UIManager.instance.canEyeBlink = true;
             }
@@ -82,7 +82,7 @@ public class Bed : MonoBehaviour, IInteractable
         {
         }
         float passedTime = 0f;
-        if ((bool)EnviroSkyMgr.instance)
+        if (EnviroSkyMgr.instance)
         {
             // Speeds the day cycle to 0.3 minutes until the clock reaches hour 9, reapplying it
             // each frame in case something else changes it.
@@ -95,7 +95,7 @@ public class Bed : MonoBehaviour, IInteractable
                 try
                 {
                     // Closes the menu each frame so it cannot be opened during the skip.
-                    if ((bool)UIManager.instance && UIManager.instance.menuObject.activeSelf)
+                    if (UIManager.instance && UIManager.instance.menuObject.activeSelf)
                     {
                         UIManager.instance.menuObject.SetActive(false);
                     }
@@ -125,7 +125,7 @@ public class Bed : MonoBehaviour, IInteractable
             EmergencyPanel.ResetTraffic();
             EmergencyPanel.ResetWorkers();
             EmergencyPanel.ResetCart();
-            if ((bool)SoundManager.instance)
+            if (SoundManager.instance)
             {
                 SoundManager.instance.PlaySound(SoundManager.SoundType.Alarm, 0.5f);
             }
@@ -136,12 +136,12 @@ public class Bed : MonoBehaviour, IInteractable
         yield return new WaitForSecondsRealtime(5f);
         try
         {
-            if ((bool)AchievementManager.instance)
+            if (AchievementManager.instance)
             {
                 AchievementManager.instance.SetAchievement("ZZZZ");
             }
             // Saves after the reset so the save holds the morning state.
-            if ((bool)SaveManager.instance)
+            if (SaveManager.instance)
             {
                 SaveManager.instance.Save();
             }
@@ -149,7 +149,7 @@ public class Bed : MonoBehaviour, IInteractable
         catch
         {
         }
-        if ((bool)FadeController.Instance)
+        if (FadeController.Instance)
         {
             FadeController.Instance.FadeIn(2f);
         }
@@ -159,7 +159,7 @@ public class Bed : MonoBehaviour, IInteractable
 
     public void Show()
     {
-        if (Time.time > lastInteractTime + (float)(Debug.isDebugBuild ? 5 : 120))
+        if (Time.time > lastInteractTime + (Debug.isDebugBuild ? 5 : 120))
         {
             UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Sleep"), InteractKey());
         }

@@ -60,7 +60,7 @@ public class CameraUI : MonoBehaviour
         Texture2D snapshot = this.renderTexture.toTexture2D();
         CameraUI.savedImages.Add(snapshot);
         SoundManager.instance.PlaySound(SoundManager.SoundType.CameraShoot);
-        Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Saved to Gallery", null, FallbackBehavior.UseProjectSettings, global::System.Array.Empty<object>()), NotificationType.Normal);
+        Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Saved to Gallery", null, FallbackBehavior.UseProjectSettings, System.Array.Empty<object>()), NotificationType.Normal);
     }
     
     /// <summary>

@@ -60,7 +60,7 @@ public class ImagesUI : MonoBehaviour
                 }
             });
 
-            go.GetComponent<UIContent>().onSecondClickEvent.AddListener(new UnityEngine.Events.UnityAction(() =>
+            go.GetComponent<UIContent>().onSecondClickEvent.AddListener(() =>
             {
                 if (Debug.isDebugBuild)
                     Debug.Log("Deleted");
@@ -69,7 +69,7 @@ public class ImagesUI : MonoBehaviour
                 CameraUI.savedImages.Remove(t2d);
 
                 Refresh();
-            }));
+            });
         }
 
         noImageTextObject.SetActive((CameraUI.savedImages.Count<=0));

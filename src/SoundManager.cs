@@ -137,7 +137,7 @@ public class SoundManager : MonoBehaviour
         {
             // Guards against starting a coroutine on a destroyed manager; the empty catch swallows
             // any exception from that call.
-            if ((bool)transform)
+            if (transform)
                 StartCoroutine(ChangeAmbiance());
         }
         catch

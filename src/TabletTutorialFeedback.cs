@@ -25,7 +25,7 @@ public class TabletTutorialFeedback : MonoBehaviour
         foreach (TutorialType item in tutorialType)
         {
             if (TutorialManager.instance)
-                TutorialManager.instance.GetTutorial(item).OnCompleteAction += new System.Action(OnComplete);
+                TutorialManager.instance.GetTutorial(item).OnCompleteAction += OnComplete;
         }
     }
 
@@ -34,7 +34,7 @@ public class TabletTutorialFeedback : MonoBehaviour
         foreach (TutorialType item in tutorialType)
         {
             if (TutorialManager.instance)
-                TutorialManager.instance.GetTutorial(item).OnCompleteAction -= new System.Action(OnComplete);
+                TutorialManager.instance.GetTutorial(item).OnCompleteAction -= OnComplete;
         }
     }
 
