@@ -141,7 +141,7 @@ public class BusStationUIPanel : MonoBehaviour
         yield return new WaitForSecondsRealtime(7.5f);
 
         // The CharacterController has to be disabled, or it overrides the direct position change.
-        SUPERCharacter.SUPERCharacterAIO.instance.GetComponent<CharacterController>().enabled = false;
+        SUPERCharacterAIO.instance.GetComponent<CharacterController>().enabled = false;
 
         SUPERCharacterAIO.instance.transform.position = target.position + Vector3.up;
         Vector3 targetRot = target.eulerAngles;
@@ -152,7 +152,7 @@ public class BusStationUIPanel : MonoBehaviour
         SUPERCharacterAIO.instance.transform.eulerAngles = targetRot;
         Demo_FirstPersonCamera.instance.m_CharacterTargetRot = SUPERCharacterAIO.instance.transform.rotation;
 
-        SUPERCharacter.SUPERCharacterAIO.instance.GetComponent<CharacterController>().enabled = true;
+        SUPERCharacterAIO.instance.GetComponent<CharacterController>().enabled = true;
 
         yield return new WaitForSecondsRealtime(0.6f);
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Group3d.Notifications;
 using UnityEngine;
+using UnityEngine.Experimental.Rendering;
 using UnityEngine.Localization.Settings;
 using UnityEngine.Localization.Tables;
 using UnityEngine.Rendering;
@@ -28,7 +29,7 @@ public class CameraUI : MonoBehaviour
         }
         // A new texture is made on every enable; OnDisable destroys it.
         this.renderTexture = new RenderTexture(1920/downgrade, 1080/downgrade, 0);
-        this.renderTexture.depthStencilFormat = UnityEngine.Experimental.Rendering.GraphicsFormat.D16_UNorm;
+        this.renderTexture.depthStencilFormat = GraphicsFormat.D16_UNorm;
         this.rawImage.texture = this.renderTexture;
         this.ssCamera.enabled = true;
         this.ssCamera.targetTexture = this.renderTexture;

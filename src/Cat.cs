@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using SUPERCharacter;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.Localization.Settings;
@@ -10,7 +11,7 @@ using UnityEngine.Serialization;
 /// A pet that wanders the NavMesh, changes idle pose every 20 seconds, sleeps at night, gets hungry
 /// and can be fed or petted.
 /// </summary>
-public class Cat : MonoBehaviour, SUPERCharacter.IInteractable
+public class Cat : MonoBehaviour, IInteractable
 {
     private Animator animator;
     private NavMeshAgent navMeshAgent;
@@ -101,7 +102,7 @@ public class Cat : MonoBehaviour, SUPERCharacter.IInteractable
                 // a cat over 70 units from its nearest station heads back within 40 units of it.
                 if (UIManager.instance.nearestStation && hunger < 30)
                 {
-                    navMeshAgent.SetDestination(NavmeshExtension.RandomNavmeshLocation(navMeshAgent,SUPERCharacter.SUPERCharacterAIO.instance.transform.position,10));
+                    navMeshAgent.SetDestination(NavmeshExtension.RandomNavmeshLocation(navMeshAgent,SUPERCharacterAIO.instance.transform.position,10));
                 }
                 else if(Vector3.Distance(transform.position,StationManager.GetNearest(transform.position,1000).transform.position)> 70)
                 {

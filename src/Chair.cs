@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using EasyBuildSystem.Examples.Bases.Scripts.FirstPerson;
+using SUPERCharacter;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.Localization.Settings;
@@ -8,7 +9,7 @@ using UnityEngine.Serialization;
 /// <summary>
 /// A seat for the player, and one for a worker through current and sitPositionForWorker.
 /// </summary>
-public class Chair : MonoBehaviour, SUPERCharacter.IInteractable, SUPERCharacter.NPCIInteractable
+public class Chair : MonoBehaviour, IInteractable, NPCIInteractable
 {
     public Transform sitPosition;
     public Transform sitPositionForWorker;

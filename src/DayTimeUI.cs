@@ -1,6 +1,7 @@
 using UnityEngine;
 using TMPro;
 using Group3d.Notifications;
+using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
 
 public class DayTimeUI : MonoBehaviour
@@ -16,7 +17,7 @@ public class DayTimeUI : MonoBehaviour
         LocalizationSettings.Instance.OnSelectedLocaleChanged += Instance_OnSelectedLocaleChanged;
     }
 
-    private void Instance_OnSelectedLocaleChanged(UnityEngine.Localization.Locale obj)
+    private void Instance_OnSelectedLocaleChanged(Locale locale)
     {
         // Reformats the day text with the new locale's template.
         OnDayPassed();

@@ -8,6 +8,8 @@ using Steamworks;
 using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;
+using UnityEngine.Localization.Settings;
+using UnityEngine.UI;
 
 public class MenuManager : MonoBehaviour
 {
@@ -45,7 +47,7 @@ public class MenuManager : MonoBehaviour
     public TextMeshProUGUI infoCashText;
     public TextMeshProUGUI infoDateText;
     public TextMeshProUGUI infoDifficultyText;
-    public UnityEngine.UI.RawImage infoImage;
+    public RawImage infoImage;
 
     private bool loading = false;
 
@@ -60,7 +62,7 @@ public class MenuManager : MonoBehaviour
         if (saveNameInputField.text.Length <= 0)
         {
             saveNameInputField.text = "";
-            saveNameInputField.placeholder.GetComponent<TextMeshProUGUI>().text = UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("Menu", "Cannot Be Empty");
+            saveNameInputField.placeholder.GetComponent<TextMeshProUGUI>().text = LocalizationSettings.StringDatabase.GetLocalizedString("Menu", "Cannot Be Empty");
             return false;
         }
 
@@ -68,7 +70,7 @@ public class MenuManager : MonoBehaviour
         if (saves.Count > 0 && ContainsSave(saveNameInputField.text + ".es3"))
         {
             saveNameInputField.text = "";
-            saveNameInputField.placeholder.GetComponent<TextMeshProUGUI>().text = UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("Menu", "Already Have This Save");
+            saveNameInputField.placeholder.GetComponent<TextMeshProUGUI>().text = LocalizationSettings.StringDatabase.GetLocalizedString("Menu", "Already Have This Save");
             return false;
         }
 
@@ -110,9 +112,9 @@ public class MenuManager : MonoBehaviour
         var list = new List<string>();
 
         difficultyDropdown.ClearOptions();
-        list.Add(UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("Menu", "Difficulty_Easy"));
-        list.Add(UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("Menu", "Difficulty_Medium"));
-        list.Add(UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("Menu", "Difficulty_Hard"));
+        list.Add(LocalizationSettings.StringDatabase.GetLocalizedString("Menu", "Difficulty_Easy"));
+        list.Add(LocalizationSettings.StringDatabase.GetLocalizedString("Menu", "Difficulty_Medium"));
+        list.Add(LocalizationSettings.StringDatabase.GetLocalizedString("Menu", "Difficulty_Hard"));
 
         difficultyDropdown.AddOptions(list);
         // Index 1 is Medium, matching the default value of the static difficulty.
@@ -141,7 +143,7 @@ public class MenuManager : MonoBehaviour
 
         if (Gamepad.current != null)
         {
-            gamepadInfoText.text = UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("Menu", "Gamepad Detected");
+            gamepadInfoText.text = LocalizationSettings.StringDatabase.GetLocalizedString("Menu", "Gamepad Detected");
         }
         else
         {
@@ -193,7 +195,7 @@ public class MenuManager : MonoBehaviour
                 var slotObject = Instantiate(saveSlotUIObject, saveSlotContent);
                 var slotUI = slotObject.GetComponent<UIContent>();
                 slotUI.nameText.text = "[BROKEN SAVE]" + f.Name;
-                slotUI.GetComponent<UnityEngine.UI.Button>().interactable = false;
+                slotUI.GetComponent<Button>().interactable = false;
 
                 continue;
             }
@@ -253,7 +255,7 @@ public class MenuManager : MonoBehaviour
             }
 
 
-            slotUI.descriptionText.text = s.date.ToShortDateString() + " " + s.date.ToShortTimeString() + "\n" + UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("Menu", "Difficulty_" + difficulty.ToString());
+            slotUI.descriptionText.text = s.date.ToShortDateString() + " " + s.date.ToShortTimeString() + "\n" + LocalizationSettings.StringDatabase.GetLocalizedString("Menu", "Difficulty_" + difficulty.ToString());
             slotUI.rawImage.texture = s.ss;
 
             slotUI.onClickEvent.AddListener(() =>
@@ -376,7 +378,7 @@ public class MenuManager : MonoBehaviour
                 {
                     Debug.LogError(e.StackTrace + " " + e.Message);
                 }
-                infoDifficultyText.text = UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("Menu", "Difficulty_" + difficulty.ToString());
+                infoDifficultyText.text = LocalizationSettings.StringDatabase.GetLocalizedString("Menu", "Difficulty_" + difficulty.ToString());
             }
             else
             {

@@ -1,8 +1,10 @@
 using System;
 using Group3d.Notifications;
+using SUPERCharacter;
 using UnityEngine;
+using UnityEngine.Localization.Settings;
 
-public class Mother : MonoBehaviour, SUPERCharacter.IInteractable
+public class Mother : MonoBehaviour, IInteractable
 {
     public static Mother instance;
     public int mental = 50;
@@ -107,11 +109,11 @@ public class Mother : MonoBehaviour, SUPERCharacter.IInteractable
     {
         if (canTalk)
         {
-            UIManager.instance.interactText.text = string.Format(UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Talk"), InteractKey().ToString()) + "\n" + string.Format(UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Mental"), mental);
+            UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Talk"), InteractKey().ToString()) + "\n" + string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Mental"), mental);
         }
         else
         {
-            UIManager.instance.interactText.text = string.Format(UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Mental"), mental);
+            UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Mental"), mental);
         }
 
         // Show is expected to be called every frame while she is targeted; the text clears itself
@@ -142,7 +144,7 @@ public class Mother : MonoBehaviour, SUPERCharacter.IInteractable
                 moneyGiven = true;
                 MoneyUI.instance.AddMoney(500);
 
-                Notifications.Send(UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Your mother gave you all the money she had"), NotificationType.Normal);
+                Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Your mother gave you all the money she had"), NotificationType.Normal);
             }
 
             AchievementManager.instance.SetAchievement("Buy Medicine For Mom");
@@ -150,7 +152,7 @@ public class Mother : MonoBehaviour, SUPERCharacter.IInteractable
         else
         {
             dialogue.GoToDialogueWithName("No Pills");
-            Notifications.Send(UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "I dont have that"), NotificationType.Normal);
+            Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "I dont have that"), NotificationType.Normal);
         }
     }
 

@@ -128,7 +128,7 @@ public class RobotNpc : MonoBehaviour, IInteractable
     public void Show()
     {
         UIManager.instance.secondInteractText.text = string.Format(
-            UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Hold to Sell"),
+            LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Hold to Sell"),
             InteractKey().ToString(), targetPrice.ToString("N1"));
         if (IsInvoking("Hide"))
         {

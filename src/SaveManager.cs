@@ -71,7 +71,7 @@ public class SaveManager : MonoBehaviour
 
     public static SaveManager instance;
     public static bool autoSave;
-    public static System.Action OnSave, OnLoad;
+    public static Action OnSave, OnLoad;
     public float lastSaveTime;
 
     private void Awake()

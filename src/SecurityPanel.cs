@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Experimental.Rendering;
 using UnityEngine.UI;
 
 public class SecurityPanel : MonoBehaviour
@@ -77,7 +78,7 @@ public class SecurityPanel : MonoBehaviour
                 slot.securityCamera = camera;
                 // With downgrade at 5 the feed renders at 384 by 216 instead of 1920 by 1080.
                 slot.renderTexture = new RenderTexture(1920 / downgrade, 1080 / downgrade, 0);
-                slot.renderTexture.depthStencilFormat = UnityEngine.Experimental.Rendering.GraphicsFormat.D16_UNorm;
+                slot.renderTexture.depthStencilFormat = GraphicsFormat.D16_UNorm;
                 slot.securityCamera.cam.targetTexture = slot.renderTexture;
 
                 // Old listeners are removed first so a reused slot does not open several cameras

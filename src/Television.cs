@@ -1,6 +1,8 @@
+using Group3d.Notifications;
 using SUPERCharacter;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Localization.Settings;
 using UnityEngine.Video;
 using YoutubePlayer;
 
@@ -57,7 +59,7 @@ public class Television : MonoBehaviour, IInteractable
 
     public void Show()
     {
-        UIManager.instance.interactText.text = string.Format(UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Use"), InteractKey().ToString());
+        UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Use"), InteractKey().ToString());
 
         if (IsInvoking("Hide")) CancelInvoke("Hide");
         Invoke("Hide", 0.1f);
@@ -123,7 +125,7 @@ public class Television : MonoBehaviour, IInteractable
         }
         else
         {
-            Group3d.Notifications.Notifications.Send("Loading", Group3d.Notifications.NotificationType.Info);
+            Notifications.Send("Loading", NotificationType.Info);
             PlayAsync(videoUrl);
         }
         

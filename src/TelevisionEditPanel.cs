@@ -1,5 +1,7 @@
+using Group3d.Notifications;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Localization.Settings;
 using UnityEngine.UI;
 
 public class TelevisionEditPanel : MonoBehaviour
@@ -21,11 +23,11 @@ public class TelevisionEditPanel : MonoBehaviour
 
             if (Television.current.videoPlayer.isPlaying)
             {
-                playOrStopText.text = UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Stop");
+                playOrStopText.text = LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Stop");
             }
             else
             {
-                playOrStopText.text = UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Start");
+                playOrStopText.text = LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Start");
             }
         }
     }
@@ -35,7 +37,7 @@ public class TelevisionEditPanel : MonoBehaviour
         // While an electric bill is open no set may start, and the url is left unchanged.
         if (BillsManager.instance.HasElectricBill())
         {
-            Group3d.Notifications.Notifications.Send(UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Bill Exists"), Group3d.Notifications.NotificationType.Info);
+            Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Bill Exists"), NotificationType.Info);
             return;
         }
 
@@ -45,7 +47,7 @@ public class TelevisionEditPanel : MonoBehaviour
             // The url is stored after Play so later-created sets and sync can replay it.
             Television.current.url = url;
 
-            playOrStopText.text = UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Stop");
+            playOrStopText.text = LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Stop");
 
             // Only when the edited set is the sync source does the change reach every other set.
             if (Television.sync == Television.current)
@@ -65,7 +67,7 @@ public class TelevisionEditPanel : MonoBehaviour
     {
         if (BillsManager.instance.HasElectricBill())
         {
-            Group3d.Notifications.Notifications.Send(UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Bill Exists"), Group3d.Notifications.NotificationType.Info);
+            Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Bill Exists"), NotificationType.Info);
             return;
         }
 
@@ -74,7 +76,7 @@ public class TelevisionEditPanel : MonoBehaviour
             if (Television.current.videoPlayer.isPlaying)
             {
                 Television.current.videoPlayer.Stop();
-                playOrStopText.text = UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Start");
+                playOrStopText.text = LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Start");
 
                 // Stopping the sync source stops all other sets too; stopping any other set
                 // affects only that one.
@@ -95,7 +97,7 @@ public class TelevisionEditPanel : MonoBehaviour
                 // on each panel open, so an empty field stops instead.
                 Television.current.Play(tMP_InputField.text);
                 Television.current.url = tMP_InputField.text;
-                playOrStopText.text = UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Stop");
+                playOrStopText.text = LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Stop");
 
                 if (Television.sync == Television.current)
                 {

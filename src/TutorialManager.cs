@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Localization.Settings;
 using Group3d.Notifications;
+using SlimUI.ModernMenu;
 
 /// <summary>
 /// Holds the ordered tutorial list; each step starts only once its required day is reached and the
@@ -34,7 +35,7 @@ public class TutorialManager : MonoBehaviour
         if (UIManager.instance.tutorialCanvasGroup.alpha > 0)
             return;
 
-        if (!SlimUI.ModernMenu.UISettingsManager.tutorial)
+        if (!UISettingsManager.tutorial)
             return;
 
         bool IsNextDayAction = false;
@@ -105,7 +106,7 @@ public class TutorialManager : MonoBehaviour
         }
         bool IsNextDayAction = false;
 
-        if (SlimUI.ModernMenu.UISettingsManager.tutorial)
+        if (UISettingsManager.tutorial)
         {
             foreach (var tutorial in tutorials)
             {
@@ -144,7 +145,7 @@ public class TutorialManager : MonoBehaviour
         {
             from = "Mother",
             message = "Mother_Mail",
-            date = System.DateTime.Now,
+            date = DateTime.Now,
         });
     }
     void OnTutorialEndedMail()
@@ -156,14 +157,14 @@ public class TutorialManager : MonoBehaviour
         {
             from = "Uncle",
             message = "Uncle_Mail",
-            date = System.DateTime.Now,
+            date = DateTime.Now,
         });
         AchievementManager.instance.SetAchievement("Educated");
     }
 
     public void Next()
     {
-        if (SlimUI.ModernMenu.UISettingsManager.tutorial)
+        if (UISettingsManager.tutorial)
         {
             //loop foreach and find first incomplete tutorial
             foreach (var t in tutorials)
@@ -240,7 +241,7 @@ public class TutorialManager : MonoBehaviour
     }
     public bool IsCompleted(TutorialType tutorialType)
     {
-        if (SlimUI.ModernMenu.UISettingsManager.tutorial)
+        if (UISettingsManager.tutorial)
         {
             if (GetTutorial(current).requiredDay > 0)
                 return true;
@@ -270,7 +271,7 @@ public class TutorialManager : MonoBehaviour
     {
         // With the tutorial on, only the current step can complete, unless the current step waits
         // on a later day.
-        if (SlimUI.ModernMenu.UISettingsManager.tutorial && (current != tutorialType && GetTutorial(current).requiredDay <= EnviroSkyMgr.instance.GetCurrentDay()))
+        if (UISettingsManager.tutorial && (current != tutorialType && GetTutorial(current).requiredDay <= EnviroSkyMgr.instance.GetCurrentDay()))
             return;
 
         foreach (var t in tutorials)

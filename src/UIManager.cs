@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using EasyBuildSystem.Packages.Addons.CircularBuildingMenu;
 using MibeRia;
+using MTAssets.EasyMinimapSystem;
 using Group3d.Notifications;
 using SUPERCharacter;
 using TMPro;
@@ -196,7 +197,7 @@ public class UIManager : MonoBehaviour
                     minimapRendererCanvasGroup.gameObject.SetActive(false);
                     
                     
-                    SUPERCharacterAIO.instance.GetComponent<MTAssets.EasyMinimapSystem.MinimapCamera>().enabled = false;
+                    SUPERCharacterAIO.instance.GetComponent<MinimapCamera>().enabled = false;
                 }
             }
             stationInfosTransform.position =
@@ -213,7 +214,7 @@ public class UIManager : MonoBehaviour
             {
                 minimapRendererCanvasGroup.gameObject.SetActive(true);
                 
-                SUPERCharacterAIO.instance.GetComponent<MTAssets.EasyMinimapSystem.MinimapCamera>().enabled = true;
+                SUPERCharacterAIO.instance.GetComponent<MinimapCamera>().enabled = true;
             }
             
             stationInfosTransform.position =
@@ -375,7 +376,7 @@ public class UIManager : MonoBehaviour
         // the fullscreen map free the mouse but leave the HUD alone.
         if (menuObject.activeSelf
             || dialoguePanelUI.gameObject.activeSelf
-            || MTAssets.EasyMinimapSystem.GameController.instance.fullScreenMapObj.activeSelf
+            || GameController.instance.fullScreenMapObj.activeSelf
             || CashRegister.IsUsing
             || uICircularBuildingMenu.IsOpened /* Si le menu de bâtiment est ouvert*/ 
             || busStationPanelObject.activeSelf 

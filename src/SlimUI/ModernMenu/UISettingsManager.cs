@@ -1,4 +1,5 @@
 using System;
+using AtmosphericHeightFog;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Rendering;
@@ -69,7 +70,7 @@ namespace SlimUI.ModernMenu{
         
         public AudioMixerGroup musicMixer;
 		private Volume volume;
-		private AtmosphericHeightFog.HeightFogGlobal heightFogGlobal;
+		private HeightFogGlobal heightFogGlobal;
         public static bool tutorial = true;
 
 		/// <summary>
@@ -83,7 +84,7 @@ namespace SlimUI.ModernMenu{
 
         public void Start(){
             volume = FindObjectOfType<Volume>(true);
-            heightFogGlobal = FindObjectOfType<AtmosphericHeightFog.HeightFogGlobal>(true);
+            heightFogGlobal = FindObjectOfType<HeightFogGlobal>(true);
 
 			// Set maxValue before value. Otherwise a saved sensitivity above the slider's editor
 			// maximum would be clamped, up to the limit of 4.
