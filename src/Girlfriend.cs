@@ -140,10 +140,10 @@ public class Girlfriend : MonoBehaviour, IInteractable
             dialogue.GoToDialogueWithName("Normal");
         }
 
-        Vector3 newAngle = Camera.main.transform.position - transform.position;
+        Vector3 direction = Camera.main.transform.position - transform.position;
         // Y is flattened so she turns only around the vertical axis to face the camera.
-        newAngle.y = 0;
-        transform.rotation = Quaternion.LookRotation(newAngle);
+        direction.y = 0;
+        transform.rotation = Quaternion.LookRotation(direction);
 
         canTalk = false;
     }

@@ -137,14 +137,14 @@ public class SaveManager : MonoBehaviour
         {
             try
             {
-                var part = UpgradeablePump.upgradeablePumps[i];
-                if (part)
+                var pump = UpgradeablePump.upgradeablePumps[i];
+                if (pump)
                 {
                     // A pump is only recorded when it has no first pump or that first pump is
                     // unlocked, so locked pumps load back in their default state.
-                    if (part.firstPump == null || part.firstPump.isUnlocked)
+                    if (pump.firstPump == null || pump.firstPump.isUnlocked)
                     {
-                        upgradeablePumps.Add(part.transform.position, part.currentUpgrade);
+                        upgradeablePumps.Add(pump.transform.position, pump.currentUpgrade);
                     }
                 }
             }
@@ -500,15 +500,15 @@ public class SaveManager : MonoBehaviour
             {
                 for (int i = 0; i < UpgradeablePump.upgradeablePumps.Count; i++)
                 {
-                    var part = UpgradeablePump.upgradeablePumps[i];
-                    if (Vector3.Distance(part.transform.position, pair.Key) <= 1)
+                    var pump = UpgradeablePump.upgradeablePumps[i];
+                    if (Vector3.Distance(pump.transform.position, pair.Key) <= 1)
                     {
-                        if (part.firstPump)
+                        if (pump.firstPump)
                         {
-                            part.firstPump.OnUnlocked();
+                            pump.firstPump.OnUnlocked();
                         }
-                        part.currentUpgrade = pair.Value;
-                        part.OnUpgraded(true);
+                        pump.currentUpgrade = pair.Value;
+                        pump.OnUpgraded(true);
                         break;
                     }
                 }

@@ -42,9 +42,9 @@ public class SecurityPanel : MonoBehaviour
         // rendered.
         if (BillsManager.instance.HasElectricBill()) 
         {
-            foreach (var camera in cameraSlots)
+            foreach (var slot in cameraSlots)
             {
-                camera.rawImage.gameObject.SetActive(false);
+                slot.rawImage.gameObject.SetActive(false);
             }
             return;
         }
@@ -53,9 +53,9 @@ public class SecurityPanel : MonoBehaviour
         StopAllCoroutines();
         StartCoroutine(RenderOnce());
 
-        foreach (var camera in cameraSlots)
+        foreach (var slot in cameraSlots)
         {
-            camera.rawImage.gameObject.SetActive(false);
+            slot.rawImage.gameObject.SetActive(false);
         }
 
         var counter = 0;
@@ -101,35 +101,35 @@ public class SecurityPanel : MonoBehaviour
         // as the thumbnail, and it is switched off again.
         yield return new WaitForSeconds(0.25f);
 
-        foreach (var camera in cameraSlots)
+        foreach (var slot in cameraSlots)
         {
-            if(camera.securityCamera)
+            if(slot.securityCamera)
             {
-                camera.securityCamera.cam.gameObject.SetActive(true);
+                slot.securityCamera.cam.gameObject.SetActive(true);
                 yield return new WaitForEndOfFrame();
 
                 // The thumbnail from the previous opening is destroyed before a new one replaces
                 // it.
-                if (camera.rawImage.texture is RenderTexture)
+                if (slot.rawImage.texture is RenderTexture)
                 {
-                    Destroy(camera.rawImage.texture);
+                    Destroy(slot.rawImage.texture);
                 }
 
-                var renderTextureRef = new RenderTexture(camera.renderTexture);
-                camera.securityCamera.cam.targetTexture = renderTextureRef;
-                camera.rawImage.texture = renderTextureRef;
+                var renderTextureRef = new RenderTexture(slot.renderTexture);
+                slot.securityCamera.cam.targetTexture = renderTextureRef;
+                slot.rawImage.texture = renderTextureRef;
 
                 yield return new WaitForSeconds(0.25f);
 
-                camera.securityCamera.cam.gameObject.SetActive(false);
+                slot.securityCamera.cam.gameObject.SetActive(false);
             }
         }
 
-        foreach (var camera in cameraSlots)
+        foreach (var slot in cameraSlots)
         {
-            if (camera.securityCamera)
+            if (slot.securityCamera)
             {
-                camera.securityCamera.cam.gameObject.SetActive(false);
+                slot.securityCamera.cam.gameObject.SetActive(false);
             }
         }
     }
@@ -167,14 +167,14 @@ public class SecurityPanel : MonoBehaviour
 
     private void OnDisable()
     {
-        foreach (var camera in cameraSlots)
+        foreach (var slot in cameraSlots)
         {
-            if (camera.securityCamera)
+            if (slot.securityCamera)
             {
-                camera.securityCamera.cam.gameObject.SetActive(false);
+                slot.securityCamera.cam.gameObject.SetActive(false);
             }
 
-            camera.rawImage.GetComponentInChildren<Image>(true).enabled = true;
+            slot.rawImage.GetComponentInChildren<Image>(true).enabled = true;
         }
 
         playCameraPanel.SetActive(false);
