@@ -1,7 +1,7 @@
 using AtmosphericHeightFog;
 using EasyBuildSystem.Features.Runtime.Buildings.Manager;
 using EasyBuildSystem.Features.Runtime.Buildings.Placer;
-using MibeRia;
+using GleyTrafficSystem;
 using Unity.AI.Navigation;
 using UnityEngine;
 using static Example.Build;

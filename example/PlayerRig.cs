@@ -1,5 +1,5 @@
 using EasyBuildSystem.Examples.Bases.Scripts.FirstPerson;
-using MibeRia;
+using GleyTrafficSystem;
 using SUPERCharacter;
 using UnityEngine;
 using UnityEngine.Rendering.Universal;

@@ -25,7 +25,7 @@ namespace Example
         public static BusStation stationBusStop, homeBusStop;
         public static Portal portal;
         public static CollectableGem[] gems;
-        public static MibeRia.VehicleComponent[] traffic;
+        public static GleyTrafficSystem.VehicleComponent[] traffic;
     }
 
     /// <summary>
@@ -76,12 +76,12 @@ namespace Example
         static void Traffic(Transform town)
         {
             var spots = new[] { (new Vector3(-30, 0, -5), 90f), (new Vector3(30, 0, 20), 270f) };
-            World.traffic = new MibeRia.VehicleComponent[spots.Length];
+            World.traffic = new GleyTrafficSystem.VehicleComponent[spots.Length];
             for (int i = 0; i < spots.Length; i++)
             {
                 var car = Go("Traffic Car " + (i + 1), town, spots[i].Item1, spots[i].Item2);
                 Parts.Body(car, new Vector3(1.8f, 1.4f, 4.4f));
-                World.traffic[i] = car.Add<MibeRia.VehicleComponent>();
+                World.traffic[i] = car.Add<GleyTrafficSystem.VehicleComponent>();
             }
         }
 

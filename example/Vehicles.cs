@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using EPOOutline;
-using MibeRia;
+using GleyTrafficSystem;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.Rendering.Universal;

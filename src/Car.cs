@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using MibeRia;
+using GleyTrafficSystem;
 
 /// <summary>
 /// Waypoint-following AI car. Children of enterTransform are visited in order, then the car idles;

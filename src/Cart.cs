@@ -214,7 +214,7 @@ public class Cart : MonoBehaviour, SUPERCharacter.IInteractable
             lastInteractTime = Time.time;
             ClampedCamera.instance.enabled = true;
 
-            MibeRia.CameraFollow.instance.carCamera.tag = "MainCamera";
+            GleyTrafficSystem.CameraFollow.instance.carCamera.tag = "MainCamera";
             Demo_FirstPersonCamera.instance.enabled = false;
             Demo_FirstPersonController.instance.enabled = false;
             Demo_FirstPersonController.instance.GetComponent<CharacterController>().enabled = false;

@@ -1,6 +1,6 @@
 using UnityEngine;
 using ValneTix.ModernMenu;
-using MibeRia;
+using GleyTrafficSystem;
 
 /// <summary>
 /// Mouse-look camera. Starts disabled; while enabled it swaps CameraFollow to the car camera, and

@@ -4,7 +4,7 @@ using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
 using TMPro;
 using UnityEngine.AI;
-using MibeRia;
+using GleyTrafficSystem;
 using UnityEngine.Events;
 using Group3d.Notifications;
 /// <summary>

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using SUPERCharacter;
-using MibeRia;
+using GleyTrafficSystem;
 using EasyBuildSystem.Examples.Bases.Scripts.FirstPerson;
 using TMPro;
 using UnityEngine.Localization.Settings;

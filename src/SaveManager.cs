@@ -1,7 +1,7 @@
 using EasyBuildSystem.Features.Runtime.Bases;
 using EasyBuildSystem.Features.Runtime.Buildings.Manager;
 using EasyBuildSystem.Features.Runtime.Buildings.Part;
-using MibeRia;
+using GleyTrafficSystem;
 using System;
 using System.Collections;
 using System.Collections.Generic;

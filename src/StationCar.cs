@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using MibeRia;
+using GleyTrafficSystem;
 using UnityEngine.AI;
 using SUPERCharacter;
 using EPOOutline;
@@ -32,7 +32,7 @@ public class StationCar : MonoBehaviour, IInteractable, NPCIInteractable
     public float slowMotorTorque = 30f;
     public float brakeTorque = 1000f;
     public float maxSteeringAngle;
-    MibeRia.VehicleLightsComponent lightsComponent;
+    GleyTrafficSystem.VehicleLightsComponent lightsComponent;
     bool brake;
     Rigidbody rb;
     public Transform targetTransform;

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using EasyBuildSystem.Packages.Addons.CircularBuildingMenu;
-using MibeRia;
+using GleyTrafficSystem;
 using Group3d.Notifications;
 using SUPERCharacter;
 using TMPro;

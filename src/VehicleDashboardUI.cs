@@ -1,4 +1,4 @@
-using MibeRia;
+using GleyTrafficSystem;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

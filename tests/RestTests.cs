@@ -565,7 +565,7 @@ namespace Tests
             Player.Press(KeyCode.Tab);
             // Sam at work, cars at the station, one on its way in.
             Assert.True(Host.RunUntil(() => station.workers.Count > 0 && Object.FindObjectsOfType<StationCar>().Any(c => c.stationCarStatus != StationCarStatus.Idle), 60));
-            var density = Object.FindObjectOfType<MibeRia.DensityManager>();
+            var density = Object.FindObjectOfType<GleyTrafficSystem.DensityManager>();
             Assert.Equal(World.traffic, density.trafficVehicles.GetVehicleList());
             // Everything astray.
             var sam = station.workers[0];

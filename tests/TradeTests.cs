@@ -1,7 +1,7 @@
 using System.Linq;
 using Example;
 using Group3d.Notifications;
-using MibeRia;
+using GleyTrafficSystem;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;

@@ -1,10 +1,10 @@
-// Stand-in for the traffic package's density manager (MibeRia.DensityManager): the city's traffic
+// Stand-in for the traffic package's density manager (GleyTrafficSystem.DensityManager): the city's traffic
 // vehicles, taken from the scene when it starts, and removing one by its index, which takes it off
 // the list and off the road.
 using System.Collections.Generic;
 using UnityEngine;
 
-namespace MibeRia
+namespace GleyTrafficSystem
 {
     public class DensityManager : MonoBehaviour
     {

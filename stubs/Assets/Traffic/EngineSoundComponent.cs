@@ -1,8 +1,8 @@
-// Stand-in for the traffic package's engine sound (MibeRia.EngineSoundComponent): it holds whether
+// Stand-in for the traffic package's engine sound (GleyTrafficSystem.EngineSoundComponent): it holds whether
 // the engine sounds, its volume and the pitch that follows the engine's rpm. Nothing is heard.
 using UnityEngine;
 
-namespace MibeRia
+namespace GleyTrafficSystem
 {
     public class EngineSoundComponent : MonoBehaviour
     {

@@ -1,9 +1,9 @@
-// Stand-in for the traffic package's shared types (the MibeRia namespace of the game's copy of it):
+// Stand-in for the traffic package's shared types (the GleyTrafficSystem namespace of the game's copy of it):
 // blinker states, vehicle types, drive actions, intersection types and traffic light colours, with
 // the values the game names, and the base of an intersection.
 using UnityEngine;
 
-namespace MibeRia
+namespace GleyTrafficSystem
 {
     public enum BlinkType
     {

@@ -1,9 +1,9 @@
-// Stand-in for the traffic package's player-car input (MibeRia.UIInput), which the player's car adds
+// Stand-in for the traffic package's player-car input (GleyTrafficSystem.UIInput), which the player's car adds
 // while it is driven: throttle from the Vertical axis, steering from the Horizontal axis and the
 // brake on Space.
 using UnityEngine;
 
-namespace MibeRia
+namespace GleyTrafficSystem
 {
     public class UIInput : MonoBehaviour
     {

@@ -3,7 +3,7 @@
 // the scene's waypoints the first time it is asked for: each waypoint, numbered in that order, is a
 // spawn waypoint in the square cell under it for the vehicle types it allows.
 using System.Collections.Generic;
-using MibeRia;
+using GleyTrafficSystem;
 using UnityEngine;
 
 namespace GleyUrbanAssets

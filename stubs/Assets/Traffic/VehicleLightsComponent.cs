@@ -1,9 +1,9 @@
-// Stand-in for the traffic package's vehicle lights (MibeRia.VehicleLightsComponent): it holds the
+// Stand-in for the traffic package's vehicle lights (GleyTrafficSystem.VehicleLightsComponent): it holds the
 // state of a car's main, brake and reverse lights and its blinker, which blinks twice a second by
 // the time the car passes in. Nothing is lit.
 using UnityEngine;
 
-namespace MibeRia
+namespace GleyTrafficSystem
 {
     public class VehicleLightsComponent : MonoBehaviour
     {

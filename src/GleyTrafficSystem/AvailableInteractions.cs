@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace MibeRia
+namespace GleyTrafficSystem
 {
     /// <summary>
     /// Maps each obstacle source to a drive action: players and dynamic objects give

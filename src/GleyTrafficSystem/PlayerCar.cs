@@ -6,7 +6,7 @@ using UnityEngine;
 using SUPERCharacter; 
 using EasyBuildSystem.Examples.Bases.Scripts.FirstPerson;
 
-namespace MibeRia
+namespace GleyTrafficSystem
 {
     using Notifications = Group3d.Notifications.Notifications;
 

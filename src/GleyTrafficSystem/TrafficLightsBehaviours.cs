@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-namespace MibeRia
+namespace GleyTrafficSystem
 {
     /// <summary>
     /// Defines traffic lights behavior for intersections

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-namespace MibeRia
+namespace GleyTrafficSystem
 {
     /// <summary>
     /// Identifies an intersection by its type plus its index.

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-namespace MibeRia
+namespace GleyTrafficSystem
 {
     /// <summary>
     /// Various types of behavior for picking spawn waypoints for cars.

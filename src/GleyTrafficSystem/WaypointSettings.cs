@@ -2,7 +2,7 @@ using GleyUrbanAssets;
 using System.Collections.Generic;
 using UnityEngine;
 
-namespace MibeRia
+namespace GleyTrafficSystem
 {
     /// <summary>
     /// Settings for each waypoint

@@ -3,7 +3,7 @@ using UnityEngine;
 using EasyBuildSystem.Examples.Bases.Scripts.FirstPerson;
 using ValneTix.ModernMenu;
 
-namespace MibeRia
+namespace GleyTrafficSystem
 {
     /// <summary>
     /// Third-person chase camera for the car, with a first-person mode toggled by V. Enabling it

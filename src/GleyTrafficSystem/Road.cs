@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace MibeRia
+namespace GleyTrafficSystem
 {
     /// <summary>
     /// Project-level road type; all behaviour comes from RoadBase.

@@ -1,7 +1,7 @@
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
-namespace MibeRia
+namespace GleyTrafficSystem
 {
     /// <summary>
     /// Plain subclass of the UI Button with no added behaviour.
