@@ -1,5 +1,5 @@
 using EasyBuildSystem.Features.Runtime.Buildings.Part;
-using DorroTo;
+using SojaExiles;
 using SUPERCharacter;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,4 @@
-namespace DorroTo
+namespace SojaExiles
 {
     /// <summary>
     /// Toggles an Animator-driven door with E and shows a localized open or close prompt.
