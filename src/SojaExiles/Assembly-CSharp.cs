@@ -528,7 +528,7 @@ namespace EasyBuildSystem.Packages.Addons.AdvancedBuilding
         CARRIABLE
     }
 }
-namespace TORBENIA.MeshAnimator
+namespace FSG.MeshAnimator
 {
     public enum MeshNormalMode
     {
