@@ -1,17 +1,25 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using SUPERCharacter;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.Localization.Settings;
+
 namespace SojaExiles
 {
     /// <summary>
     /// Toggles an Animator-driven door with E and shows a localized open or close prompt.
     /// </summary>
-    public class opencloseDoor : global::UnityEngine.MonoBehaviour, global::SUPERCharacter.IInteractable
+    public class opencloseDoor : MonoBehaviour, IInteractable
     {
-        public global::UnityEngine.Animator openandclose;
+        public Animator openandclose;
 
         public bool open;
 
-        public global::UnityEngine.KeyCode InteractKey()
+        public KeyCode InteractKey()
         {
-            return global::UnityEngine.KeyCode.E;
+            return KeyCode.E;
         }
 
         private void Start()
@@ -55,11 +63,11 @@ namespace SojaExiles
             // entry has no placeholder, the key is simply left out of the prompt.
             if (open)
             {
-                ((global::TMPro.TMP_Text)global::UIManager.instance.interactText).text = string.Format(global::UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString((global::UnityEngine.Localization.Tables.TableReference)"UI", (global::UnityEngine.Localization.Tables.TableEntryReference)"Press to Close"), (object)InteractKey().ToString());
+                UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Close"), InteractKey().ToString());
             }
             else
             {
-                ((global::TMPro.TMP_Text)global::UIManager.instance.interactText).text = string.Format(global::UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString((global::UnityEngine.Localization.Tables.TableReference)"UI", (global::UnityEngine.Localization.Tables.TableEntryReference)"Press to Open"), (object)InteractKey().ToString());
+                UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Open"), InteractKey().ToString());
             }
             if (IsInvoking("Hide"))
             {
@@ -73,10 +81,10 @@ namespace SojaExiles
 
         private void Hide()
         {
-            ((global::TMPro.TMP_Text)global::UIManager.instance.interactText).text = "";
+            UIManager.instance.interactText.text = "";
         }
 
-        private global::System.Collections.IEnumerator opening()
+        private IEnumerator opening()
         {
             // State names must match the Animator exactly; "Opening" and "Closing" differ from the
             // Animation variant's "Open" and "Close".
@@ -84,29 +92,29 @@ namespace SojaExiles
             // open flips before the wait and nothing runs after it, so another Interact during the
             // 0.5 s clip starts the reverse clip at once.
             open = true;
-            yield return new global::UnityEngine.WaitForSeconds(0.5f);
+            yield return new WaitForSeconds(0.5f);
         }
 
-        private global::System.Collections.IEnumerator closing()
+        private IEnumerator closing()
         {
             openandclose.Play("Closing");
             open = false;
-            yield return new global::UnityEngine.WaitForSeconds(0.5f);
+            yield return new WaitForSeconds(0.5f);
         }
     }
 
     /// <summary>
     /// Same as opencloseDoor, but it drives a legacy Animation component by clip name.
     /// </summary>
-    public class opencloseDoorAnimation : global::UnityEngine.MonoBehaviour, global::SUPERCharacter.IInteractable
+    public class opencloseDoorAnimation : MonoBehaviour, IInteractable
     {
-        public global::UnityEngine.Animation animation;
+        public Animation animation;
 
         public bool open;
 
-        public global::UnityEngine.KeyCode InteractKey()
+        public KeyCode InteractKey()
         {
-            return global::UnityEngine.KeyCode.E;
+            return KeyCode.E;
         }
 
         private void Start()
@@ -145,11 +153,11 @@ namespace SojaExiles
         {
             if (open)
             {
-                ((global::TMPro.TMP_Text)global::UIManager.instance.interactText).text = string.Format(global::UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString((global::UnityEngine.Localization.Tables.TableReference)"UI", (global::UnityEngine.Localization.Tables.TableEntryReference)"Press to Close"), (object)InteractKey().ToString());
+                UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Close"), InteractKey().ToString());
             }
             else
             {
-                ((global::TMPro.TMP_Text)global::UIManager.instance.interactText).text = string.Format(global::UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString((global::UnityEngine.Localization.Tables.TableReference)"UI", (global::UnityEngine.Localization.Tables.TableEntryReference)"Press to Open"), (object)InteractKey().ToString());
+                UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Open"), InteractKey().ToString());
             }
             if (IsInvoking("Hide"))
             {
@@ -160,10 +168,10 @@ namespace SojaExiles
 
         private void Hide()
         {
-            ((global::TMPro.TMP_Text)global::UIManager.instance.interactText).text = "";
+            UIManager.instance.interactText.text = "";
         }
 
-        private global::System.Collections.IEnumerator opening()
+        private IEnumerator opening()
         {
             // Either Play call may throw; the empty catch swallows it, and the door counts as open
             // only when both calls went through. The second call names a clip with a trailing
@@ -177,15 +185,15 @@ namespace SojaExiles
             catch
             {
             }
-            yield return new global::UnityEngine.WaitForSeconds(0.5f);
+            yield return new WaitForSeconds(0.5f);
         }
 
-        private global::System.Collections.IEnumerator closing()
+        private IEnumerator closing()
         {
             // No try here, so an exception from Play stops the coroutine before open is cleared.
             animation.Play("Close");
             open = false;
-            yield return new global::UnityEngine.WaitForSeconds(0.5f);
+            yield return new WaitForSeconds(0.5f);
         }
     }
 
@@ -193,33 +201,33 @@ namespace SojaExiles
     /// Pitch goes on this transform, usually the camera, and yaw goes on playerBody, so movement
     /// follows yaw only.
     /// </summary>
-    public class MouseLook : global::UnityEngine.MonoBehaviour
+    public class MouseLook : MonoBehaviour
     {
         public float mouseXSensitivity = 100f;
 
-        public global::UnityEngine.Transform playerBody;
+        public Transform playerBody;
 
         private float xRotation;
 
         private void Start()
         {
             // Locks and hides the cursor for the whole session; nothing here unlocks it.
-            global::UnityEngine.Cursor.lockState = global::UnityEngine.CursorLockMode.Locked;
+            Cursor.lockState = CursorLockMode.Locked;
         }
 
         private void Update()
         {
             // Sensitivity 100 with an axis value of 1 at 60 fps gives 100 × 1 × 0.0167 ≈ 1.7
             // degrees this frame. The same sensitivity applies to both axes.
-            float num = global::UnityEngine.Input.GetAxis("Mouse X") * mouseXSensitivity * global::UnityEngine.Time.deltaTime;
-            float num2 = global::UnityEngine.Input.GetAxis("Mouse Y") * mouseXSensitivity * global::UnityEngine.Time.deltaTime;
+            float num = Input.GetAxis("Mouse X") * mouseXSensitivity * Time.deltaTime;
+            float num2 = Input.GetAxis("Mouse Y") * mouseXSensitivity * Time.deltaTime;
             // Subtracting makes moving the mouse up look up, because a negative X angle pitches
             // the view upward.
             xRotation -= num2;
             // Clamping to ±90 keeps the view from flipping over the vertical.
-            xRotation = global::UnityEngine.Mathf.Clamp(xRotation, -90f, 90f);
-            ((global::UnityEngine.Component)this).transform.localRotation = global::UnityEngine.Quaternion.Euler(xRotation, 0f, 0f);
-            playerBody.Rotate(global::UnityEngine.Vector3.up * num);
+            xRotation = Mathf.Clamp(xRotation, -90f, 90f);
+            transform.localRotation = Quaternion.Euler(xRotation, 0f, 0f);
+            playerBody.Rotate(Vector3.up * num);
         }
     }
 
@@ -227,26 +235,26 @@ namespace SojaExiles
     /// Walks relative to the object's own facing and adds its own gravity through a
     /// CharacterController.
     /// </summary>
-    public class PlayerMovement : global::UnityEngine.MonoBehaviour
+    public class PlayerMovement : MonoBehaviour
     {
         public float speed = 5f;
 
         public float gravity = -15f;
 
-        public global::UnityEngine.CharacterController controller;
+        public CharacterController controller;
 
-        private global::UnityEngine.Vector3 velocity;
+        private Vector3 velocity;
 
         private bool isGrounded;
 
         private void Update()
         {
-            float axis = global::UnityEngine.Input.GetAxis("Horizontal");
-            float axis2 = global::UnityEngine.Input.GetAxis("Vertical");
+            float axis = Input.GetAxis("Horizontal");
+            float axis2 = Input.GetAxis("Vertical");
             // Diagonal input can reach length √2, so diagonal speed can be up to about 7.1 at
             // speed 5.
-            global::UnityEngine.Vector3 val = ((global::UnityEngine.Component)this).transform.right * axis + ((global::UnityEngine.Component)this).transform.forward * axis2;
-            controller.Move(val * speed * global::UnityEngine.Time.deltaTime);
+            Vector3 val = transform.right * axis + transform.forward * axis2;
+            controller.Move(val * speed * Time.deltaTime);
             // On the ground the fall speed starts again from a small downward push, so it does not
             // build up while standing.
             isGrounded = controller.isGrounded;
@@ -256,25 +264,25 @@ namespace SojaExiles
             }
             // Gravity adds to velocity.y every frame. At -15, one second of falling gives -15
             // units per second.
-            velocity.y += gravity * global::UnityEngine.Time.deltaTime;
+            velocity.y += gravity * Time.deltaTime;
             // A separate Move call, so vertical motion is applied after horizontal and collides on
             // its own.
-            controller.Move(velocity * global::UnityEngine.Time.deltaTime);
+            controller.Move(velocity * Time.deltaTime);
         }
     }
 
     /// <summary>
     /// Window variant. Interact starts the coroutines directly, with no public Open or Close.
     /// </summary>
-    public class opencloseWindow : global::UnityEngine.MonoBehaviour, global::SUPERCharacter.IInteractable
+    public class opencloseWindow : MonoBehaviour, IInteractable
     {
-        public global::UnityEngine.Animator openandclosewindow;
+        public Animator openandclosewindow;
 
         public bool open;
 
-        public global::UnityEngine.KeyCode InteractKey()
+        public KeyCode InteractKey()
         {
-            return global::UnityEngine.KeyCode.E;
+            return KeyCode.E;
         }
 
         private void Start()
@@ -303,11 +311,11 @@ namespace SojaExiles
         {
             if (open)
             {
-                ((global::TMPro.TMP_Text)global::UIManager.instance.interactText).text = string.Format(global::UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString((global::UnityEngine.Localization.Tables.TableReference)"UI", (global::UnityEngine.Localization.Tables.TableEntryReference)"Press to Close"), (object)InteractKey().ToString());
+                UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Close"), InteractKey().ToString());
             }
             else
             {
-                ((global::TMPro.TMP_Text)global::UIManager.instance.interactText).text = string.Format(global::UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString((global::UnityEngine.Localization.Tables.TableReference)"UI", (global::UnityEngine.Localization.Tables.TableEntryReference)"Press to Open"), (object)InteractKey().ToString());
+                UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Open"), InteractKey().ToString());
             }
             if (IsInvoking("Hide"))
             {
@@ -318,23 +326,23 @@ namespace SojaExiles
 
         private void Hide()
         {
-            ((global::TMPro.TMP_Text)global::UIManager.instance.interactText).text = "";
+            UIManager.instance.interactText.text = "";
         }
 
-        private global::System.Collections.IEnumerator opening()
+        private IEnumerator opening()
         {
             // The Animator needs states with these exact names, "Openingwindow" and
             // "Closingwindow".
             openandclosewindow.Play("Openingwindow");
             open = true;
-            yield return new global::UnityEngine.WaitForSeconds(0.5f);
+            yield return new WaitForSeconds(0.5f);
         }
 
-        private global::System.Collections.IEnumerator closing()
+        private IEnumerator closing()
         {
             openandclosewindow.Play("Closingwindow");
             open = false;
-            yield return new global::UnityEngine.WaitForSeconds(0.5f);
+            yield return new WaitForSeconds(0.5f);
         }
     }
 }
@@ -499,7 +507,7 @@ namespace Gaia
         AllTerrains
     }
 
-    [global::System.Serializable]
+    [Serializable]
     public enum ClearSpawnFrom
     {
         AnySource,
@@ -544,21 +552,21 @@ namespace FSG.MeshAnimator
         AppliedToTransform
     }
 }
-[global::System.Serializable]
+[Serializable]
 public struct ChatterBadge
 {
     public string id;
 
     public string version;
 }
-[global::System.Serializable]
+[Serializable]
 public struct ChatterEmote
 {
     public string id;
 
     public Index[] indexes;
 
-    [global::System.Serializable]
+    [Serializable]
     public struct Index
     {
         public int startIndex;
@@ -570,7 +578,7 @@ public struct ChatterEmote
 /// Unity stores serialized enum fields as their integer value. Inserting or reordering members in
 /// these enums shifts what saved data and inspector fields point to.
 /// </summary>
-[global::System.Serializable]
+[Serializable]
 public enum ComputerPartType
 {
     Chair,
@@ -580,21 +588,21 @@ public enum ComputerPartType
     Mouse,
     Table
 }
-[global::System.Serializable]
+[Serializable]
 public struct DialogueChoice
 {
     public string text;
 
-    public global::UnityEngine.Events.UnityEvent onSelectedEvent;
+    public UnityEvent onSelectedEvent;
 }
-[global::System.Serializable]
+[Serializable]
 public struct DialogueEntry
 {
     public string text;
 
     public DialogueChoice[] choices;
 }
-[global::System.Serializable]
+[Serializable]
 public enum FuelType
 {
     Gasoline,
@@ -602,26 +610,26 @@ public enum FuelType
     LPG,
     Electric
 }
-[global::System.Serializable]
+[Serializable]
 public struct GlobalEvent
 {
-    public global::System.Collections.Generic.List<EventManager.EventType> globalEventTypes;
+    public List<EventManager.EventType> globalEventTypes;
 
-    public global::System.Collections.Generic.List<int> votes;
+    public List<int> votes;
 }
 public enum MaskMapExportMultiTerrainOption
 {
     SeparateTextures,
     OneCombinedTexture
 }
-[global::System.Serializable]
+[Serializable]
 public enum NewStatus
 {
     BrandNew,
     Newish,
     SecondHand
 }
-[global::System.Serializable]
+[Serializable]
 public enum PickableType
 {
     None,
@@ -637,7 +645,7 @@ public enum PickableType
     PaperTowel,
     Decoration
 }
-[global::System.Serializable]
+[Serializable]
 public enum StationCarStatus
 {
     Entering,
@@ -651,7 +659,7 @@ public enum StationCarStatus
     ToInflate,
     Inflate
 }
-[global::System.Serializable]
+[Serializable]
 public enum StationCustomerStatus
 {
     Idle,
@@ -679,7 +687,7 @@ public enum StationCustomerStatus
 /// Steps are stored by position. Adding a step anywhere but the end renumbers every later step in
 /// existing data.
 /// </summary>
-[global::System.Serializable]
+[Serializable]
 public enum TutorialType
 {
     ReachToStation,
@@ -729,13 +737,13 @@ public enum TutorialType
     UpgradeWC,
     UpgradePump
 }
-[global::System.Serializable]
+[Serializable]
 public enum UpgradeType
 {
     Player,
     Station
 }
-[global::System.Serializable]
+[Serializable]
 public enum WorkerState
 {
     Idle,
@@ -752,7 +760,7 @@ public enum WorkerState
     Ordering,
     Sitting
 }
-[global::System.Serializable]
+[Serializable]
 public enum WorkerType
 {
     Pump,
@@ -774,7 +782,7 @@ public struct NoiseConfiguration
 }
 public struct SlicingConfiguration
 {
-    public global::UnityEngine.Vector3Int slices;
+    public Vector3Int slices;
 
     public float offset_variations;
 
