@@ -32,18 +32,18 @@ public class AutoDoor : MonoBehaviour
     /// </summary>
     public static AutoDoor GetNearest(Vector3 p, float range=6f)
     {
-        AutoDoor autoDoor = null;
-        float num = range;
+        AutoDoor nearest = null;
+        float nearestDistance = range;
         for (int i = 0; i < autoDoors.Count; i++)
         {
-            float num2 = Vector3.Distance(autoDoors[i].transform.position, p);
-            if (num2 < num)
+            float distance = Vector3.Distance(autoDoors[i].transform.position, p);
+            if (distance < nearestDistance)
             {
-                num = num2;
-                autoDoor = autoDoors[i];
+                nearestDistance = distance;
+                nearest = autoDoors[i];
             }
         }
-        return autoDoor;
+        return nearest;
     }
 
     private void OnEnable()

@@ -20,15 +20,15 @@ public class Durability : MonoBehaviour, IInteractable
     public float lastTakeDamageTime;
     public static List<Durability> Get(Vector3 pos, float tolerance = 7f)
     {
-        List<Durability> durabilities2 = new List<Durability>();
+        List<Durability> nearby = new List<Durability>();
         for (int i = 0; i < durabilities.Count; i++)
         {
             if (durabilities[i] && Vector3.Distance(durabilities[i].transform.position, pos) < tolerance)
             {
-                durabilities2.Add(durabilities[i]);
+                nearby.Add(durabilities[i]);
             }
         }
-        return durabilities2;
+        return nearby;
     }
     private void Awake()
     {

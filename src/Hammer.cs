@@ -45,9 +45,9 @@ public class Hammer : MonoBehaviour
         {
             return;
         }
-        BuildingPart component = hitInfo.collider.GetComponentInParent<BuildingPart>();
+        BuildingPart buildingPart = hitInfo.collider.GetComponentInParent<BuildingPart>();
         // Parts marked unbreakable or not yet in the PLACED state, such as previews, are ignored.
-        if (!component || component.GetGeneralSettings.CantBreakable || component.State != BuildingPart.StateType.PLACED)
+        if (!buildingPart || buildingPart.GetGeneralSettings.CantBreakable || buildingPart.State != BuildingPart.StateType.PLACED)
         {
             return;
         }
@@ -83,7 +83,7 @@ public class Hammer : MonoBehaviour
                 animator.SetTrigger("Attack");
             }
             VFXManager.instance.OnHit(hitInfo.point, hitInfo.normal);
-            ConvertToBox(component);
+            ConvertToBox(buildingPart);
             if ((bool)PlayerEquipment.instance.GetCurrent())
             {
                 PlayerEquipment.instance.GetCurrent().OnUse(3f);
@@ -103,16 +103,16 @@ public class Hammer : MonoBehaviour
     public static void ConvertToBox(BuildingPart buildingPart)
     {
         Vector3 vector = buildingPart.transform.position + Vector3.up;
-        GameObject obj = Object.Instantiate(GameManager.instance.cardboardBoxObject, vector, Quaternion.identity);
+        GameObject boxObject = Object.Instantiate(GameManager.instance.cardboardBoxObject, vector, Quaternion.identity);
         Order order = OrderManager.instance.GetOrder(buildingPart.GetGeneralSettings.Name);
         if (order != null)
         {
             // With no order for this name, no Box is added, so the upgrade and durability copies
             // below are skipped.
-            obj.AddComponent<Box>().Initialize(order);
+            boxObject.AddComponent<Box>().Initialize(order);
         }
-        obj.GetComponent<Pickable>().buildingPart = Singleton<BuildingManager>.Instance.GetBuildingPartByIdentifier(buildingPart.GetGeneralSettings.Identifier);
-        obj.GetComponent<Pickable>().pickableName = buildingPart.GetGeneralSettings.Name;
+        boxObject.GetComponent<Pickable>().buildingPart = Singleton<BuildingManager>.Instance.GetBuildingPartByIdentifier(buildingPart.GetGeneralSettings.Identifier);
+        boxObject.GetComponent<Pickable>().pickableName = buildingPart.GetGeneralSettings.Name;
         if ((bool)buildingPart.GetComponent<Shelf>())
         {
             // Stored goods are dropped before the part is destroyed so they are not lost with it.
@@ -122,13 +122,13 @@ public class Hammer : MonoBehaviour
         {
             buildingPart.GetComponent<VendingMachine>().DropAll();
         }
-        if ((bool)buildingPart.GetComponent<UpgradeablePump>() && (bool)obj.GetComponent<Box>())
+        if ((bool)buildingPart.GetComponent<UpgradeablePump>() && (bool)boxObject.GetComponent<Box>())
         {
-            obj.GetComponent<Box>().upgradeLevel = buildingPart.GetComponent<UpgradeablePump>().currentUpgrade;
+            boxObject.GetComponent<Box>().upgradeLevel = buildingPart.GetComponent<UpgradeablePump>().currentUpgrade;
         }
-        if ((bool)buildingPart.GetComponent<Durability>() && (bool)obj.GetComponent<Box>())
+        if ((bool)buildingPart.GetComponent<Durability>() && (bool)boxObject.GetComponent<Box>())
         {
-            obj.GetComponent<Box>().durability = buildingPart.GetComponent<Durability>().durability;
+            boxObject.GetComponent<Box>().durability = buildingPart.GetComponent<Durability>().durability;
         }
         Object.Destroy(buildingPart.gameObject);
     }

@@ -101,29 +101,29 @@ public class Pickable : MonoBehaviour, IInteractable, NPCIInteractable
 
                     previewObject.transform.rotation = Quaternion.Euler(previewRotateOffset);
                     previewObject.transform.localScale = transform.localScale;
-                    MeshFilter[] array = GetComponentsInChildren<MeshFilter>();
-                    foreach (MeshFilter mf in array)
+                    MeshFilter[] meshFilters = GetComponentsInChildren<MeshFilter>();
+                    foreach (MeshFilter mf in meshFilters)
                     {
-                        GameObject gameObject = new GameObject("Mesh");
-                        gameObject.transform.SetParent(previewObject.transform, false);
+                        GameObject meshObject = new GameObject("Mesh");
+                        meshObject.transform.SetParent(previewObject.transform, false);
                         // Only meshes that sit directly under this object or below an Animator
                         // keep their local pose; deeper meshes collapse to the preview origin.
-                        gameObject.transform.localPosition = (mf.transform.parent == transform || mf.transform.GetComponentInParent<Animator>()) ? mf.transform.localPosition : Vector3.zero;
-                        gameObject.transform.localEulerAngles = (mf.transform.parent == transform || mf.transform.GetComponentInParent<Animator>()) ? mf.transform.localEulerAngles : Vector3.zero;
-                        gameObject.AddComponent<MeshFilter>().mesh = mf.mesh;
-                        gameObject.AddComponent<MeshRenderer>().sharedMaterial = Resources.Load<Material>("Green");
+                        meshObject.transform.localPosition = (mf.transform.parent == transform || mf.transform.GetComponentInParent<Animator>()) ? mf.transform.localPosition : Vector3.zero;
+                        meshObject.transform.localEulerAngles = (mf.transform.parent == transform || mf.transform.GetComponentInParent<Animator>()) ? mf.transform.localEulerAngles : Vector3.zero;
+                        meshObject.AddComponent<MeshFilter>().mesh = mf.mesh;
+                        meshObject.AddComponent<MeshRenderer>().sharedMaterial = Resources.Load<Material>("Green");
                     }
                     SkinnedMeshRenderer[] smrs = GetComponentsInChildren<SkinnedMeshRenderer>();
                     foreach (SkinnedMeshRenderer smr in smrs)
                     {
-                        GameObject gameObject = new GameObject("Mesh");
-                        gameObject.transform.SetParent(previewObject.transform, false);
-                        gameObject.transform.localPosition = (smr.transform.parent == transform || smr.transform.GetComponentInParent<Animator>()) ? smr.transform.localPosition : Vector3.zero;
-                        gameObject.transform.localEulerAngles = (smr.transform.parent == transform || smr.transform.GetComponentInParent<Animator>()) ? smr.transform.localEulerAngles : Vector3.zero;
+                        GameObject meshObject = new GameObject("Mesh");
+                        meshObject.transform.SetParent(previewObject.transform, false);
+                        meshObject.transform.localPosition = (smr.transform.parent == transform || smr.transform.GetComponentInParent<Animator>()) ? smr.transform.localPosition : Vector3.zero;
+                        meshObject.transform.localEulerAngles = (smr.transform.parent == transform || smr.transform.GetComponentInParent<Animator>()) ? smr.transform.localEulerAngles : Vector3.zero;
                         // A skinned mesh is copied as its shared bind-pose mesh into a plain
                         // MeshFilter, so the ghost shows the rest pose, not the animated one.
-                        gameObject.AddComponent<MeshFilter>().mesh = smr.sharedMesh;
-                        gameObject.AddComponent<MeshRenderer>().sharedMaterial = Resources.Load<Material>("Green");
+                        meshObject.AddComponent<MeshFilter>().mesh = smr.sharedMesh;
+                        meshObject.AddComponent<MeshRenderer>().sharedMaterial = Resources.Load<Material>("Green");
                     }
                 }
                 RaycastHit raycastHit;
@@ -164,8 +164,8 @@ public class Pickable : MonoBehaviour, IInteractable, NPCIInteractable
                                 // blocks the socket.
                                 if (buildingPart.GetGeneralSettings.CheckPhysics) {
                                     // check behind wall
-                                    Collider[] array = Physics.OverlapSphere(buildingSocket.transform.TransformPoint(offset.Position) + buildingSocket.transform.right * buildingPart.GetGeneralSettings.CheckPhysicsOffset.x + buildingSocket.transform.forward * buildingPart.GetGeneralSettings.CheckPhysicsOffset.z + Vector3.up * buildingPart.GetGeneralSettings.CheckPhysicsOffset.y, buildingPart.GetGeneralSettings.CheckPhysicsRange, LayerMask.GetMask(new string[] { "Terrain", "Default" }), QueryTriggerInteraction.Ignore);
-                                    foreach (Collider collider in array) {
+                                    Collider[] colliders = Physics.OverlapSphere(buildingSocket.transform.TransformPoint(offset.Position) + buildingSocket.transform.right * buildingPart.GetGeneralSettings.CheckPhysicsOffset.x + buildingSocket.transform.forward * buildingPart.GetGeneralSettings.CheckPhysicsOffset.z + Vector3.up * buildingPart.GetGeneralSettings.CheckPhysicsOffset.y, buildingPart.GetGeneralSettings.CheckPhysicsRange, LayerMask.GetMask(new string[] { "Terrain", "Default" }), QueryTriggerInteraction.Ignore);
+                                    foreach (Collider collider in colliders) {
                                         if (collider.name != "Ground" && (!collider.GetComponentInParent<EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart>() || collider.GetComponentInParent<EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart>().State == EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart.StateType.PLACED))
                                         {
                                             behindWall = true;
@@ -211,9 +211,9 @@ public class Pickable : MonoBehaviour, IInteractable, NPCIInteractable
                     }
                 } else {
                     for (int j = 0; j < EasyBuildSystem.Features.Runtime.Bases.Singleton<EasyBuildSystem.Features.Runtime.Buildings.Manager.BuildingManager>.Instance.RegisteredBuildingSockets.Count; j++) {
-                        EasyBuildSystem.Features.Runtime.Buildings.Socket.BuildingSocket buildingSocket2 = EasyBuildSystem.Features.Runtime.Bases.Singleton<EasyBuildSystem.Features.Runtime.Buildings.Manager.BuildingManager>.Instance.RegisteredBuildingSockets[j];
-                        if (buildingSocket2.Preview) {
-                            buildingSocket2.ClearPreview();
+                        EasyBuildSystem.Features.Runtime.Buildings.Socket.BuildingSocket buildingSocket = EasyBuildSystem.Features.Runtime.Bases.Singleton<EasyBuildSystem.Features.Runtime.Buildings.Manager.BuildingManager>.Instance.RegisteredBuildingSockets[j];
+                        if (buildingSocket.Preview) {
+                            buildingSocket.ClearPreview();
                         }
                     }
                 }
@@ -554,15 +554,15 @@ public class Pickable : MonoBehaviour, IInteractable, NPCIInteractable
     /// </summary>
     public bool CheckPlacingCondition(Vector3 position, Quaternion rotation, EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart buildingPart, float m_Tolerance, LayerMask m_LayerMask)
     {
-        Collider[] array = EasyBuildSystem.Features.Runtime.Extensions.PhysicsExtension.GetNeighborsType<Collider>(position, Vector3.one * m_Tolerance, rotation, m_LayerMask, QueryTriggerInteraction.UseGlobal);
-        for (int num = 0; num != array.Length; num++)
+        Collider[] colliders = EasyBuildSystem.Features.Runtime.Extensions.PhysicsExtension.GetNeighborsType<Collider>(position, Vector3.one * m_Tolerance, rotation, m_LayerMask, QueryTriggerInteraction.UseGlobal);
+        for (int i = 0; i != colliders.Length; i++)
         {
-            if (array[num] != null && array[num].name != "Ground")
+            if (colliders[i] != null && colliders[i].name != "Ground")
             {
-                bool flag = !buildingPart.Colliders.Contains(array[num]);
+                bool flag = !buildingPart.Colliders.Contains(colliders[i]);
                 if (flag)
                 {
-                    if (!array[num].GetComponentInParent<EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart>() || (array[num].GetComponentInParent<EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart>().State == EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart.StateType.PLACED))
+                    if (!colliders[i].GetComponentInParent<EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart>() || (colliders[i].GetComponentInParent<EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart>().State == EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart.StateType.PLACED))
                     {
                         return false;
                     }

@@ -219,15 +219,15 @@ namespace SojaExiles
         {
             // Sensitivity 100 with an axis value of 1 at 60 fps gives 100 × 1 × 0.0167 ≈ 1.7
             // degrees this frame. The same sensitivity applies to both axes.
-            float num = Input.GetAxis("Mouse X") * mouseXSensitivity * Time.deltaTime;
-            float num2 = Input.GetAxis("Mouse Y") * mouseXSensitivity * Time.deltaTime;
+            float mouseX = Input.GetAxis("Mouse X") * mouseXSensitivity * Time.deltaTime;
+            float mouseY = Input.GetAxis("Mouse Y") * mouseXSensitivity * Time.deltaTime;
             // Subtracting makes moving the mouse up look up, because a negative X angle pitches
             // the view upward.
-            xRotation -= num2;
+            xRotation -= mouseY;
             // Clamping to ±90 keeps the view from flipping over the vertical.
             xRotation = Mathf.Clamp(xRotation, -90f, 90f);
             transform.localRotation = Quaternion.Euler(xRotation, 0f, 0f);
-            playerBody.Rotate(Vector3.up * num);
+            playerBody.Rotate(Vector3.up * mouseX);
         }
     }
 
@@ -249,12 +249,12 @@ namespace SojaExiles
 
         private void Update()
         {
-            float axis = Input.GetAxis("Horizontal");
-            float axis2 = Input.GetAxis("Vertical");
+            float horizontal = Input.GetAxis("Horizontal");
+            float vertical = Input.GetAxis("Vertical");
             // Diagonal input can reach length √2, so diagonal speed can be up to about 7.1 at
             // speed 5.
-            Vector3 val = transform.right * axis + transform.forward * axis2;
-            controller.Move(val * speed * Time.deltaTime);
+            Vector3 move = transform.right * horizontal + transform.forward * vertical;
+            controller.Move(move * speed * Time.deltaTime);
             // On the ground the fall speed starts again from a small downward push, so it does not
             // build up while standing.
             isGrounded = controller.isGrounded;
