@@ -33,14 +33,14 @@ namespace GleyTrafficSystem
         bool brake;
         bool reverse;
         bool blinkLeft;
-        bool blinkRifgt;
+        bool blinkRight;
         float realtimeSinceStartup;
 
         public Rigidbody rb;
 
         public GameObject lightObject;
 
-        EngineSoundComponent audioSource;
+        EngineSoundComponent engineSound;
         public AudioSource brakeAudio;
         public AudioSource skidAudio;
 
@@ -68,12 +68,12 @@ namespace GleyTrafficSystem
 
             rb = GetComponent<Rigidbody>();
 
-            audioSource = GetComponent<EngineSoundComponent>();
+            engineSound = GetComponent<EngineSoundComponent>();
 
             // The engine sound component is optional; every use of it is null-checked.
-            if (audioSource)
+            if (engineSound)
             {
-                audioSource.Initialize();
+                engineSound.Initialize();
             }
 
             if (lightObject)
@@ -83,7 +83,7 @@ namespace GleyTrafficSystem
         }
 
 
-        float f = 0f;
+        float throttle = 0f;
         float sf = 0f;
         float lastNotifyTime = 0f;
 
@@ -117,9 +117,9 @@ namespace GleyTrafficSystem
             isUsing = true;
 
             SoundManager.instance.PlaySound(SoundManager.SoundType.StartEngine, 1f);
-            if (audioSource)
+            if (engineSound)
             {
-                audioSource.Play(1f);
+                engineSound.Play(1f);
             }
 
             //disable object in the player hand
@@ -174,9 +174,9 @@ namespace GleyTrafficSystem
                 axleInfo.rightWheel.motorTorque = 0f;
 
             }
-            if (audioSource)
+            if (engineSound)
             {
-                audioSource.Stop();
+                engineSound.Stop();
             }
 
 
@@ -308,17 +308,17 @@ namespace GleyTrafficSystem
             float steering = 0f;
             // Starts true but is always overwritten from input, because the early return
             // guarantees isUsing.
-            bool b = true;
+            bool brakeInput = true;
 
             if (isUsing)
             {
                 if (inputScript.GetVerticalInput() != 0f)
                 {
-                    // f is the throttle. It moves with the input at fSpeed per second and stays
+                    // The throttle moves with the input at fSpeed per second and stays
                     // within -1..1; with fSpeed 0.5, full input takes 2 s to go from 0 to full
                     // throttle. sf moves at a fifth of that rate.
-                    f += inputScript.GetVerticalInput() * Time.fixedDeltaTime * fSpeed;
-                    f = Mathf.Clamp(f, -1, 1);
+                    throttle += inputScript.GetVerticalInput() * Time.fixedDeltaTime * fSpeed;
+                    throttle = Mathf.Clamp(throttle, -1, 1);
 
                     sf += inputScript.GetVerticalInput() * Time.fixedDeltaTime * fSpeed * 0.2f;
                     sf = Mathf.Clamp(sf, -1, 1);
@@ -341,13 +341,13 @@ namespace GleyTrafficSystem
                 }
                 else
                 {
-                    f = Mathf.Lerp(f, 0, Time.fixedDeltaTime * fSpeed * 5f);
+                    throttle = Mathf.Lerp(throttle, 0, Time.fixedDeltaTime * fSpeed * 5f);
                     sf = Mathf.Lerp(sf, 0, Time.fixedDeltaTime * fSpeed * 10f);
                 }
 
-                motor = maxMotorTorque * f;
+                motor = maxMotorTorque * throttle;
                 steering = maxSteeringAngle * inputScript.GetHorizontalInput();
-                b = inputScript.GetBrakeInput();
+                brakeInput = inputScript.GetBrakeInput();
 
                 // Keeps the player character with the car, 1 m above its origin.
                 SUPERCharacter.SUPERCharacterAIO.instance.transform.position = transform.position + Vector3.up;
@@ -355,16 +355,16 @@ namespace GleyTrafficSystem
 
             // Forward velocity in the car's local frame, in m/s. The +0.1 offset means reverse is
             // flagged only below -0.1 m/s.
-            float kmhSpeed = (transform.InverseTransformDirection(rb.velocity).z) + 0.1f;
+            float forwardSpeed = (transform.InverseTransformDirection(rb.velocity).z) + 0.1f;
             reverse = false;
             brake = false;
 
-            if (kmhSpeed < 0)
+            if (forwardSpeed < 0)
             {
                 reverse = true;
             } 
 
-            if (b)
+            if (brakeInput)
             {
                 brake = true;
             }
@@ -374,11 +374,11 @@ namespace GleyTrafficSystem
             if(fuel <= 0f || (( (rb.velocity.magnitude * 3.6f > topSpeed) || brake)))
             {
                 motor = 0f;
-                f = 0f;
+                throttle = 0f;
                 sf = 0f;
             }
 
-            bool m_drifting = false;
+            bool isDrifting = false;
             // rpm becomes the highest grounded left-wheel rpm across motor axles. It starts at 0,
             // so negative wheel rpm leaves it at 0.
             rpm = 0f;
@@ -411,7 +411,7 @@ namespace GleyTrafficSystem
                         if (rb.velocity.magnitude > 12f && Mathf.Abs(hit.sidewaysSlip) > 0.25f)
                         {
                             driftResetTimer = 0.5f;
-                            m_drifting = true;
+                            isDrifting = true;
                             if (skidAudio)
                             {
                                 // Slip sets skid volume directly; AudioSource volume is limited to
@@ -449,7 +449,7 @@ namespace GleyTrafficSystem
                 }
 
                 // The brake applies to every axle, not just the motor axles.
-                if (b)
+                if (brakeInput)
                 {
                     axleInfo.leftWheel.brakeTorque = brakeTorque;
                     axleInfo.rightWheel.brakeTorque = brakeTorque;
@@ -467,7 +467,7 @@ namespace GleyTrafficSystem
             if (isUsing)
             {
                 //play skid sound
-                if ((m_drifting && rpm > maxMotorTorque * 0.4f) || (brake && rpm > maxMotorTorque * 0.1f))
+                if ((isDrifting && rpm > maxMotorTorque * 0.4f) || (brake && rpm > maxMotorTorque * 0.1f))
                 {
                     if (skidAudio && !skidAudio.isPlaying)
                     {
@@ -497,9 +497,9 @@ namespace GleyTrafficSystem
                     }
                 }
 
-                if(audioSource)
+                if(engineSound)
                 {
-                    audioSource.UpdateEngineSound(rpm, maxMotorTorque, 1f);
+                    engineSound.UpdateEngineSound(rpm, maxMotorTorque, 1f);
                 }
             }
         }
@@ -580,7 +580,7 @@ namespace GleyTrafficSystem
                 blinkLeft = !blinkLeft;
                 if (blinkLeft)
                 {
-                    blinkRifgt = false;
+                    blinkRight = false;
                     lightsComponent.SetBlinker(BlinkType.BlinkLeft);
                 }
                 else
@@ -590,8 +590,8 @@ namespace GleyTrafficSystem
             }
             if (Input.GetKeyDown(KeyCode.Alpha2))
             {
-                blinkRifgt = !blinkRifgt;
-                if (blinkRifgt)
+                blinkRight = !blinkRight;
+                if (blinkRight)
                 {
                     blinkLeft = false;
                     lightsComponent.SetBlinker(BlinkType.BlinkRight);
