@@ -36,7 +36,7 @@ public class PlayerEquipment : MonoBehaviour
     /// Static, so the "Added To Backpack" hint is shown at most 7 times per run of the game, across
     /// scenes.
     /// </summary>
-    static int notificationTime = 0;
+    static int notificationCount = 0;
     public void OnHover(int index)
     {
         if (index < 0) nameText.text = LocalizationSettings.StringDatabase.GetLocalizedString("Items", "Empty");
@@ -185,18 +185,18 @@ public class PlayerEquipment : MonoBehaviour
         UIManager.instance.equipmentInventoryPanelObject.SetActive(false);
     }
     /// <summary>
-    /// obj is non-null only when picking an item up from the world: it is hidden and kept in the
-    /// slot. A null obj re-equips what the slot already holds.
+    /// worldObject is non-null only when picking an item up from the world: it is hidden and kept
+    /// in the slot. A null worldObject re-equips what the slot already holds.
     /// </summary>
-    public void OnUse(int index, GameObject obj = null)
+    public void OnUse(int index, GameObject worldObject = null)
     {
         lastInteractTime = Time.time;
         // Puts any current item away first so only one in-hand model is ever active.
         OnDeselect(false);
-        if (obj)
+        if (worldObject)
         {
-            obj.SetActive(false);
-            equipments[index].realWorldObject = obj;
+            worldObject.SetActive(false);
+            equipments[index].realWorldObject = worldObject;
         }
         if (equipments[index].visualObject)
         {
@@ -235,9 +235,9 @@ public class PlayerEquipment : MonoBehaviour
                 }
                 equipments[current].realWorldObject = null;
             }
-            else if (equipments[current].selectButton && notificationTime < 7)
+            else if (equipments[current].selectButton && notificationCount < 7)
             {
-                notificationTime++;
+                notificationCount++;
                 Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Added To Backpack [I]"));
             }
             if (equipments[current].visualObject)
