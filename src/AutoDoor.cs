@@ -73,13 +73,13 @@ public class AutoDoor : MonoBehaviour
         lastCheckTime = Time.time;
         // While a customer holds the door it stays shut: an open Door is toggled closed, and the
         // hold is dropped once that customer is inactive or more than 5 units away.
-        if ((bool)locker)
+        if (locker)
         {
             if (!locker.gameObject.activeInHierarchy || Vector3.Distance(base.transform.position, locker.transform.position) > 5f)
             {
                 locker = null;
             }
-            if ((bool)door && door.doorOpen)
+            if (door && door.doorOpen)
             {
                 door.NPCInteract();
             }

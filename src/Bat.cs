@@ -30,12 +30,12 @@ public class Bat : MonoBehaviour
         if (Physics.Raycast(Camera.main.ScreenPointToRay(new Vector3(Screen.width / 2, Screen.height / 2, 10f)), out var hitInfo, 4f, layerToHit))
         {
             VFXManager.instance.OnHit(hitInfo.point, hitInfo.normal);
-            if ((bool)hitInfo.rigidbody)
+            if (hitInfo.rigidbody)
             {
                 // Pushes the hit body along the reverse of the surface normal, into the surface.
                 hitInfo.rigidbody.AddForceAtPosition(-hitInfo.normal * 60f, hitInfo.point);
             }
-            if ((bool)hitInfo.collider.GetComponentInParent<Ragdollable>())
+            if (hitInfo.collider.GetComponentInParent<Ragdollable>())
             {
                 hitInfo.collider.GetComponentInParent<Ragdollable>().OnRagdoll();
                 lastHitTime = Time.time;
@@ -43,16 +43,16 @@ public class Bat : MonoBehaviour
             }
             // Customers and workers react with emote 30 and a hit sound; a ragdoll that is also
             // one of these plays the sound twice.
-            if ((bool)hitInfo.collider.GetComponentInParent<StationCustomer>() || (bool)hitInfo.collider.GetComponentInParent<Worker>())
+            if (hitInfo.collider.GetComponentInParent<StationCustomer>() || hitInfo.collider.GetComponentInParent<Worker>())
             {
                 lastHitTime = Time.time;
-                if ((bool)hitInfo.collider.GetComponentInChildren<Animator>())
+                if (hitInfo.collider.GetComponentInChildren<Animator>())
                 {
                     hitInfo.collider.GetComponentInChildren<Animator>().SetInteger("EmoteIndex", 30);
                     hitInfo.collider.GetComponentInChildren<Animator>().SetTrigger("Emote");
                 }
                 SoundManager.instance.PlaySound(SoundManager.SoundType.TakeHit, 1f);
-                if ((bool)hitInfo.collider.GetComponentInParent<StationCustomer>())
+                if (hitInfo.collider.GetComponentInParent<StationCustomer>())
                 {
                     // Hitting a smoking customer makes them drop the cigarette and gives 2
                     // reputation exp, instead of the normal hit response.
@@ -68,7 +68,7 @@ public class Bat : MonoBehaviour
                 }
             }
             // Any hit, even on scenery, applies one use to the equipped item.
-            if ((bool)PlayerEquipment.instance.GetCurrent())
+            if (PlayerEquipment.instance.GetCurrent())
             {
                 PlayerEquipment.instance.GetCurrent().OnUse(1f);
             }

@@ -24,7 +24,7 @@ public class Hammer : MonoBehaviour
     /// </summary>
     public static bool Active()
     {
-        if ((bool)instance)
+        if (instance)
         {
             return instance.gameObject.activeInHierarchy;
         }
@@ -64,27 +64,27 @@ public class Hammer : MonoBehaviour
         }
         // A toilet or sink with a customer, or a register with any customer, blocks packing so the
         // customer is not left bound to a removed object.
-        if ((bool)hitInfo.collider.GetComponentInParent<Toilet>() && (bool)hitInfo.collider.GetComponentInParent<Toilet>().customer)
+        if (hitInfo.collider.GetComponentInParent<Toilet>() && hitInfo.collider.GetComponentInParent<Toilet>().customer)
         {
             Group3d.Notifications.Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Cannot be demolished while the customer is assigned"), Group3d.Notifications.NotificationType.Normal);
         }
-        else if ((bool)hitInfo.collider.GetComponentInParent<Sink>() && (bool)hitInfo.collider.GetComponentInParent<Sink>().customer)
+        else if (hitInfo.collider.GetComponentInParent<Sink>() && hitInfo.collider.GetComponentInParent<Sink>().customer)
         {
             Group3d.Notifications.Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Cannot be demolished while the customer is assigned"), Group3d.Notifications.NotificationType.Normal);
         }
-        else if ((bool)hitInfo.collider.GetComponentInParent<CashRegister>() && hitInfo.collider.GetComponentInParent<CashRegister>().IsAnyCustomer())
+        else if (hitInfo.collider.GetComponentInParent<CashRegister>() && hitInfo.collider.GetComponentInParent<CashRegister>().IsAnyCustomer())
         {
             Group3d.Notifications.Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Cannot be demolished while the customer is assigned"), Group3d.Notifications.NotificationType.Normal);
         }
         else
         {
-            if ((bool)animator)
+            if (animator)
             {
                 animator.SetTrigger("Attack");
             }
             VFXManager.instance.OnHit(hitInfo.point, hitInfo.normal);
             ConvertToBox(buildingPart);
-            if ((bool)PlayerEquipment.instance.GetCurrent())
+            if (PlayerEquipment.instance.GetCurrent())
             {
                 PlayerEquipment.instance.GetCurrent().OnUse(3f);
             }
@@ -113,20 +113,20 @@ public class Hammer : MonoBehaviour
         }
         boxObject.GetComponent<Pickable>().buildingPart = Singleton<BuildingManager>.Instance.GetBuildingPartByIdentifier(buildingPart.GetGeneralSettings.Identifier);
         boxObject.GetComponent<Pickable>().pickableName = buildingPart.GetGeneralSettings.Name;
-        if ((bool)buildingPart.GetComponent<Shelf>())
+        if (buildingPart.GetComponent<Shelf>())
         {
             // Stored goods are dropped before the part is destroyed so they are not lost with it.
             buildingPart.GetComponent<Shelf>().DropAll();
         }
-        if ((bool)buildingPart.GetComponent<VendingMachine>())
+        if (buildingPart.GetComponent<VendingMachine>())
         {
             buildingPart.GetComponent<VendingMachine>().DropAll();
         }
-        if ((bool)buildingPart.GetComponent<UpgradeablePump>() && (bool)boxObject.GetComponent<Box>())
+        if (buildingPart.GetComponent<UpgradeablePump>() && boxObject.GetComponent<Box>())
         {
             boxObject.GetComponent<Box>().upgradeLevel = buildingPart.GetComponent<UpgradeablePump>().currentUpgrade;
         }
-        if ((bool)buildingPart.GetComponent<Durability>() && (bool)boxObject.GetComponent<Box>())
+        if (buildingPart.GetComponent<Durability>() && boxObject.GetComponent<Box>())
         {
             boxObject.GetComponent<Box>().durability = buildingPart.GetComponent<Durability>().durability;
         }
