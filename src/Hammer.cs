@@ -102,8 +102,7 @@ public class Hammer : MonoBehaviour
     /// </summary>
     public static void ConvertToBox(BuildingPart buildingPart)
     {
-        Vector3 vector = buildingPart.transform.position + Vector3.up;
-        GameObject boxObject = Object.Instantiate(GameManager.instance.cardboardBoxObject, vector, Quaternion.identity);
+        GameObject boxObject = Object.Instantiate(GameManager.instance.cardboardBoxObject, buildingPart.transform.position + Vector3.up, Quaternion.identity);
         Order order = OrderManager.instance.GetOrder(buildingPart.GetGeneralSettings.Name);
         if (order != null)
         {

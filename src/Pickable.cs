@@ -299,9 +299,8 @@ public class Pickable : MonoBehaviour, IInteractable, NPCIInteractable
         rb.useGravity = false;
         // The player's character controller ignores the held colliders so the carried item cannot
         // push the player.
-        Collider[] array = cols;
-        for (int i = 0; i < array.Length; i++) {
-            Physics.IgnoreCollision(SUPERCharacterAIO.instance.GetComponent<CharacterController>(), array[i], true);
+        for (int i = 0; i < cols.Length; i++) {
+            Physics.IgnoreCollision(SUPERCharacterAIO.instance.GetComponent<CharacterController>(), cols[i], true);
         }
         lastInteractionTime = Time.time;
         if (pickableType == PickableType.Buildable) {
@@ -469,9 +468,8 @@ public class Pickable : MonoBehaviour, IInteractable, NPCIInteractable
         rb.useGravity = true;
         throwStartPos = rb.position;
         lastThrowTime = Time.time;
-        Collider[] array = cols;
-        for (int i = 0; i < array.Length; i++) {
-            Physics.IgnoreCollision(SUPERCharacterAIO.instance.GetComponent<CharacterController>(), array[i], false);
+        for (int i = 0; i < cols.Length; i++) {
+            Physics.IgnoreCollision(SUPERCharacterAIO.instance.GetComponent<CharacterController>(), cols[i], false);
         }
         // Drags at 0.2 force or less count as a drop; above that, the added velocity is 10 times
         // the force along the camera's view. For example, a force of 0.5 gives 5 units per second.
@@ -559,8 +557,7 @@ public class Pickable : MonoBehaviour, IInteractable, NPCIInteractable
         {
             if (colliders[i] != null && colliders[i].name != "Ground")
             {
-                bool flag = !buildingPart.Colliders.Contains(colliders[i]);
-                if (flag)
+                if (!buildingPart.Colliders.Contains(colliders[i]))
                 {
                     if (!colliders[i].GetComponentInParent<EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart>() || (colliders[i].GetComponentInParent<EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart>().State == EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart.StateType.PLACED))
                     {

@@ -76,8 +76,7 @@ public class PlayerEquipment : MonoBehaviour
     {
         for (int i = 0; i < equipments.Length; i++)
         {
-            int j = i;
-            ES3.Save("Equipped_" + j.ToString(), equipments[j].realWorldObject ? true : false);
+            ES3.Save("Equipped_" + i.ToString(), equipments[i].realWorldObject ? true : false);
         }
     }
     /// <summary>
@@ -88,16 +87,15 @@ public class PlayerEquipment : MonoBehaviour
     {
         for (int i = 0; i < equipments.Length;i++)
         {
-            int j = i;
-            if (ES3.Load("Equipped_" + j.ToString(), false))
+            if (ES3.Load("Equipped_" + i.ToString(), false))
             {
                 foreach (Equippable equippable in Equippable.equippables)
                 {
-                    if (equippable.index == j)
+                    if (equippable.index == i)
                     {
                         // OnUse also makes this slot current; the OnDeselect below puts everything
                         // back into the backpack so loading never leaves an item in hand.
-                        OnUse(j, equippable.gameObject);
+                        OnUse(i, equippable.gameObject);
                         break;
                     }
                 }
