@@ -6,6 +6,13 @@ using UnityEngine.Localization.Settings;
 using TMPro;
 using Group3d.Notifications;
 using SUPERCharacter;
+using EasyBuildSystem.Features.Runtime.Bases;
+using EasyBuildSystem.Features.Runtime.Buildings.Manager;
+using EasyBuildSystem.Features.Runtime.Buildings.Part;
+using EasyBuildSystem.Features.Runtime.Buildings.Placer;
+using EasyBuildSystem.Features.Runtime.Buildings.Socket;
+using EasyBuildSystem.Features.Runtime.Extensions;
+using EPOOutline;
 
 /// <summary>
 /// Item the player can carry, drop, throw, drink or place; only one instance at a time is held,
@@ -44,7 +51,7 @@ public class Pickable : MonoBehaviour, IInteractable, NPCIInteractable
     private GameObject previewObject;
     public Vector3 previewOffset;
     public Vector3 previewRotateOffset;
-    public EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart buildingPart;
+    public BuildingPart buildingPart;
     private Vector3 basePos;
     private float lastThrowTime;
     private bool previewStable;
@@ -89,7 +96,7 @@ public class Pickable : MonoBehaviour, IInteractable, NPCIInteractable
         // held item's actions; a visible cursor means a menu is open, so carry logic pauses.
         if (current == this && Time.time > lastInteractionTime + 0.25f && !Cursor.visible) {
             if (pickableType == PickableType.Grocery && GroceryManager.instance.GetGroceryData(pickableName) != null && GroceryManager.instance.GetGroceryData(pickableName).isDrink) {
-                UIManager.instance.thirdInteractionText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Drink", null, UnityEngine.Localization.Settings.FallbackBehavior.UseProjectSettings, new object[0]), new object[]
+                UIManager.instance.thirdInteractionText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Drink", null, FallbackBehavior.UseProjectSettings, new object[0]), new object[]
                 {
                     InteractKey().ToString()
                 });
@@ -145,17 +152,17 @@ public class Pickable : MonoBehaviour, IInteractable, NPCIInteractable
             } else if (pickableType == PickableType.Buildable) {
                 // Without an active placer preview, every socket ghost is cleared in the else
                 // branch instead.
-                if (EasyBuildSystem.Features.Runtime.Bases.Singleton<EasyBuildSystem.Features.Runtime.Buildings.Placer.BuildingPlacer>.Instance.GetCurrentPreview) {
+                if (Singleton<BuildingPlacer>.Instance.GetCurrentPreview) {
                     if (Time.time > lastPreviewUpdateTime + 0.2f) {
                         lastPreviewUpdateTime = Time.time;
                         // The place hint is left alone while the left mouse button is held, so it
                         // does not overwrite text during the click.
                         if (!Input.GetKey(KeyCode.Mouse0)) {
-                            UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Place", null, UnityEngine.Localization.Settings.FallbackBehavior.UseProjectSettings, new object[0]), "Mouse 0");
+                            UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Place", null, FallbackBehavior.UseProjectSettings, new object[0]), "Mouse 0");
                         }
-                        for (int k = 0; k < EasyBuildSystem.Features.Runtime.Bases.Singleton<EasyBuildSystem.Features.Runtime.Buildings.Manager.BuildingManager>.Instance.RegisteredBuildingSockets.Count; k++) {
-                            EasyBuildSystem.Features.Runtime.Buildings.Socket.BuildingSocket buildingSocket = EasyBuildSystem.Features.Runtime.Bases.Singleton<EasyBuildSystem.Features.Runtime.Buildings.Manager.BuildingManager>.Instance.RegisteredBuildingSockets[k];
-                            EasyBuildSystem.Features.Runtime.Buildings.Socket.BuildingSocket.SnappingPointSettings offset = buildingSocket.GetOffset(EasyBuildSystem.Features.Runtime.Bases.Singleton<EasyBuildSystem.Features.Runtime.Buildings.Placer.BuildingPlacer>.Instance.GetCurrentPreview);
+                        for (int k = 0; k < Singleton<BuildingManager>.Instance.RegisteredBuildingSockets.Count; k++) {
+                            BuildingSocket buildingSocket = Singleton<BuildingManager>.Instance.RegisteredBuildingSockets[k];
+                            BuildingSocket.SnappingPointSettings offset = buildingSocket.GetOffset(Singleton<BuildingPlacer>.Instance.GetCurrentPreview);
                             if (offset != null) {
                                 bool behindWall = false;
                                 // Samples a sphere at the snap point, shifted by the part's
@@ -166,20 +173,20 @@ public class Pickable : MonoBehaviour, IInteractable, NPCIInteractable
                                     // check behind wall
                                     Collider[] colliders = Physics.OverlapSphere(buildingSocket.transform.TransformPoint(offset.Position) + buildingSocket.transform.right * buildingPart.GetGeneralSettings.CheckPhysicsOffset.x + buildingSocket.transform.forward * buildingPart.GetGeneralSettings.CheckPhysicsOffset.z + Vector3.up * buildingPart.GetGeneralSettings.CheckPhysicsOffset.y, buildingPart.GetGeneralSettings.CheckPhysicsRange, LayerMask.GetMask(new string[] { "Terrain", "Default" }), QueryTriggerInteraction.Ignore);
                                     foreach (Collider collider in colliders) {
-                                        if (collider.name != "Ground" && (!collider.GetComponentInParent<EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart>() || collider.GetComponentInParent<EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart>().State == EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart.StateType.PLACED))
+                                        if (collider.name != "Ground" && (!collider.GetComponentInParent<BuildingPart>() || collider.GetComponentInParent<BuildingPart>().State == BuildingPart.StateType.PLACED))
                                         {
                                             behindWall = true;
                                         }
                                     }
                                 }
-                                foreach (EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart bp in EasyBuildSystem.Features.Runtime.Bases.Singleton<EasyBuildSystem.Features.Runtime.Buildings.Manager.BuildingManager>.Instance.RegisteredBuildingParts)
+                                foreach (BuildingPart bp in Singleton<BuildingManager>.Instance.RegisteredBuildingParts)
                                 {
                                     // A socket is also blocked if a placed part with the same
                                     // identifier, or the same type when type checks are on, is
                                     // already within SocketCheckRange of the snap point.
                                     if (bp.GetGeneralSettings.Identifier == buildingPart.GetGeneralSettings.Identifier || (bp.GetGeneralSettings.CheckType && bp.GetGeneralSettings.Type == buildingPart.GetGeneralSettings.Type))
                                     {
-                                        if (bp.State == EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart.StateType.PLACED) {
+                                        if (bp.State == BuildingPart.StateType.PLACED) {
                                             // With bounds checking enabled the distance is
                                             // measured from the model bounds centre instead of the
                                             // transform origin.
@@ -210,15 +217,15 @@ public class Pickable : MonoBehaviour, IInteractable, NPCIInteractable
                         }
                     }
                 } else {
-                    for (int j = 0; j < EasyBuildSystem.Features.Runtime.Bases.Singleton<EasyBuildSystem.Features.Runtime.Buildings.Manager.BuildingManager>.Instance.RegisteredBuildingSockets.Count; j++) {
-                        EasyBuildSystem.Features.Runtime.Buildings.Socket.BuildingSocket buildingSocket = EasyBuildSystem.Features.Runtime.Bases.Singleton<EasyBuildSystem.Features.Runtime.Buildings.Manager.BuildingManager>.Instance.RegisteredBuildingSockets[j];
+                    for (int j = 0; j < Singleton<BuildingManager>.Instance.RegisteredBuildingSockets.Count; j++) {
+                        BuildingSocket buildingSocket = Singleton<BuildingManager>.Instance.RegisteredBuildingSockets[j];
                         if (buildingSocket.Preview) {
                             buildingSocket.ClearPreview();
                         }
                     }
                 }
             } else if (pickableType == PickableType.Sellable) {
-                UIManager.instance.interactText.text = LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Place warehouse to sell", null, UnityEngine.Localization.Settings.FallbackBehavior.UseProjectSettings, new object[0]);
+                UIManager.instance.interactText.text = LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Place warehouse to sell", null, FallbackBehavior.UseProjectSettings, new object[0]);
             } else if (pickableType == PickableType.Trash) {
                 ShowTrashCans();
             }
@@ -231,13 +238,13 @@ public class Pickable : MonoBehaviour, IInteractable, NPCIInteractable
                 if (GetComponent<Box>().durability > 0f) {
                     bonus += "\n(%" + GetComponent<Box>().durability.ToString("F1") + ")";
                 }
-                UIManager.instance.secondInteractText.text = LocalizationSettings.StringDatabase.GetLocalizedString("Items", pickableName, null, UnityEngine.Localization.Settings.FallbackBehavior.UseProjectSettings, new object[0]) + bonus;
+                UIManager.instance.secondInteractText.text = LocalizationSettings.StringDatabase.GetLocalizedString("Items", pickableName, null, FallbackBehavior.UseProjectSettings, new object[0]) + bonus;
             }
         }
         if (pickableType == PickableType.Trash) {
-            if (Input.GetKey(KeyCode.LeftAlt) && GetComponent<EPOOutline.Outlinable>()) {
-                if (!GetComponent<EPOOutline.Outlinable>().enabled) {
-                    GetComponent<EPOOutline.Outlinable>().enabled = true;
+            if (Input.GetKey(KeyCode.LeftAlt) && GetComponent<Outlinable>()) {
+                if (!GetComponent<Outlinable>().enabled) {
+                    GetComponent<Outlinable>().enabled = true;
                 }
                 // Holding Left Alt keeps rescheduling DisableOutline 0.25 seconds ahead, so the
                 // outline lasts while the key is held and fades shortly after release.
@@ -263,11 +270,11 @@ public class Pickable : MonoBehaviour, IInteractable, NPCIInteractable
                 // During the ClearStation tutorial, trash that has no trash can nearby stays
                 // outlined so the player can find it.
                 if (TutorialManager.instance.IsActive(TutorialType.ClearStation) && !TrashCan.HasNearest(rb.position)) {
-                    if (GetComponent<EPOOutline.Outlinable>()) {
-                        GetComponent<EPOOutline.Outlinable>().enabled = true;
+                    if (GetComponent<Outlinable>()) {
+                        GetComponent<Outlinable>().enabled = true;
                     }
-                } else if (GetComponent<EPOOutline.Outlinable>()) {
-                    GetComponent<EPOOutline.Outlinable>().enabled = false;
+                } else if (GetComponent<Outlinable>()) {
+                    GetComponent<Outlinable>().enabled = false;
                 }
             }
         }
@@ -278,8 +285,8 @@ public class Pickable : MonoBehaviour, IInteractable, NPCIInteractable
     private void DisableOutline() {
         // The outline is kept while the ClearStation tutorial is running so it does not hide
         // tutorial targets.
-        if (GetComponent<EPOOutline.Outlinable>() && !TutorialActive()) {
-            GetComponent<EPOOutline.Outlinable>().enabled = false;
+        if (GetComponent<Outlinable>() && !TutorialActive()) {
+            GetComponent<Outlinable>().enabled = false;
         }
     }
     public KeyCode InteractKey() {
@@ -304,11 +311,11 @@ public class Pickable : MonoBehaviour, IInteractable, NPCIInteractable
         }
         lastInteractionTime = Time.time;
         if (pickableType == PickableType.Buildable) {
-            EasyBuildSystem.Features.Runtime.Bases.Singleton<EasyBuildSystem.Features.Runtime.Buildings.Placer.BuildingPlacer>.Instance.SelectBuildingPart(buildingPart);
-            EasyBuildSystem.Features.Runtime.Bases.Singleton<EasyBuildSystem.Features.Runtime.Buildings.Placer.BuildingPlacer>.Instance.ChangeBuildMode(EasyBuildSystem.Features.Runtime.Buildings.Placer.BuildingPlacer.BuildMode.PLACE, true);
+            Singleton<BuildingPlacer>.Instance.SelectBuildingPart(buildingPart);
+            Singleton<BuildingPlacer>.Instance.ChangeBuildMode(BuildingPlacer.BuildMode.PLACE, true);
             // Paired with RemoveListener in OnThrow; if that call is skipped the listener stays
             // subscribed to the manager event.
-            EasyBuildSystem.Features.Runtime.Bases.Singleton<EasyBuildSystem.Features.Runtime.Buildings.Manager.BuildingManager>.Instance.OnPlacingBuildingPartEvent.AddListener(OnPlaced);
+            Singleton<BuildingManager>.Instance.OnPlacingBuildingPartEvent.AddListener(OnPlaced);
             if (buildingPart.GetGeneralSettings.Name == "Cash Register") {
                 TutorialManager.instance.Complete(TutorialType.TakeOrder);
             } else if (buildingPart.GetGeneralSettings.Name == "Gas Pump") {
@@ -321,12 +328,12 @@ public class Pickable : MonoBehaviour, IInteractable, NPCIInteractable
             // These part names switch the camera outliner to the Default strategy while held; all
             // other buildables use PerObject.
             if (buildingPart.GetGeneralSettings.Name == "Ceiling Lamp" || (buildingPart.GetGeneralSettings.Name == "Shelf" && GameManager.instance.marketUpgradeable.currentUpgrade > 2) || buildingPart.GetGeneralSettings.Name.Contains("Plant Floor") || buildingPart.GetGeneralSettings.Name.Contains("Frame") || buildingPart.GetGeneralSettings.Name == "Trash Bin" || buildingPart.GetGeneralSettings.Name == "Street Lamp" || buildingPart.GetGeneralSettings.Name == "Spot Light" || buildingPart.GetGeneralSettings.Name == "Sprinkler") {
-                if (Camera.main.GetComponent<EPOOutline.Outliner>()) {
-                    Camera.main.GetComponent<EPOOutline.Outliner>().RenderingStrategy = EPOOutline.OutlineRenderingStrategy.Default;
+                if (Camera.main.GetComponent<Outliner>()) {
+                    Camera.main.GetComponent<Outliner>().RenderingStrategy = OutlineRenderingStrategy.Default;
                 }
             } else {
-                if (Camera.main.GetComponent<EPOOutline.Outliner>()) {
-                    Camera.main.GetComponent<EPOOutline.Outliner>().RenderingStrategy = EPOOutline.OutlineRenderingStrategy.PerObject;
+                if (Camera.main.GetComponent<Outliner>()) {
+                    Camera.main.GetComponent<Outliner>().RenderingStrategy = OutlineRenderingStrategy.PerObject;
                 }
             }
         }
@@ -340,15 +347,15 @@ public class Pickable : MonoBehaviour, IInteractable, NPCIInteractable
             if (EnviroSkyMgr.instance.GetCurrentDay() > 5 && canSellInfoNotificationCount < 3 && Time.time > lastCanSellNotificationTime + 600f) {
                 canSellInfoNotificationCount++;
                 lastCanSellNotificationTime = Time.time;
-                Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Place warehouse to sell", null, UnityEngine.Localization.Settings.FallbackBehavior.UseProjectSettings, new object[0]), NotificationType.Info, null);
+                Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Place warehouse to sell", null, FallbackBehavior.UseProjectSettings, new object[0]), NotificationType.Info, null);
             }
         }
     }
-    private void OnPlaced(EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart bp) { 
+    private void OnPlaced(BuildingPart bp) { 
         try {
             UIManager.instance.interactText.text = "";
-            for (int i = 0; i < EasyBuildSystem.Features.Runtime.Bases.Singleton<EasyBuildSystem.Features.Runtime.Buildings.Manager.BuildingManager>.Instance.RegisteredBuildingSockets.Count; i++) {
-                EasyBuildSystem.Features.Runtime.Buildings.Socket.BuildingSocket buildingSocket = EasyBuildSystem.Features.Runtime.Bases.Singleton<EasyBuildSystem.Features.Runtime.Buildings.Manager.BuildingManager>.Instance.RegisteredBuildingSockets[i];
+            for (int i = 0; i < Singleton<BuildingManager>.Instance.RegisteredBuildingSockets.Count; i++) {
+                BuildingSocket buildingSocket = Singleton<BuildingManager>.Instance.RegisteredBuildingSockets[i];
                 if (buildingSocket.Preview) {
                     buildingSocket.ClearPreview();
                 }
@@ -362,7 +369,7 @@ public class Pickable : MonoBehaviour, IInteractable, NPCIInteractable
             } else if (bp.GetGeneralSettings.Name == "Shelf") {
                 TutorialManager.instance.Complete(TutorialType.PlaceShelf);
             }
-            EasyBuildSystem.Features.Runtime.Bases.Singleton<EasyBuildSystem.Features.Runtime.Buildings.Placer.BuildingPlacer>.Instance.ChangeBuildMode(EasyBuildSystem.Features.Runtime.Buildings.Placer.BuildingPlacer.BuildMode.NONE, true);
+            Singleton<BuildingPlacer>.Instance.ChangeBuildMode(BuildingPlacer.BuildMode.NONE, true);
             // If the part lands within 1.5 units of the player and terrain overlaps the player's
             // chest height, the player is lifted 2 units. The controller is disabled first because
             // a CharacterController overrides a direct position change.
@@ -374,8 +381,8 @@ public class Pickable : MonoBehaviour, IInteractable, NPCIInteractable
             }
             SoundManager.instance.PlaySound(SoundManager.SoundType.Place, 1f);
             GameManager.instance.UpdateNavmesh();
-            if (Camera.main.GetComponent<EPOOutline.Outliner>()) {
-                Camera.main.GetComponent<EPOOutline.Outliner>().RenderingStrategy = EPOOutline.OutlineRenderingStrategy.PerObject;
+            if (Camera.main.GetComponent<Outliner>()) {
+                Camera.main.GetComponent<Outliner>().RenderingStrategy = OutlineRenderingStrategy.PerObject;
             }
             
             // Carries the box's upgrade level and durability over to the placed part.
@@ -413,7 +420,7 @@ public class Pickable : MonoBehaviour, IInteractable, NPCIInteractable
         if (GetComponent<Box>() && GetComponent<Box>().durability > 0f) {
             text += "\n(%" + GetComponent<Box>().durability.ToString("F1") + ")";
         }
-        UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press To Pick", null, UnityEngine.Localization.Settings.FallbackBehavior.UseProjectSettings, new object[0]), InteractKey().ToString(), LocalizationSettings.StringDatabase.GetLocalizedString("Items", pickableName, null, UnityEngine.Localization.Settings.FallbackBehavior.UseProjectSettings, new object[0])) + text;
+        UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press To Pick", null, FallbackBehavior.UseProjectSettings, new object[0]), InteractKey().ToString(), LocalizationSettings.StringDatabase.GetLocalizedString("Items", pickableName, null, FallbackBehavior.UseProjectSettings, new object[0])) + text;
         UIManager.instance.secondInteractText.text = "";
         if (IsInvoking ("Hide")) {
             CancelInvoke("Hide");
@@ -490,16 +497,16 @@ public class Pickable : MonoBehaviour, IInteractable, NPCIInteractable
             Destroy(previewObject);
         }
         if (pickableType == PickableType.Buildable) {
-            EasyBuildSystem.Features.Runtime.Bases.Singleton<EasyBuildSystem.Features.Runtime.Buildings.Manager.BuildingManager>.Instance.OnPlacingBuildingPartEvent.RemoveListener(OnPlaced);
-            EasyBuildSystem.Features.Runtime.Bases.Singleton<EasyBuildSystem.Features.Runtime.Buildings.Placer.BuildingPlacer>.Instance.ChangeBuildMode(EasyBuildSystem.Features.Runtime.Buildings.Placer.BuildingPlacer.BuildMode.NONE, true);
-            for (int i = 0; i < EasyBuildSystem.Features.Runtime.Bases.Singleton<EasyBuildSystem.Features.Runtime.Buildings.Manager.BuildingManager>.Instance.RegisteredBuildingSockets.Count; i++) {
-                EasyBuildSystem.Features.Runtime.Buildings.Socket.BuildingSocket buildingSocket = EasyBuildSystem.Features.Runtime.Bases.Singleton<EasyBuildSystem.Features.Runtime.Buildings.Manager.BuildingManager>.Instance.RegisteredBuildingSockets[i];
+            Singleton<BuildingManager>.Instance.OnPlacingBuildingPartEvent.RemoveListener(OnPlaced);
+            Singleton<BuildingPlacer>.Instance.ChangeBuildMode(BuildingPlacer.BuildMode.NONE, true);
+            for (int i = 0; i < Singleton<BuildingManager>.Instance.RegisteredBuildingSockets.Count; i++) {
+                BuildingSocket buildingSocket = Singleton<BuildingManager>.Instance.RegisteredBuildingSockets[i];
                 if (buildingSocket.Preview) {
                     buildingSocket.ClearPreview();
                 }
             }
-            if (Camera.main.GetComponent<EPOOutline.Outliner>()) {
-                Camera.main.GetComponent<EPOOutline.Outliner>().RenderingStrategy = EPOOutline.OutlineRenderingStrategy.PerObject;
+            if (Camera.main.GetComponent<Outliner>()) {
+                Camera.main.GetComponent<Outliner>().RenderingStrategy = OutlineRenderingStrategy.PerObject;
             }
         }
         HideTrashCans();
@@ -550,16 +557,16 @@ public class Pickable : MonoBehaviour, IInteractable, NPCIInteractable
     /// part's own colliders) belongs to a placed part or to something that is not a building part.
     /// Colliders of parts still being previewed are ignored.
     /// </summary>
-    public bool CheckPlacingCondition(Vector3 position, Quaternion rotation, EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart buildingPart, float m_Tolerance, LayerMask m_LayerMask)
+    public bool CheckPlacingCondition(Vector3 position, Quaternion rotation, BuildingPart buildingPart, float m_Tolerance, LayerMask m_LayerMask)
     {
-        Collider[] colliders = EasyBuildSystem.Features.Runtime.Extensions.PhysicsExtension.GetNeighborsType<Collider>(position, Vector3.one * m_Tolerance, rotation, m_LayerMask, QueryTriggerInteraction.UseGlobal);
+        Collider[] colliders = PhysicsExtension.GetNeighborsType<Collider>(position, Vector3.one * m_Tolerance, rotation, m_LayerMask, QueryTriggerInteraction.UseGlobal);
         for (int i = 0; i != colliders.Length; i++)
         {
             if (colliders[i] != null && colliders[i].name != "Ground")
             {
                 if (!buildingPart.Colliders.Contains(colliders[i]))
                 {
-                    if (!colliders[i].GetComponentInParent<EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart>() || (colliders[i].GetComponentInParent<EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart>().State == EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart.StateType.PLACED))
+                    if (!colliders[i].GetComponentInParent<BuildingPart>() || (colliders[i].GetComponentInParent<BuildingPart>().State == BuildingPart.StateType.PLACED))
                     {
                         return false;
                     }
