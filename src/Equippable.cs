@@ -91,7 +91,7 @@ public class Equippable : MonoBehaviour, IInteractable
         durability -= amount;
         if (durability <= 0)
         {
-            Group3d.Notifications.Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Item Broken"));
+            Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Item Broken"));
             SoundManager.instance.PlaySound(SoundManager.SoundType.Break, 1);
             // Clears the slot's object before OnDeselect so the broken item is not kept as held.
             PlayerEquipment.instance.equipments[PlayerEquipment.instance.current].realWorldObject = null;

@@ -1,6 +1,7 @@
 using EasyBuildSystem.Features.Runtime.Bases;
 using EasyBuildSystem.Features.Runtime.Buildings.Manager;
 using EasyBuildSystem.Features.Runtime.Buildings.Part;
+using Group3d.Notifications;
 using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;
@@ -66,15 +67,15 @@ public class Hammer : MonoBehaviour
         // customer is not left bound to a removed object.
         if (hitInfo.collider.GetComponentInParent<Toilet>() && hitInfo.collider.GetComponentInParent<Toilet>().customer)
         {
-            Group3d.Notifications.Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Cannot be demolished while the customer is assigned"), Group3d.Notifications.NotificationType.Normal);
+            Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Cannot be demolished while the customer is assigned"), NotificationType.Normal);
         }
         else if (hitInfo.collider.GetComponentInParent<Sink>() && hitInfo.collider.GetComponentInParent<Sink>().customer)
         {
-            Group3d.Notifications.Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Cannot be demolished while the customer is assigned"), Group3d.Notifications.NotificationType.Normal);
+            Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Cannot be demolished while the customer is assigned"), NotificationType.Normal);
         }
         else if (hitInfo.collider.GetComponentInParent<CashRegister>() && hitInfo.collider.GetComponentInParent<CashRegister>().IsAnyCustomer())
         {
-            Group3d.Notifications.Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Cannot be demolished while the customer is assigned"), Group3d.Notifications.NotificationType.Normal);
+            Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Cannot be demolished while the customer is assigned"), NotificationType.Normal);
         }
         else
         {

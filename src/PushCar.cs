@@ -1,6 +1,7 @@
 using System.Collections;
 using SUPERCharacter;
 using UnityEngine;
+using UnityEngine.Localization.Settings;
 
 public class PushCar : MonoBehaviour, IInteractable
 {
@@ -25,7 +26,7 @@ public class PushCar : MonoBehaviour, IInteractable
     public void Show()
     {
         UIManager.instance.secondInteractText.text = string.Format(
-            UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Push"),
+            LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Push"),
             InteractKey().ToString());
         if (IsInvoking("Hide"))
         {

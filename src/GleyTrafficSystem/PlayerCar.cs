@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Group3d.Notifications;
 
 using UnityEngine;
+using UnityEngine.Localization.Settings;
 
 using SUPERCharacter; 
 using EasyBuildSystem.Examples.Bases.Scripts.FirstPerson;
@@ -231,23 +232,23 @@ namespace GleyTrafficSystem
             {
                 if (Pickable.current.GetComponent<FuelCan>().amount > 0f)
                 {
-                    UIManager.instance.interactText.text = string.Format(UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Fill"), InteractKey().ToString());
+                    UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Fill"), InteractKey().ToString());
                 }
                 else
                 {
-                    UIManager.instance.interactText.text = UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Fuel Can Empty");
+                    UIManager.instance.interactText.text = LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Fuel Can Empty");
                 }
             }
             else if (CarStatus.OnSellCarsByPlayer.Contains(GetComponent<CarStatus>()))
             {
-                UIManager.instance.interactText.text = UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Is on sale");
+                UIManager.instance.interactText.text = LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Is on sale");
             }
             else if (!TutorialManager.instance.IsCompleted(TutorialType.CompleteSellVehicle))
             {
-                UIManager.instance.interactText.text = UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Complete Tutorial First");
+                UIManager.instance.interactText.text = LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Complete Tutorial First");
             }
             else
-                UIManager.instance.interactText.text = string.Format(UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press To Enter"), InteractKey().ToString());
+                UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press To Enter"), InteractKey().ToString());
 
             // Show is called repeatedly while the car is looked at. Each call pushes Hide back, so
             // the text clears about 0.1 s after the calls stop.
@@ -335,7 +336,7 @@ namespace GleyTrafficSystem
                         if (Time.fixedTime > lastNotifyTime + 10f)
                         {
                             lastNotifyTime = Time.fixedTime;
-                            Notifications.Send(UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "You ran out of gas"));
+                            Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "You ran out of gas"));
                         }
                     }
                 }
@@ -350,7 +351,7 @@ namespace GleyTrafficSystem
                 brakeInput = inputScript.GetBrakeInput();
 
                 // Keeps the player character with the car, 1 m above its origin.
-                SUPERCharacter.SUPERCharacterAIO.instance.transform.position = transform.position + Vector3.up;
+                SUPERCharacterAIO.instance.transform.position = transform.position + Vector3.up;
             }
 
             // Forward velocity in the car's local frame, in m/s. The +0.1 offset means reverse is
@@ -531,7 +532,7 @@ namespace GleyTrafficSystem
             if (!isUsing)
                 return;
 
-            SUPERCharacter.SUPERCharacterAIO.instance.transform.rotation = transform.rotation;
+            SUPERCharacterAIO.instance.transform.rotation = transform.rotation;
 
             if (CameraFollow.instance.fps)
             {
