@@ -1,5 +1,5 @@
 using EasyBuildSystem.Features.Runtime.Buildings.Part;
-using DorroTo;
+using SojaExiles;
 using SUPERCharacter;
 using System.Collections.Generic;
 using UnityEngine;
@@ -32,18 +32,18 @@ public class AutoDoor : MonoBehaviour
     /// </summary>
     public static AutoDoor GetNearest(Vector3 p, float range=6f)
     {
-        AutoDoor autoDoor = null;
-        float num = range;
+        AutoDoor nearest = null;
+        float nearestDistance = range;
         for (int i = 0; i < autoDoors.Count; i++)
         {
-            float num2 = Vector3.Distance(autoDoors[i].transform.position, p);
-            if (num2 < num)
+            float distance = Vector3.Distance(autoDoors[i].transform.position, p);
+            if (distance < nearestDistance)
             {
-                num = num2;
-                autoDoor = autoDoors[i];
+                nearestDistance = distance;
+                nearest = autoDoors[i];
             }
         }
-        return autoDoor;
+        return nearest;
     }
 
     private void OnEnable()
@@ -73,13 +73,13 @@ public class AutoDoor : MonoBehaviour
         lastCheckTime = Time.time;
         // While a customer holds the door it stays shut: an open Door is toggled closed, and the
         // hold is dropped once that customer is inactive or more than 5 units away.
-        if ((bool)locker)
+        if (locker)
         {
             if (!locker.gameObject.activeInHierarchy || Vector3.Distance(base.transform.position, locker.transform.position) > 5f)
             {
                 locker = null;
             }
-            if ((bool)door && door.doorOpen)
+            if (door && door.doorOpen)
             {
                 door.NPCInteract();
             }

@@ -1,6 +1,6 @@
 using UnityEngine;
 using SlimUI.ModernMenu;
-using MibeRia;
+using GleyTrafficSystem;
 
 /// <summary>
 /// Mouse-look camera. Starts disabled; while enabled it swaps CameraFollow to the car camera, and

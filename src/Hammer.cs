@@ -1,6 +1,7 @@
 using EasyBuildSystem.Features.Runtime.Bases;
 using EasyBuildSystem.Features.Runtime.Buildings.Manager;
 using EasyBuildSystem.Features.Runtime.Buildings.Part;
+using Group3d.Notifications;
 using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;
@@ -24,7 +25,7 @@ public class Hammer : MonoBehaviour
     /// </summary>
     public static bool Active()
     {
-        if ((bool)instance)
+        if (instance)
         {
             return instance.gameObject.activeInHierarchy;
         }
@@ -45,9 +46,9 @@ public class Hammer : MonoBehaviour
         {
             return;
         }
-        BuildingPart component = hitInfo.collider.GetComponentInParent<BuildingPart>();
+        BuildingPart buildingPart = hitInfo.collider.GetComponentInParent<BuildingPart>();
         // Parts marked unbreakable or not yet in the PLACED state, such as previews, are ignored.
-        if (!component || component.GetGeneralSettings.CantBreakable || component.State != BuildingPart.StateType.PLACED)
+        if (!buildingPart || buildingPart.GetGeneralSettings.CantBreakable || buildingPart.State != BuildingPart.StateType.PLACED)
         {
             return;
         }
@@ -64,27 +65,27 @@ public class Hammer : MonoBehaviour
         }
         // A toilet or sink with a customer, or a register with any customer, blocks packing so the
         // customer is not left bound to a removed object.
-        if ((bool)hitInfo.collider.GetComponentInParent<Toilet>() && (bool)hitInfo.collider.GetComponentInParent<Toilet>().customer)
+        if (hitInfo.collider.GetComponentInParent<Toilet>() && hitInfo.collider.GetComponentInParent<Toilet>().customer)
         {
-            Group3d.Notifications.Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Cannot be demolished while the customer is assigned"), Group3d.Notifications.NotificationType.Normal);
+            Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Cannot be demolished while the customer is assigned"), NotificationType.Normal);
         }
-        else if ((bool)hitInfo.collider.GetComponentInParent<Sink>() && (bool)hitInfo.collider.GetComponentInParent<Sink>().customer)
+        else if (hitInfo.collider.GetComponentInParent<Sink>() && hitInfo.collider.GetComponentInParent<Sink>().customer)
         {
-            Group3d.Notifications.Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Cannot be demolished while the customer is assigned"), Group3d.Notifications.NotificationType.Normal);
+            Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Cannot be demolished while the customer is assigned"), NotificationType.Normal);
         }
-        else if ((bool)hitInfo.collider.GetComponentInParent<CashRegister>() && hitInfo.collider.GetComponentInParent<CashRegister>().IsAnyCustomer())
+        else if (hitInfo.collider.GetComponentInParent<CashRegister>() && hitInfo.collider.GetComponentInParent<CashRegister>().IsAnyCustomer())
         {
-            Group3d.Notifications.Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Cannot be demolished while the customer is assigned"), Group3d.Notifications.NotificationType.Normal);
+            Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Cannot be demolished while the customer is assigned"), NotificationType.Normal);
         }
         else
         {
-            if ((bool)animator)
+            if (animator)
             {
                 animator.SetTrigger("Attack");
             }
             VFXManager.instance.OnHit(hitInfo.point, hitInfo.normal);
-            ConvertToBox(component);
-            if ((bool)PlayerEquipment.instance.GetCurrent())
+            ConvertToBox(buildingPart);
+            if (PlayerEquipment.instance.GetCurrent())
             {
                 PlayerEquipment.instance.GetCurrent().OnUse(3f);
             }
@@ -102,33 +103,32 @@ public class Hammer : MonoBehaviour
     /// </summary>
     public static void ConvertToBox(BuildingPart buildingPart)
     {
-        Vector3 vector = buildingPart.transform.position + Vector3.up;
-        GameObject obj = Object.Instantiate(GameManager.instance.cardboardBoxObject, vector, Quaternion.identity);
+        GameObject boxObject = Object.Instantiate(GameManager.instance.cardboardBoxObject, buildingPart.transform.position + Vector3.up, Quaternion.identity);
         Order order = OrderManager.instance.GetOrder(buildingPart.GetGeneralSettings.Name);
         if (order != null)
         {
             // With no order for this name, no Box is added, so the upgrade and durability copies
             // below are skipped.
-            obj.AddComponent<Box>().Initialize(order);
+            boxObject.AddComponent<Box>().Initialize(order);
         }
-        obj.GetComponent<Pickable>().buildingPart = Singleton<BuildingManager>.Instance.GetBuildingPartByIdentifier(buildingPart.GetGeneralSettings.Identifier);
-        obj.GetComponent<Pickable>().pickableName = buildingPart.GetGeneralSettings.Name;
-        if ((bool)buildingPart.GetComponent<Shelf>())
+        boxObject.GetComponent<Pickable>().buildingPart = Singleton<BuildingManager>.Instance.GetBuildingPartByIdentifier(buildingPart.GetGeneralSettings.Identifier);
+        boxObject.GetComponent<Pickable>().pickableName = buildingPart.GetGeneralSettings.Name;
+        if (buildingPart.GetComponent<Shelf>())
         {
             // Stored goods are dropped before the part is destroyed so they are not lost with it.
             buildingPart.GetComponent<Shelf>().DropAll();
         }
-        if ((bool)buildingPart.GetComponent<VendingMachine>())
+        if (buildingPart.GetComponent<VendingMachine>())
         {
             buildingPart.GetComponent<VendingMachine>().DropAll();
         }
-        if ((bool)buildingPart.GetComponent<UpgradeablePump>() && (bool)obj.GetComponent<Box>())
+        if (buildingPart.GetComponent<UpgradeablePump>() && boxObject.GetComponent<Box>())
         {
-            obj.GetComponent<Box>().upgradeLevel = buildingPart.GetComponent<UpgradeablePump>().currentUpgrade;
+            boxObject.GetComponent<Box>().upgradeLevel = buildingPart.GetComponent<UpgradeablePump>().currentUpgrade;
         }
-        if ((bool)buildingPart.GetComponent<Durability>() && (bool)obj.GetComponent<Box>())
+        if (buildingPart.GetComponent<Durability>() && boxObject.GetComponent<Box>())
         {
-            obj.GetComponent<Box>().durability = buildingPart.GetComponent<Durability>().durability;
+            boxObject.GetComponent<Box>().durability = buildingPart.GetComponent<Durability>().durability;
         }
         Object.Destroy(buildingPart.gameObject);
     }
