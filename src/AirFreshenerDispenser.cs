@@ -29,7 +29,7 @@ public class AirFreshenerDispenser : MonoBehaviour, SUPERCharacter.IInteractable
     public static AirFreshenerDispenser GetNearest(Vector3 p, float tolerance)
     {
         float distance = tolerance;
-        AirFreshenerDispenser model = null;
+        AirFreshenerDispenser nearest = null;
         for (int i = 0; i < airFreshenerDispensers.Count; i++)
         {
             var a = airFreshenerDispensers[i];
@@ -39,10 +39,10 @@ public class AirFreshenerDispenser : MonoBehaviour, SUPERCharacter.IInteractable
             if (dis < distance)
             {
                 distance = dis;
-                model = a;
+                nearest = a;
             }
         }
-        return model;
+        return nearest;
     }
 
     void OnEnable()

@@ -11,15 +11,15 @@ public class HandDryer : MonoBehaviour
     /// </summary>
     public static HandDryer GetNearest(Vector3 p, float tolerance)
     {
-        float num = tolerance;
+        float distance = tolerance;
         HandDryer result = null;
         for (int i = 0; i < handDryers.Count; i++)
         {
             HandDryer handDryer = handDryers[i];
-            float num2 = Vector3.Distance(p, handDryer.transform.position);
-            if (num2 < num)
+            float newDistance = Vector3.Distance(p, handDryer.transform.position);
+            if (newDistance < distance)
             {
-                num = num2;
+                distance = newDistance;
                 result = handDryer;
             }
         }

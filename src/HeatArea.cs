@@ -29,13 +29,13 @@ public class HeatArea : MonoBehaviour
     public static HeatArea GetNearest(Vector3 point, float maxDistance = 50f)
     {
         HeatArea result = null;
-        float num = maxDistance;
+        float distance = maxDistance;
         foreach (HeatArea heatArea in heatAreas)
         {
-            float num2 = Vector3.Distance(point, heatArea.transform.position);
-            if (num2 < num)
+            float newDistance = Vector3.Distance(point, heatArea.transform.position);
+            if (newDistance < distance)
             {
-                num = num2;
+                distance = newDistance;
                 result = heatArea;
             }
         }

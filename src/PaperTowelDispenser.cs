@@ -17,22 +17,22 @@ public class PaperTowelDispenser : MonoBehaviour, IInteractable, NPCIInteractabl
     /// </summary>
     public static PaperTowelDispenser GetNearest(Vector3 p, float tolerance)
     {
-        float short_distance = tolerance;
-        PaperTowelDispenser maxi = null;
+        float distance = tolerance;
+        PaperTowelDispenser nearest = null;
         for (int i = 0; i < paperTowelDispensers.Count; i++)
         {
             var dispenser = paperTowelDispensers[i];
             if (dispenser.remaining > 0)
             {
                 float dist = Vector3.Distance(p, dispenser.transform.position);
-                if (dist < short_distance)
+                if (dist < distance)
                 {
-                    short_distance = dist;
-                    maxi = dispenser;
+                    distance = dist;
+                    nearest = dispenser;
                 }
             }
         }
-        return maxi;
+        return nearest;
     }
 
     public int max = 100;

@@ -17,13 +17,13 @@ public class Sprinkler : MonoBehaviour
     public static Sprinkler GetNearest(Vector3 point, float maxDistance = 10f)
     {
         Sprinkler result = null;
-        var num = maxDistance;
+        var distance = maxDistance;
         foreach (var sprinkler in sprinklers)
         {
-            var num2 = Vector3.Distance(point, sprinkler.transform.position);
-            if (num2 < num)
+            var newDistance = Vector3.Distance(point, sprinkler.transform.position);
+            if (newDistance < distance)
             {
-                num = num2;
+                distance = newDistance;
                 result = sprinkler;
             }
         }
