@@ -128,34 +128,34 @@ public class HeatArea : MonoBehaviour
         lastTemperatureUpdateTime = Time.time;
         // Each nearby air conditioner shifts heat 5 degrees toward normal; an unpaid electric bill
         // disables them all.
-        int num = AirConditioner.HasNearest(base.transform.position);
+        int airConditionerCount = AirConditioner.HasNearest(transform.position);
         if (BillsManager.instance.HasElectricBill())
         {
-            num = 0;
+            airConditionerCount = 0;
         }
         // Base is 20 by day, 10 at night, plus a random -5 to +5, and ±10 during extreme heat or
         // cold events.
-        float num2 = ((!EnviroSkyMgr.instance.IsNight()) ? 20 : 10);
-        num2 += UnityEngine.Random.Range(-5, 6);
+        float baseHeat = !EnviroSkyMgr.instance.IsNight() ? 20 : 10;
+        baseHeat += UnityEngine.Random.Range(-5, 6);
         if (EventManager.instance.IsEventActive(EventManager.EventType.ExtremeTemperature))
         {
-            num2 += 10f;
+            baseHeat += 10f;
         }
         else if (EventManager.instance.IsEventActive(EventManager.EventType.ExtremeColdness))
         {
-            num2 -= 10f;
+            baseHeat -= 10f;
         }
-        float num3 = num2;
+        float newHeat = baseHeat;
         // Air conditioning applies only outside 15..28; e.g. a base of 33 with 2 units gives 23.
-        if (num3 < 15f)
+        if (newHeat < 15f)
         {
-            num3 += 5 * num;
+            newHeat += 5 * airConditionerCount;
         }
-        else if (num3 > 28f)
+        else if (newHeat > 28f)
         {
-            num3 -= 5 * num;
+            newHeat -= 5 * airConditionerCount;
         }
-        heat = num3;
+        heat = newHeat;
     }
 
     private void OnTriggerExit(Collider other)
