@@ -54,10 +54,10 @@ public class Hose : MonoBehaviour
                 }
                 return;
             }
-            StationCar componentInParent = hitInfo.collider.GetComponentInParent<StationCar>();
+            StationCar car = hitInfo.collider.GetComponentInParent<StationCar>();
             // Cars not in the Clearing state reject washing, with the warning held to once every 3
             // s across all hoses.
-            if ((bool)componentInParent && componentInParent.stationCarStatus != StationCarStatus.Clearing)
+            if ((bool)car && car.stationCarStatus != StationCarStatus.Clearing)
             {
                 if (Time.time > lastNotifyTime + 3f)
                 {
@@ -68,9 +68,9 @@ public class Hose : MonoBehaviour
             }
             else
             {
-                if ((bool)componentInParent)
+                if ((bool)car)
                 {
-                    componentInParent.wateredAmount += Time.deltaTime * 0.2f;
+                    car.wateredAmount += Time.deltaTime * 0.2f;
                 }
                 if ((bool)hitInfo.collider.GetComponent<Cleanable>())
                 {
@@ -93,12 +93,12 @@ public class Hose : MonoBehaviour
                     // water removes only 0.02 per frame.
                     if (hitInfo.collider.GetComponentInParent<Dirtyness>().HasNearest(hitInfo.point))
                     {
-                        GameObject nearest2 = hitInfo.collider.GetComponentInParent<Dirtyness>().GetNearest(hitInfo.point);
-                        if (hitInfo.collider.GetComponentInParent<Dirtyness>().foamObjects.Contains(nearest2))
+                        GameObject nearestFoam = hitInfo.collider.GetComponentInParent<Dirtyness>().GetNearest(hitInfo.point);
+                        if (hitInfo.collider.GetComponentInParent<Dirtyness>().foamObjects.Contains(nearestFoam))
                         {
-                            hitInfo.collider.GetComponentInParent<Dirtyness>().foamObjects.Remove(nearest2);
+                            hitInfo.collider.GetComponentInParent<Dirtyness>().foamObjects.Remove(nearestFoam);
                         }
-                        Object.Destroy(nearest2);
+                        Object.Destroy(nearestFoam);
                         hitInfo.collider.GetComponentInParent<Dirtyness>().OnChanged(hitInfo.point, decrease: true, 0.5f);
                         if (hitInfo.collider.GetComponentInParent<Dirtyness>().AllClear())
                         {
@@ -128,11 +128,11 @@ public class Hose : MonoBehaviour
                         hitInfo.collider.GetComponentInParent<Dirtyness>().OnChanged(hitInfo.point, decrease: true, 0.02f);
                         if (hitInfo.collider.GetComponentInParent<Dirtyness>().AllClear())
                         {
-                            foreach (GameObject foamObject2 in hitInfo.collider.GetComponentInParent<Dirtyness>().foamObjects)
+                            foreach (GameObject foamObject in hitInfo.collider.GetComponentInParent<Dirtyness>().foamObjects)
                             {
-                                if ((bool)foamObject2.GetComponent<ParticleSystem>())
+                                if ((bool)foamObject.GetComponent<ParticleSystem>())
                                 {
-                                    foamObject2.GetComponent<ParticleSystem>().Stop();
+                                    foamObject.GetComponent<ParticleSystem>().Stop();
                                 }
                             }
                             hitInfo.collider.GetComponentInParent<Dirtyness>().foamObjects.Clear();
@@ -144,9 +144,9 @@ public class Hose : MonoBehaviour
                         }
                     }
                 }
-                else if ((bool)componentInParent)
+                else if ((bool)car)
                 {
-                    componentInParent.dirtyness.OnChanged(hitInfo.point, decrease: true, 0.01f);
+                    car.dirtyness.OnChanged(hitInfo.point, decrease: true, 0.01f);
                 }
                 else if ((bool)hitInfo.collider.GetComponentInParent<Toilet>())
                 {

@@ -25,11 +25,11 @@ public class Sponge : MonoBehaviour
             if (Physics.Raycast(Camera.main.ScreenPointToRay(new Vector3(Screen.width / 2, Screen.height / 2, 10f)),
                 out var hitInfo, 4f, layerToHit, QueryTriggerInteraction.Ignore))
             {
-                var componentInParent = hitInfo.collider.GetComponentInParent<StationCar>();
+                var car = hitInfo.collider.GetComponentInParent<StationCar>();
                 // Cars that are not in the Clearing status are refused, with the notice throttled
                 // to at most once every 3 seconds.
-                if ((bool)componentInParent &&
-                    componentInParent.stationCarStatus != StationCarStatus.Clearing)
+                if ((bool)car &&
+                    car.stationCarStatus != StationCarStatus.Clearing)
                 {
                     // lastNotifyTime is static, so the throttle is shared across all sponges.
                     if (Time.time > lastNotifyTime + 3f)
@@ -46,9 +46,9 @@ public class Sponge : MonoBehaviour
                     // later strokes over existing foam.
                     if (!hitInfo.collider.GetComponentInParent<Dirtyness>().HasNearest(hitInfo.point))
                     {
-                        var gameObject1 = Instantiate(foamObject, hitInfo.point,
+                        var foam = Instantiate(foamObject, hitInfo.point,
                             Quaternion.LookRotation(hitInfo.normal), hitInfo.collider.transform);
-                        hitInfo.collider.GetComponentInParent<Dirtyness>().foamObjects.Add(gameObject1);
+                        hitInfo.collider.GetComponentInParent<Dirtyness>().foamObjects.Add(foam);
                     }
                     else
                     {
@@ -66,11 +66,11 @@ public class Sponge : MonoBehaviour
                         }
                     }
                 }
-                else if ((bool)componentInParent)
+                else if ((bool)car)
                 {
                     // Car surfaces without their own Dirtyness scrub at half the rate, 0.01 versus
                     // 0.02.
-                    componentInParent.dirtyness.OnChanged(hitInfo.point, decrease: true, 0.01f);
+                    car.dirtyness.OnChanged(hitInfo.point, decrease: true, 0.01f);
                 }
                 else if ((bool)hitInfo.collider.GetComponentInParent<Toilet>())
                 {

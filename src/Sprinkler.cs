@@ -60,8 +60,8 @@ public class Sprinkler : MonoBehaviour
     private IEnumerator Extinguish(Fire fire)
     {
         extinguishing = true;
-        foreach (var componentsInChild in GetComponentsInChildren<ParticleSystem>())
-            componentsInChild.Play(true);
+        foreach (var particleSystem in GetComponentsInChildren<ParticleSystem>())
+            particleSystem.Play(true);
         if ((bool)source) source.Play();
         // Drains 0.2 per second; a fireAmount of 1 takes about five seconds.
         while (fire.fireAmount > 0f)
@@ -72,8 +72,8 @@ public class Sprinkler : MonoBehaviour
 
         // The fire may have been destroyed elsewhere during the loop.
         if ((bool)fire) Destroy(fire.gameObject);
-        foreach (var componentsInChild2 in GetComponentsInChildren<ParticleSystem>())
-            componentsInChild2.Stop();
+        foreach (var particleSystem in GetComponentsInChildren<ParticleSystem>())
+            particleSystem.Stop();
         if ((bool)source) source.Stop();
         extinguishing = false;
     }
