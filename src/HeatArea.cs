@@ -46,7 +46,7 @@ public class HeatArea : MonoBehaviour
     {
         // A kinematic rigidbody is ensured so trigger callbacks fire without physics moving the
         // area.
-        if ((bool)GetComponent<Rigidbody>())
+        if (GetComponent<Rigidbody>())
         {
             GetComponent<Rigidbody>().isKinematic = true;
         }
@@ -95,7 +95,7 @@ public class HeatArea : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        if ((bool)other.GetComponent<SUPERCharacterAIO>())
+        if (other.GetComponent<SUPERCharacterAIO>())
         {
             current = this;
             if (IsCold())
@@ -113,7 +113,7 @@ public class HeatArea : MonoBehaviour
                 Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "This place is very hot"), NotificationType.Normal);
             }
         }
-        else if ((bool)other.GetComponentInParent<StationCustomer>())
+        else if (other.GetComponentInParent<StationCustomer>())
         {
             other.GetComponentInParent<StationCustomer>().heatArea = this;
         }
@@ -160,11 +160,11 @@ public class HeatArea : MonoBehaviour
 
     private void OnTriggerExit(Collider other)
     {
-        if ((bool)other.GetComponent<SUPERCharacterAIO>() && current == this)
+        if (other.GetComponent<SUPERCharacterAIO>() && current == this)
         {
             current = null;
         }
-        else if ((bool)other.GetComponentInParent<StationCustomer>() && other.GetComponentInParent<StationCustomer>().heatArea == this)
+        else if (other.GetComponentInParent<StationCustomer>() && other.GetComponentInParent<StationCustomer>().heatArea == this)
         {
             other.GetComponentInParent<StationCustomer>().heatArea = null;
         }

@@ -48,7 +48,7 @@ public class Hose : MonoBehaviour
             BillsManager.instance.waterUsage += Time.deltaTime * 1f;
             if (!Physics.Raycast(Camera.main.ScreenPointToRay(new Vector3(Screen.width / 2, Screen.height / 2, 10f)), out var hitInfo, 6f, layerToHit))
             {
-                if ((bool)PlayerEquipment.instance.GetCurrent())
+                if (PlayerEquipment.instance.GetCurrent())
                 {
                     PlayerEquipment.instance.GetCurrent().OnUse(Time.deltaTime * 0.2f);
                 }
@@ -57,7 +57,7 @@ public class Hose : MonoBehaviour
             StationCar car = hitInfo.collider.GetComponentInParent<StationCar>();
             // Cars not in the Clearing state reject washing, with the warning held to once every 3
             // s across all hoses.
-            if ((bool)car && car.stationCarStatus != StationCarStatus.Clearing)
+            if (car && car.stationCarStatus != StationCarStatus.Clearing)
             {
                 if (Time.time > lastNotifyTime + 3f)
                 {
@@ -68,18 +68,18 @@ public class Hose : MonoBehaviour
             }
             else
             {
-                if ((bool)car)
+                if (car)
                 {
                     car.wateredAmount += Time.deltaTime * 0.2f;
                 }
-                if ((bool)hitInfo.collider.GetComponent<Cleanable>())
+                if (hitInfo.collider.GetComponent<Cleanable>())
                 {
                     hitInfo.collider.GetComponent<Cleanable>().OnClean(0.1f);
                 }
                 // A fire within 6 units of the hit takes priority over cleaning; it loses 0.3 per
                 // second and is destroyed at zero or below.
                 Fire nearest = Fire.GetNearest(hitInfo.point, 6f, 0f);
-                if ((bool)nearest)
+                if (nearest)
                 {
                     nearest.fireAmount -= Time.deltaTime * 0.3f;
                     if (nearest.fireAmount <= 0f)
@@ -87,7 +87,7 @@ public class Hose : MonoBehaviour
                         Object.Destroy(nearest.gameObject);
                     }
                 }
-                else if ((bool)hitInfo.collider.GetComponentInParent<Dirtyness>())
+                else if (hitInfo.collider.GetComponentInParent<Dirtyness>())
                 {
                     // Hitting a foam blob removes it and clears 0.5 of the dirt; without foam the
                     // water removes only 0.02 per frame.
@@ -106,7 +106,7 @@ public class Hose : MonoBehaviour
                             // is emptied.
                             foreach (GameObject foamObject in hitInfo.collider.GetComponentInParent<Dirtyness>().foamObjects)
                             {
-                                if ((bool)foamObject.GetComponent<ParticleSystem>())
+                                if (foamObject.GetComponent<ParticleSystem>())
                                 {
                                     foamObject.GetComponent<ParticleSystem>().Stop();
                                 }
@@ -130,7 +130,7 @@ public class Hose : MonoBehaviour
                         {
                             foreach (GameObject foamObject in hitInfo.collider.GetComponentInParent<Dirtyness>().foamObjects)
                             {
-                                if ((bool)foamObject.GetComponent<ParticleSystem>())
+                                if (foamObject.GetComponent<ParticleSystem>())
                                 {
                                     foamObject.GetComponent<ParticleSystem>().Stop();
                                 }
@@ -144,16 +144,16 @@ public class Hose : MonoBehaviour
                         }
                     }
                 }
-                else if ((bool)car)
+                else if (car)
                 {
                     car.dirtyness.OnChanged(hitInfo.point, decrease: true, 0.01f);
                 }
-                else if ((bool)hitInfo.collider.GetComponentInParent<Toilet>())
+                else if (hitInfo.collider.GetComponentInParent<Toilet>())
                 {
                     hitInfo.collider.GetComponentInParent<Toilet>().dirtyness.OnChanged(hitInfo.point, decrease: true, 0.02f);
                 }
             }
-            if ((bool)PlayerEquipment.instance.GetCurrent())
+            if (PlayerEquipment.instance.GetCurrent())
             {
                 PlayerEquipment.instance.GetCurrent().OnUse(Time.deltaTime * 0.2f);
             }

@@ -28,7 +28,7 @@ public class Sponge : MonoBehaviour
                 var car = hitInfo.collider.GetComponentInParent<StationCar>();
                 // Cars that are not in the Clearing status are refused, with the notice throttled
                 // to at most once every 3 seconds.
-                if ((bool)car &&
+                if (car &&
                     car.stationCarStatus != StationCarStatus.Clearing)
                 {
                     // lastNotifyTime is static, so the throttle is shared across all sponges.
@@ -40,7 +40,7 @@ public class Sponge : MonoBehaviour
 
                     return;
                 }
-                if ((bool)hitInfo.collider.GetComponentInParent<Dirtyness>())
+                if (hitInfo.collider.GetComponentInParent<Dirtyness>())
                 {
                     // The first stroke on an empty spot only places foam; scrubbing happens on
                     // later strokes over existing foam.
@@ -66,20 +66,20 @@ public class Sponge : MonoBehaviour
                         }
                     }
                 }
-                else if ((bool)car)
+                else if (car)
                 {
                     // Car surfaces without their own Dirtyness scrub at half the rate, 0.01 versus
                     // 0.02.
                     car.dirtyness.OnChanged(hitInfo.point, decrease: true, 0.01f);
                 }
-                else if ((bool)hitInfo.collider.GetComponentInParent<Toilet>())
+                else if (hitInfo.collider.GetComponentInParent<Toilet>())
                 {
                     hitInfo.collider.GetComponentInParent<Toilet>().dirtyness.OnChanged(hitInfo.point, decrease: true, 0.02f);
                 }
             }
 
             // Equipment wears by 0.4 per second of holding, whether or not anything was hit.
-            if ((bool)PlayerEquipment.instance.GetCurrent())
+            if (PlayerEquipment.instance.GetCurrent())
                 PlayerEquipment.instance.GetCurrent().OnUse(Time.deltaTime * 0.4f);
         }
         else

@@ -9,7 +9,7 @@ public class SprayCan : MonoBehaviour
 
     public static bool Active()
     {
-        return (bool)instance && instance.gameObject.activeInHierarchy;
+        return instance && instance.gameObject.activeInHierarchy;
     }
 
     private void Awake()
@@ -31,9 +31,9 @@ public class SprayCan : MonoBehaviour
         {
             if (!particle.isPlaying) particle.Play();
             if (!audioSource.isPlaying) audioSource.Play();
-            if ((bool)SmellArea.current) SmellArea.current.smell += Time.deltaTime * 10f;
+            if (SmellArea.current) SmellArea.current.smell += Time.deltaTime * 10f;
 
-            if ((bool)PlayerEquipment.instance.GetCurrent())
+            if (PlayerEquipment.instance.GetCurrent())
                 PlayerEquipment.instance.GetCurrent().OnUse(Time.deltaTime * 1f);
         }
         else
@@ -44,7 +44,7 @@ public class SprayCan : MonoBehaviour
 
         // The meter fades toward shown or hidden at rate 6 per second and runs even when not
         // spraying.
-        if ((bool)SmellArea.current)
+        if (SmellArea.current)
         {
             UIManager.instance.smellCanvasGroup.alpha =
                 Mathf.Lerp(UIManager.instance.smellCanvasGroup.alpha, 1f, Time.deltaTime * 6f);

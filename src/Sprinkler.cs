@@ -36,7 +36,7 @@ public class Sprinkler : MonoBehaviour
     /// </summary>
     private IEnumerator Start()
     {
-        if ((bool)GetComponentInParent<BuildingPart>())
+        if (GetComponentInParent<BuildingPart>())
             yield return new WaitUntil(() =>
                 GetComponentInParent<BuildingPart>().State == BuildingPart.StateType.PLACED);
 
@@ -52,7 +52,7 @@ public class Sprinkler : MonoBehaviour
             lastCheckTime = Time.time;
             var nearest = Fire.GetNearest(transform.position, 25f, 0.25f);
             // An outstanding water bill disables extinguishing.
-            if ((bool)nearest && !BillsManager.instance.HasWaterBill())
+            if (nearest && !BillsManager.instance.HasWaterBill())
                 StartCoroutine(Extinguish(nearest));
         }
     }
@@ -62,7 +62,7 @@ public class Sprinkler : MonoBehaviour
         extinguishing = true;
         foreach (var particleSystem in GetComponentsInChildren<ParticleSystem>())
             particleSystem.Play(true);
-        if ((bool)source) source.Play();
+        if (source) source.Play();
         // Drains 0.2 per second; a fireAmount of 1 takes about five seconds.
         while (fire.fireAmount > 0f)
         {
@@ -71,10 +71,10 @@ public class Sprinkler : MonoBehaviour
         }
 
         // The fire may have been destroyed elsewhere during the loop.
-        if ((bool)fire) Destroy(fire.gameObject);
+        if (fire) Destroy(fire.gameObject);
         foreach (var particleSystem in GetComponentsInChildren<ParticleSystem>())
             particleSystem.Stop();
-        if ((bool)source) source.Stop();
+        if (source) source.Stop();
         extinguishing = false;
     }
 
