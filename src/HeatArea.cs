@@ -60,15 +60,15 @@ public class HeatArea : MonoBehaviour
     {
         // Save and load hooks are joined on enable and removed on disable so disabled areas
         // neither save nor load.
-        SaveManager.OnSave = (Action)Delegate.Combine(SaveManager.OnSave, new Action(OnSave));
-        SaveManager.OnLoad = (Action)Delegate.Combine(SaveManager.OnLoad, new Action(OnLoad));
+        SaveManager.OnSave += OnSave;
+        SaveManager.OnLoad += OnLoad;
         heatAreas.Add(this);
     }
 
     private void OnDisable()
     {
-        SaveManager.OnSave = (Action)Delegate.Remove(SaveManager.OnSave, new Action(OnSave));
-        SaveManager.OnLoad = (Action)Delegate.Remove(SaveManager.OnLoad, new Action(OnLoad));
+        SaveManager.OnSave -= OnSave;
+        SaveManager.OnLoad -= OnLoad;
         heatAreas.Remove(this);
     }
 
