@@ -103,19 +103,19 @@ public class BillsManager : MonoBehaviour
         try
         {
             // Example day: 2 coolers and 3 lamps give 11 plus 4.2, so 15.2 units.
-            electricUsage += (float)StationManager.GetNearest(Camera.main.transform.position).GetCoolerCount() * 5.5f;
-            electricUsage += (float)HandDryer.handDryers.Count * 2f;
-            electricUsage += (float)Lamp.lamps.Count * 1.4f;
-            electricUsage += (float)SecurityCamera.Cameras.Count * 1.85f;
-            electricUsage += (float)ArcadeMachine.arcadeMachines.Count * 3.1f;
-            electricUsage += (float)AirConditioner.airConditioners.Count * 2.75f;
-            electricUsage += (float)Television.televisions.Count * 1.75f;
-            electricUsage += (float)StationManager.GetNearest(Camera.main.transform.position).cashRegisters.Count * 2.5f;
+            electricUsage += StationManager.GetNearest(Camera.main.transform.position).GetCoolerCount() * 5.5f;
+            electricUsage += HandDryer.handDryers.Count * 2f;
+            electricUsage += Lamp.lamps.Count * 1.4f;
+            electricUsage += SecurityCamera.Cameras.Count * 1.85f;
+            electricUsage += ArcadeMachine.arcadeMachines.Count * 3.1f;
+            electricUsage += AirConditioner.airConditioners.Count * 2.75f;
+            electricUsage += Television.televisions.Count * 1.75f;
+            electricUsage += StationManager.GetNearest(Camera.main.transform.position).cashRegisters.Count * 2.5f;
             // Each solar panel removes 8, so total usage can drop below zero and then no electric
             // bill is issued.
-            electricUsage -= (float)SolarPanel.solarPanels.Count * 8f;
-            waterUsage += (float)StationManager.GetNearest(Camera.main.transform.position).toilets.Count * 3.5f;
-            waterUsage += (float)StationManager.GetNearest(Camera.main.transform.position).sinks.Count * 6f;
+            electricUsage -= SolarPanel.solarPanels.Count * 8f;
+            waterUsage += StationManager.GetNearest(Camera.main.transform.position).toilets.Count * 3.5f;
+            waterUsage += StationManager.GetNearest(Camera.main.transform.position).sinks.Count * 6f;
         }
         catch
         {

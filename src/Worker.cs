@@ -791,7 +791,7 @@ public class Worker : MonoBehaviour, IInteractable
         // Sitting is shortened twice: once here by level and again by the level rate in Update. At
         // level 2 this gives 30 s, counted down at rate 2, so about 15 s of real time. Levels
         // below 1 are treated as 1 here.
-        stopTime = 60f / Mathf.Max((float)level, 1f);
+        stopTime = 60f / Mathf.Max(level, 1f);
         OnStopTimeFinished = () =>
         {
             // The sit cooldown starts when sitting ends, not when it begins.
