@@ -423,30 +423,30 @@ public class Worker : MonoBehaviour, IInteractable
         animator.SetTrigger("Emote");
     }
 
-    void StartInflating(InflatePoint pump)
+    void StartInflating(InflatePoint inflatePoint)
     {
         stopTime = 5.5f;
         OnStopTimeFinished = () =>
         {
             currentTarget = null;
-            if (pump.current && pump.current.NPCCanInteract())
+            if (inflatePoint.current && inflatePoint.current.NPCCanInteract())
             {
-                pump.current.NPCInteract();
+                inflatePoint.current.NPCInteract();
             }
         };
         animator.SetInteger("EmoteIndex", 19);
         animator.SetTrigger("Emote");
     }
 
-    void StartPickingUpTrash(Pickable pump)
+    void StartPickingUpTrash(Pickable trash)
     {
         stopTime = 5.5f;
         OnStopTimeFinished = () =>
         {
             currentTarget = null;
-            if (pump)
+            if (trash)
             {
-                pump.NPCInteract();
+                trash.NPCInteract();
             }
         };
         animator.SetInteger("EmoteIndex", 19);
@@ -566,28 +566,28 @@ public class Worker : MonoBehaviour, IInteractable
         animator.SetTrigger("Emote");
     }
 
-    void StartRepairing(RepairingPoint pump)
+    void StartRepairing(RepairingPoint repairingPoint)
     {
         stopTime = 16f;
         SoundManager.instance.PlaySound(SoundManager.SoundType.Screw, transform.position + Vector3.up, 1f);
         OnStopTimeFinished = () =>
         {
             currentTarget = null;
-            if (pump.current && pump.current.NPCCanInteract())
+            if (repairingPoint.current && repairingPoint.current.NPCCanInteract())
             {
-                pump.current.NPCInteract();
+                repairingPoint.current.NPCInteract();
             }
         };
         animator.SetInteger("EmoteIndex", 11);
         animator.SetTrigger("Emote");
         // The worker faces the car in the horizontal plane only; height is zeroed so it never
         // tilts.
-        Vector3 dr = transform.position - pump.current.transform.position;
+        Vector3 dr = transform.position - repairingPoint.current.transform.position;
         dr.y = 0;
         transform.rotation = Quaternion.LookRotation(-dr);
     }
 
-    void StartWashing(ClearingPoint pump)
+    void StartWashing(ClearingPoint clearingPoint)
     {
         // Washing is two stops, 11 s then 19 s. The tool switches from the first visual item to
         // the second between them, and the right hand is aimed 2 units above the car for the
@@ -595,7 +595,7 @@ public class Worker : MonoBehaviour, IInteractable
         stopTime = 11f;
         OnStopTimeFinished = () =>
         {
-            if (pump.current)
+            if (clearingPoint.current)
             {
                 if (firstVisualItem)
                 {
@@ -605,7 +605,7 @@ public class Worker : MonoBehaviour, IInteractable
                 {
                     secondVisualItem.SetActive(true);
                 }
-                Vector3 dr = transform.position - pump.current.transform.position;
+                Vector3 dr = transform.position - clearingPoint.current.transform.position;
                 dr.y = 0;
                 transform.rotation = Quaternion.LookRotation(-dr);
 
@@ -613,9 +613,9 @@ public class Worker : MonoBehaviour, IInteractable
                 OnStopTimeFinished = () =>
                 {
                     currentTarget = null;
-                    if (pump.current)
+                    if (clearingPoint.current)
                     {
-                        pump.current.NPCInteract();
+                        clearingPoint.current.NPCInteract();
                     }
                     if (firstVisualItem)
                     {
@@ -635,7 +635,7 @@ public class Worker : MonoBehaviour, IInteractable
                 animator.SetTrigger("Emote");
                 if (manualRightHandIk && GetComponentInChildren<HandIK>())
                 {
-                    Vector3 rr = pump.current.transform.position + Vector3.up * 2f - manualRightHandIk.position;
+                    Vector3 rr = clearingPoint.current.transform.position + Vector3.up * 2f - manualRightHandIk.position;
                     manualRightHandIk.rotation = Quaternion.LookRotation(rr);
                     GetComponentInChildren<HandIK>().manualRightHandIK = manualRightHandIk;
                 }
@@ -643,7 +643,7 @@ public class Worker : MonoBehaviour, IInteractable
         };
         animator.SetInteger("EmoteIndex", 9);
         animator.SetTrigger("Emote");
-        Vector3 dr2 = transform.position - pump.current.transform.position;
+        Vector3 dr2 = transform.position - clearingPoint.current.transform.position;
         dr2.y = 0;
         transform.rotation = Quaternion.LookRotation(-dr2);
         if (firstVisualItem)
@@ -1419,20 +1419,20 @@ public class Worker : MonoBehaviour, IInteractable
                 #region Cars
                 if (CanDo(CanDoType.WashCars))
                 {
-                    ClearingPoint[] pumps = station.clearingPoints;
-                    for (int i = 0; i < pumps.Length; i++)
+                    ClearingPoint[] clearingPoints = station.clearingPoints;
+                    for (int i = 0; i < clearingPoints.Length; i++)
                     {
-                        ClearingPoint pump = pumps[i];
-                        if (pump.current)
+                        ClearingPoint clearingPoint = clearingPoints[i];
+                        if (clearingPoint.current)
                         {
-                            if (pump.current.AssignedWorker == null || pump.current.AssignedWorker == this)
+                            if (clearingPoint.current.AssignedWorker == null || clearingPoint.current.AssignedWorker == this)
                             {
-                                if (pump.current.stationCarStatus == StationCarStatus.Clearing && pump.current.NPCCanInteract())
+                                if (clearingPoint.current.stationCarStatus == StationCarStatus.Clearing && clearingPoint.current.NPCCanInteract())
                                 {
                                     // The worker walks to the first dirt patch that is still
                                     // dirty. A car with no dirty patch is skipped.
                                     Transform dstr = null;
-                                    foreach (Dirt dirt in pump.current.dirtyness.dirts)
+                                    foreach (Dirt dirt in clearingPoint.current.dirtyness.dirts)
                                     {
                                         if (dirt.dirtyness > 0)
                                         {
@@ -1442,13 +1442,13 @@ public class Worker : MonoBehaviour, IInteractable
                                     }
                                     if (dstr && NavMesh.SamplePosition(dstr.position, out NavMeshHit hit, 10f, -1))
                                     {
-                                        pump.current.AssignedWorker = this;
-                                        currentTarget = pump.current;
+                                        clearingPoint.current.AssignedWorker = this;
+                                        currentTarget = clearingPoint.current;
                                         resetTimer = 20f;
                                         workerState = WorkerState.Washing;
                                         OnDestinationReached = () =>
                                         {
-                                            StartWashing(pump);
+                                            StartWashing(clearingPoint);
                                         };
                                         SetDestination(hit.position);
                                         return;
@@ -1471,22 +1471,22 @@ public class Worker : MonoBehaviour, IInteractable
                     RepairingPoint[] repairingPoints = station.repairingPoints;
                     for (int i = 0; i < repairingPoints.Length; i++)
                     {
-                        RepairingPoint pump = repairingPoints[i];
-                        if (pump.current)
+                        RepairingPoint repairingPoint = repairingPoints[i];
+                        if (repairingPoint.current)
                         {
-                            if (pump.current.AssignedWorker == null || pump.current.AssignedWorker == this)
+                            if (repairingPoint.current.AssignedWorker == null || repairingPoint.current.AssignedWorker == this)
                             {
-                                if (pump.current.stationCarStatus == StationCarStatus.Repairing && pump.current.NPCCanInteract())
+                                if (repairingPoint.current.stationCarStatus == StationCarStatus.Repairing && repairingPoint.current.NPCCanInteract())
                                 {
-                                    pump.current.AssignedWorker = this;
-                                    currentTarget = pump.current;
+                                    repairingPoint.current.AssignedWorker = this;
+                                    currentTarget = repairingPoint.current;
                                     resetTimer = 20f;
                                     workerState = WorkerState.Repairing;
                                     OnDestinationReached = () =>
                                     {
-                                        StartRepairing(pump);
+                                        StartRepairing(repairingPoint);
                                     };
-                                    SetDestination(pump.current.DoorNavmeshPosition());
+                                    SetDestination(repairingPoint.current.DoorNavmeshPosition());
                                     return;
                                 }
                             }
@@ -1501,22 +1501,22 @@ public class Worker : MonoBehaviour, IInteractable
                     InflatePoint[] inflatePoints = station.inflatePoints;
                     for (int i = 0; i < inflatePoints.Length; i++)
                     {
-                        InflatePoint pump = inflatePoints[i];
-                        if (pump.current)
+                        InflatePoint inflatePoint = inflatePoints[i];
+                        if (inflatePoint.current)
                         {
-                            if (pump.current.AssignedWorker == null || pump.current.AssignedWorker == this)
+                            if (inflatePoint.current.AssignedWorker == null || inflatePoint.current.AssignedWorker == this)
                             {
-                                if (pump.current.stationCarStatus == StationCarStatus.Inflate && pump.current.NPCCanInteract())
+                                if (inflatePoint.current.stationCarStatus == StationCarStatus.Inflate && inflatePoint.current.NPCCanInteract())
                                 {
-                                    pump.current.AssignedWorker = this;
-                                    currentTarget = pump.current;
+                                    inflatePoint.current.AssignedWorker = this;
+                                    currentTarget = inflatePoint.current;
                                     resetTimer = 20f;
                                     workerState = WorkerState.Repairing;
                                     OnDestinationReached = () =>
                                     {
-                                        StartInflating(pump);
+                                        StartInflating(inflatePoint);
                                     };
-                                    SetDestination(pump.current.DoorNavmeshPosition());
+                                    SetDestination(inflatePoint.current.DoorNavmeshPosition());
                                     return;
                                 }
                             }
@@ -1939,21 +1939,21 @@ public class Worker : MonoBehaviour, IInteractable
                     List<Pickable> pickables = Pickable.pickables;
                     for (int i = 0; i < pickables.Count; i++)
                     {
-                        Pickable pump = pickables[i];
-                        if (pump.pickableType == PickableType.Trash)
+                        Pickable trash = pickables[i];
+                        if (trash.pickableType == PickableType.Trash)
                         {
-                            if (pump.AssignedWorker == null || pump.AssignedWorker == this)
+                            if (trash.AssignedWorker == null || trash.AssignedWorker == this)
                             {
                                 // Trash that already has a nearby trash can is left alone.
-                                if (pump.NPCCanInteract() && TrashCan.HasNearest(pump.rb.position) == false && NavMesh.SamplePosition(pump.transform.position, out NavMeshHit hit, 10f, -1))
+                                if (trash.NPCCanInteract() && TrashCan.HasNearest(trash.rb.position) == false && NavMesh.SamplePosition(trash.transform.position, out NavMeshHit hit, 10f, -1))
                                 {
-                                    pump.AssignedWorker = this;
-                                    currentTarget = pump;
+                                    trash.AssignedWorker = this;
+                                    currentTarget = trash;
                                     resetTimer = 20f;
                                     workerState = WorkerState.Clearing;
                                     OnDestinationReached = () =>
                                     {
-                                        StartPickingUpTrash(pump);
+                                        StartPickingUpTrash(trash);
                                     };
                                     SetDestination(hit.position);
                                     return;
@@ -1970,13 +1970,13 @@ public class Worker : MonoBehaviour, IInteractable
                     Cleanable[] cleanables = station.GetCleanables();
                     for (int i = 0; i < cleanables.Length; i++)
                     {
-                        Cleanable pump = cleanables[i];
-                        if (pump.AssignedWorker == null || pump.AssignedWorker == this)
+                        Cleanable cleanable = cleanables[i];
+                        if (cleanable.AssignedWorker == null || cleanable.AssignedWorker == this)
                         {
-                            if (pump.NPCCanInteract() && NavMesh.SamplePosition(pump.transform.position, out NavMeshHit hit, 10f, -1))
+                            if (cleanable.NPCCanInteract() && NavMesh.SamplePosition(cleanable.transform.position, out NavMeshHit hit, 10f, -1))
                             {
-                                pump.AssignedWorker = this;
-                                currentTarget = pump;
+                                cleanable.AssignedWorker = this;
+                                currentTarget = cleanable;
                                 resetTimer = 20f;
                                 workerState = WorkerState.Clearing;
                                 OnDestinationReached = () =>
@@ -1986,9 +1986,9 @@ public class Worker : MonoBehaviour, IInteractable
                                     OnStopTimeFinished = () =>
                                     {
                                         currentTarget = null;
-                                        if (pump)
+                                        if (cleanable)
                                         {
-                                            pump.NPCInteract();
+                                            cleanable.NPCInteract();
                                         }
                                         if (firstVisualItem)
                                         {
