@@ -371,49 +371,49 @@ public class Worker : MonoBehaviour, IInteractable
             if (computerPartMain && computerPartMain.NPCCanInteract() && station.fuel<=20f && !FuelCar.instance)
             {
                 computerPartMain.NPCInteract();
-                float doublePrice = station.fuelPricePerGallonForOrder;
+                float fuelPrice = station.fuelPricePerGallonForOrder;
                 // A discount and an increase are exclusive here; the discount wins if both are
                 // active.
                 if (EventManager.instance.IsEventActive(EventManager.EventType.GasolinePriceDiscount))
                 {
-                    doublePrice = EventManager.instance.GetMultipliedValue(doublePrice);
+                    fuelPrice = EventManager.instance.GetMultipliedValue(fuelPrice);
                 }
                 else if (EventManager.instance.IsEventActive(EventManager.EventType.GasolinePriceIncrease))
                 {
-                    doublePrice = EventManager.instance.GetMultipliedValue(doublePrice, true);
+                    fuelPrice = EventManager.instance.GetMultipliedValue(fuelPrice, true);
                 }
                 
-                float a = station.maxFuel - station.fuel;
-                float b = 0;
+                float missingFuel = station.maxFuel - station.fuel;
+                float orderAmount = 0;
                 // The fuel order buys the full missing amount if either the money UI total or the
                 // till cash covers it, otherwise half. Example: maxFuel 100, fuel 20, price 2
                 // gives 80 gallons costing 160. With only 100 available, 40 gallons costing 80 are
                 // bought.
-                if (MoneyUI.instance.targetCount >= a * doublePrice || station.moneyInCash >= a * doublePrice)
+                if (MoneyUI.instance.targetCount >= missingFuel * fuelPrice || station.moneyInCash >= missingFuel * fuelPrice)
                 {
-                    b = a;
+                    orderAmount = missingFuel;
                 }
-                else if (MoneyUI.instance.targetCount >= a*0.5f * doublePrice || station.moneyInCash >= a*0.5f * doublePrice)
+                else if (MoneyUI.instance.targetCount >= missingFuel*0.5f * fuelPrice || station.moneyInCash >= missingFuel*0.5f * fuelPrice)
                 {
-                    b = a*0.5f;
+                    orderAmount = missingFuel*0.5f;
                 }
 
                 // Orders of 5 gallons or less are dropped. This includes the case where neither
-                // half nor full can be afforded (b stays 0).
-                if (b > 5f)
+                // half nor full can be afforded (orderAmount stays 0).
+                if (orderAmount > 5f)
                 {
-                    float c = b * doublePrice;
+                    float cost = orderAmount * fuelPrice;
                     // Money is deducted only if the fuel car actually spawned. The money UI total
                     // is charged first, then the till cash if it alone covers the cost.
-                    if (station.SpawnFuelCar(b))
+                    if (station.SpawnFuelCar(orderAmount))
                     {
-                        if (MoneyUI.instance.targetCount >= c)
+                        if (MoneyUI.instance.targetCount >= cost)
                         {
-                            MoneyUI.instance.targetCount -= c;
+                            MoneyUI.instance.targetCount -= cost;
                         }
-                        else if (station.moneyInCash >= c)
+                        else if (station.moneyInCash >= cost)
                         {
-                            station.moneyInCash -= c;
+                            station.moneyInCash -= cost;
                         }
                     }
                 }
@@ -464,42 +464,42 @@ public class Worker : MonoBehaviour, IInteractable
                 computerPartMain.NPCInteract();
                 // The integer Range upper bound is exclusive, so 1 to 3 grocery orders are placed
                 // per visit.
-                int a = UnityEngine.Random.Range(1, 4);
-                for (int i = 0; i < a; i++)
+                int orderCount = UnityEngine.Random.Range(1, 4);
+                for (int i = 0; i < orderCount; i++)
                 {
-                    Order aa3 = OrderManager.instance.GetRandomGroceryOrder();
-                    // Despite its name, this is a quantity: addAmount clamped to at least 1. The
+                    Order order = OrderManager.instance.GetRandomGroceryOrder();
+                    // The quantity is addAmount clamped to at least 1. The
                     // cost is unit price times quantity, for example price 4 with addAmount 0
                     // costs 4.
-                    int price = Mathf.Max(aa3.addAmount, 1);
-                    float c = aa3.price * price;
+                    int quantity = Mathf.Max(order.addAmount, 1);
+                    float cost = order.price * quantity;
                     if (EventManager.instance.IsEventActive(EventManager.EventType.GroceryPriceDiscount))
                     {
-                        c = EventManager.instance.GetMultipliedValue(c);
+                        cost = EventManager.instance.GetMultipliedValue(cost);
                     }
                     else if (EventManager.instance.IsEventActive(EventManager.EventType.GroceryPriceIncrease))
                     {
-                        c = EventManager.instance.GetMultipliedValue(c, true);
+                        cost = EventManager.instance.GetMultipliedValue(cost, true);
                     }
                     // Each order in the loop is paid separately. Later orders can be skipped once
                     // funds run out, while earlier ones still spawn.
-                    if (MoneyUI.instance.targetCount >= c || station.moneyInCash >= c)
+                    if (MoneyUI.instance.targetCount >= cost || station.moneyInCash >= cost)
                     {
                         bool spawned = false;
-                        if (MoneyUI.instance.targetCount >= c)
+                        if (MoneyUI.instance.targetCount >= cost)
                         {
-                            MoneyUI.instance.targetCount -= c;
+                            MoneyUI.instance.targetCount -= cost;
                             spawned = true;
                         }
                         else
                         {
-                            station.moneyInCash -= c;
+                            station.moneyInCash -= cost;
                             spawned = true;
                         }
 
                         if (spawned)
                         {
-                            GameManager.instance.Spawn(GameManager.instance.cargoMan, station.customerSpawnPointReference.position, station.customerSpawnPointReference.rotation).GetComponent<CargoMan>().Initialize(station, aa3, price);
+                            GameManager.instance.Spawn(GameManager.instance.cargoMan, station.customerSpawnPointReference.position, station.customerSpawnPointReference.rotation).GetComponent<CargoMan>().Initialize(station, order, quantity);
                         }
                     }
                 }
@@ -521,42 +521,42 @@ public class Worker : MonoBehaviour, IInteractable
                 // Toilet paper is the fallback. When several supplies are needed, only one is
                 // ordered per visit, in this priority: paper towel, soap, air freshener, toilet
                 // paper.
-                Order a = OrderManager.instance.GetToiletPaperOrder();
+                Order order = OrderManager.instance.GetToiletPaperOrder();
                 if (needPaperTowel)
                 {
-                    a = OrderManager.instance.GetPaperTowelOrder();
+                    order = OrderManager.instance.GetPaperTowelOrder();
                 }
                 else if (needSoap)
                 {
-                    a = OrderManager.instance.GetSoapOrder();
+                    order = OrderManager.instance.GetSoapOrder();
                 }
                 else if (needAirFreshener)
                 {
-                    a = OrderManager.instance.GetAirFreshenerOrder();
+                    order = OrderManager.instance.GetAirFreshenerOrder();
                 }
-                if (a != null)
+                if (order != null)
                 {
-                    int price = Mathf.Max(a.addAmount, 1);
-                    float c = a.price * price;
+                    int quantity = Mathf.Max(order.addAmount, 1);
+                    float cost = order.price * quantity;
                     // The toilet supply order applies no event price modifiers, unlike grocery and
                     // fuel orders.
-                    if (MoneyUI.instance.targetCount >= c || station.moneyInCash >= c)
+                    if (MoneyUI.instance.targetCount >= cost || station.moneyInCash >= cost)
                     {
                         bool spawned = false;
-                        if (MoneyUI.instance.targetCount >= c)
+                        if (MoneyUI.instance.targetCount >= cost)
                         {
-                            MoneyUI.instance.targetCount -= c;
+                            MoneyUI.instance.targetCount -= cost;
                             spawned = true;
                         }
                         else
                         {
-                            station.moneyInCash -= c;
+                            station.moneyInCash -= cost;
                             spawned = true;
                         }
 
                         if (spawned)
                         {
-                            GameManager.instance.Spawn(GameManager.instance.cargoMan, station.customerSpawnPointReference.position, station.customerSpawnPointReference.rotation).GetComponent<CargoMan>().Initialize(station, a, price);
+                            GameManager.instance.Spawn(GameManager.instance.cargoMan, station.customerSpawnPointReference.position, station.customerSpawnPointReference.rotation).GetComponent<CargoMan>().Initialize(station, order, quantity);
                         }
                     }
                 }
