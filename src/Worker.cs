@@ -865,14 +865,14 @@ public class Worker : MonoBehaviour, IInteractable
         // The salary is taken at nightfall from the money UI total, or from the till cash if that
         // alone covers it. The two sources are never combined. If neither is enough, the worker
         // walks out and is destroyed.
-        float a = dailyPayment;
-        if (MoneyUI.instance.targetCount >= a)
+        float salary = dailyPayment;
+        if (MoneyUI.instance.targetCount >= salary)
         {
-            MoneyUI.instance.targetCount -= a;
+            MoneyUI.instance.targetCount -= salary;
         }
-        else if (station.moneyInCash >= a)
+        else if (station.moneyInCash >= salary)
         {
-            station.moneyInCash -= a;
+            station.moneyInCash -= salary;
         }
         else
         {
@@ -1018,11 +1018,11 @@ public class Worker : MonoBehaviour, IInteractable
                 // the worker only turns toward currentDestination.
                 if (currentCar)
                 {
-                    Vector3 a = currentCar.pumpPosition.position;
+                    Vector3 pumpPosition = currentCar.pumpPosition.position;
                     // Height is kept from the worker so the lerp moves it only in the horizontal
                     // plane toward the pump.
-                    a.y = transform.position.y;
-                    transform.position = Vector3.Lerp(transform.position, a, Time.deltaTime * 2f);
+                    pumpPosition.y = transform.position.y;
+                    transform.position = Vector3.Lerp(transform.position, pumpPosition, Time.deltaTime * 2f);
                     transform.rotation = Quaternion.Lerp(transform.rotation, currentCar.pumpPosition.rotation, Time.deltaTime * 2f);
                 }
                 else if (currentCashRegister && (workerState == WorkerState.Idle || workerState == WorkerState.Selling))
@@ -1090,10 +1090,10 @@ public class Worker : MonoBehaviour, IInteractable
         if (workerState == WorkerState.Idle)
         {
             #region Idle
-            float a = 2;
-            a += UpgradeManager.instance.GetUpgradeLevel("Worker Speed") * 0.35f;
-            animator.SetBool("Run", a >= 3f);
-            navMeshAgent.speed = a;
+            float speed = 2;
+            speed += UpgradeManager.instance.GetUpgradeLevel("Worker Speed") * 0.35f;
+            animator.SetBool("Run", speed >= 3f);
+            navMeshAgent.speed = speed;
             #region Pump
             if (workerType == WorkerType.Pump)
             {
@@ -1155,14 +1155,14 @@ public class Worker : MonoBehaviour, IInteractable
                                 {
                                     StartPumping(pump);
                                 };
-                                Vector3 a2 = pump.currentCar.DoorNavmeshPosition();
+                                Vector3 destination = pump.currentCar.DoorNavmeshPosition();
                                 // The pump-side position is preferred when it lies within 3 units
                                 // of the mesh; otherwise the car's door position is used.
                                 if (pump.currentCar.pumpPosition && NavMesh.SamplePosition(pump.currentCar.pumpPosition.position, out var hit, 3f, -1))
                                 {
-                                    a2 = hit.position;
+                                    destination = hit.position;
                                 }
-                                SetDestination(a2);
+                                SetDestination(destination);
                                 return;
                             }
                         }
@@ -1239,7 +1239,7 @@ public class Worker : MonoBehaviour, IInteractable
                                 if (box.order.spawnObject.GetComponent<GroceryObject>() &&
                                     box.GetComponent<Rigidbody>().useGravity &&
                                     Pickable.current != box.GetComponent<Pickable>() &&
-                                    NavMesh.SamplePosition(box.transform.position, out NavMeshHit ccc, 10f, -1) && Vector3.Distance(box.transform.position, station.transform.position) < 100f)
+                                    NavMesh.SamplePosition(box.transform.position, out NavMeshHit boxHit, 10f, -1) && Vector3.Distance(box.transform.position, station.transform.position) < 100f)
                                 {
                                     var groceryData = GroceryManager.instance.GetGroceryData(box.order.spawnObject.GetComponent<GroceryObject>().groceryName);
                                     if (groceryData != null)
@@ -1272,7 +1272,7 @@ public class Worker : MonoBehaviour, IInteractable
                                                             {
                                                                 TakeBoxToShelf(box, shelf);
                                                             };
-                                                            SetDestination(ccc.position);
+                                                            SetDestination(boxHit.position);
                                                             return;
                                                         }
                                                     }
@@ -1298,7 +1298,7 @@ public class Worker : MonoBehaviour, IInteractable
                                                 {
                                                     TakeBoxToVendingMachine(vendingMachine, box);
                                                 };
-                                                SetDestination(ccc.position);
+                                                SetDestination(boxHit.position);
                                                 return;
                                             }
                                         }
@@ -1321,7 +1321,7 @@ public class Worker : MonoBehaviour, IInteractable
                             {
                                 if (box.rigid && box.rigid.useGravity &&
                                     Pickable.current != box.GetComponent<Pickable>() &&
-                                    NavMesh.SamplePosition(box.transform.position, out NavMeshHit ccc, 10f, -1) &&
+                                    NavMesh.SamplePosition(box.transform.position, out NavMeshHit boxHit, 10f, -1) &&
                                     Vector3.Distance(box.transform.position, station.transform.position) < 100f)
                                 {
                                     var groceryData = GroceryManager.instance.GetGroceryData(box.groceryName);
@@ -1349,7 +1349,7 @@ public class Worker : MonoBehaviour, IInteractable
                                                             {
                                                                 TakeGroceryToShelf(box, shelf);
                                                             };
-                                                            SetDestination(ccc.position);
+                                                            SetDestination(boxHit.position);
                                                             return;
                                                         }
                                                     }
@@ -1370,7 +1370,7 @@ public class Worker : MonoBehaviour, IInteractable
                                                 {
                                                     TakeGroceryToVendingMachine(vendingMachine, box);
                                                 };
-                                                SetDestination(ccc.position);
+                                                SetDestination(boxHit.position);
                                                 return;
                                             }
                                         }
@@ -1398,7 +1398,7 @@ public class Worker : MonoBehaviour, IInteractable
                         Fire fire = fires[i];
                         if (fire.AssignedWorker == null || fire.AssignedWorker == this)
                         {
-                            if (NavMesh.SamplePosition(fire.transform.position, out NavMeshHit hit2, 10f, -1))
+                            if (NavMesh.SamplePosition(fire.transform.position, out NavMeshHit fireHit, 10f, -1))
                             {
                                 fire.AssignedWorker = this;
                                 currentTarget = fire;
@@ -1408,7 +1408,7 @@ public class Worker : MonoBehaviour, IInteractable
                                 {
                                     StartExtinguishing(fire);
                                 };
-                                SetDestination(hit2.position);
+                                SetDestination(fireHit.position);
                                 return;
                             }
                         }
@@ -1431,16 +1431,16 @@ public class Worker : MonoBehaviour, IInteractable
                                 {
                                     // The worker walks to the first dirt patch that is still
                                     // dirty. A car with no dirty patch is skipped.
-                                    Transform dstr = null;
+                                    Transform dirtTransform = null;
                                     foreach (Dirt dirt in clearingPoint.current.dirtyness.dirts)
                                     {
                                         if (dirt.dirtyness > 0)
                                         {
-                                            dstr = dirt.projector.transform;
+                                            dirtTransform = dirt.projector.transform;
                                             break;
                                         }
                                     }
-                                    if (dstr && NavMesh.SamplePosition(dstr.position, out NavMeshHit hit, 10f, -1))
+                                    if (dirtTransform && NavMesh.SamplePosition(dirtTransform.position, out NavMeshHit hit, 10f, -1))
                                     {
                                         clearingPoint.current.AssignedWorker = this;
                                         currentTarget = clearingPoint.current;
@@ -1621,13 +1621,13 @@ public class Worker : MonoBehaviour, IInteractable
                     List<TrashBin> trashBins = TrashBin.trashBins;
                     for (int i = 0; i < trashBins.Count; i++)
                     {
-                        TrashBin t = trashBins[i];
-                        if (t.AssignedWorker == null || t.AssignedWorker == this)
+                        TrashBin trashBin = trashBins[i];
+                        if (trashBin.AssignedWorker == null || trashBin.AssignedWorker == this)
                         {
-                            if (t.NPCCanInteract())
+                            if (trashBin.NPCCanInteract())
                             {
-                                t.AssignedWorker = this;
-                                currentTarget = t;
+                                trashBin.AssignedWorker = this;
+                                currentTarget = trashBin;
                                 resetTimer = 20f;
                                 workerState = WorkerState.Clearing;
                                 OnDestinationReached = () =>
@@ -1636,15 +1636,15 @@ public class Worker : MonoBehaviour, IInteractable
                                     OnStopTimeFinished = () =>
                                     {
                                         currentTarget = null;
-                                        if (t)
+                                        if (trashBin)
                                         {
-                                            t.NPCInteract();
+                                            trashBin.NPCInteract();
                                         }
                                     };
                                     animator.SetInteger("EmoteIndex", 19);
                                     animator.SetTrigger("Emote");
                                 };
-                                SetDestination(t.NavmeshPosition());
+                                SetDestination(trashBin.NavmeshPosition());
                                 return;
                             }
                         }
@@ -1666,7 +1666,7 @@ public class Worker : MonoBehaviour, IInteractable
                                 if (box.order.spawnObject.GetComponent<Pickable>() &&
                                     box.GetComponent<Rigidbody>().useGravity &&
                                     Pickable.current != box.GetComponent<Pickable>() &&
-                                    NavMesh.SamplePosition(box.transform.position, out NavMeshHit ccc, 10f, -1))
+                                    NavMesh.SamplePosition(box.transform.position, out NavMeshHit boxHit, 10f, -1))
                                 {
                                     Equippable equippable = box.order.spawnObject.GetComponent<Equippable>();
                                     if (equippable)
@@ -1732,7 +1732,7 @@ public class Worker : MonoBehaviour, IInteractable
                                                             animator.SetInteger("EmoteIndex", 19);
                                                             animator.SetTrigger("Emote");
                                                         };
-                                                        SetDestination(ccc.position);
+                                                        SetDestination(boxHit.position);
                                                         return;
                                                     }
                                                 }
@@ -1797,7 +1797,7 @@ public class Worker : MonoBehaviour, IInteractable
                                                             animator.SetInteger("EmoteIndex", 19);
                                                             animator.SetTrigger("Emote");
                                                         };
-                                                        SetDestination(ccc.position);
+                                                        SetDestination(boxHit.position);
                                                         return;
                                                     }
                                                 }
@@ -1858,7 +1858,7 @@ public class Worker : MonoBehaviour, IInteractable
                                                             animator.SetInteger("EmoteIndex", 19);
                                                             animator.SetTrigger("Emote");
                                                         };
-                                                        SetDestination(ccc.position);
+                                                        SetDestination(boxHit.position);
                                                         return;
                                                     }
                                                 }
@@ -1919,7 +1919,7 @@ public class Worker : MonoBehaviour, IInteractable
                                                             animator.SetInteger("EmoteIndex", 19);
                                                             animator.SetTrigger("Emote");
                                                         };
-                                                        SetDestination(ccc.position);
+                                                        SetDestination(boxHit.position);
                                                         return;
                                                     }
                                                 }
