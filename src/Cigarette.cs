@@ -37,7 +37,7 @@ public class Cigarette : MonoBehaviour
         yield return new WaitForSeconds(Random.Range(15, 30));
         // A fire starts only if the cigarette is not held, a 30% roll passes, nothing overlaps the
         // sphere above it, and no sprinkler is within 15 units.
-        if (Pickable.current != GetComponent<Pickable>() && Random.Range(0, 100) < 30 && !Physics.CheckSphere(transform.position + Vector3.up, 0.7f, -1) && !Sprinkler.GetNearest(transform.position, 15f))
+        if (Pickable.current != GetComponent<Pickable>() && Random.Range(0, 100) < 30 && !Physics.CheckSphere(transform.position + Vector3.up, 0.7f, Physics.AllLayers) && !Sprinkler.GetNearest(transform.position, 15f))
         {
                 Instantiate(GameManager.instance.fire, transform.position, GameManager.instance.fire.transform.rotation);
             Destroy(gameObject);

@@ -1158,7 +1158,7 @@ public class Worker : MonoBehaviour, IInteractable
                                 Vector3 destination = pump.currentCar.DoorNavmeshPosition();
                                 // The pump-side position is preferred when it lies within 3 units
                                 // of the mesh; otherwise the car's door position is used.
-                                if (pump.currentCar.pumpPosition && NavMesh.SamplePosition(pump.currentCar.pumpPosition.position, out var hit, 3f, -1))
+                                if (pump.currentCar.pumpPosition && NavMesh.SamplePosition(pump.currentCar.pumpPosition.position, out var hit, 3f, NavMesh.AllAreas))
                                 {
                                     destination = hit.position;
                                 }
@@ -1239,7 +1239,7 @@ public class Worker : MonoBehaviour, IInteractable
                                 if (box.order.spawnObject.GetComponent<GroceryObject>() &&
                                     box.GetComponent<Rigidbody>().useGravity &&
                                     Pickable.current != box.GetComponent<Pickable>() &&
-                                    NavMesh.SamplePosition(box.transform.position, out NavMeshHit boxHit, 10f, -1) && Vector3.Distance(box.transform.position, station.transform.position) < 100f)
+                                    NavMesh.SamplePosition(box.transform.position, out NavMeshHit boxHit, 10f, NavMesh.AllAreas) && Vector3.Distance(box.transform.position, station.transform.position) < 100f)
                                 {
                                     var groceryData = GroceryManager.instance.GetGroceryData(box.order.spawnObject.GetComponent<GroceryObject>().groceryName);
                                     if (groceryData != null)
@@ -1321,7 +1321,7 @@ public class Worker : MonoBehaviour, IInteractable
                             {
                                 if (box.rigid && box.rigid.useGravity &&
                                     Pickable.current != box.GetComponent<Pickable>() &&
-                                    NavMesh.SamplePosition(box.transform.position, out NavMeshHit boxHit, 10f, -1) &&
+                                    NavMesh.SamplePosition(box.transform.position, out NavMeshHit boxHit, 10f, NavMesh.AllAreas) &&
                                     Vector3.Distance(box.transform.position, station.transform.position) < 100f)
                                 {
                                     var groceryData = GroceryManager.instance.GetGroceryData(box.groceryName);
@@ -1398,7 +1398,7 @@ public class Worker : MonoBehaviour, IInteractable
                         Fire fire = fires[i];
                         if (fire.AssignedWorker == null || fire.AssignedWorker == this)
                         {
-                            if (NavMesh.SamplePosition(fire.transform.position, out NavMeshHit fireHit, 10f, -1))
+                            if (NavMesh.SamplePosition(fire.transform.position, out NavMeshHit fireHit, 10f, NavMesh.AllAreas))
                             {
                                 fire.AssignedWorker = this;
                                 currentTarget = fire;
@@ -1440,7 +1440,7 @@ public class Worker : MonoBehaviour, IInteractable
                                             break;
                                         }
                                     }
-                                    if (dirtTransform && NavMesh.SamplePosition(dirtTransform.position, out NavMeshHit hit, 10f, -1))
+                                    if (dirtTransform && NavMesh.SamplePosition(dirtTransform.position, out NavMeshHit hit, 10f, NavMesh.AllAreas))
                                     {
                                         clearingPoint.current.AssignedWorker = this;
                                         currentTarget = clearingPoint.current;
@@ -1666,7 +1666,7 @@ public class Worker : MonoBehaviour, IInteractable
                                 if (box.order.spawnObject.GetComponent<Pickable>() &&
                                     box.GetComponent<Rigidbody>().useGravity &&
                                     Pickable.current != box.GetComponent<Pickable>() &&
-                                    NavMesh.SamplePosition(box.transform.position, out NavMeshHit boxHit, 10f, -1))
+                                    NavMesh.SamplePosition(box.transform.position, out NavMeshHit boxHit, 10f, NavMesh.AllAreas))
                                 {
                                     Equippable equippable = box.order.spawnObject.GetComponent<Equippable>();
                                     if (equippable)
@@ -1684,7 +1684,7 @@ public class Worker : MonoBehaviour, IInteractable
                                                 // height before sampling within 5 units, since
                                                 // dispensers hang on walls above the mesh.
                                                 doorPos.y = transform.position.y;
-                                                if (NavMesh.SamplePosition(doorPos, out NavMeshHit dispenserHit, 5f, -1))
+                                                if (NavMesh.SamplePosition(doorPos, out NavMeshHit dispenserHit, 5f, NavMesh.AllAreas))
                                                 {
                                                     if (dispenser.NPCCanInteract())
                                                     {
@@ -1749,7 +1749,7 @@ public class Worker : MonoBehaviour, IInteractable
                                                 SoapDispenser dispenser = SoapDispenser.soapDispensers[j];
                                                 Vector3 doorPos = dispenser.transform.position;
                                                 doorPos.y = transform.position.y;
-                                                if (NavMesh.SamplePosition(doorPos, out NavMeshHit dispenserHit, 5f, -1))
+                                                if (NavMesh.SamplePosition(doorPos, out NavMeshHit dispenserHit, 5f, NavMesh.AllAreas))
                                                 {
                                                     if (dispenser.NPCCanInteract())
                                                     {
@@ -1810,7 +1810,7 @@ public class Worker : MonoBehaviour, IInteractable
                                                 PaperTowelDispenser dispenser = PaperTowelDispenser.paperTowelDispensers[j];
                                                 Vector3 doorPos = dispenser.transform.position;
                                                 doorPos.y = transform.position.y;
-                                                if (NavMesh.SamplePosition(doorPos, out NavMeshHit dispenserHit, 5f, -1))
+                                                if (NavMesh.SamplePosition(doorPos, out NavMeshHit dispenserHit, 5f, NavMesh.AllAreas))
                                                 {
                                                     if (dispenser.NPCCanInteract())
                                                     {
@@ -1871,7 +1871,7 @@ public class Worker : MonoBehaviour, IInteractable
                                                 ToiletPaperDispenser dispenser = ToiletPaperDispenser.toiletPaperDispensers[j];
                                                 Vector3 doorPos = dispenser.transform.position;
                                                 doorPos.y = transform.position.y;
-                                                if (NavMesh.SamplePosition(doorPos, out NavMeshHit dispenserHit, 5f, -1))
+                                                if (NavMesh.SamplePosition(doorPos, out NavMeshHit dispenserHit, 5f, NavMesh.AllAreas))
                                                 {
                                                     if (dispenser.NPCCanInteract())
                                                     {
@@ -1945,7 +1945,7 @@ public class Worker : MonoBehaviour, IInteractable
                             if (trash.AssignedWorker == null || trash.AssignedWorker == this)
                             {
                                 // Trash that already has a nearby trash can is left alone.
-                                if (trash.NPCCanInteract() && TrashCan.HasNearest(trash.rb.position) == false && NavMesh.SamplePosition(trash.transform.position, out NavMeshHit hit, 10f, -1))
+                                if (trash.NPCCanInteract() && TrashCan.HasNearest(trash.rb.position) == false && NavMesh.SamplePosition(trash.transform.position, out NavMeshHit hit, 10f, NavMesh.AllAreas))
                                 {
                                     trash.AssignedWorker = this;
                                     currentTarget = trash;
@@ -1973,7 +1973,7 @@ public class Worker : MonoBehaviour, IInteractable
                         Cleanable cleanable = cleanables[i];
                         if (cleanable.AssignedWorker == null || cleanable.AssignedWorker == this)
                         {
-                            if (cleanable.NPCCanInteract() && NavMesh.SamplePosition(cleanable.transform.position, out NavMeshHit hit, 10f, -1))
+                            if (cleanable.NPCCanInteract() && NavMesh.SamplePosition(cleanable.transform.position, out NavMeshHit hit, 10f, NavMesh.AllAreas))
                             {
                                 cleanable.AssignedWorker = this;
                                 currentTarget = cleanable;
@@ -2246,7 +2246,7 @@ public class Worker : MonoBehaviour, IInteractable
         {
             // Destinations are snapped to the mesh within 10 units. A point farther than that from
             // the mesh leaves the agent's current route unchanged.
-            if (NavMesh.SamplePosition(currentDestination, out NavMeshHit destinationHit, 10f, -1))
+            if (NavMesh.SamplePosition(currentDestination, out NavMeshHit destinationHit, 10f, NavMesh.AllAreas))
             {
                 // If the worker is off the mesh, or no complete path exists to the sampled point,
                 // it is teleported there rather than left stuck. Only a full path is walked.
