@@ -162,11 +162,11 @@ public class WorkersPanel : MonoBehaviour
 
                 // Displayed stars and hire level are the upgrade level plus one, so with no
                 // upgrade that is 1.
-                var q = UpgradeManager.instance.GetUpgradeLevel("Better Quality Employees") + 1;
+                var level = UpgradeManager.instance.GetUpgradeLevel("Better Quality Employees") + 1;
 
                 for (int i = 0; i < instance.targetObject.transform.childCount; i++)
                 {
-                    if (i < q)
+                    if (i < level)
                     {
                         instance.targetObject.transform.GetChild(i).GetComponent<Image>().sprite = GameManager.instance.filledStarIcon;
                     }
@@ -176,17 +176,17 @@ public class WorkersPanel : MonoBehaviour
                     }
                 }
 
-                // Pay grows by 0.75 per level but is never reduced: q of 1 keeps the base, and q
-                // of 3 with base 100 and a multiplier of 1 gives 225.
-                var d = h.dailyPayment * Mathf.Max(q * 0.75f, 1f) * DifficultyManager.instance.GetWorkerMultiplier();
+                // Pay grows by 0.75 per level but is never reduced: level 1 keeps the base, and level
+                // 3 with base 100 and a multiplier of 1 gives 225.
+                var dailyPayment = h.dailyPayment * Mathf.Max(level * 0.75f, 1f) * DifficultyManager.instance.GetWorkerMultiplier();
 
                 instance.secondDescriptionText.text = LocalizationSettings.StringDatabase.GetLocalizedString("UI", "WorkerType_" + worker.workerType);
-                instance.descriptionText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("Menu", "Daily Payment"), d.ToString("N1"));
+                instance.descriptionText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("Menu", "Daily Payment"), dailyPayment.ToString("N1"));
                 instance.image.sprite = h.icon;
 
                 instance.onClickEvent.AddListener(()=> {
 
-                    OnHire(hireableWorker, q, d);
+                    OnHire(hireableWorker, level, dailyPayment);
                     Refresh();
                 });
 
@@ -276,8 +276,8 @@ public class WorkersPanel : MonoBehaviour
         // The int overload of Random.Range gives a delay of 10 to 34 whole seconds.
         yield return new WaitForSeconds(Random.Range(10, 35));
 
-        var instantiatedTransform = Instantiate(hireableWorker.worker.gameObject, station.customerSpawnPointReference.position, station.customerSpawnPointReference.rotation);
-        var instantiatedWorker = instantiatedTransform.GetComponent<Worker>();
+        var instantiatedObject = Instantiate(hireableWorker.worker.gameObject, station.customerSpawnPointReference.position, station.customerSpawnPointReference.rotation);
+        var instantiatedWorker = instantiatedObject.GetComponent<Worker>();
 
         instantiatedWorker.Initialize(station, dailyPayment, level, "", new Dictionary<Worker.CanDoType, bool>());
 
