@@ -84,7 +84,7 @@ public class Hose : MonoBehaviour
                     nearest.fireAmount -= Time.deltaTime * 0.3f;
                     if (nearest.fireAmount <= 0f)
                     {
-                        Object.Destroy(nearest.gameObject);
+                        Destroy(nearest.gameObject);
                     }
                 }
                 else if (hitInfo.collider.GetComponentInParent<Dirtyness>())
@@ -98,7 +98,7 @@ public class Hose : MonoBehaviour
                         {
                             hitInfo.collider.GetComponentInParent<Dirtyness>().foamObjects.Remove(nearestFoam);
                         }
-                        Object.Destroy(nearestFoam);
+                        Destroy(nearestFoam);
                         hitInfo.collider.GetComponentInParent<Dirtyness>().OnChanged(hitInfo.point, decrease: true, 0.5f);
                         if (hitInfo.collider.GetComponentInParent<Dirtyness>().AllClear())
                         {

@@ -35,7 +35,7 @@ public class Sponge : MonoBehaviour
                     if (Time.time > lastNotifyTime + 3f)
                     {
                         lastNotifyTime = Time.time;
-                        Group3d.Notifications.Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Can't Be Done Here"));
+                        Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Can't Be Done Here"));
                     }
 
                     return;
@@ -61,7 +61,7 @@ public class Sponge : MonoBehaviour
                             if (hitInfo.collider.GetComponentInParent<Dirtyness>().CanTakeMoneyForClear)
                             {
                                 hitInfo.collider.GetComponentInParent<Dirtyness>().CanTakeMoneyForClear = false;
-                                MoneyUI.instance.AddMoney(UnityEngine.Random.Range(2, 10), 1f);
+                                MoneyUI.instance.AddMoney(Random.Range(2, 10), 1f);
                             }
                         }
                     }

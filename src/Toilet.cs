@@ -2,6 +2,8 @@ using System.Collections;
 using System.Collections.Generic;
 using SUPERCharacter;
 using UnityEngine;
+using UnityEngine.AI;
+using UnityEngine.Localization.Settings;
 
 public class Toilet : MonoBehaviour, IInteractable
 {
@@ -16,8 +18,8 @@ public class Toilet : MonoBehaviour, IInteractable
     /// </summary>
     public Vector3 NavmeshPosition()
     {
-        UnityEngine.AI.NavMeshHit hit;
-        if (UnityEngine.AI.NavMesh.SamplePosition(transform.position + transform.right, out hit, 3f, UnityEngine.AI.NavMesh.AllAreas))
+        NavMeshHit hit;
+        if (NavMesh.SamplePosition(transform.position + transform.right, out hit, 3f, NavMesh.AllAreas))
         {
             return hit.position;
         }
@@ -102,7 +104,7 @@ public class Toilet : MonoBehaviour, IInteractable
         }
     }
 
-    System.Collections.IEnumerator Clearing()
+    IEnumerator Clearing()
     {
         SoundManager.instance.PlaySound(SoundManager.SoundType.Plunging, 0.4f);
 
@@ -133,11 +135,11 @@ public class Toilet : MonoBehaviour, IInteractable
     {
         if (!dirtyness.AllClear())
         {
-            UIManager.instance.interactText.text = string.Format(UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Clear"), InteractKey().ToString());
+            UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Clear"), InteractKey().ToString());
         }
         else
         {
-            UIManager.instance.interactText.text = UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Already Clean");
+            UIManager.instance.interactText.text = LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Already Clean");
         }
 
         if (IsInvoking("Hide")) CancelInvoke("Hide");

@@ -1,8 +1,9 @@
 using System.Collections.Generic;
 using SUPERCharacter;
 using UnityEngine;
+using UnityEngine.Localization.Settings;
 
-public class ToiletPaperDispenser : MonoBehaviour, IInteractable, SUPERCharacter.NPCIInteractable
+public class ToiletPaperDispenser : MonoBehaviour, IInteractable, NPCIInteractable
 {
     public static List<ToiletPaperDispenser> toiletPaperDispensers = new List<ToiletPaperDispenser>();
 
@@ -120,11 +121,11 @@ public class ToiletPaperDispenser : MonoBehaviour, IInteractable, SUPERCharacter
         {
             if (Pickable.current && (Pickable.current.pickableType == PickableType.ToiletPaper || HaveBox()))
             {
-                UIManager.instance.interactText.text = string.Format(UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Add"), InteractKey().ToString());
+                UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Add"), InteractKey().ToString());
             }
             else
             {
-                UIManager.instance.interactText.text = string.Format(UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "You need"), UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("Items", "Toilet Paper"));
+                UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "You need"), LocalizationSettings.StringDatabase.GetLocalizedString("Items", "Toilet Paper"));
             }
         }
 

@@ -2,8 +2,11 @@ using System.Collections;
 using System.Collections.Generic;
 using SUPERCharacter;
 using UnityEngine;
+using UnityEngine.AI;
+using UnityEngine.Localization.Settings;
+using EasyBuildSystem.Features.Runtime.Buildings.Part;
 
-public class TrashBin : MonoBehaviour, IInteractable, SUPERCharacter.NPCIInteractable
+public class TrashBin : MonoBehaviour, IInteractable, NPCIInteractable
 {
     public static List<TrashBin> trashBins = new List<TrashBin>();
 
@@ -39,7 +42,7 @@ public class TrashBin : MonoBehaviour, IInteractable, SUPERCharacter.NPCIInterac
     {
         // A bin joins the list only after it is placed by the building system, so preview copies
         // never receive trash.
-        yield return new WaitUntil(() => GetComponent<EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart>() && GetComponent<EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart>().State == EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart.StateType.PLACED);
+        yield return new WaitUntil(() => GetComponent<BuildingPart>() && GetComponent<BuildingPart>().State == BuildingPart.StateType.PLACED);
 
         placed = true;
         trashBins.Add(this);
@@ -87,12 +90,12 @@ public class TrashBin : MonoBehaviour, IInteractable, SUPERCharacter.NPCIInterac
     {
         if (amount >= maxAmount)
         {
-            UIManager.instance.interactText.text = string.Format(UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Hold to Clear"), InteractKey().ToString());
+            UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Hold to Clear"), InteractKey().ToString());
             
         }
         else if (Pickable.current && Pickable.current.pickableName != "Trash Bag")
         {
-            UIManager.instance.interactText.text = string.Format(UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Add to trash"), InteractKey().ToString());
+            UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Add to trash"), InteractKey().ToString());
             
         }
         else
@@ -143,8 +146,8 @@ public class TrashBin : MonoBehaviour, IInteractable, SUPERCharacter.NPCIInterac
 
     public Vector3 NavmeshPosition()
     {
-        UnityEngine.AI.NavMeshHit hit;
-        if (UnityEngine.AI.NavMesh.SamplePosition(transform.position, out hit, 3f, UnityEngine.AI.NavMesh.AllAreas))
+        NavMeshHit hit;
+        if (NavMesh.SamplePosition(transform.position, out hit, 3f, NavMesh.AllAreas))
         {
             return hit.position;
         }

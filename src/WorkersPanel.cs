@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Localization.Settings;
 using UnityEngine.UI;
+using SUPERCharacter;
 
 /// <summary>
 /// One entry in a station's list of workers who can be hired, with their base daily pay. Once
@@ -59,7 +60,7 @@ public class WorkersPanel : MonoBehaviour
 
     private void Refresh()
     {
-        station = StationManager.GetNearest(SUPERCharacter.SUPERCharacterAIO.instance.transform.position, float.PositiveInfinity);
+        station = StationManager.GetNearest(SUPERCharacterAIO.instance.transform.position, float.PositiveInfinity);
 
         stationWorkerCount = 0;
 
