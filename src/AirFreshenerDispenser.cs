@@ -32,14 +32,14 @@ public class AirFreshenerDispenser : MonoBehaviour, SUPERCharacter.IInteractable
         AirFreshenerDispenser nearest = null;
         for (int i = 0; i < airFreshenerDispensers.Count; i++)
         {
-            var a = airFreshenerDispensers[i];
-            if (a.remaining <= 0)
+            var dispenser = airFreshenerDispensers[i];
+            if (dispenser.remaining <= 0)
                 continue;
-            float dis = Vector3.Distance(p, a.transform.position);
+            float dis = Vector3.Distance(p, dispenser.transform.position);
             if (dis < distance)
             {
                 distance = dis;
-                nearest = a;
+                nearest = dispenser;
             }
         }
         return nearest;
@@ -192,25 +192,25 @@ public class AirFreshenerDispenser : MonoBehaviour, SUPERCharacter.IInteractable
     {
         if (carryingObject)
         {
-            var a = carryingObject.GetComponent<Box>();
-            var b = carryingObject.GetComponent<Equippable>();
-            if (a)
+            var box = carryingObject.GetComponent<Box>();
+            var equippable = carryingObject.GetComponent<Equippable>();
+            if (box)
             {
                 // A box with one unit left is destroyed instead of dropping to zero.
-                if (a.amount <= 1)
+                if (box.amount <= 1)
                 {
-                    Destroy(a.gameObject);
+                    Destroy(box.gameObject);
                 }
                 else
                 {
-                    a.amount--;
+                    box.amount--;
                 }
                 remaining = max;
                 CheckVisual();
             }
-            else if (b)
+            else if (equippable)
             {
-                Destroy(b.gameObject);
+                Destroy(equippable.gameObject);
                 remaining = max;
                 CheckVisual();
             }

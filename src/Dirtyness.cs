@@ -147,16 +147,16 @@ public class Dirtyness : MonoBehaviour, SUPERCharacter.NPCIInteractable
     }
     public float GetAmount()
     {
-        float x = dirts.Length;
-        float y = 0;
+        float patchCount = dirts.Length;
+        float dirtSum = 0;
         for (int i = 0; i < dirts.Length; i++)
         {
-            y += dirts[i].dirtyness;
+            dirtSum += dirts[i].dirtyness;
         }
 
         // Returns cleanliness, not dirt: 3 patches summing to 0.75 give 0.75, and all clean gives
         // 1.
-        return Mathf.InverseLerp(x, 0, y);
+        return Mathf.InverseLerp(patchCount, 0, dirtSum);
     }
 
     public void OnChanged(Vector3 point, bool decrease, float multiplier = 0.5f)

@@ -181,16 +181,16 @@ public class SoapDispenser : MonoBehaviour, IInteractable, NPCIInteractable
     {
         if (carryingObject)
         {
-            Box b = carryingObject.GetComponent<Box>();
-            if (b)
+            Box box = carryingObject.GetComponent<Box>();
+            if (box)
             {
-                if (b.amount <= 1)
+                if (box.amount <= 1)
                 {
-                    GameObject.Destroy(b.gameObject);
+                    GameObject.Destroy(box.gameObject);
                 }
                 else
                 {
-                    b.amount--;
+                    box.amount--;
                 }
                 remaining = max;
                 CheckVisual();

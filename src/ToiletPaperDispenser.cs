@@ -14,14 +14,14 @@ public class ToiletPaperDispenser : MonoBehaviour, IInteractable, NPCIInteractab
 
         for (int i = 0; i < toiletPaperDispensers.Count; i++)
         {
-            ToiletPaperDispenser point = toiletPaperDispensers[i];
+            ToiletPaperDispenser dispenser = toiletPaperDispensers[i];
             // Empty dispensers are skipped so a search leads only to one that still has paper.
-            if (point.remaining > 0)
+            if (dispenser.remaining > 0)
             {
-                float d = Vector3.Distance(p, point.transform.position);
+                float d = Vector3.Distance(p, dispenser.transform.position);
                 if (d < distance)
                 {
-                    nearest = point;
+                    nearest = dispenser;
                     distance = d;
                 }
             }
@@ -153,15 +153,15 @@ public class ToiletPaperDispenser : MonoBehaviour, IInteractable, NPCIInteractab
     {
         if (carryingObject != null)
         {
-            Box b = carryingObject.GetComponent<Box>();
-            if (b != null)
+            Box box = carryingObject.GetComponent<Box>();
+            if (box != null)
             {
                 // Staff use destroys the box at amount 1 or less, as the player path does.
-                if (b.amount <= 1)
+                if (box.amount <= 1)
                 {
-                    Destroy(b.gameObject);
+                    Destroy(box.gameObject);
                 }
-                else b.amount--;
+                else box.amount--;
 
                 remaining = max;
                 CheckVisual();

@@ -136,8 +136,8 @@ public class TrashBin : MonoBehaviour, IInteractable, NPCIInteractable
         {
             // The bag spawns one unit above and is launched upward at 4 units per second so it
             // clears the bin.
-            Rigidbody n = Instantiate(trashObject, transform.position + Vector3.up, Quaternion.identity).GetComponent<Rigidbody>();
-            n.velocity = Vector3.up * 4f;
+            Rigidbody bag = Instantiate(trashObject, transform.position + Vector3.up, Quaternion.identity).GetComponent<Rigidbody>();
+            bag.velocity = Vector3.up * 4f;
 
             amount = 0;
             SoundManager.instance.PlaySound(SoundManager.SoundType.ConvertToTrash, 0.5f);
