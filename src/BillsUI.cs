@@ -18,13 +18,13 @@ public class BillsUI : MonoBehaviour
         for (int i = 0; i < BillsManager.bills.Count; i++)
         {
             BillsManager.Bill bill = BillsManager.bills[i];
-            var obj = Instantiate(uiObject, content);
+            var entry = Instantiate(uiObject, content);
 
-            obj.GetComponent<UIContent>().nameText.text = LocalizationSettings.StringDatabase.GetLocalizedString("Menu", bill.billType.ToString());
-            obj.GetComponent<UIContent>().descriptionText.text = bill.payout.ToString("N0") + "$";
-            obj.GetComponent<UIContent>().secondDescriptionText.text = bill.date.ToShortDateString();
+            entry.GetComponent<UIContent>().nameText.text = LocalizationSettings.StringDatabase.GetLocalizedString("Menu", bill.billType.ToString());
+            entry.GetComponent<UIContent>().descriptionText.text = bill.payout.ToString("N0") + "$";
+            entry.GetComponent<UIContent>().secondDescriptionText.text = bill.date.ToShortDateString();
 
-            obj.GetComponent<UIContent>().onClickEvent.AddListener(() =>
+            entry.GetComponent<UIContent>().onClickEvent.AddListener(() =>
             {
                 // A bill is paid only when the balance covers it in full; otherwise the click does
                 // nothing.

@@ -24,8 +24,8 @@ public class DetailedWorkerPanel : MonoBehaviour
 
         foreach (var canDo in worker.CanDoList)
         {
-            var obj = Instantiate(uiObjectForToggle, contentForToggle);
-            var ui = obj.GetComponent<UIContent>();
+            var entry = Instantiate(uiObjectForToggle, contentForToggle);
+            var ui = entry.GetComponent<UIContent>();
             ui.nameText.text = LocalizationSettings.StringDatabase.GetLocalizedString("UI", "CanDo_" + canDo.Key.ToString());
             // Setting without notify stops the initial state from firing the listener below.
             ui.toggle.SetIsOnWithoutNotify(canDo.Value);
