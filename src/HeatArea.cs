@@ -29,13 +29,13 @@ public class HeatArea : MonoBehaviour
     public static HeatArea GetNearest(Vector3 point, float maxDistance = 50f)
     {
         HeatArea result = null;
-        float num = maxDistance;
+        float distance = maxDistance;
         foreach (HeatArea heatArea in heatAreas)
         {
-            float num2 = Vector3.Distance(point, heatArea.transform.position);
-            if (num2 < num)
+            float newDistance = Vector3.Distance(point, heatArea.transform.position);
+            if (newDistance < distance)
             {
-                num = num2;
+                distance = newDistance;
                 result = heatArea;
             }
         }
@@ -46,7 +46,7 @@ public class HeatArea : MonoBehaviour
     {
         // A kinematic rigidbody is ensured so trigger callbacks fire without physics moving the
         // area.
-        if ((bool)GetComponent<Rigidbody>())
+        if (GetComponent<Rigidbody>())
         {
             GetComponent<Rigidbody>().isKinematic = true;
         }
@@ -60,15 +60,15 @@ public class HeatArea : MonoBehaviour
     {
         // Save and load hooks are joined on enable and removed on disable so disabled areas
         // neither save nor load.
-        SaveManager.OnSave = (Action)Delegate.Combine(SaveManager.OnSave, new Action(OnSave));
-        SaveManager.OnLoad = (Action)Delegate.Combine(SaveManager.OnLoad, new Action(OnLoad));
+        SaveManager.OnSave += OnSave;
+        SaveManager.OnLoad += OnLoad;
         heatAreas.Add(this);
     }
 
     private void OnDisable()
     {
-        SaveManager.OnSave = (Action)Delegate.Remove(SaveManager.OnSave, new Action(OnSave));
-        SaveManager.OnLoad = (Action)Delegate.Remove(SaveManager.OnLoad, new Action(OnLoad));
+        SaveManager.OnSave -= OnSave;
+        SaveManager.OnLoad -= OnLoad;
         heatAreas.Remove(this);
     }
 
@@ -95,7 +95,7 @@ public class HeatArea : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        if ((bool)other.GetComponent<SUPERCharacterAIO>())
+        if (other.GetComponent<SUPERCharacterAIO>())
         {
             current = this;
             if (IsCold())
@@ -113,7 +113,7 @@ public class HeatArea : MonoBehaviour
                 Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "This place is very hot"), NotificationType.Normal);
             }
         }
-        else if ((bool)other.GetComponentInParent<StationCustomer>())
+        else if (other.GetComponentInParent<StationCustomer>())
         {
             other.GetComponentInParent<StationCustomer>().heatArea = this;
         }
@@ -128,43 +128,43 @@ public class HeatArea : MonoBehaviour
         lastTemperatureUpdateTime = Time.time;
         // Each nearby air conditioner shifts heat 5 degrees toward normal; an unpaid electric bill
         // disables them all.
-        int num = AirConditioner.HasNearest(base.transform.position);
+        int airConditionerCount = AirConditioner.HasNearest(transform.position);
         if (BillsManager.instance.HasElectricBill())
         {
-            num = 0;
+            airConditionerCount = 0;
         }
         // Base is 20 by day, 10 at night, plus a random -5 to +5, and ±10 during extreme heat or
         // cold events.
-        float num2 = ((!EnviroSkyMgr.instance.IsNight()) ? 20 : 10);
-        num2 += UnityEngine.Random.Range(-5, 6);
+        float baseHeat = !EnviroSkyMgr.instance.IsNight() ? 20 : 10;
+        baseHeat += UnityEngine.Random.Range(-5, 6);
         if (EventManager.instance.IsEventActive(EventManager.EventType.ExtremeTemperature))
         {
-            num2 += 10f;
+            baseHeat += 10f;
         }
         else if (EventManager.instance.IsEventActive(EventManager.EventType.ExtremeColdness))
         {
-            num2 -= 10f;
+            baseHeat -= 10f;
         }
-        float num3 = num2;
+        float newHeat = baseHeat;
         // Air conditioning applies only outside 15..28; e.g. a base of 33 with 2 units gives 23.
-        if (num3 < 15f)
+        if (newHeat < 15f)
         {
-            num3 += 5 * num;
+            newHeat += 5 * airConditionerCount;
         }
-        else if (num3 > 28f)
+        else if (newHeat > 28f)
         {
-            num3 -= 5 * num;
+            newHeat -= 5 * airConditionerCount;
         }
-        heat = num3;
+        heat = newHeat;
     }
 
     private void OnTriggerExit(Collider other)
     {
-        if ((bool)other.GetComponent<SUPERCharacterAIO>() && current == this)
+        if (other.GetComponent<SUPERCharacterAIO>() && current == this)
         {
             current = null;
         }
-        else if ((bool)other.GetComponentInParent<StationCustomer>() && other.GetComponentInParent<StationCustomer>().heatArea == this)
+        else if (other.GetComponentInParent<StationCustomer>() && other.GetComponentInParent<StationCustomer>().heatArea == this)
         {
             other.GetComponentInParent<StationCustomer>().heatArea = null;
         }

@@ -48,16 +48,16 @@ public class Hose : MonoBehaviour
             BillsManager.instance.waterUsage += Time.deltaTime * 1f;
             if (!Physics.Raycast(Camera.main.ScreenPointToRay(new Vector3(Screen.width / 2, Screen.height / 2, 10f)), out var hitInfo, 6f, layerToHit))
             {
-                if ((bool)PlayerEquipment.instance.GetCurrent())
+                if (PlayerEquipment.instance.GetCurrent())
                 {
                     PlayerEquipment.instance.GetCurrent().OnUse(Time.deltaTime * 0.2f);
                 }
                 return;
             }
-            StationCar componentInParent = hitInfo.collider.GetComponentInParent<StationCar>();
+            StationCar car = hitInfo.collider.GetComponentInParent<StationCar>();
             // Cars not in the Clearing state reject washing, with the warning held to once every 3
             // s across all hoses.
-            if ((bool)componentInParent && componentInParent.stationCarStatus != StationCarStatus.Clearing)
+            if (car && car.stationCarStatus != StationCarStatus.Clearing)
             {
                 if (Time.time > lastNotifyTime + 3f)
                 {
@@ -68,37 +68,37 @@ public class Hose : MonoBehaviour
             }
             else
             {
-                if ((bool)componentInParent)
+                if (car)
                 {
-                    componentInParent.wateredAmount += Time.deltaTime * 0.2f;
+                    car.wateredAmount += Time.deltaTime * 0.2f;
                 }
-                if ((bool)hitInfo.collider.GetComponent<Cleanable>())
+                if (hitInfo.collider.GetComponent<Cleanable>())
                 {
                     hitInfo.collider.GetComponent<Cleanable>().OnClean(0.1f);
                 }
                 // A fire within 6 units of the hit takes priority over cleaning; it loses 0.3 per
                 // second and is destroyed at zero or below.
                 Fire nearest = Fire.GetNearest(hitInfo.point, 6f, 0f);
-                if ((bool)nearest)
+                if (nearest)
                 {
                     nearest.fireAmount -= Time.deltaTime * 0.3f;
                     if (nearest.fireAmount <= 0f)
                     {
-                        Object.Destroy(nearest.gameObject);
+                        Destroy(nearest.gameObject);
                     }
                 }
-                else if ((bool)hitInfo.collider.GetComponentInParent<Dirtyness>())
+                else if (hitInfo.collider.GetComponentInParent<Dirtyness>())
                 {
                     // Hitting a foam blob removes it and clears 0.5 of the dirt; without foam the
                     // water removes only 0.02 per frame.
                     if (hitInfo.collider.GetComponentInParent<Dirtyness>().HasNearest(hitInfo.point))
                     {
-                        GameObject nearest2 = hitInfo.collider.GetComponentInParent<Dirtyness>().GetNearest(hitInfo.point);
-                        if (hitInfo.collider.GetComponentInParent<Dirtyness>().foamObjects.Contains(nearest2))
+                        GameObject nearestFoam = hitInfo.collider.GetComponentInParent<Dirtyness>().GetNearest(hitInfo.point);
+                        if (hitInfo.collider.GetComponentInParent<Dirtyness>().foamObjects.Contains(nearestFoam))
                         {
-                            hitInfo.collider.GetComponentInParent<Dirtyness>().foamObjects.Remove(nearest2);
+                            hitInfo.collider.GetComponentInParent<Dirtyness>().foamObjects.Remove(nearestFoam);
                         }
-                        Object.Destroy(nearest2);
+                        Destroy(nearestFoam);
                         hitInfo.collider.GetComponentInParent<Dirtyness>().OnChanged(hitInfo.point, decrease: true, 0.5f);
                         if (hitInfo.collider.GetComponentInParent<Dirtyness>().AllClear())
                         {
@@ -106,7 +106,7 @@ public class Hose : MonoBehaviour
                             // is emptied.
                             foreach (GameObject foamObject in hitInfo.collider.GetComponentInParent<Dirtyness>().foamObjects)
                             {
-                                if ((bool)foamObject.GetComponent<ParticleSystem>())
+                                if (foamObject.GetComponent<ParticleSystem>())
                                 {
                                     foamObject.GetComponent<ParticleSystem>().Stop();
                                 }
@@ -128,11 +128,11 @@ public class Hose : MonoBehaviour
                         hitInfo.collider.GetComponentInParent<Dirtyness>().OnChanged(hitInfo.point, decrease: true, 0.02f);
                         if (hitInfo.collider.GetComponentInParent<Dirtyness>().AllClear())
                         {
-                            foreach (GameObject foamObject2 in hitInfo.collider.GetComponentInParent<Dirtyness>().foamObjects)
+                            foreach (GameObject foamObject in hitInfo.collider.GetComponentInParent<Dirtyness>().foamObjects)
                             {
-                                if ((bool)foamObject2.GetComponent<ParticleSystem>())
+                                if (foamObject.GetComponent<ParticleSystem>())
                                 {
-                                    foamObject2.GetComponent<ParticleSystem>().Stop();
+                                    foamObject.GetComponent<ParticleSystem>().Stop();
                                 }
                             }
                             hitInfo.collider.GetComponentInParent<Dirtyness>().foamObjects.Clear();
@@ -144,16 +144,16 @@ public class Hose : MonoBehaviour
                         }
                     }
                 }
-                else if ((bool)componentInParent)
+                else if (car)
                 {
-                    componentInParent.dirtyness.OnChanged(hitInfo.point, decrease: true, 0.01f);
+                    car.dirtyness.OnChanged(hitInfo.point, decrease: true, 0.01f);
                 }
-                else if ((bool)hitInfo.collider.GetComponentInParent<Toilet>())
+                else if (hitInfo.collider.GetComponentInParent<Toilet>())
                 {
                     hitInfo.collider.GetComponentInParent<Toilet>().dirtyness.OnChanged(hitInfo.point, decrease: true, 0.02f);
                 }
             }
-            if ((bool)PlayerEquipment.instance.GetCurrent())
+            if (PlayerEquipment.instance.GetCurrent())
             {
                 PlayerEquipment.instance.GetCurrent().OnUse(Time.deltaTime * 0.2f);
             }

@@ -25,30 +25,30 @@ public class Sponge : MonoBehaviour
             if (Physics.Raycast(Camera.main.ScreenPointToRay(new Vector3(Screen.width / 2, Screen.height / 2, 10f)),
                 out var hitInfo, 4f, layerToHit, QueryTriggerInteraction.Ignore))
             {
-                var componentInParent = hitInfo.collider.GetComponentInParent<StationCar>();
+                var car = hitInfo.collider.GetComponentInParent<StationCar>();
                 // Cars that are not in the Clearing status are refused, with the notice throttled
                 // to at most once every 3 seconds.
-                if ((bool)componentInParent &&
-                    componentInParent.stationCarStatus != StationCarStatus.Clearing)
+                if (car &&
+                    car.stationCarStatus != StationCarStatus.Clearing)
                 {
                     // lastNotifyTime is static, so the throttle is shared across all sponges.
                     if (Time.time > lastNotifyTime + 3f)
                     {
                         lastNotifyTime = Time.time;
-                        Group3d.Notifications.Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Can't Be Done Here"));
+                        Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Can't Be Done Here"));
                     }
 
                     return;
                 }
-                if ((bool)hitInfo.collider.GetComponentInParent<Dirtyness>())
+                if (hitInfo.collider.GetComponentInParent<Dirtyness>())
                 {
                     // The first stroke on an empty spot only places foam; scrubbing happens on
                     // later strokes over existing foam.
                     if (!hitInfo.collider.GetComponentInParent<Dirtyness>().HasNearest(hitInfo.point))
                     {
-                        var gameObject1 = Instantiate(foamObject, hitInfo.point,
+                        var foam = Instantiate(foamObject, hitInfo.point,
                             Quaternion.LookRotation(hitInfo.normal), hitInfo.collider.transform);
-                        hitInfo.collider.GetComponentInParent<Dirtyness>().foamObjects.Add(gameObject1);
+                        hitInfo.collider.GetComponentInParent<Dirtyness>().foamObjects.Add(foam);
                     }
                     else
                     {
@@ -61,25 +61,25 @@ public class Sponge : MonoBehaviour
                             if (hitInfo.collider.GetComponentInParent<Dirtyness>().CanTakeMoneyForClear)
                             {
                                 hitInfo.collider.GetComponentInParent<Dirtyness>().CanTakeMoneyForClear = false;
-                                MoneyUI.instance.AddMoney(UnityEngine.Random.Range(2, 10), 1f);
+                                MoneyUI.instance.AddMoney(Random.Range(2, 10), 1f);
                             }
                         }
                     }
                 }
-                else if ((bool)componentInParent)
+                else if (car)
                 {
                     // Car surfaces without their own Dirtyness scrub at half the rate, 0.01 versus
                     // 0.02.
-                    componentInParent.dirtyness.OnChanged(hitInfo.point, decrease: true, 0.01f);
+                    car.dirtyness.OnChanged(hitInfo.point, decrease: true, 0.01f);
                 }
-                else if ((bool)hitInfo.collider.GetComponentInParent<Toilet>())
+                else if (hitInfo.collider.GetComponentInParent<Toilet>())
                 {
                     hitInfo.collider.GetComponentInParent<Toilet>().dirtyness.OnChanged(hitInfo.point, decrease: true, 0.02f);
                 }
             }
 
             // Equipment wears by 0.4 per second of holding, whether or not anything was hit.
-            if ((bool)PlayerEquipment.instance.GetCurrent())
+            if (PlayerEquipment.instance.GetCurrent())
                 PlayerEquipment.instance.GetCurrent().OnUse(Time.deltaTime * 0.4f);
         }
         else

@@ -17,13 +17,13 @@ public class Sprinkler : MonoBehaviour
     public static Sprinkler GetNearest(Vector3 point, float maxDistance = 10f)
     {
         Sprinkler result = null;
-        var num = maxDistance;
+        var distance = maxDistance;
         foreach (var sprinkler in sprinklers)
         {
-            var num2 = Vector3.Distance(point, sprinkler.transform.position);
-            if (num2 < num)
+            var newDistance = Vector3.Distance(point, sprinkler.transform.position);
+            if (newDistance < distance)
             {
-                num = num2;
+                distance = newDistance;
                 result = sprinkler;
             }
         }
@@ -36,7 +36,7 @@ public class Sprinkler : MonoBehaviour
     /// </summary>
     private IEnumerator Start()
     {
-        if ((bool)GetComponentInParent<BuildingPart>())
+        if (GetComponentInParent<BuildingPart>())
             yield return new WaitUntil(() =>
                 GetComponentInParent<BuildingPart>().State == BuildingPart.StateType.PLACED);
 
@@ -52,7 +52,7 @@ public class Sprinkler : MonoBehaviour
             lastCheckTime = Time.time;
             var nearest = Fire.GetNearest(transform.position, 25f, 0.25f);
             // An outstanding water bill disables extinguishing.
-            if ((bool)nearest && !BillsManager.instance.HasWaterBill())
+            if (nearest && !BillsManager.instance.HasWaterBill())
                 StartCoroutine(Extinguish(nearest));
         }
     }
@@ -60,9 +60,9 @@ public class Sprinkler : MonoBehaviour
     private IEnumerator Extinguish(Fire fire)
     {
         extinguishing = true;
-        foreach (var componentsInChild in GetComponentsInChildren<ParticleSystem>())
-            componentsInChild.Play(true);
-        if ((bool)source) source.Play();
+        foreach (var particleSystem in GetComponentsInChildren<ParticleSystem>())
+            particleSystem.Play(true);
+        if (source) source.Play();
         // Drains 0.2 per second; a fireAmount of 1 takes about five seconds.
         while (fire.fireAmount > 0f)
         {
@@ -71,10 +71,10 @@ public class Sprinkler : MonoBehaviour
         }
 
         // The fire may have been destroyed elsewhere during the loop.
-        if ((bool)fire) Destroy(fire.gameObject);
-        foreach (var componentsInChild2 in GetComponentsInChildren<ParticleSystem>())
-            componentsInChild2.Stop();
-        if ((bool)source) source.Stop();
+        if (fire) Destroy(fire.gameObject);
+        foreach (var particleSystem in GetComponentsInChildren<ParticleSystem>())
+            particleSystem.Stop();
+        if (source) source.Stop();
         extinguishing = false;
     }
 

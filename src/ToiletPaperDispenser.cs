@@ -1,8 +1,9 @@
 using System.Collections.Generic;
 using SUPERCharacter;
 using UnityEngine;
+using UnityEngine.Localization.Settings;
 
-public class ToiletPaperDispenser : MonoBehaviour, IInteractable, SUPERCharacter.NPCIInteractable
+public class ToiletPaperDispenser : MonoBehaviour, IInteractable, NPCIInteractable
 {
     public static List<ToiletPaperDispenser> toiletPaperDispensers = new List<ToiletPaperDispenser>();
 
@@ -13,14 +14,14 @@ public class ToiletPaperDispenser : MonoBehaviour, IInteractable, SUPERCharacter
 
         for (int i = 0; i < toiletPaperDispensers.Count; i++)
         {
-            ToiletPaperDispenser point = toiletPaperDispensers[i];
+            ToiletPaperDispenser dispenser = toiletPaperDispensers[i];
             // Empty dispensers are skipped so a search leads only to one that still has paper.
-            if (point.remaining > 0)
+            if (dispenser.remaining > 0)
             {
-                float d = Vector3.Distance(p, point.transform.position);
+                float d = Vector3.Distance(p, dispenser.transform.position);
                 if (d < distance)
                 {
-                    nearest = point;
+                    nearest = dispenser;
                     distance = d;
                 }
             }
@@ -120,11 +121,11 @@ public class ToiletPaperDispenser : MonoBehaviour, IInteractable, SUPERCharacter
         {
             if (Pickable.current && (Pickable.current.pickableType == PickableType.ToiletPaper || HaveBox()))
             {
-                UIManager.instance.interactText.text = string.Format(UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Add"), InteractKey().ToString());
+                UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Add"), InteractKey().ToString());
             }
             else
             {
-                UIManager.instance.interactText.text = string.Format(UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "You need"), UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("Items", "Toilet Paper"));
+                UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "You need"), LocalizationSettings.StringDatabase.GetLocalizedString("Items", "Toilet Paper"));
             }
         }
 
@@ -152,15 +153,15 @@ public class ToiletPaperDispenser : MonoBehaviour, IInteractable, SUPERCharacter
     {
         if (carryingObject != null)
         {
-            Box b = carryingObject.GetComponent<Box>();
-            if (b != null)
+            Box box = carryingObject.GetComponent<Box>();
+            if (box != null)
             {
                 // Staff use destroys the box at amount 1 or less, as the player path does.
-                if (b.amount <= 1)
+                if (box.amount <= 1)
                 {
-                    Destroy(b.gameObject);
+                    Destroy(box.gameObject);
                 }
-                else b.amount--;
+                else box.amount--;
 
                 remaining = max;
                 CheckVisual();

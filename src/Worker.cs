@@ -371,49 +371,49 @@ public class Worker : MonoBehaviour, IInteractable
             if (computerPartMain && computerPartMain.NPCCanInteract() && station.fuel<=20f && !FuelCar.instance)
             {
                 computerPartMain.NPCInteract();
-                float doublePrice = station.fuelPricePerGallonForOrder;
+                float fuelPrice = station.fuelPricePerGallonForOrder;
                 // A discount and an increase are exclusive here; the discount wins if both are
                 // active.
                 if (EventManager.instance.IsEventActive(EventManager.EventType.GasolinePriceDiscount))
                 {
-                    doublePrice = EventManager.instance.GetMultipliedValue(doublePrice);
+                    fuelPrice = EventManager.instance.GetMultipliedValue(fuelPrice);
                 }
                 else if (EventManager.instance.IsEventActive(EventManager.EventType.GasolinePriceIncrease))
                 {
-                    doublePrice = EventManager.instance.GetMultipliedValue(doublePrice, true);
+                    fuelPrice = EventManager.instance.GetMultipliedValue(fuelPrice, true);
                 }
                 
-                float a = station.maxFuel - station.fuel;
-                float b = 0;
+                float missingFuel = station.maxFuel - station.fuel;
+                float orderAmount = 0;
                 // The fuel order buys the full missing amount if either the money UI total or the
                 // till cash covers it, otherwise half. Example: maxFuel 100, fuel 20, price 2
                 // gives 80 gallons costing 160. With only 100 available, 40 gallons costing 80 are
                 // bought.
-                if (MoneyUI.instance.targetCount >= a * doublePrice || station.moneyInCash >= a * doublePrice)
+                if (MoneyUI.instance.targetCount >= missingFuel * fuelPrice || station.moneyInCash >= missingFuel * fuelPrice)
                 {
-                    b = a;
+                    orderAmount = missingFuel;
                 }
-                else if (MoneyUI.instance.targetCount >= a*0.5f * doublePrice || station.moneyInCash >= a*0.5f * doublePrice)
+                else if (MoneyUI.instance.targetCount >= missingFuel*0.5f * fuelPrice || station.moneyInCash >= missingFuel*0.5f * fuelPrice)
                 {
-                    b = a*0.5f;
+                    orderAmount = missingFuel*0.5f;
                 }
 
                 // Orders of 5 gallons or less are dropped. This includes the case where neither
-                // half nor full can be afforded (b stays 0).
-                if (b > 5f)
+                // half nor full can be afforded (orderAmount stays 0).
+                if (orderAmount > 5f)
                 {
-                    float c = b * doublePrice;
+                    float cost = orderAmount * fuelPrice;
                     // Money is deducted only if the fuel car actually spawned. The money UI total
                     // is charged first, then the till cash if it alone covers the cost.
-                    if (station.SpawnFuelCar(b))
+                    if (station.SpawnFuelCar(orderAmount))
                     {
-                        if (MoneyUI.instance.targetCount >= c)
+                        if (MoneyUI.instance.targetCount >= cost)
                         {
-                            MoneyUI.instance.targetCount -= c;
+                            MoneyUI.instance.targetCount -= cost;
                         }
-                        else if (station.moneyInCash >= c)
+                        else if (station.moneyInCash >= cost)
                         {
-                            station.moneyInCash -= c;
+                            station.moneyInCash -= cost;
                         }
                     }
                 }
@@ -423,30 +423,30 @@ public class Worker : MonoBehaviour, IInteractable
         animator.SetTrigger("Emote");
     }
 
-    void StartInflating(InflatePoint pump)
+    void StartInflating(InflatePoint inflatePoint)
     {
         stopTime = 5.5f;
         OnStopTimeFinished = () =>
         {
             currentTarget = null;
-            if (pump.current && pump.current.NPCCanInteract())
+            if (inflatePoint.current && inflatePoint.current.NPCCanInteract())
             {
-                pump.current.NPCInteract();
+                inflatePoint.current.NPCInteract();
             }
         };
         animator.SetInteger("EmoteIndex", 19);
         animator.SetTrigger("Emote");
     }
 
-    void StartPickingUpTrash(Pickable pump)
+    void StartPickingUpTrash(Pickable trash)
     {
         stopTime = 5.5f;
         OnStopTimeFinished = () =>
         {
             currentTarget = null;
-            if (pump)
+            if (trash)
             {
-                pump.NPCInteract();
+                trash.NPCInteract();
             }
         };
         animator.SetInteger("EmoteIndex", 19);
@@ -464,42 +464,42 @@ public class Worker : MonoBehaviour, IInteractable
                 computerPartMain.NPCInteract();
                 // The integer Range upper bound is exclusive, so 1 to 3 grocery orders are placed
                 // per visit.
-                int a = UnityEngine.Random.Range(1, 4);
-                for (int i = 0; i < a; i++)
+                int orderCount = UnityEngine.Random.Range(1, 4);
+                for (int i = 0; i < orderCount; i++)
                 {
-                    Order aa3 = OrderManager.instance.GetRandomGroceryOrder();
-                    // Despite its name, this is a quantity: addAmount clamped to at least 1. The
+                    Order order = OrderManager.instance.GetRandomGroceryOrder();
+                    // The quantity is addAmount clamped to at least 1. The
                     // cost is unit price times quantity, for example price 4 with addAmount 0
                     // costs 4.
-                    int price = Mathf.Max(aa3.addAmount, 1);
-                    float c = aa3.price * price;
+                    int quantity = Mathf.Max(order.addAmount, 1);
+                    float cost = order.price * quantity;
                     if (EventManager.instance.IsEventActive(EventManager.EventType.GroceryPriceDiscount))
                     {
-                        c = EventManager.instance.GetMultipliedValue(c);
+                        cost = EventManager.instance.GetMultipliedValue(cost);
                     }
                     else if (EventManager.instance.IsEventActive(EventManager.EventType.GroceryPriceIncrease))
                     {
-                        c = EventManager.instance.GetMultipliedValue(c, true);
+                        cost = EventManager.instance.GetMultipliedValue(cost, true);
                     }
                     // Each order in the loop is paid separately. Later orders can be skipped once
                     // funds run out, while earlier ones still spawn.
-                    if (MoneyUI.instance.targetCount >= c || station.moneyInCash >= c)
+                    if (MoneyUI.instance.targetCount >= cost || station.moneyInCash >= cost)
                     {
                         bool spawned = false;
-                        if (MoneyUI.instance.targetCount >= c)
+                        if (MoneyUI.instance.targetCount >= cost)
                         {
-                            MoneyUI.instance.targetCount -= c;
+                            MoneyUI.instance.targetCount -= cost;
                             spawned = true;
                         }
                         else
                         {
-                            station.moneyInCash -= c;
+                            station.moneyInCash -= cost;
                             spawned = true;
                         }
 
                         if (spawned)
                         {
-                            GameManager.instance.Spawn(GameManager.instance.cargoMan, station.customerSpawnPointReference.position, station.customerSpawnPointReference.rotation).GetComponent<CargoMan>().Initialize(station, aa3, price);
+                            GameManager.instance.Spawn(GameManager.instance.cargoMan, station.customerSpawnPointReference.position, station.customerSpawnPointReference.rotation).GetComponent<CargoMan>().Initialize(station, order, quantity);
                         }
                     }
                 }
@@ -521,42 +521,42 @@ public class Worker : MonoBehaviour, IInteractable
                 // Toilet paper is the fallback. When several supplies are needed, only one is
                 // ordered per visit, in this priority: paper towel, soap, air freshener, toilet
                 // paper.
-                Order a = OrderManager.instance.GetToiletPaperOrder();
+                Order order = OrderManager.instance.GetToiletPaperOrder();
                 if (needPaperTowel)
                 {
-                    a = OrderManager.instance.GetPaperTowelOrder();
+                    order = OrderManager.instance.GetPaperTowelOrder();
                 }
                 else if (needSoap)
                 {
-                    a = OrderManager.instance.GetSoapOrder();
+                    order = OrderManager.instance.GetSoapOrder();
                 }
                 else if (needAirFreshener)
                 {
-                    a = OrderManager.instance.GetAirFreshenerOrder();
+                    order = OrderManager.instance.GetAirFreshenerOrder();
                 }
-                if (a != null)
+                if (order != null)
                 {
-                    int price = Mathf.Max(a.addAmount, 1);
-                    float c = a.price * price;
+                    int quantity = Mathf.Max(order.addAmount, 1);
+                    float cost = order.price * quantity;
                     // The toilet supply order applies no event price modifiers, unlike grocery and
                     // fuel orders.
-                    if (MoneyUI.instance.targetCount >= c || station.moneyInCash >= c)
+                    if (MoneyUI.instance.targetCount >= cost || station.moneyInCash >= cost)
                     {
                         bool spawned = false;
-                        if (MoneyUI.instance.targetCount >= c)
+                        if (MoneyUI.instance.targetCount >= cost)
                         {
-                            MoneyUI.instance.targetCount -= c;
+                            MoneyUI.instance.targetCount -= cost;
                             spawned = true;
                         }
                         else
                         {
-                            station.moneyInCash -= c;
+                            station.moneyInCash -= cost;
                             spawned = true;
                         }
 
                         if (spawned)
                         {
-                            GameManager.instance.Spawn(GameManager.instance.cargoMan, station.customerSpawnPointReference.position, station.customerSpawnPointReference.rotation).GetComponent<CargoMan>().Initialize(station, a, price);
+                            GameManager.instance.Spawn(GameManager.instance.cargoMan, station.customerSpawnPointReference.position, station.customerSpawnPointReference.rotation).GetComponent<CargoMan>().Initialize(station, order, quantity);
                         }
                     }
                 }
@@ -566,28 +566,28 @@ public class Worker : MonoBehaviour, IInteractable
         animator.SetTrigger("Emote");
     }
 
-    void StartRepairing(RepairingPoint pump)
+    void StartRepairing(RepairingPoint repairingPoint)
     {
         stopTime = 16f;
         SoundManager.instance.PlaySound(SoundManager.SoundType.Screw, transform.position + Vector3.up, 1f);
         OnStopTimeFinished = () =>
         {
             currentTarget = null;
-            if (pump.current && pump.current.NPCCanInteract())
+            if (repairingPoint.current && repairingPoint.current.NPCCanInteract())
             {
-                pump.current.NPCInteract();
+                repairingPoint.current.NPCInteract();
             }
         };
         animator.SetInteger("EmoteIndex", 11);
         animator.SetTrigger("Emote");
         // The worker faces the car in the horizontal plane only; height is zeroed so it never
         // tilts.
-        Vector3 dr = transform.position - pump.current.transform.position;
+        Vector3 dr = transform.position - repairingPoint.current.transform.position;
         dr.y = 0;
         transform.rotation = Quaternion.LookRotation(-dr);
     }
 
-    void StartWashing(ClearingPoint pump)
+    void StartWashing(ClearingPoint clearingPoint)
     {
         // Washing is two stops, 11 s then 19 s. The tool switches from the first visual item to
         // the second between them, and the right hand is aimed 2 units above the car for the
@@ -595,7 +595,7 @@ public class Worker : MonoBehaviour, IInteractable
         stopTime = 11f;
         OnStopTimeFinished = () =>
         {
-            if (pump.current)
+            if (clearingPoint.current)
             {
                 if (firstVisualItem)
                 {
@@ -605,7 +605,7 @@ public class Worker : MonoBehaviour, IInteractable
                 {
                     secondVisualItem.SetActive(true);
                 }
-                Vector3 dr = transform.position - pump.current.transform.position;
+                Vector3 dr = transform.position - clearingPoint.current.transform.position;
                 dr.y = 0;
                 transform.rotation = Quaternion.LookRotation(-dr);
 
@@ -613,9 +613,9 @@ public class Worker : MonoBehaviour, IInteractable
                 OnStopTimeFinished = () =>
                 {
                     currentTarget = null;
-                    if (pump.current)
+                    if (clearingPoint.current)
                     {
-                        pump.current.NPCInteract();
+                        clearingPoint.current.NPCInteract();
                     }
                     if (firstVisualItem)
                     {
@@ -635,7 +635,7 @@ public class Worker : MonoBehaviour, IInteractable
                 animator.SetTrigger("Emote");
                 if (manualRightHandIk && GetComponentInChildren<HandIK>())
                 {
-                    Vector3 rr = pump.current.transform.position + Vector3.up * 2f - manualRightHandIk.position;
+                    Vector3 rr = clearingPoint.current.transform.position + Vector3.up * 2f - manualRightHandIk.position;
                     manualRightHandIk.rotation = Quaternion.LookRotation(rr);
                     GetComponentInChildren<HandIK>().manualRightHandIK = manualRightHandIk;
                 }
@@ -643,7 +643,7 @@ public class Worker : MonoBehaviour, IInteractable
         };
         animator.SetInteger("EmoteIndex", 9);
         animator.SetTrigger("Emote");
-        Vector3 dr2 = transform.position - pump.current.transform.position;
+        Vector3 dr2 = transform.position - clearingPoint.current.transform.position;
         dr2.y = 0;
         transform.rotation = Quaternion.LookRotation(-dr2);
         if (firstVisualItem)
@@ -791,7 +791,7 @@ public class Worker : MonoBehaviour, IInteractable
         // Sitting is shortened twice: once here by level and again by the level rate in Update. At
         // level 2 this gives 30 s, counted down at rate 2, so about 15 s of real time. Levels
         // below 1 are treated as 1 here.
-        stopTime = 60f / Mathf.Max((float)level, 1f);
+        stopTime = 60f / Mathf.Max(level, 1f);
         OnStopTimeFinished = () =>
         {
             // The sit cooldown starts when sitting ends, not when it begins.
@@ -865,14 +865,14 @@ public class Worker : MonoBehaviour, IInteractable
         // The salary is taken at nightfall from the money UI total, or from the till cash if that
         // alone covers it. The two sources are never combined. If neither is enough, the worker
         // walks out and is destroyed.
-        float a = dailyPayment;
-        if (MoneyUI.instance.targetCount >= a)
+        float salary = dailyPayment;
+        if (MoneyUI.instance.targetCount >= salary)
         {
-            MoneyUI.instance.targetCount -= a;
+            MoneyUI.instance.targetCount -= salary;
         }
-        else if (station.moneyInCash >= a)
+        else if (station.moneyInCash >= salary)
         {
-            station.moneyInCash -= a;
+            station.moneyInCash -= salary;
         }
         else
         {
@@ -1018,11 +1018,11 @@ public class Worker : MonoBehaviour, IInteractable
                 // the worker only turns toward currentDestination.
                 if (currentCar)
                 {
-                    Vector3 a = currentCar.pumpPosition.position;
+                    Vector3 pumpPosition = currentCar.pumpPosition.position;
                     // Height is kept from the worker so the lerp moves it only in the horizontal
                     // plane toward the pump.
-                    a.y = transform.position.y;
-                    transform.position = Vector3.Lerp(transform.position, a, Time.deltaTime * 2f);
+                    pumpPosition.y = transform.position.y;
+                    transform.position = Vector3.Lerp(transform.position, pumpPosition, Time.deltaTime * 2f);
                     transform.rotation = Quaternion.Lerp(transform.rotation, currentCar.pumpPosition.rotation, Time.deltaTime * 2f);
                 }
                 else if (currentCashRegister && (workerState == WorkerState.Idle || workerState == WorkerState.Selling))
@@ -1090,10 +1090,10 @@ public class Worker : MonoBehaviour, IInteractable
         if (workerState == WorkerState.Idle)
         {
             #region Idle
-            float a = 2;
-            a += UpgradeManager.instance.GetUpgradeLevel("Worker Speed") * 0.35f;
-            animator.SetBool("Run", a >= 3f);
-            navMeshAgent.speed = a;
+            float speed = 2;
+            speed += UpgradeManager.instance.GetUpgradeLevel("Worker Speed") * 0.35f;
+            animator.SetBool("Run", speed >= 3f);
+            navMeshAgent.speed = speed;
             #region Pump
             if (workerType == WorkerType.Pump)
             {
@@ -1155,14 +1155,14 @@ public class Worker : MonoBehaviour, IInteractable
                                 {
                                     StartPumping(pump);
                                 };
-                                Vector3 a2 = pump.currentCar.DoorNavmeshPosition();
+                                Vector3 destination = pump.currentCar.DoorNavmeshPosition();
                                 // The pump-side position is preferred when it lies within 3 units
                                 // of the mesh; otherwise the car's door position is used.
-                                if (pump.currentCar.pumpPosition && NavMesh.SamplePosition(pump.currentCar.pumpPosition.position, out var hit, 3f, -1))
+                                if (pump.currentCar.pumpPosition && NavMesh.SamplePosition(pump.currentCar.pumpPosition.position, out var hit, 3f, NavMesh.AllAreas))
                                 {
-                                    a2 = hit.position;
+                                    destination = hit.position;
                                 }
-                                SetDestination(a2);
+                                SetDestination(destination);
                                 return;
                             }
                         }
@@ -1239,7 +1239,7 @@ public class Worker : MonoBehaviour, IInteractable
                                 if (box.order.spawnObject.GetComponent<GroceryObject>() &&
                                     box.GetComponent<Rigidbody>().useGravity &&
                                     Pickable.current != box.GetComponent<Pickable>() &&
-                                    NavMesh.SamplePosition(box.transform.position, out NavMeshHit ccc, 10f, -1) && Vector3.Distance(box.transform.position, station.transform.position) < 100f)
+                                    NavMesh.SamplePosition(box.transform.position, out NavMeshHit boxHit, 10f, NavMesh.AllAreas) && Vector3.Distance(box.transform.position, station.transform.position) < 100f)
                                 {
                                     var groceryData = GroceryManager.instance.GetGroceryData(box.order.spawnObject.GetComponent<GroceryObject>().groceryName);
                                     if (groceryData != null)
@@ -1272,7 +1272,7 @@ public class Worker : MonoBehaviour, IInteractable
                                                             {
                                                                 TakeBoxToShelf(box, shelf);
                                                             };
-                                                            SetDestination(ccc.position);
+                                                            SetDestination(boxHit.position);
                                                             return;
                                                         }
                                                     }
@@ -1298,7 +1298,7 @@ public class Worker : MonoBehaviour, IInteractable
                                                 {
                                                     TakeBoxToVendingMachine(vendingMachine, box);
                                                 };
-                                                SetDestination(ccc.position);
+                                                SetDestination(boxHit.position);
                                                 return;
                                             }
                                         }
@@ -1321,7 +1321,7 @@ public class Worker : MonoBehaviour, IInteractable
                             {
                                 if (box.rigid && box.rigid.useGravity &&
                                     Pickable.current != box.GetComponent<Pickable>() &&
-                                    NavMesh.SamplePosition(box.transform.position, out NavMeshHit ccc, 10f, -1) &&
+                                    NavMesh.SamplePosition(box.transform.position, out NavMeshHit boxHit, 10f, NavMesh.AllAreas) &&
                                     Vector3.Distance(box.transform.position, station.transform.position) < 100f)
                                 {
                                     var groceryData = GroceryManager.instance.GetGroceryData(box.groceryName);
@@ -1349,7 +1349,7 @@ public class Worker : MonoBehaviour, IInteractable
                                                             {
                                                                 TakeGroceryToShelf(box, shelf);
                                                             };
-                                                            SetDestination(ccc.position);
+                                                            SetDestination(boxHit.position);
                                                             return;
                                                         }
                                                     }
@@ -1370,7 +1370,7 @@ public class Worker : MonoBehaviour, IInteractable
                                                 {
                                                     TakeGroceryToVendingMachine(vendingMachine, box);
                                                 };
-                                                SetDestination(ccc.position);
+                                                SetDestination(boxHit.position);
                                                 return;
                                             }
                                         }
@@ -1398,7 +1398,7 @@ public class Worker : MonoBehaviour, IInteractable
                         Fire fire = fires[i];
                         if (fire.AssignedWorker == null || fire.AssignedWorker == this)
                         {
-                            if (NavMesh.SamplePosition(fire.transform.position, out NavMeshHit hit2, 10f, -1))
+                            if (NavMesh.SamplePosition(fire.transform.position, out NavMeshHit fireHit, 10f, NavMesh.AllAreas))
                             {
                                 fire.AssignedWorker = this;
                                 currentTarget = fire;
@@ -1408,7 +1408,7 @@ public class Worker : MonoBehaviour, IInteractable
                                 {
                                     StartExtinguishing(fire);
                                 };
-                                SetDestination(hit2.position);
+                                SetDestination(fireHit.position);
                                 return;
                             }
                         }
@@ -1419,36 +1419,36 @@ public class Worker : MonoBehaviour, IInteractable
                 #region Cars
                 if (CanDo(CanDoType.WashCars))
                 {
-                    ClearingPoint[] pumps = station.clearingPoints;
-                    for (int i = 0; i < pumps.Length; i++)
+                    ClearingPoint[] clearingPoints = station.clearingPoints;
+                    for (int i = 0; i < clearingPoints.Length; i++)
                     {
-                        ClearingPoint pump = pumps[i];
-                        if (pump.current)
+                        ClearingPoint clearingPoint = clearingPoints[i];
+                        if (clearingPoint.current)
                         {
-                            if (pump.current.AssignedWorker == null || pump.current.AssignedWorker == this)
+                            if (clearingPoint.current.AssignedWorker == null || clearingPoint.current.AssignedWorker == this)
                             {
-                                if (pump.current.stationCarStatus == StationCarStatus.Clearing && pump.current.NPCCanInteract())
+                                if (clearingPoint.current.stationCarStatus == StationCarStatus.Clearing && clearingPoint.current.NPCCanInteract())
                                 {
                                     // The worker walks to the first dirt patch that is still
                                     // dirty. A car with no dirty patch is skipped.
-                                    Transform dstr = null;
-                                    foreach (Dirt dirt in pump.current.dirtyness.dirts)
+                                    Transform dirtTransform = null;
+                                    foreach (Dirt dirt in clearingPoint.current.dirtyness.dirts)
                                     {
                                         if (dirt.dirtyness > 0)
                                         {
-                                            dstr = dirt.projector.transform;
+                                            dirtTransform = dirt.projector.transform;
                                             break;
                                         }
                                     }
-                                    if (dstr && NavMesh.SamplePosition(dstr.position, out NavMeshHit hit, 10f, -1))
+                                    if (dirtTransform && NavMesh.SamplePosition(dirtTransform.position, out NavMeshHit hit, 10f, NavMesh.AllAreas))
                                     {
-                                        pump.current.AssignedWorker = this;
-                                        currentTarget = pump.current;
+                                        clearingPoint.current.AssignedWorker = this;
+                                        currentTarget = clearingPoint.current;
                                         resetTimer = 20f;
                                         workerState = WorkerState.Washing;
                                         OnDestinationReached = () =>
                                         {
-                                            StartWashing(pump);
+                                            StartWashing(clearingPoint);
                                         };
                                         SetDestination(hit.position);
                                         return;
@@ -1471,22 +1471,22 @@ public class Worker : MonoBehaviour, IInteractable
                     RepairingPoint[] repairingPoints = station.repairingPoints;
                     for (int i = 0; i < repairingPoints.Length; i++)
                     {
-                        RepairingPoint pump = repairingPoints[i];
-                        if (pump.current)
+                        RepairingPoint repairingPoint = repairingPoints[i];
+                        if (repairingPoint.current)
                         {
-                            if (pump.current.AssignedWorker == null || pump.current.AssignedWorker == this)
+                            if (repairingPoint.current.AssignedWorker == null || repairingPoint.current.AssignedWorker == this)
                             {
-                                if (pump.current.stationCarStatus == StationCarStatus.Repairing && pump.current.NPCCanInteract())
+                                if (repairingPoint.current.stationCarStatus == StationCarStatus.Repairing && repairingPoint.current.NPCCanInteract())
                                 {
-                                    pump.current.AssignedWorker = this;
-                                    currentTarget = pump.current;
+                                    repairingPoint.current.AssignedWorker = this;
+                                    currentTarget = repairingPoint.current;
                                     resetTimer = 20f;
                                     workerState = WorkerState.Repairing;
                                     OnDestinationReached = () =>
                                     {
-                                        StartRepairing(pump);
+                                        StartRepairing(repairingPoint);
                                     };
-                                    SetDestination(pump.current.DoorNavmeshPosition());
+                                    SetDestination(repairingPoint.current.DoorNavmeshPosition());
                                     return;
                                 }
                             }
@@ -1501,22 +1501,22 @@ public class Worker : MonoBehaviour, IInteractable
                     InflatePoint[] inflatePoints = station.inflatePoints;
                     for (int i = 0; i < inflatePoints.Length; i++)
                     {
-                        InflatePoint pump = inflatePoints[i];
-                        if (pump.current)
+                        InflatePoint inflatePoint = inflatePoints[i];
+                        if (inflatePoint.current)
                         {
-                            if (pump.current.AssignedWorker == null || pump.current.AssignedWorker == this)
+                            if (inflatePoint.current.AssignedWorker == null || inflatePoint.current.AssignedWorker == this)
                             {
-                                if (pump.current.stationCarStatus == StationCarStatus.Inflate && pump.current.NPCCanInteract())
+                                if (inflatePoint.current.stationCarStatus == StationCarStatus.Inflate && inflatePoint.current.NPCCanInteract())
                                 {
-                                    pump.current.AssignedWorker = this;
-                                    currentTarget = pump.current;
+                                    inflatePoint.current.AssignedWorker = this;
+                                    currentTarget = inflatePoint.current;
                                     resetTimer = 20f;
                                     workerState = WorkerState.Repairing;
                                     OnDestinationReached = () =>
                                     {
-                                        StartInflating(pump);
+                                        StartInflating(inflatePoint);
                                     };
-                                    SetDestination(pump.current.DoorNavmeshPosition());
+                                    SetDestination(inflatePoint.current.DoorNavmeshPosition());
                                     return;
                                 }
                             }
@@ -1621,13 +1621,13 @@ public class Worker : MonoBehaviour, IInteractable
                     List<TrashBin> trashBins = TrashBin.trashBins;
                     for (int i = 0; i < trashBins.Count; i++)
                     {
-                        TrashBin t = trashBins[i];
-                        if (t.AssignedWorker == null || t.AssignedWorker == this)
+                        TrashBin trashBin = trashBins[i];
+                        if (trashBin.AssignedWorker == null || trashBin.AssignedWorker == this)
                         {
-                            if (t.NPCCanInteract())
+                            if (trashBin.NPCCanInteract())
                             {
-                                t.AssignedWorker = this;
-                                currentTarget = t;
+                                trashBin.AssignedWorker = this;
+                                currentTarget = trashBin;
                                 resetTimer = 20f;
                                 workerState = WorkerState.Clearing;
                                 OnDestinationReached = () =>
@@ -1636,15 +1636,15 @@ public class Worker : MonoBehaviour, IInteractable
                                     OnStopTimeFinished = () =>
                                     {
                                         currentTarget = null;
-                                        if (t)
+                                        if (trashBin)
                                         {
-                                            t.NPCInteract();
+                                            trashBin.NPCInteract();
                                         }
                                     };
                                     animator.SetInteger("EmoteIndex", 19);
                                     animator.SetTrigger("Emote");
                                 };
-                                SetDestination(t.NavmeshPosition());
+                                SetDestination(trashBin.NavmeshPosition());
                                 return;
                             }
                         }
@@ -1666,7 +1666,7 @@ public class Worker : MonoBehaviour, IInteractable
                                 if (box.order.spawnObject.GetComponent<Pickable>() &&
                                     box.GetComponent<Rigidbody>().useGravity &&
                                     Pickable.current != box.GetComponent<Pickable>() &&
-                                    NavMesh.SamplePosition(box.transform.position, out NavMeshHit ccc, 10f, -1))
+                                    NavMesh.SamplePosition(box.transform.position, out NavMeshHit boxHit, 10f, NavMesh.AllAreas))
                                 {
                                     Equippable equippable = box.order.spawnObject.GetComponent<Equippable>();
                                     if (equippable)
@@ -1684,7 +1684,7 @@ public class Worker : MonoBehaviour, IInteractable
                                                 // height before sampling within 5 units, since
                                                 // dispensers hang on walls above the mesh.
                                                 doorPos.y = transform.position.y;
-                                                if (NavMesh.SamplePosition(doorPos, out NavMeshHit dispenserHit, 5f, -1))
+                                                if (NavMesh.SamplePosition(doorPos, out NavMeshHit dispenserHit, 5f, NavMesh.AllAreas))
                                                 {
                                                     if (dispenser.NPCCanInteract())
                                                     {
@@ -1732,7 +1732,7 @@ public class Worker : MonoBehaviour, IInteractable
                                                             animator.SetInteger("EmoteIndex", 19);
                                                             animator.SetTrigger("Emote");
                                                         };
-                                                        SetDestination(ccc.position);
+                                                        SetDestination(boxHit.position);
                                                         return;
                                                     }
                                                 }
@@ -1749,7 +1749,7 @@ public class Worker : MonoBehaviour, IInteractable
                                                 SoapDispenser dispenser = SoapDispenser.soapDispensers[j];
                                                 Vector3 doorPos = dispenser.transform.position;
                                                 doorPos.y = transform.position.y;
-                                                if (NavMesh.SamplePosition(doorPos, out NavMeshHit dispenserHit, 5f, -1))
+                                                if (NavMesh.SamplePosition(doorPos, out NavMeshHit dispenserHit, 5f, NavMesh.AllAreas))
                                                 {
                                                     if (dispenser.NPCCanInteract())
                                                     {
@@ -1797,7 +1797,7 @@ public class Worker : MonoBehaviour, IInteractable
                                                             animator.SetInteger("EmoteIndex", 19);
                                                             animator.SetTrigger("Emote");
                                                         };
-                                                        SetDestination(ccc.position);
+                                                        SetDestination(boxHit.position);
                                                         return;
                                                     }
                                                 }
@@ -1810,7 +1810,7 @@ public class Worker : MonoBehaviour, IInteractable
                                                 PaperTowelDispenser dispenser = PaperTowelDispenser.paperTowelDispensers[j];
                                                 Vector3 doorPos = dispenser.transform.position;
                                                 doorPos.y = transform.position.y;
-                                                if (NavMesh.SamplePosition(doorPos, out NavMeshHit dispenserHit, 5f, -1))
+                                                if (NavMesh.SamplePosition(doorPos, out NavMeshHit dispenserHit, 5f, NavMesh.AllAreas))
                                                 {
                                                     if (dispenser.NPCCanInteract())
                                                     {
@@ -1858,7 +1858,7 @@ public class Worker : MonoBehaviour, IInteractable
                                                             animator.SetInteger("EmoteIndex", 19);
                                                             animator.SetTrigger("Emote");
                                                         };
-                                                        SetDestination(ccc.position);
+                                                        SetDestination(boxHit.position);
                                                         return;
                                                     }
                                                 }
@@ -1871,7 +1871,7 @@ public class Worker : MonoBehaviour, IInteractable
                                                 ToiletPaperDispenser dispenser = ToiletPaperDispenser.toiletPaperDispensers[j];
                                                 Vector3 doorPos = dispenser.transform.position;
                                                 doorPos.y = transform.position.y;
-                                                if (NavMesh.SamplePosition(doorPos, out NavMeshHit dispenserHit, 5f, -1))
+                                                if (NavMesh.SamplePosition(doorPos, out NavMeshHit dispenserHit, 5f, NavMesh.AllAreas))
                                                 {
                                                     if (dispenser.NPCCanInteract())
                                                     {
@@ -1919,7 +1919,7 @@ public class Worker : MonoBehaviour, IInteractable
                                                             animator.SetInteger("EmoteIndex", 19);
                                                             animator.SetTrigger("Emote");
                                                         };
-                                                        SetDestination(ccc.position);
+                                                        SetDestination(boxHit.position);
                                                         return;
                                                     }
                                                 }
@@ -1939,21 +1939,21 @@ public class Worker : MonoBehaviour, IInteractable
                     List<Pickable> pickables = Pickable.pickables;
                     for (int i = 0; i < pickables.Count; i++)
                     {
-                        Pickable pump = pickables[i];
-                        if (pump.pickableType == PickableType.Trash)
+                        Pickable trash = pickables[i];
+                        if (trash.pickableType == PickableType.Trash)
                         {
-                            if (pump.AssignedWorker == null || pump.AssignedWorker == this)
+                            if (trash.AssignedWorker == null || trash.AssignedWorker == this)
                             {
                                 // Trash that already has a nearby trash can is left alone.
-                                if (pump.NPCCanInteract() && TrashCan.HasNearest(pump.rb.position) == false && NavMesh.SamplePosition(pump.transform.position, out NavMeshHit hit, 10f, -1))
+                                if (trash.NPCCanInteract() && TrashCan.HasNearest(trash.rb.position) == false && NavMesh.SamplePosition(trash.transform.position, out NavMeshHit hit, 10f, NavMesh.AllAreas))
                                 {
-                                    pump.AssignedWorker = this;
-                                    currentTarget = pump;
+                                    trash.AssignedWorker = this;
+                                    currentTarget = trash;
                                     resetTimer = 20f;
                                     workerState = WorkerState.Clearing;
                                     OnDestinationReached = () =>
                                     {
-                                        StartPickingUpTrash(pump);
+                                        StartPickingUpTrash(trash);
                                     };
                                     SetDestination(hit.position);
                                     return;
@@ -1970,13 +1970,13 @@ public class Worker : MonoBehaviour, IInteractable
                     Cleanable[] cleanables = station.GetCleanables();
                     for (int i = 0; i < cleanables.Length; i++)
                     {
-                        Cleanable pump = cleanables[i];
-                        if (pump.AssignedWorker == null || pump.AssignedWorker == this)
+                        Cleanable cleanable = cleanables[i];
+                        if (cleanable.AssignedWorker == null || cleanable.AssignedWorker == this)
                         {
-                            if (pump.NPCCanInteract() && NavMesh.SamplePosition(pump.transform.position, out NavMeshHit hit, 10f, -1))
+                            if (cleanable.NPCCanInteract() && NavMesh.SamplePosition(cleanable.transform.position, out NavMeshHit hit, 10f, NavMesh.AllAreas))
                             {
-                                pump.AssignedWorker = this;
-                                currentTarget = pump;
+                                cleanable.AssignedWorker = this;
+                                currentTarget = cleanable;
                                 resetTimer = 20f;
                                 workerState = WorkerState.Clearing;
                                 OnDestinationReached = () =>
@@ -1986,9 +1986,9 @@ public class Worker : MonoBehaviour, IInteractable
                                     OnStopTimeFinished = () =>
                                     {
                                         currentTarget = null;
-                                        if (pump)
+                                        if (cleanable)
                                         {
-                                            pump.NPCInteract();
+                                            cleanable.NPCInteract();
                                         }
                                         if (firstVisualItem)
                                         {
@@ -2246,7 +2246,7 @@ public class Worker : MonoBehaviour, IInteractable
         {
             // Destinations are snapped to the mesh within 10 units. A point farther than that from
             // the mesh leaves the agent's current route unchanged.
-            if (NavMesh.SamplePosition(currentDestination, out NavMeshHit destinationHit, 10f, -1))
+            if (NavMesh.SamplePosition(currentDestination, out NavMeshHit destinationHit, 10f, NavMesh.AllAreas))
             {
                 // If the worker is off the mesh, or no complete path exists to the sampled point,
                 // it is teleported there rather than left stuck. Only a full path is walked.
