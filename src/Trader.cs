@@ -20,11 +20,11 @@ public class Trader : MonoBehaviour, SUPERCharacter.IInteractable
 
     private void Start()
     {
-        EnviroSkyMgr.instance.OnDayPassed += İnstance_OnDayPassed;
+        EnviroSkyMgr.instance.OnDayPassed += OnDayPassed;
         animator = GetComponent<Animator>();
     }
 
-    private void İnstance_OnDayPassed()
+    private void OnDayPassed()
     {
         saleCount = 0;
     }
