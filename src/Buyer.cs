@@ -179,7 +179,7 @@ public class Buyer : MonoBehaviour, IInteractable
         // Show is expected to be called every frame while the player is looking at the buyer. Each
         // call pushes the 0.1 s Hide back, so the prompt clears shortly after the player looks
         // away.
-        UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Talk", null, FallbackBehavior.UseProjectSettings, Array.Empty<object>()), this.InteractKey().ToString());
+        UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Talk"), this.InteractKey().ToString());
         if (this.IsInvoking("Hide"))
         {
             this.CancelInvoke("Hide");

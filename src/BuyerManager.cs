@@ -99,7 +99,7 @@ public class BuyerManager : MonoBehaviour
         // stops being on sale.
         buyer.OnDestinationReached = delegate()
         {
-            Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "The buyer is waiting next to the vehicle", null, FallbackBehavior.UseProjectSettings, Array.Empty<object>()), NotificationType.Normal);
+            Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "The buyer is waiting next to the vehicle"), NotificationType.Normal);
             TutorialManager.instance.Complete(TutorialType.WaitForBuyer);
         };
         

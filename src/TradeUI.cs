@@ -3,7 +3,6 @@ using MTAssets.EasyMinimapSystem;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Localization.Settings;
-using UnityEngine.Localization.Tables;
 using UnityEngine.UI;
 
 public class TradeUI : MonoBehaviour
@@ -52,11 +51,11 @@ public class TradeUI : MonoBehaviour
                     car.minimapItem.enabled = true;
                     GameController.instance.marker.transform.position = car.transform.position;
                     GameController.instance.marker.gameObject.SetActive(true);
-                    Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString(new TableReference("UI"), new TableEntryReference("Car Marked On Minimap [M]", "")));
+                    Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Car Marked On Minimap [M]"));
                 }
                 else
                 {
-                    Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString(new TableReference("UI"), new TableEntryReference("Not Enough Money", "")), NotificationType.Warning);
+                    Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Not Enough Money"), NotificationType.Warning);
                 }
             });
         }
@@ -70,7 +69,7 @@ public class TradeUI : MonoBehaviour
                 gameObject.GetComponent<UIContent>().secondNameText.text = car.year;
                 gameObject.GetComponent<UIContent>().descriptionText.text = car.overridePrice.ToString("N0") + "$";
                 gameObject.GetComponent<UIContent>().rawImage.texture = car.image;
-                gameObject.GetComponent<UIContent>().secondDescriptionText.text = CarStatus.OnSellCarsByPlayer.Contains(car) ? LocalizationSettings.StringDatabase.GetLocalizedString(new TableReference("UI"), new TableEntryReference("On Sale", "")) : LocalizationSettings.StringDatabase.GetLocalizedString(new TableReference("UI"), new TableEntryReference("Not On Sale", ""));
+                gameObject.GetComponent<UIContent>().secondDescriptionText.text = CarStatus.OnSellCarsByPlayer.Contains(car) ? LocalizationSettings.StringDatabase.GetLocalizedString("UI", "On Sale") : LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Not On Sale");
                 // Blue rows are listed for sale by the player, red rows are not.
                 gameObject.GetComponent<UIContent>().image.color = CarStatus.OnSellCarsByPlayer.Contains(car) ? new Color32(72, 154, 241, 255) : new Color32(241, 75, 72, 255);
 
@@ -82,7 +81,7 @@ public class TradeUI : MonoBehaviour
                     {
                         if(Time.time > TutorialManager.lastTutorialNotificationTime + 5F)
                         {
-                            Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString(new TableReference("UI"), new TableEntryReference("You need to complete tutorial first", "")));
+                            Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "You need to complete tutorial first"));
                             TutorialManager.lastTutorialNotificationTime = Time.time;
                         }
 
@@ -162,7 +161,7 @@ public class TradeUI : MonoBehaviour
                     }
                     else
                     {
-                        Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString(new TableReference("UI"), new TableEntryReference("Not Enough Money", "")), NotificationType.Warning);
+                        Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Not Enough Money"), NotificationType.Warning);
                     }
                 });
             }

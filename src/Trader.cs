@@ -2,7 +2,6 @@ using Group3d.Notifications;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Localization.Settings;
-using UnityEngine.Localization.Tables;
 using ValneTix.ModernMenu;
 
 public class Trader : MonoBehaviour, SUPERCharacter.IInteractable
@@ -59,7 +58,7 @@ public class Trader : MonoBehaviour, SUPERCharacter.IInteractable
         }
         else
         {
-            Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString(new TableReference("UI"), new TableEntryReference("Not Enough Money", "")));
+            Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Not Enough Money"));
         }
     }
 
@@ -67,11 +66,11 @@ public class Trader : MonoBehaviour, SUPERCharacter.IInteractable
     {
         if(saleCount >= maxSalePerDay)
         {
-            UIManager.instance.interactText.text = LocalizationSettings.StringDatabase.GetLocalizedString(new TableReference("UI"), new TableEntryReference("I can't sell any more today", ""));
+            UIManager.instance.interactText.text = LocalizationSettings.StringDatabase.GetLocalizedString("UI", "I can't sell any more today");
         }
         else
         {
-            UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString(new TableReference("UI"), new TableEntryReference("Press to Purchase", "")), InteractKey().ToString(), LocalizationSettings.StringDatabase.GetLocalizedString(new TableReference("Items"), new TableEntryReference(objectToSale.name, "")), price.ToString("N1"));
+            UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Purchase"), InteractKey().ToString(), LocalizationSettings.StringDatabase.GetLocalizedString("Items", objectToSale.name), price.ToString("N1"));
         }
 
         // Show is expected to be called every frame while the player looks at the trader; each
