@@ -128,7 +128,7 @@ public class ExampleIRCListener : MonoBehaviour
             if(eventCalculationTime <= 0)
             {
                 // OnEventStarted clears IsEventActive, so the winner is applied once.
-                OnEventStarted(currentEvent.globalEventTypes[GetMaxestIndex()]);
+                OnEventStarted(currentEvent.globalEventTypes[GetLeadingIndex()]);
             }
         }
     }
@@ -139,30 +139,30 @@ public class ExampleIRCListener : MonoBehaviour
         // is hidden.
         if(!IsEventActive && IRC && IRC.connected && ValneTix.ModernMenu.UISettingsManager.twitchActive && !eventUIParent.activeSelf)
         {
-            GlobalEvent _event = new GlobalEvent();
-            _event.globalEventTypes = new List<EventManager.EventType>();
+            GlobalEvent poll = new GlobalEvent();
+            poll.globalEventTypes = new List<EventManager.EventType>();
             // Indices are cast straight to EventType, so its values must run 0..n-1. There must be
             // at least three of them.
-            var ss = System.Enum.GetNames(typeof(EventManager.EventType));
-            List<int> xx = new List<int>();
-            for(int i = 0; i < ss.Length; i++)
+            var eventNames = System.Enum.GetNames(typeof(EventManager.EventType));
+            List<int> typeIndices = new List<int>();
+            for(int i = 0; i < eventNames.Length; i++)
             {
-                xx.Add(i);
+                typeIndices.Add(i);
             }
             // Draws three distinct event types without replacement.
             for(int i = 0; i < 3; i++)
             {
-                var ind = Random.Range(0, xx.Count);
-                EventManager.EventType type = ((EventManager.EventType)xx[ind]);
-                _event.globalEventTypes.Add(type);
-                xx.RemoveAt(ind);
+                var ind = Random.Range(0, typeIndices.Count);
+                EventManager.EventType type = ((EventManager.EventType)typeIndices[ind]);
+                poll.globalEventTypes.Add(type);
+                typeIndices.RemoveAt(ind);
             }
-            _event.votes = new List<int>();
+            poll.votes = new List<int>();
             for(int i = 0; i < 3; i++)
             {
-                _event.votes.Add(0);
+                poll.votes.Add(0);
             }
-            currentEvent = _event;
+            currentEvent = poll;
             // The vote lasts 90 seconds.
             eventCalculationTime = 90f;
             Refresh(currentEvent);
@@ -186,18 +186,18 @@ public class ExampleIRCListener : MonoBehaviour
             ui.GetComponent<UIContent>().descriptionText.text = string.Format("{0}", index + 1);
             // The maximum is ten above the leading vote, so no bar fills. E.g. votes 4, 7, 2 give
             // a maximum of 17.
-            ui.GetComponent<UIContent>().slider.maxValue = GetMaxest();
+            ui.GetComponent<UIContent>().slider.maxValue = GetVoteBarMax();
             ui.GetComponent<UIContent>().slider.value = globalEvent.votes[i];
         }
     }
 
-    int GetMaxest () 
+    int GetVoteBarMax () 
     {
         // The descending order puts the highest vote first.
         return currentEvent.votes.OrderBy(x => x).ToList().Reverse<int>().ToList()[0] + 10;
     }
 
-    int GetMaxestIndex()
+    int GetLeadingIndex()
     {
         int ind = 0;
         // A strict comparison from 0 keeps the first of tied leaders. With no votes, option 1
@@ -214,12 +214,12 @@ public class ExampleIRCListener : MonoBehaviour
         return ind;
     }
 
-    public void OnEventStarted(EventManager.EventType e)
+    public void OnEventStarted(EventManager.EventType eventType)
     {
         IsEventActive = false;
         eventUIParent.SetActive(false);
-        Group3d.Notifications.Notifications.Send("[" + LocalizationSettings.StringDatabase.GetLocalizedString("UI", "EventTypeBasic_" + e) + "]");
-        EventManager.instance.OnEvent(e);
+        Group3d.Notifications.Notifications.Send("[" + LocalizationSettings.StringDatabase.GetLocalizedString("UI", "EventTypeBasic_" + eventType) + "]");
+        EventManager.instance.OnEvent(eventType);
     }
 
     bool Contains(string displayName)
@@ -299,14 +299,14 @@ public class ExampleIRCListener : MonoBehaviour
                 }
                 else
                 {
-                    int x;
-                    if(!int.TryParse(strings[1], out x))
+                    int stars;
+                    if(!int.TryParse(strings[1], out stars))
                     {
                         chatter.star = Random.Range(0, 6);
                     }
                     else
                     {
-                        chatter.star = Mathf.Clamp(x, 0, 5);
+                        chatter.star = Mathf.Clamp(stars, 0, 5);
                     }
                 }
             }
@@ -369,8 +369,8 @@ public class ExampleIRCListener : MonoBehaviour
             // display name. It needs more than 2 characters of text.
             for(int i = 0; i < StationCustomer.stationCustomers.Count; i++)
             {
-                var e = StationCustomer.stationCustomers[i];
-                if(e.nameText.text == chatter.tags.displayName)
+                var customer = StationCustomer.stationCustomers[i];
+                if(customer.nameText.text == chatter.tags.displayName)
                 {
                     var strings = chatter.message.Split(' ');
                     if(strings.Length <= 1)
@@ -399,11 +399,11 @@ public class ExampleIRCListener : MonoBehaviour
                             // Uses the sender's chat colour when it parses, otherwise cyan.
                             if(ColorUtility.TryParseHtmlString(chatter.tags.colorHex, out var color))
                             {
-                                e.OnComment(desc, color);
+                                customer.OnComment(desc, color);
                             }
                             else
                             {
-                                e.OnComment(desc, Color.cyan);
+                                customer.OnComment(desc, Color.cyan);
                             }
                             break;
                         }
