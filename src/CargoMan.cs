@@ -10,8 +10,8 @@ using UnityEngine.EventSystems;
 public class CargoMan : MonoBehaviour
 {
     private Animator animator;
-    private System.Action OnDestinationReached;
-    private System.Action OnStopTimeFinished;
+    private Action OnDestinationReached;
+    private Action OnStopTimeFinished;
     private float stopTime;
     private NavMeshAgent navMeshAgent;
     private Vector3 startPos;
@@ -56,10 +56,10 @@ public class CargoMan : MonoBehaviour
             ReputationManager.instance.OnRating(rating);
         };
     }
-    public void Initialize(StationManager station, Order o, int oa)
+    public void Initialize(StationManager station, Order order, int amount)
     {
-        this.order = o;
-        this.orderAmount = oa;
+        this.order = order;
+        this.orderAmount = amount;
         this.toStation = station;
         // Captured by the closures below, so the facing direction and the destination stay fixed
         // to the spawn point position at the time of this call.
@@ -68,10 +68,10 @@ public class CargoMan : MonoBehaviour
         // material is made so other boxes sharing the original keep their icon.
         try
         {
-            Transform transform = this.boxVisual.transform.Find("SM_CargoBox_Icon");
-            Material material = new Material(transform.GetComponent<MeshRenderer>().sharedMaterial);
+            Transform icon = this.boxVisual.transform.Find("SM_CargoBox_Icon");
+            Material material = new Material(icon.GetComponent<MeshRenderer>().sharedMaterial);
             material.SetTexture("_BaseMap", this.order.icon.texture);
-            transform.GetComponent<MeshRenderer>().sharedMaterial = material;
+            icon.GetComponent<MeshRenderer>().sharedMaterial = material;
             // The previous trip's copy is released, so a pooled worker keeps only one.
             Destroy(iconMaterial);
             iconMaterial = material;
@@ -116,7 +116,6 @@ public class CargoMan : MonoBehaviour
             {
                 this.SpawnBox(true);
                 this.stopTime = wTime;
-                CargoMan cargoMan2 = this;
                 Action onStopTimeFinished;
                 // returnToStart and leaveScene are built on first use and cached in the captured
                 // locals, forming the chain arrive, drop, return, deactivate.
@@ -140,7 +139,7 @@ public class CargoMan : MonoBehaviour
                         this.navMeshAgent.SetDestination(this.startPos);
                     });
                 }
-                cargoMan2.OnStopTimeFinished = onStopTimeFinished;
+                this.OnStopTimeFinished = onStopTimeFinished;
             };
         };
         this.navMeshAgent.SetDestination(pos);
@@ -156,7 +155,7 @@ public class CargoMan : MonoBehaviour
             return;
         }
         this.completed = true;
-        Transform transform = toSpawnPoint ? this.toStation.orderSpawnPointReference : this.boxVisual.transform;
+        Transform spawnPoint = toSpawnPoint ? this.toStation.orderSpawnPointReference : this.boxVisual.transform;
         this.boxVisual.SetActive(false);
         // Building-part orders spawn orderAmount separate boxes, each initialized with the full
         // orderAmount; e.g. amount 3 gives three boxes.
@@ -164,10 +163,10 @@ public class CargoMan : MonoBehaviour
         {
             for (int i = 0; i < this.orderAmount; i++)
             {
-                GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(GameManager.instance.cardboardBoxObject, transform.position, transform.rotation);
-                gameObject.AddComponent<Box>().Initialize(this.order, this.orderAmount);
-                gameObject.GetComponent<Pickable>().buildingPart = this.order.buildingPart;
-                gameObject.GetComponent<Pickable>().pickableName = this.order.buildingPart.GetGeneralSettings.Name;
+                GameObject box = Instantiate(GameManager.instance.cardboardBoxObject, spawnPoint.position, spawnPoint.rotation);
+                box.AddComponent<Box>().Initialize(this.order, this.orderAmount);
+                box.GetComponent<Pickable>().buildingPart = this.order.buildingPart;
+                box.GetComponent<Pickable>().pickableName = this.order.buildingPart.GetGeneralSettings.Name;
             }
         }
         else
@@ -176,14 +175,14 @@ public class CargoMan : MonoBehaviour
             // the order's own spawnObject directly.
             if (this.orderAmount > 0)
             {
-                GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(GameManager.instance.cardboardBoxObject, transform.position, transform.rotation);
-                gameObject2.AddComponent<Box>().Initialize(this.order, this.orderAmount);
-                gameObject2.GetComponent<Pickable>().pickableName = this.order.name;
-                gameObject2.GetComponent<Pickable>().pickableType = PickableType.Placeable;
+                GameObject box = Instantiate(GameManager.instance.cardboardBoxObject, spawnPoint.position, spawnPoint.rotation);
+                box.AddComponent<Box>().Initialize(this.order, this.orderAmount);
+                box.GetComponent<Pickable>().pickableName = this.order.name;
+                box.GetComponent<Pickable>().pickableType = PickableType.Placeable;
             }
             else
             {
-                UnityEngine.Object.Instantiate<GameObject>(this.order.spawnObject, transform.position, transform.rotation);
+                Instantiate(this.order.spawnObject, spawnPoint.position, spawnPoint.rotation);
             }
             if (this.order.name == "Cola")
             {
@@ -198,8 +197,8 @@ public class CargoMan : MonoBehaviour
     }
     private void Update()
     {
-        bool flag = !navMeshAgent || !navMeshAgent.enabled;
-        if (!flag)
+        bool agentOff = !navMeshAgent || !navMeshAgent.enabled;
+        if (!agentOff)
         {
             // Fades animator layer 1 in whenever its current state is not tagged Idle, smoothing
             // the weight at a rate of ten per second.
@@ -215,7 +214,7 @@ public class CargoMan : MonoBehaviour
                     this.stopTime -= Time.deltaTime;
                     if (this.stopTime <= 0f)
                     {
-                        System.Action onStopTimeFinished = this.OnStopTimeFinished;
+                        Action onStopTimeFinished = this.OnStopTimeFinished;
                         if (onStopTimeFinished != null)
                         {
                             onStopTimeFinished();
@@ -225,8 +224,7 @@ public class CargoMan : MonoBehaviour
             }
             else if (this.navMeshAgent.hasPath && !this.navMeshAgent.pathPending && this.navMeshAgent.remainingDistance <= this.navMeshAgent.stoppingDistance)
             {
-                bool flag2 = this.OnDestinationReached != null;
-                if (flag2)
+                if (this.OnDestinationReached != null)
                 {
                     this.OnDestinationReached();
                     this.OnDestinationReached = null;
