@@ -84,7 +84,7 @@ public class BankManager : MonoBehaviour
     {
         // Finished loans are collected first and removed afterwards, since removing during foreach
         // would throw.
-        List<LoanSaveData> list = new List<LoanSaveData>();
+        List<LoanSaveData> paidOff = new List<LoanSaveData>();
         foreach (LoanSaveData item in activeLoans)
         {
             // The last payment takes only what remains; money may go negative since no balance is
@@ -94,12 +94,12 @@ public class BankManager : MonoBehaviour
             item.remainingLoan -= payment;
             if (item.remainingLoan <= 0f)
             {
-                list.Add(item);
+                paidOff.Add(item);
             }
         }
-        foreach (LoanSaveData item2 in list)
+        foreach (LoanSaveData paidOffLoan in paidOff)
         {
-            activeLoans.Remove(item2);
+            activeLoans.Remove(paidOffLoan);
         }
     }
 
@@ -117,8 +117,7 @@ public class BankManager : MonoBehaviour
 
     private void SetLoanDays()
     {
-        Loan[] array = loans;
-        foreach (Loan loan in array)
+        foreach (Loan loan in loans)
         {
             if (DifficultyManager.instance.difficulty == DifficultyManager.Difficulty.Hard)
             {
@@ -144,18 +143,18 @@ public class BankManager : MonoBehaviour
     public float GetFullInterest(int index)
     {
         Loan loan = loans[index];
-        float num = loan.amount * loan.interest / 100f;
-        return loan.amount + num;
+        float interest = loan.amount * loan.interest / 100f;
+        return loan.amount + interest;
     }
 
     public float GetDailyPayment(int index)
     {
         Loan loan = loans[index];
-        float num = loan.amount * loan.interest / 100f;
-        float num2 = loan.amount + num;
+        float interest = loan.amount * loan.interest / 100f;
+        float total = loan.amount + interest;
         // Example: 1000 at 10% is 1100 total, over 15 days 73.33 per day. A loanDay of zero would
         // divide by zero.
-        return num2 / (float)loan.loanDay;
+        return total / loan.loanDay;
     }
 
     public void OnLoanActived(int index)
@@ -163,11 +162,11 @@ public class BankManager : MonoBehaviour
         LoanSaveData loanSaveData = new LoanSaveData();
         loanSaveData.index = index;
         Loan loan = loans[index];
-        float num = loan.amount * loan.interest / 100f;
-        float num2 = loan.amount + num;
-        loanSaveData.remainingLoan = num2;
+        float interest = loan.amount * loan.interest / 100f;
+        float total = loan.amount + interest;
+        loanSaveData.remainingLoan = total;
         // The daily payment is fixed at activation; later difficulty changes do not alter it.
-        float dailyPayment = num2 / (float)loan.loanDay;
+        float dailyPayment = total / loan.loanDay;
         loanSaveData.dailyPayment = dailyPayment;
         activeLoans.Add(loanSaveData);
     }
@@ -179,10 +178,10 @@ public class BankManager : MonoBehaviour
         float interest = GetInterest(index);
         // Closing early waives the interest, e.g. 1100 total with 500 left and 100 interest costs
         // 400; with less than the interest left it costs nothing.
-        float num = Mathf.Max(loanSaveData.remainingLoan - interest, 0f);
-        if (MoneyUI.instance.targetCount >= num)
+        float cost = Mathf.Max(loanSaveData.remainingLoan - interest, 0f);
+        if (MoneyUI.instance.targetCount >= cost)
         {
-            MoneyUI.instance.targetCount -= num;
+            MoneyUI.instance.targetCount -= cost;
             activeLoans.Remove(loanSaveData);
         }
         else
