@@ -151,26 +151,26 @@ public class Buyer : MonoBehaviour, IInteractable
             // exclusive. With a price of 1000 and a roll of 5: 1000*5/100 = 50, so the offer is
             // 950. Integer division rounds the discount down, so cheap cars may get no discount at
             // all.
-            int num = price * UnityEngine.Random.Range(2, 10) / 100;
-            int num2 = price - num;
+            int discount = price * UnityEngine.Random.Range(2, 10) / 100;
+            int offer = price - discount;
 
             // A negative price gives a negative offer; in that case the offer falls back to the
             // listed price.
-            if (num2 < 0)
+            if (offer < 0)
             {
-                num2 = price;
+                offer = price;
             }
             UIManager.instance.dialoguePanelUI.arg0 = price;
-            UIManager.instance.dialoguePanelUI.arg1 = num2;
+            UIManager.instance.dialoguePanelUI.arg1 = offer;
             this.dialogue.currentPrice = UIManager.instance.dialoguePanelUI.arg1;
             this.dialogue.OnDialogueStarted();
             // Stops the agent so Update holds the buyer in place during the dialogue.
             this.navMeshAgent.isStopped = true;
-            Vector3 vector = Camera.main.transform.position - base.transform.position;
+            Vector3 toCamera = Camera.main.transform.position - base.transform.position;
             // The vertical part is dropped so the buyer only turns around its own axis toward the
             // camera and never tilts.
-            vector.y = 0;
-            base.transform.rotation = Quaternion.LookRotation(vector);
+            toCamera.y = 0;
+            base.transform.rotation = Quaternion.LookRotation(toCamera);
             TutorialManager.instance.Complete(TutorialType.TalkWithBuyer);
         }
     }
@@ -239,7 +239,7 @@ public class Buyer : MonoBehaviour, IInteractable
         NavMeshHit navMeshHit;
         // Only walks back if the start point lies within 10 units of the NavMesh; otherwise the
         // buyer is removed on the spot.
-        if (NavMesh.SamplePosition(this.startPosition, out navMeshHit, 10f, -1))
+        if (NavMesh.SamplePosition(this.startPosition, out navMeshHit, 10f, NavMesh.AllAreas))
         {
             this.OnDestinationReached = delegate()
             {

@@ -17,18 +17,18 @@ public class BuyerManager : MonoBehaviour
     /// Vector3.zero is returned as the failure value, so callers cannot tell it apart from a real
     /// hit at the world origin.
     /// </summary>
-    public Vector3 GetNearestSpawn(Vector3 p, Vector3 f)
+    public Vector3 GetNearestSpawn(Vector3 position, Vector3 forward)
     {
         for (int i = 0; i < 100; i++)
         {
-            Vector3 b = UnityEngine.Random.insideUnitSphere.normalized;
+            Vector3 direction = UnityEngine.Random.insideUnitSphere.normalized;
             // Normalizing a zero-length vector gives zero, so a fixed direction is used in that
             // case.
-            if (b.magnitude < 0.5f)
+            if (direction.magnitude < 0.5f)
             {
-                b.x = 1f;
+                direction.x = 1f;
             }
-            if (NavMesh.SamplePosition(p + f*5 + b * (float)UnityEngine.Random.Range(20, 40), out NavMeshHit navMeshHit, 100f, -1))
+            if (NavMesh.SamplePosition(position + forward*5 + direction * UnityEngine.Random.Range(20, 40), out NavMeshHit navMeshHit, 100f, NavMesh.AllAreas))
                 return navMeshHit.position;
         }
         return Vector3.zero;
@@ -43,7 +43,7 @@ public class BuyerManager : MonoBehaviour
         var isInFrontView = viewportPoint.z > 0;
          
 		RaycastHit hit;
-        bool flag = false;
+        bool isBlocked = false;
         
         Vector3 direction = point - camera.transform.position;
         direction = direction.normalized;
@@ -57,10 +57,9 @@ public class BuyerManager : MonoBehaviour
         {
             if (hit.point != point)
             {
-                flag = true;
+                isBlocked = true;
             }
         }
-        bool isBlocked = flag;
 
         return (isInScreen && isInFrontView && !isBlocked);
     }
@@ -92,7 +91,7 @@ public class BuyerManager : MonoBehaviour
             nearestSpawn = GameManager.instance.houseBuyerSpawnPosition.position;
         }
         
-        Buyer buyer = UnityEngine.Object.Instantiate<GameObject>(this.buyers[UnityEngine.Random.Range(0, this.buyers.Length)].gameObject, nearestSpawn, Quaternion.identity).GetComponent<Buyer>();
+        Buyer buyer = Instantiate(this.buyers[UnityEngine.Random.Range(0, this.buyers.Length)].gameObject, nearestSpawn, Quaternion.identity).GetComponent<Buyer>();
         buyer.lookingCarForBuy = carStatus;
         
         // This first-arrival callback announces the buyer. Update replaces it only if the car
@@ -116,7 +115,7 @@ public class BuyerManager : MonoBehaviour
             return null;
         }
         
-        Buyer buyer = UnityEngine.Object.Instantiate<GameObject>(this.buyers[UnityEngine.Random.Range(0, this.buyers.Length)].gameObject, nearestSpawn, Quaternion.identity).GetComponent<Buyer>();
+        Buyer buyer = Instantiate(this.buyers[UnityEngine.Random.Range(0, this.buyers.Length)].gameObject, nearestSpawn, Quaternion.identity).GetComponent<Buyer>();
         buyer.lookingAntiqueForBuy = antique;
         buyer.GetComponent<NavMeshAgent>().SetDestination(antique.transform.position);
         
