@@ -94,9 +94,9 @@ public class Cart : MonoBehaviour, SUPERCharacter.IInteractable
                         box.transform.SetParent(null,true);
                         foreach (var col in GetComponents<Collider>())
                         {
-                            foreach (var d in box.GetComponentsInChildren<Collider>())
+                            foreach (var boxCollider in box.GetComponentsInChildren<Collider>())
                             {
-                                Physics.IgnoreCollision(col,d,false);
+                                Physics.IgnoreCollision(col,boxCollider,false);
                             }
                         }
                     }
@@ -115,7 +115,7 @@ public class Cart : MonoBehaviour, SUPERCharacter.IInteractable
             // torque and a half press gives 5.
             float motorTorque = maxMotorTorque * moveInput.y;
             float steeringAngle = maxSteeringAngle * moveInput.x;
-            bool isBreak = Input.GetKey(KeyCode.Space);
+            bool isBraking = Input.GetKey(KeyCode.Space);
             foreach (WheelCollider wheel in wheelColliders)
             {
                 wheel.motorTorque = motorTorque;
@@ -126,7 +126,7 @@ public class Cart : MonoBehaviour, SUPERCharacter.IInteractable
                 }
                 
                     
-                if (isBreak)
+                if (isBraking)
                 {
                     wheel.brakeTorque = 500;
                 }
@@ -191,7 +191,7 @@ public class Cart : MonoBehaviour, SUPERCharacter.IInteractable
         StartCoroutine(Hold());
     }
     
-    float t = 0;
+    float holdTime = 0;
     /// <summary>
     /// The interact key must be held for one second; the slider shows progress, and letting go
     /// early cancels the action.
@@ -199,16 +199,16 @@ public class Cart : MonoBehaviour, SUPERCharacter.IInteractable
     IEnumerator Hold()
     {
         
-        t = 0;
-        while (t<1f && Input.GetKey(InteractKey()))
+        holdTime = 0;
+        while (holdTime<1f && Input.GetKey(InteractKey()))
         {
-            t += Time.deltaTime * 1f;
-            UIManager.instance.interactionSlider.value = t;
+            holdTime += Time.deltaTime * 1f;
+            UIManager.instance.interactionSlider.value = holdTime;
             yield return new WaitForEndOfFrame();
         }
 
         UIManager.instance.interactionSlider.value = 0;
-        if (t >= 1f)
+        if (holdTime >= 1f)
         {
             isUsing = this;
             lastInteractTime = Time.time;
@@ -250,9 +250,9 @@ public class Cart : MonoBehaviour, SUPERCharacter.IInteractable
                     box.transform.SetParent(transform,true);
                     foreach (var col in GetComponents<Collider>())
                     {
-                        foreach (var d in box.GetComponentsInChildren<Collider>())
+                        foreach (var boxCollider in box.GetComponentsInChildren<Collider>())
                         {
-                            Physics.IgnoreCollision(col,d);
+                            Physics.IgnoreCollision(col,boxCollider);
                         }
                     }
                 }

@@ -34,7 +34,7 @@ public class CartSendToWarehouse : MonoBehaviour, SUPERCharacter.IInteractable
         StartCoroutine(Hold());
     }
 
-    float t = 0;
+    float holdTime = 0;
     float backupRestoreDelay = 0;
     void Update()
     {
@@ -56,16 +56,16 @@ public class CartSendToWarehouse : MonoBehaviour, SUPERCharacter.IInteractable
     }
     IEnumerator Hold()
     {
-        t = 0;
-        while (t<1f && Input.GetKey(InteractKey()))
+        holdTime = 0;
+        while (holdTime<1f && Input.GetKey(InteractKey()))
         {
-            t += Time.deltaTime * 1f;
-            UIManager.instance.interactionSlider.value = t;
+            holdTime += Time.deltaTime * 1f;
+            UIManager.instance.interactionSlider.value = holdTime;
             yield return new WaitForEndOfFrame();
         }
 
         UIManager.instance.interactionSlider.value = 0;
-        if (t >= 1f)
+        if (holdTime >= 1f)
         {
             if (backupList.Count>0)
             {

@@ -13,7 +13,7 @@ public class Sellable : MonoBehaviour, SUPERCharacter.IInteractable
 {
     public int price = 10;
     public string uniqueName;
-    private float t;
+    private float holdTime;
 
     private void Awake()
     {
@@ -91,19 +91,19 @@ public class Sellable : MonoBehaviour, SUPERCharacter.IInteractable
 
     private IEnumerator Hold()
     {
-        t = 0;
-        // The loop stops when the key is released or after about one second of holding. t rises by
-        // deltaTime each frame, so at 60 fps about 60 frames reach 1.
-        while (t < 1f && Input.GetKey(InteractKey()))
+        holdTime = 0;
+        // The loop stops when the key is released or after about one second of holding.
+        // holdTime rises by deltaTime each frame, so at 60 fps about 60 frames reach 1.
+        while (holdTime < 1f && Input.GetKey(InteractKey()))
         {
-            t += Time.deltaTime * 1;
-            UIManager.instance.interactionSlider.value = t;
+            holdTime += Time.deltaTime * 1;
+            UIManager.instance.interactionSlider.value = holdTime;
             yield return new WaitForEndOfFrame();
         }
         UIManager.instance.interactionSlider.value = 0;
         // A release before one second only resets the slider. Nothing is sold and nothing is
         // saved.
-        if (t >= 1f)
+        if (holdTime >= 1f)
         {
             MoneyUI.instance.AddMoney(price);
 
