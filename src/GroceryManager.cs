@@ -10,11 +10,11 @@ public class GroceryManager : MonoBehaviour
     /// <summary>
     /// Returns the first entry with the matching name; an unknown name gives null.
     /// </summary>
-    public Shelf.GroceryData GetGroceryData(string n)
+    public Shelf.GroceryData GetGroceryData(string groceryName)
     {
         for (int i = 0; i < groceryDatas.Length; i++)
         {
-            if (groceryDatas[i].groceryName == n)
+            if (groceryDatas[i].groceryName == groceryName)
             {
                 return groceryDatas[i];
             }

@@ -27,9 +27,9 @@ public class GroceryObject : MonoBehaviour, SUPERCharacter.NPCIInteractable
     /// Re-arms a spawned item: records its point, makes it draggable and hands it back to physics
     /// before showing it.
     /// </summary>
-    public void Initialize(Vector3 p)
+    public void Initialize(Vector3 point)
     {
-        mainPoint = p;
+        mainPoint = point;
         draggable = true;
 
         rigid.isKinematic = false;

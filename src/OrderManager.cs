@@ -10,7 +10,7 @@ public class OrderManager : MonoBehaviour
     public Order[] orderables;
 
     public bool zanamaExtra;
-    int lastZanamaPayDay;
+    int lastZonamaPayDay;
 
     public int lastSleepDay;
 
@@ -155,9 +155,9 @@ public class OrderManager : MonoBehaviour
         {
             // Subscription is charged every 3 days, starting from the day it was activated or last
             // paid.
-            if (EnviroSkyMgr.instance.GetCurrentDay() >= lastZanamaPayDay + 3)
+            if (EnviroSkyMgr.instance.GetCurrentDay() >= lastZonamaPayDay + 3)
             {
-                lastZanamaPayDay = EnviroSkyMgr.instance.GetCurrentDay();
+                lastZonamaPayDay = EnviroSkyMgr.instance.GetCurrentDay();
 
                 // 249.99 is taken when the balance covers it; otherwise the subscription ends and
                 // the player is told.
@@ -188,22 +188,22 @@ public class OrderManager : MonoBehaviour
     private void OnSave()
     {
         ES3.Save("ZonamaExtra", zanamaExtra);
-        ES3.Save("ZonamaExtraPayDay", lastZanamaPayDay);
+        ES3.Save("ZonamaExtraPayDay", lastZonamaPayDay);
     }
 
     private void OnLoad()
     {
         zanamaExtra = ES3.Load("ZonamaExtra", false);
-        lastZanamaPayDay = ES3.Load("ZonamaExtraPayDay", 0);
+        lastZonamaPayDay = ES3.Load("ZonamaExtraPayDay", 0);
     }
 
-    public Order GetOrder(string n)
+    public Order GetOrder(string orderName)
     {
-        foreach(var o in orderables)
+        foreach(var order in orderables)
         {
-            if (o.name == n)
+            if (order.name == orderName)
             {
-                return o;
+                return order;
             }
         }
         return null;
@@ -273,6 +273,6 @@ public class OrderManager : MonoBehaviour
 
     public void OnZonamaExtraActivated()
     {
-        lastZanamaPayDay = EnviroSkyMgr.instance.GetCurrentDay();
+        lastZonamaPayDay = EnviroSkyMgr.instance.GetCurrentDay();
     }
 }
