@@ -47,14 +47,14 @@ public class OrderPanel : MonoBehaviour
     public TextMeshProUGUI activeOrdersText;
     public Toggle allToggle;
 
-    private TabletTutorialFeedback tabletTutorialFeedbackForCashRegister;
+    private TabletTutorialFeedback highlightedTutorialFeedback;
 
-    int GetOrderCount(string n)
+    int GetOrderCount(string orderName)
     {
         int amount = 0;
         foreach (var item in shoppingCart)
         {
-            if (item == n)
+            if (item == orderName)
             {
                 amount++;
             }
@@ -156,9 +156,9 @@ public class OrderPanel : MonoBehaviour
 
                         // Holds the last tutorial-highlighted row, so its highlight can be hidden
                         // once something is added.
-                        if (tabletTutorialFeedbackForCashRegister)
+                        if (highlightedTutorialFeedback)
                         {
-                            tabletTutorialFeedbackForCashRegister.visualTarget.SetActive(false);
+                            highlightedTutorialFeedback.visualTarget.SetActive(false);
                         }
                     }
                 }
@@ -202,7 +202,7 @@ public class OrderPanel : MonoBehaviour
                     }
 
                     ui.GetComponent<TabletTutorialFeedback>().enabled = true;
-                    tabletTutorialFeedbackForCashRegister = ui.GetComponent<TabletTutorialFeedback>();
+                    highlightedTutorialFeedback = ui.GetComponent<TabletTutorialFeedback>();
                 }
             }
 
@@ -285,21 +285,21 @@ public class OrderPanel : MonoBehaviour
         totalPrice = 0;
 
         // Distinct names in first-added order give one cart row per item.
-        var _list = new List<string>();
+        var orderNames = new List<string>();
         foreach (var item in shoppingCart)
         {
-            if (!_list.Contains(item))
+            if (!orderNames.Contains(item))
             {
-                _list.Add(item);
+                orderNames.Add(item);
             }
         }
 
-        foreach (var s in _list)
+        foreach (var orderName in orderNames)
         {
-            var order = OrderManager.instance.GetOrder(s);
+            var order = OrderManager.instance.GetOrder(orderName);
 
             var ui = Instantiate(shoppingCartUiObject, shoppingCartContent).GetComponent<UIContent>();
-            ui.nameText.text = LocalizationSettings.StringDatabase.GetLocalizedString("Items", order.name) + string.Format("x{0}", GetOrderCount(s));
+            ui.nameText.text = LocalizationSettings.StringDatabase.GetLocalizedString("Items", order.name) + string.Format("x{0}", GetOrderCount(orderName));
             ui.image.sprite = order.icon;
 
             ui.onClickEvent.AddListener(()=> {
@@ -317,8 +317,8 @@ public class OrderPanel : MonoBehaviour
                 // none of that item remain.
                 for (int i = 0; i < amount; i++)
                 {
-                    if (shoppingCart.Contains(s))
-                        shoppingCart.Remove(s);
+                    if (shoppingCart.Contains(orderName))
+                        shoppingCart.Remove(orderName);
                 }
                 RefreshShoppingCart();
             });
@@ -342,7 +342,7 @@ public class OrderPanel : MonoBehaviour
             }
 
             // Example: price 10, multiplier 1.5, three units adds 45.
-            totalPrice += realOrderPrice * GetOrderCount(s);
+            totalPrice += realOrderPrice * GetOrderCount(orderName);
         }
 
         var basketPrice = totalPrice;
@@ -389,18 +389,18 @@ public class OrderPanel : MonoBehaviour
 
         MoneyUI.instance.targetCount -= totalPrice;
 
-        var _list = new List<string>();
+        var orderNames = new List<string>();
         foreach (var item in shoppingCart)
         {
-            if (!_list.Contains(item))
+            if (!orderNames.Contains(item))
             {
-                _list.Add(item);
+                orderNames.Add(item);
             }
         }
 
         Group3d.Notifications.Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Order Complete"), Group3d.Notifications.NotificationType.Info);
         int i = 1;
-        foreach (var item in _list)
+        foreach (var item in orderNames)
         {
             var order = OrderManager.instance.GetOrder(item);
             // index staggers delivery: each distinct item waits longer than the one before it.
