@@ -141,10 +141,10 @@ public class Shelf : MonoBehaviour, IInteractable, NPCIInteractable
 
             if (i < groceryObjects.Count)
             {
-                var spawnObject = GroceryManager.instance.GetGroceryData(groceryObjects[i]);
-                if (spawnObject != null)
+                var groceryData = GroceryManager.instance.GetGroceryData(groceryObjects[i]);
+                if (groceryData != null)
                 {
-                    var newModel = Instantiate(spawnObject.spawnObject, fakeVisualPoints[i].transform.position, fakeVisualPoints[i].transform.rotation, fakeVisualPoints[i]);
+                    var newModel = Instantiate(groceryData.spawnObject, fakeVisualPoints[i].transform.position, fakeVisualPoints[i].transform.rotation, fakeVisualPoints[i]);
                     // The copy is visual only. Removing the grocery, pickable, physics and
                     // collider components keeps it from being picked up or simulated. The grocery
                     // is switched off first, so it leaves the loose-grocery list at once.
@@ -187,12 +187,12 @@ public class Shelf : MonoBehaviour, IInteractable, NPCIInteractable
         return true;
     }
 
-    private int Contains(List<ShelfPanel.Stock> stock, string n)
+    private int Contains(List<ShelfPanel.Stock> stock, string name)
     {
         for (int i = 0; i < stock.Count; i++)
         {
             int index = i;
-            if (stock[index].name == n)
+            if (stock[index].name == name)
             {
                 return index;
             }
@@ -206,8 +206,8 @@ public class Shelf : MonoBehaviour, IInteractable, NPCIInteractable
 
         for (int i = 0; i < groceryObjects.Count; i++)
         {
-            var gro = groceryObjects[i];
-            var groceryData = GroceryManager.instance.GetGroceryData(gro);
+            var groceryName = groceryObjects[i];
+            var groceryData = GroceryManager.instance.GetGroceryData(groceryName);
 
             // GetStock reads groceryData without a null check, so every stored name must resolve
             // in GroceryManager.
@@ -229,10 +229,10 @@ public class Shelf : MonoBehaviour, IInteractable, NPCIInteractable
 
     }
 
-    private ShelfPanel.Stock GetFromStock(List<ShelfPanel.Stock> stocks, string n)
+    private ShelfPanel.Stock GetFromStock(List<ShelfPanel.Stock> stocks, string name)
     {
         for (int i = 0; i < stocks.Count; i++)
-            if (stocks[i].name == n)
+            if (stocks[i].name == name)
                 return stocks[i];
         // An unknown product gets an empty placeholder, so its count reads as zero rather than
         // null.
@@ -314,11 +314,11 @@ public class Shelf : MonoBehaviour, IInteractable, NPCIInteractable
         GameManager.instance.StartCoroutine(DropAllAsync(groceryObjects.ToArray(), transform.position, -transform.right));
     }
 
-    private IEnumerator DropAllAsync(string[] go, Vector3 pos, Vector3 right)
+    private IEnumerator DropAllAsync(string[] groceryNames, Vector3 pos, Vector3 right)
     {
-        for (int i = 0; i < go.Length; ++i)
+        for (int i = 0; i < groceryNames.Length; ++i)
         {
-            var groceryData = GroceryManager.instance.GetGroceryData(go[i]);
+            var groceryData = GroceryManager.instance.GetGroceryData(groceryNames[i]);
             if (groceryData != null)
             {
                 Instantiate(groceryData.spawnObject, pos + Vector3.up + right, Quaternion.identity);
@@ -456,17 +456,17 @@ public class Shelf : MonoBehaviour, IInteractable, NPCIInteractable
                 }
             }
 
-            var go = carryingObject.GetComponent<GroceryObject>();
-            if (go)
+            var groceryObject = carryingObject.GetComponent<GroceryObject>();
+            if (groceryObject)
             {
                 if (IsFull())
                 {
                     return;
                 }
 
-                if (OnAddItemToShelf(go.groceryName, false))
+                if (OnAddItemToShelf(groceryObject.groceryName, false))
                 {
-                    Destroy(go.gameObject);
+                    Destroy(groceryObject.gameObject);
                 }
             }
         }

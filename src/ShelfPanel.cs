@@ -68,11 +68,11 @@ public class ShelfPanel : MonoBehaviour
     /// <summary>
     /// Returns the index of the first stock with that exact name, or -1 when there is none.
     /// </summary>
-    private int Contains(List<Stock> stock, string n)
+    private int Contains(List<Stock> stock, string name)
     {
         for (int i = 0; i < stock.Count; i++)
         {
-            if(stock[i].name == n)
+            if(stock[i].name == name)
             {
                 return i;
             }
@@ -116,40 +116,40 @@ public class ShelfPanel : MonoBehaviour
         List<Stock> stock = new List<Stock>();
         for (int i = 0; i < GroceryObject.groceryObjects.Count; i++)
         {
-            GroceryObject obj = GroceryObject.groceryObjects[i];
-            if (obj.draggable == false)
+            GroceryObject groceryObject = GroceryObject.groceryObjects[i];
+            if (groceryObject.draggable == false)
             {
-                string str = obj.groceryName.Replace("(Clone)", "");
-                int index = Contains(stock, str);
+                string groceryName = groceryObject.groceryName.Replace("(Clone)", "");
+                int index = Contains(stock, groceryName);
                 if (index < 0)
                 {
                     Stock s = new Stock();
-                    s.name = str;
-                    s.groceryObjects.Add(obj);
+                    s.name = groceryName;
+                    s.groceryObjects.Add(groceryObject);
                     stock.Add(s);
                 }
                 else
                 {
-                    stock[index].groceryObjects.Add(obj);
+                    stock[index].groceryObjects.Add(groceryObject);
                 }
             }
         }
         for (int i = 0; i < Box.boxes.Count; i++)
         {
-            Box b = Box.boxes[i];
-            if (b.order.buildingPart == null)
+            Box box = Box.boxes[i];
+            if (box.order.buildingPart == null)
             {
-                int index = Contains(stock, b.order.name);
+                int index = Contains(stock, box.order.name);
                 if (index < 0)
                 {
                     Stock s = new Stock();
-                    s.name = b.order.name;
-                    s.boxes.Add(b);
+                    s.name = box.order.name;
+                    s.boxes.Add(box);
                     stock.Add(s);
                 }
                 else
                 {
-                    stock[index].boxes.Add(b);
+                    stock[index].boxes.Add(box);
                 }
             }
         }
@@ -160,11 +160,11 @@ public class ShelfPanel : MonoBehaviour
     /// Never returns null. A missing name gives an empty "Not Found" stock, so callers can call
     /// Count() without checking and get 0.
     /// </summary>
-    private Stock GetFromStock(List<Stock> stocks, string n)
+    private Stock GetFromStock(List<Stock> stocks, string name)
     {
         for (int i = 0; i < stocks.Count; i++)
         {
-            if (stocks[i].name == n)
+            if (stocks[i].name == name)
             {
                 return stocks[i];
             }
@@ -245,19 +245,19 @@ public class ShelfPanel : MonoBehaviour
         for (int i = 0; i < GroceryManager.instance.groceryDatas.Length; i++)
         {
             Shelf.GroceryData data = GroceryManager.instance.groceryDatas[i];
-            Stock s = GetFromStock(shelfStock, data.groceryName);
-            Stock sGrocery = GetFromStock(stock, data.groceryName);
+            Stock onShelf = GetFromStock(shelfStock, data.groceryName);
+            Stock looseStock = GetFromStock(stock, data.groceryName);
             // Only types present on the shelf or in stock get a row. If none qualify, the
             // "nothing" text is shown.
-            if (s.Count() > 0 || sGrocery.Count() > 0)
+            if (onShelf.Count() > 0 || looseStock.Count() > 0)
             {
                 GameObject obj = GameObject.Instantiate(uiObject, content);
                 obj.GetComponent<UIContent>().nameText.text = LocalizationSettings.StringDatabase.GetLocalizedString("Items", data.groceryName);
                 // The cap per type grows with the shelf upgrade level, for example maxInShelf 10
                 // at upgrade 2 gives 30.
                 int maxCount = (data.maxInShelf * (shelf.upgradeablePump.currentUpgrade + 1));
-                obj.GetComponent<UIContent>().descriptionText.text = s.Count().ToString() + '/' + maxCount.ToString();
-                obj.GetComponent<UIContent>().secondDescriptionText.text = '(' + sGrocery.Count().ToString() + ')';
+                obj.GetComponent<UIContent>().descriptionText.text = onShelf.Count().ToString() + '/' + maxCount.ToString();
+                obj.GetComponent<UIContent>().secondDescriptionText.text = '(' + looseStock.Count().ToString() + ')';
                 Order order = OrderManager.instance.GetOrder(data.groceryName);
                 if (order != null)
                 {
