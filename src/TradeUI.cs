@@ -36,13 +36,13 @@ public class TradeUI : MonoBehaviour
 
         foreach (var car in CarStatus.OnSellCars)
         {
-            var gameObject = Instantiate(uiObjectForBuy, buyContent);
-            gameObject.GetComponent<UIContent>().nameText.text = car.brand + " " + car.model;
-            gameObject.GetComponent<UIContent>().secondNameText.text = car.year;
-            gameObject.GetComponent<UIContent>().descriptionText.text = car.price.ToString("N0") + "$";
-            gameObject.GetComponent<UIContent>().rawImage.texture = car.image;
+            var row = Instantiate(uiObjectForBuy, buyContent);
+            row.GetComponent<UIContent>().nameText.text = car.brand + " " + car.model;
+            row.GetComponent<UIContent>().secondNameText.text = car.year;
+            row.GetComponent<UIContent>().descriptionText.text = car.price.ToString("N0") + "$";
+            row.GetComponent<UIContent>().rawImage.texture = car.image;
             
-            gameObject.GetComponent<UIContent>().onClickEvent.AddListener(delegate
+            row.GetComponent<UIContent>().onClickEvent.AddListener(delegate
             {
                 // Buying only marks the car on the minimap; no money is taken here, so the funds
                 // check is just a gate.
@@ -64,16 +64,16 @@ public class TradeUI : MonoBehaviour
         {
             if(car.ownedByPlayer)
             {
-                var gameObject = Instantiate(uiObjectForSell, sellContent);
-                gameObject.GetComponent<UIContent>().nameText.text = car.brand + " " + car.model;
-                gameObject.GetComponent<UIContent>().secondNameText.text = car.year;
-                gameObject.GetComponent<UIContent>().descriptionText.text = car.overridePrice.ToString("N0") + "$";
-                gameObject.GetComponent<UIContent>().rawImage.texture = car.image;
-                gameObject.GetComponent<UIContent>().secondDescriptionText.text = CarStatus.OnSellCarsByPlayer.Contains(car) ? LocalizationSettings.StringDatabase.GetLocalizedString("UI", "On Sale") : LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Not On Sale");
+                var row = Instantiate(uiObjectForSell, sellContent);
+                row.GetComponent<UIContent>().nameText.text = car.brand + " " + car.model;
+                row.GetComponent<UIContent>().secondNameText.text = car.year;
+                row.GetComponent<UIContent>().descriptionText.text = car.overridePrice.ToString("N0") + "$";
+                row.GetComponent<UIContent>().rawImage.texture = car.image;
+                row.GetComponent<UIContent>().secondDescriptionText.text = CarStatus.OnSellCarsByPlayer.Contains(car) ? LocalizationSettings.StringDatabase.GetLocalizedString("UI", "On Sale") : LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Not On Sale");
                 // Blue rows are listed for sale by the player, red rows are not.
-                gameObject.GetComponent<UIContent>().image.color = CarStatus.OnSellCarsByPlayer.Contains(car) ? new Color32(72, 154, 241, 255) : new Color32(241, 75, 72, 255);
+                row.GetComponent<UIContent>().image.color = CarStatus.OnSellCarsByPlayer.Contains(car) ? new Color32(72, 154, 241, 255) : new Color32(241, 75, 72, 255);
 
-                gameObject.GetComponent<UIContent>().onClickEvent.AddListener(delegate
+                row.GetComponent<UIContent>().onClickEvent.AddListener(delegate
                 {
                     // Selling is blocked until the tutorial is complete; the reminder shows at
                     // most once every 5 seconds based on the shared timestamp.
@@ -101,7 +101,7 @@ public class TradeUI : MonoBehaviour
                     }
                 });
 
-                gameObject.GetComponent<UIContent>().onSecondClickEvent.AddListener(delegate
+                row.GetComponent<UIContent>().onSecondClickEvent.AddListener(delegate
                 {
                     vehicleDetailUI.Initizalize(car);
                 });
@@ -116,19 +116,19 @@ public class TradeUI : MonoBehaviour
             // An owned antique counts as for sale only if a player-owned station within 200 units
             // has its warehouse customer point under 10 units away; its on-sale visual follows the
             // same test.
-            Vector3 warehouseCustomerPosition = sculpture.transform.position;
+            Vector3 antiquePosition = sculpture.transform.position;
 
             if (sculpture.ownedByPlayer)
             {
-                StationManager station = StationManager.GetNearest(warehouseCustomerPosition, 200F);
+                StationManager station = StationManager.GetNearest(antiquePosition, 200F);
 
-                if (station && station.ownedByPlayer && Vector3.Distance(station.warehouseCustomerPositionReference.position, warehouseCustomerPosition) < 10F)
+                if (station && station.ownedByPlayer && Vector3.Distance(station.warehouseCustomerPositionReference.position, antiquePosition) < 10F)
                 {
-                    var gameObject = Instantiate(uiObjectForAntiqueSell, antiqueSellContent);
-                    gameObject.GetComponent<UIContent>().nameText.text = sculpture.GetComponent<Pickable>().pickableName;
-                    gameObject.GetComponent<UIContent>().descriptionText.text = sculpture.price.ToString("N0") + "$";
+                    var row = Instantiate(uiObjectForAntiqueSell, antiqueSellContent);
+                    row.GetComponent<UIContent>().nameText.text = sculpture.GetComponent<Pickable>().pickableName;
+                    row.GetComponent<UIContent>().descriptionText.text = sculpture.price.ToString("N0") + "$";
 
-                    gameObject.GetComponent<UIContent>().onClickEvent.AddListener(delegate
+                    row.GetComponent<UIContent>().onClickEvent.AddListener(delegate
                     {
                         // Shows where the antique waits for its buyers.
                         GameController.instance.marker.transform.position = sculpture.transform.position;
@@ -144,11 +144,11 @@ public class TradeUI : MonoBehaviour
             }
             else
             {
-                var gameObject = Instantiate(uiObjectForAntiqueBuy, antiqueBuyContent);
-                gameObject.GetComponent<UIContent>().nameText.text = sculpture.GetComponent<Pickable>().pickableName;
-                gameObject.GetComponent<UIContent>().descriptionText.text = sculpture.price.ToString("N0") + "$";
+                var row = Instantiate(uiObjectForAntiqueBuy, antiqueBuyContent);
+                row.GetComponent<UIContent>().nameText.text = sculpture.GetComponent<Pickable>().pickableName;
+                row.GetComponent<UIContent>().descriptionText.text = sculpture.price.ToString("N0") + "$";
 
-                gameObject.GetComponent<UIContent>().onClickEvent.AddListener(delegate
+                row.GetComponent<UIContent>().onClickEvent.AddListener(delegate
                 {
                     // Like cars, antiques are only marked on the minimap here; the money check
                     // does not spend anything.
