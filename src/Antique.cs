@@ -48,7 +48,7 @@ public class Antique : MonoBehaviour
             cam.Render();
             // Each shot is copied into its own Texture2D, so the images outlive rt once it is
             // destroyed below.
-            Texture2D tx = ExtensionMethod.toTexture2D(rt);
+            Texture2D tx = rt.toTexture2D();
             images.Add(tx);
             cam.transform.RotateAround(this.transform.position, Vector3.up, rotateDegree);
             yield return new WaitForSeconds(0.5f);

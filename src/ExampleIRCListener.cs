@@ -1,3 +1,4 @@
+using Group3d.Notifications;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -169,7 +170,7 @@ public class ExampleIRCListener : MonoBehaviour
             eventUIParent.SetActive(true);
             IsEventActive = true;
         
-            Group3d.Notifications.Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Voting has started!"));
+            Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Voting has started!"));
         }
     }
 
@@ -218,7 +219,7 @@ public class ExampleIRCListener : MonoBehaviour
     {
         IsEventActive = false;
         eventUIParent.SetActive(false);
-        Group3d.Notifications.Notifications.Send("[" + LocalizationSettings.StringDatabase.GetLocalizedString("UI", "EventTypeBasic_" + eventType) + "]");
+        Notifications.Send("[" + LocalizationSettings.StringDatabase.GetLocalizedString("UI", "EventTypeBasic_" + eventType) + "]");
         EventManager.instance.OnEvent(eventType);
     }
 

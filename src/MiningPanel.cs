@@ -1,3 +1,4 @@
+using Group3d.Notifications;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
@@ -86,7 +87,7 @@ public class MiningPanel : MonoBehaviour
                 }
                 else
                 {
-                    Group3d.Notifications.Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Not Enough Money"), Group3d.Notifications.NotificationType.Info);
+                    Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Not Enough Money"), NotificationType.Info);
                 }
             });
     
@@ -107,7 +108,7 @@ public class MiningPanel : MonoBehaviour
                 }
                 else
                 {
-                    Group3d.Notifications.Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Not Enough"), Group3d.Notifications.NotificationType.Info);
+                    Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Not Enough"), NotificationType.Info);
                 }
             });
         }

@@ -1,3 +1,4 @@
+using Group3d.Notifications;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -381,7 +382,7 @@ public class OrderPanel : MonoBehaviour
         // Relies on totalPrice set by the last RefreshShoppingCart, which every cart change calls.
         if (MoneyUI.instance.targetCount < totalPrice)
         {
-            Group3d.Notifications.Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Not Enough Money"), Group3d.Notifications.NotificationType.Info);
+            Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Not Enough Money"), NotificationType.Info);
             return;
         }
 
@@ -398,7 +399,7 @@ public class OrderPanel : MonoBehaviour
             }
         }
 
-        Group3d.Notifications.Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Order Complete"), Group3d.Notifications.NotificationType.Info);
+        Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Order Complete"), NotificationType.Info);
         int i = 1;
         foreach (var item in orderNames)
         {
@@ -435,7 +436,7 @@ public class OrderPanel : MonoBehaviour
         {
             TutorialManager.instance.Complete(TutorialType.OrderCashRegister);
 
-            Group3d.Notifications.Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("Tutorial", "You can press [TAB] to close Tablet"), Group3d.Notifications.NotificationType.Info);
+            Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("Tutorial", "You can press [TAB] to close Tablet"), NotificationType.Info);
         }
         else if (order.name == "Gas Pump")
         {
@@ -556,7 +557,7 @@ public class OrderPanel : MonoBehaviour
 
         if (!TutorialManager.instance.IsCompleted())
         {
-            Group3d.Notifications.Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "You need to complete tutorial first"), Group3d.Notifications.NotificationType.Info);
+            Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "You need to complete tutorial first"), NotificationType.Info);
         }
         else
         {

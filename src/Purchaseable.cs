@@ -1,5 +1,7 @@
+using Group3d.Notifications;
 using SUPERCharacter;
 using UnityEngine;
+using UnityEngine.Localization.Settings;
 
 /// <summary>
 /// Crate the player can buy on the spot; a successful purchase replaces it with a deliverable box
@@ -53,7 +55,7 @@ public class Purchaseable : MonoBehaviour, IInteractable
         }
         else
         {
-            Group3d.Notifications.Notifications.Send(UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Not Enough Money"));
+            Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Not Enough Money"));
         }
     }
 
@@ -61,9 +63,9 @@ public class Purchaseable : MonoBehaviour, IInteractable
     public void Show()
     {
         UIManager.instance.interactText.text = string.Format(
-            UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Purchase"),
+            LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Purchase"),
             InteractKey().ToString(),
-            UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("Items", order.name) + string.Format("({0})", amount),
+            LocalizationSettings.StringDatabase.GetLocalizedString("Items", order.name) + string.Format("({0})", amount),
             price.ToString("N1"));
 
         // Show is expected every frame while aimed at; the text clears 0.1 s after the last call.

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Localization.Settings;
 
 /// <summary>
 /// Tablet list of the newest ratings; opening it marks them read, closing it updates the unread
@@ -39,7 +40,7 @@ public class RatingPanel : MonoBehaviour
             }
             else
             {
-                uiInstance.GetComponent<UIContent>().descriptionText.text = UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("Conversations", rating.message);
+                uiInstance.GetComponent<UIContent>().descriptionText.text = LocalizationSettings.StringDatabase.GetLocalizedString("Conversations", rating.message);
             }
 
             uiInstance.GetComponent<UIContent>().secondNameText.text = rating.ratingAmount.ToString();

@@ -1,5 +1,7 @@
+using Group3d.Notifications;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Localization.Settings;
 
 /// <summary>
 /// Rating entry saved through Easy Save; isReaded drives the tablet unread marker.
@@ -106,7 +108,7 @@ public class ReputationManager : MonoBehaviour
             requiredExp = Mathf.RoundToInt(requiredExp * DifficultyManager.instance.GetReputatitonExpMultiplier());
             SoundManager.instance.PlaySound(SoundManager.SoundType.ReputationLevelUp);
             ReputationStarsUI.instance.CheckStars();
-            Group3d.Notifications.Notifications.Send(UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Maximum number of employees increased"));
+            Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Maximum number of employees increased"));
 
             if (level >= 6)
             {

@@ -3,12 +3,13 @@ using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Localization.Settings;
+using UnityEngine.UI;
 
 public class ReputationStarsUI : MonoBehaviour
 {
     public static ReputationStarsUI instance;
 
-    private UnityEngine.UI.Image[] stars;
+    private Image[] stars;
 
     public Sprite emptyStarIcon;
     public Sprite filledStarIcon;
@@ -25,7 +26,7 @@ public class ReputationStarsUI : MonoBehaviour
 
         // Every Image under this object counts as a star, so any extra child Image also gets a
         // star sprite.
-        stars = GetComponentsInChildren<UnityEngine.UI.Image>();
+        stars = GetComponentsInChildren<Image>();
     }
 
     public void OnAdd(int amount, string type)

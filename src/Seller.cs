@@ -1,3 +1,4 @@
+using Group3d.Notifications;
 using System.Collections.Generic;
 using SUPERCharacter;
 using TMPro;
@@ -121,15 +122,15 @@ public class Seller : MonoBehaviour, IInteractable
                 carForSale.onSaleVisualObject.SetActive(false);
                 carForSale.minimapItem.enabled = false;
                 MoneyUI.instance.targetCount -= targetPrice;
-                Group3d.Notifications.Notifications.Send(carForSale.brand + " is now yours!",
-                    Group3d.Notifications.NotificationType.Info);
+                Notifications.Send(carForSale.brand + " is now yours!",
+                    NotificationType.Info);
                 carForSale = null;
             }
             else
             {
-                Group3d.Notifications.Notifications.Send(
-                    UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Not Enough Money"),
-                    Group3d.Notifications.NotificationType.Error);
+                Notifications.Send(
+                    LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Not Enough Money"),
+                    NotificationType.Error);
             }
         }
         else
@@ -138,8 +139,8 @@ public class Seller : MonoBehaviour, IInteractable
             {
                 antiqueForSale.ownedByPlayer = true;
                 MoneyUI.instance.targetCount -= targetPrice;
-                Group3d.Notifications.Notifications.Send(
-                    antiqueForSale.GetComponent<Pickable>().pickableName + " is now yours!", Group3d.Notifications.NotificationType.Info);
+                Notifications.Send(
+                    antiqueForSale.GetComponent<Pickable>().pickableName + " is now yours!", NotificationType.Info);
                 // Clearing the antique reference stops FixedUpdate from holding it, and it becomes
                 // a normal physics body again.
                 antiqueForSale.rb.isKinematic = false;
@@ -147,9 +148,9 @@ public class Seller : MonoBehaviour, IInteractable
             }
             else
             {
-                Group3d.Notifications.Notifications.Send(
-                    UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Not Enough Money"),
-                    Group3d.Notifications.NotificationType.Error);
+                Notifications.Send(
+                    LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Not Enough Money"),
+                    NotificationType.Error);
             }
         }
     }

@@ -1,3 +1,4 @@
+using Group3d.Notifications;
 using System.Collections.Generic;
 using UnityEngine;
 using TMPro;
@@ -251,7 +252,7 @@ public class ShelfPanel : MonoBehaviour
             // "nothing" text is shown.
             if (onShelf.Count() > 0 || looseStock.Count() > 0)
             {
-                GameObject obj = GameObject.Instantiate(uiObject, content);
+                GameObject obj = Instantiate(uiObject, content);
                 obj.GetComponent<UIContent>().nameText.text = LocalizationSettings.StringDatabase.GetLocalizedString("Items", data.groceryName);
                 // The cap per type grows with the shelf upgrade level, for example maxInShelf 10
                 // at upgrade 2 gives 30.
@@ -288,7 +289,7 @@ public class ShelfPanel : MonoBehaviour
                                     int index = k;
                                     if (shelfStock[j].groceryDatas[index] != null)
                                     {
-                                        GameObject.Instantiate(shelfStock[j].groceryDatas[index].spawnObject, shelf.transform.position + (Vector3.up) + (-shelf.transform.right), shelf.transform.rotation);
+                                        Instantiate(shelfStock[j].groceryDatas[index].spawnObject, shelf.transform.position + (Vector3.up) + (-shelf.transform.right), shelf.transform.rotation);
                                         shelf.groceryObjects.Remove(data.groceryName);
                                         shelf.UpdateVisuals();
                                         // Removing the used entry and breaking keeps the index
@@ -323,12 +324,12 @@ public class ShelfPanel : MonoBehaviour
                         // at the type's cap.
                         if (GetFromStock(GetStock(shelf), data.groceryName).Count() >= maxCount)
                         {
-                            Group3d.Notifications.Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "You cannot add more of this product"));
+                            Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "You cannot add more of this product"));
                             return;
                         }
                         if (shelf.IsFull())
                         {
-                            Group3d.Notifications.Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Shelf Full"));
+                            Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Shelf Full"));
                             return;
                         }
                         bool added = false;
@@ -365,7 +366,7 @@ public class ShelfPanel : MonoBehaviour
                                             if (stock[j].boxes[index].amount <= 1)
                                             {
                                                 stock[j].boxes[index].amount = 0;
-                                                GameObject.Destroy(stock[j].boxes[index].gameObject);
+                                                Destroy(stock[j].boxes[index].gameObject);
                                                 break;
                                             }
                                             else

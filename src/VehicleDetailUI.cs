@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 public class VehicleDetailUI : MonoBehaviour
 {
-    public UnityEngine.UI.RawImage mainRawImage;
+    public RawImage mainRawImage;
     
     public TMP_InputField headerText;
     
