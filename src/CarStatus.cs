@@ -150,8 +150,7 @@ public class CarStatus : MonoBehaviour, IInteractable
         cam.transform.position = transform.position + Vector3.up * 1.25f + transform.right * 5;
         cam.transform.LookAt(transform, Vector3.up);
         cam.targetDisplay = 5;
-        UniversalAdditionalCameraData urcData = cam.GetUniversalAdditionalCameraData();
-        urcData.SetRenderer(1);
+        cam.GetUniversalAdditionalCameraData().SetRenderer(1);
         RenderTexture rt = photoTexture = new RenderTexture(500, 400, 24);
         yield return new WaitForSeconds(1);
         int rng = UnityEngine.Random.Range(4, 8);

@@ -143,9 +143,9 @@ public class Poker : MonoBehaviour, SUPERCharacter.IInteractable
                 }
                 cashier += value;
                 UIManager.instance.pokerPanel.cashierCurrentText.text = cashier.ToString();
-                var card2 = Instantiate(pokerCards[id].visual, cashierCardPositionReference.position + new Vector3(0f, 0.01f * cards.Count, 0f), cashierCardPositionReference.rotation);
-                card2.transform.Rotate(new Vector3(0f, Random.Range(-45, 45), 0f));
-                cards.Add(card2);
+                var cashierCard = Instantiate(pokerCards[id].visual, cashierCardPositionReference.position + new Vector3(0f, 0.01f * cards.Count, 0f), cashierCardPositionReference.rotation);
+                cashierCard.transform.Rotate(new Vector3(0f, Random.Range(-45, 45), 0f));
+                cards.Add(cashierCard);
                 SoundManager.instance.PlaySound(SoundManager.SoundType.BlackjackPlayCard);
             }
             yield return new WaitForSeconds(1f);

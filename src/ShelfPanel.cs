@@ -252,22 +252,22 @@ public class ShelfPanel : MonoBehaviour
             // "nothing" text is shown.
             if (onShelf.Count() > 0 || looseStock.Count() > 0)
             {
-                GameObject obj = Instantiate(uiObject, content);
-                obj.GetComponent<UIContent>().nameText.text = LocalizationSettings.StringDatabase.GetLocalizedString("Items", data.groceryName);
+                GameObject row = Instantiate(uiObject, content);
+                row.GetComponent<UIContent>().nameText.text = LocalizationSettings.StringDatabase.GetLocalizedString("Items", data.groceryName);
                 // The cap per type grows with the shelf upgrade level, for example maxInShelf 10
                 // at upgrade 2 gives 30.
                 int maxCount = (data.maxInShelf * (shelf.upgradeablePump.currentUpgrade + 1));
-                obj.GetComponent<UIContent>().descriptionText.text = onShelf.Count().ToString() + '/' + maxCount.ToString();
-                obj.GetComponent<UIContent>().secondDescriptionText.text = '(' + looseStock.Count().ToString() + ')';
+                row.GetComponent<UIContent>().descriptionText.text = onShelf.Count().ToString() + '/' + maxCount.ToString();
+                row.GetComponent<UIContent>().secondDescriptionText.text = '(' + looseStock.Count().ToString() + ')';
                 Order order = OrderManager.instance.GetOrder(data.groceryName);
                 if (order != null)
                 {
-                    obj.GetComponent<UIContent>().image.sprite = order.icon;
+                    row.GetComponent<UIContent>().image.sprite = order.icon;
                 }
                 // First click removes from the shelf: 1 item, up to 5 with Shift, or the type's
                 // full cap with Ctrl. Each removed item is spawned one unit up and to the shelf's
                 // left.
-                obj.GetComponent<UIContent>().onClickEvent.AddListener(() =>
+                row.GetComponent<UIContent>().onClickEvent.AddListener(() =>
                 {
                     int count = 1;
                     if (Input.GetKey(KeyCode.LeftShift))
@@ -307,7 +307,7 @@ public class ShelfPanel : MonoBehaviour
                 });
                 // Second click adds to the shelf. Loose objects are used before boxes. It stops
                 // early with a notification when the type cap or the shelf capacity is reached.
-                obj.GetComponent<UIContent>().onSecondClickEvent.AddListener(() =>
+                row.GetComponent<UIContent>().onSecondClickEvent.AddListener(() =>
                 {
                     int count = 1;
                     if (Input.GetKey(KeyCode.LeftShift))

@@ -24,13 +24,13 @@ public class VehicleDetailUI : MonoBehaviour
     /// Fills the editor from the car and shows its purchase price and its distance in metres from
     /// the main camera.
     /// </summary>
-    public void Initizalize(CarStatus c)
+    public void Initizalize(CarStatus car)
     {
-        carStatus = c;
+        carStatus = car;
         mainRawImage.texture = carStatus.image;
         purchasePriceText.text = carStatus.purchasePrice.ToString("N0") + "$" + 
             "\n\n" +
-            Vector3.Distance(c.transform.position, Camera.main.transform.position).ToString("F0") + "m";
+            Vector3.Distance(car.transform.position, Camera.main.transform.position).ToString("F0") + "m";
         headerText.text = carStatus.header;
         detailsText.text = carStatus.details;
 
