@@ -1,3 +1,4 @@
+using Group3d.Notifications;
 using System.Collections.Generic;
 using UnityEngine;
 using TMPro;
@@ -68,11 +69,11 @@ public class ShelfPanel : MonoBehaviour
     /// <summary>
     /// Returns the index of the first stock with that exact name, or -1 when there is none.
     /// </summary>
-    private int Contains(List<Stock> stock, string n)
+    private int Contains(List<Stock> stock, string name)
     {
         for (int i = 0; i < stock.Count; i++)
         {
-            if(stock[i].name == n)
+            if(stock[i].name == name)
             {
                 return i;
             }
@@ -116,40 +117,40 @@ public class ShelfPanel : MonoBehaviour
         List<Stock> stock = new List<Stock>();
         for (int i = 0; i < GroceryObject.groceryObjects.Count; i++)
         {
-            GroceryObject obj = GroceryObject.groceryObjects[i];
-            if (obj.draggable == false)
+            GroceryObject groceryObject = GroceryObject.groceryObjects[i];
+            if (groceryObject.draggable == false)
             {
-                string str = obj.groceryName.Replace("(Clone)", "");
-                int index = Contains(stock, str);
+                string groceryName = groceryObject.groceryName.Replace("(Clone)", "");
+                int index = Contains(stock, groceryName);
                 if (index < 0)
                 {
                     Stock s = new Stock();
-                    s.name = str;
-                    s.groceryObjects.Add(obj);
+                    s.name = groceryName;
+                    s.groceryObjects.Add(groceryObject);
                     stock.Add(s);
                 }
                 else
                 {
-                    stock[index].groceryObjects.Add(obj);
+                    stock[index].groceryObjects.Add(groceryObject);
                 }
             }
         }
         for (int i = 0; i < Box.boxes.Count; i++)
         {
-            Box b = Box.boxes[i];
-            if (b.order.buildingPart == null)
+            Box box = Box.boxes[i];
+            if (box.order.buildingPart == null)
             {
-                int index = Contains(stock, b.order.name);
+                int index = Contains(stock, box.order.name);
                 if (index < 0)
                 {
                     Stock s = new Stock();
-                    s.name = b.order.name;
-                    s.boxes.Add(b);
+                    s.name = box.order.name;
+                    s.boxes.Add(box);
                     stock.Add(s);
                 }
                 else
                 {
-                    stock[index].boxes.Add(b);
+                    stock[index].boxes.Add(box);
                 }
             }
         }
@@ -160,11 +161,11 @@ public class ShelfPanel : MonoBehaviour
     /// Never returns null. A missing name gives an empty "Not Found" stock, so callers can call
     /// Count() without checking and get 0.
     /// </summary>
-    private Stock GetFromStock(List<Stock> stocks, string n)
+    private Stock GetFromStock(List<Stock> stocks, string name)
     {
         for (int i = 0; i < stocks.Count; i++)
         {
-            if (stocks[i].name == n)
+            if (stocks[i].name == name)
             {
                 return stocks[i];
             }
@@ -245,28 +246,28 @@ public class ShelfPanel : MonoBehaviour
         for (int i = 0; i < GroceryManager.instance.groceryDatas.Length; i++)
         {
             Shelf.GroceryData data = GroceryManager.instance.groceryDatas[i];
-            Stock s = GetFromStock(shelfStock, data.groceryName);
-            Stock sGrocery = GetFromStock(stock, data.groceryName);
+            Stock onShelf = GetFromStock(shelfStock, data.groceryName);
+            Stock looseStock = GetFromStock(stock, data.groceryName);
             // Only types present on the shelf or in stock get a row. If none qualify, the
             // "nothing" text is shown.
-            if (s.Count() > 0 || sGrocery.Count() > 0)
+            if (onShelf.Count() > 0 || looseStock.Count() > 0)
             {
-                GameObject obj = GameObject.Instantiate(uiObject, content);
-                obj.GetComponent<UIContent>().nameText.text = LocalizationSettings.StringDatabase.GetLocalizedString("Items", data.groceryName);
+                GameObject row = Instantiate(uiObject, content);
+                row.GetComponent<UIContent>().nameText.text = LocalizationSettings.StringDatabase.GetLocalizedString("Items", data.groceryName);
                 // The cap per type grows with the shelf upgrade level, for example maxInShelf 10
                 // at upgrade 2 gives 30.
                 int maxCount = (data.maxInShelf * (shelf.upgradeablePump.currentUpgrade + 1));
-                obj.GetComponent<UIContent>().descriptionText.text = s.Count().ToString() + '/' + maxCount.ToString();
-                obj.GetComponent<UIContent>().secondDescriptionText.text = '(' + sGrocery.Count().ToString() + ')';
+                row.GetComponent<UIContent>().descriptionText.text = onShelf.Count().ToString() + '/' + maxCount.ToString();
+                row.GetComponent<UIContent>().secondDescriptionText.text = '(' + looseStock.Count().ToString() + ')';
                 Order order = OrderManager.instance.GetOrder(data.groceryName);
                 if (order != null)
                 {
-                    obj.GetComponent<UIContent>().image.sprite = order.icon;
+                    row.GetComponent<UIContent>().image.sprite = order.icon;
                 }
                 // First click removes from the shelf: 1 item, up to 5 with Shift, or the type's
                 // full cap with Ctrl. Each removed item is spawned one unit up and to the shelf's
                 // left.
-                obj.GetComponent<UIContent>().onClickEvent.AddListener(() =>
+                row.GetComponent<UIContent>().onClickEvent.AddListener(() =>
                 {
                     int count = 1;
                     if (Input.GetKey(KeyCode.LeftShift))
@@ -288,7 +289,7 @@ public class ShelfPanel : MonoBehaviour
                                     int index = k;
                                     if (shelfStock[j].groceryDatas[index] != null)
                                     {
-                                        GameObject.Instantiate(shelfStock[j].groceryDatas[index].spawnObject, shelf.transform.position + (Vector3.up) + (-shelf.transform.right), shelf.transform.rotation);
+                                        Instantiate(shelfStock[j].groceryDatas[index].spawnObject, shelf.transform.position + (Vector3.up) + (-shelf.transform.right), shelf.transform.rotation);
                                         shelf.groceryObjects.Remove(data.groceryName);
                                         shelf.UpdateVisuals();
                                         // Removing the used entry and breaking keeps the index
@@ -306,7 +307,7 @@ public class ShelfPanel : MonoBehaviour
                 });
                 // Second click adds to the shelf. Loose objects are used before boxes. It stops
                 // early with a notification when the type cap or the shelf capacity is reached.
-                obj.GetComponent<UIContent>().onSecondClickEvent.AddListener(() =>
+                row.GetComponent<UIContent>().onSecondClickEvent.AddListener(() =>
                 {
                     int count = 1;
                     if (Input.GetKey(KeyCode.LeftShift))
@@ -323,12 +324,12 @@ public class ShelfPanel : MonoBehaviour
                         // at the type's cap.
                         if (GetFromStock(GetStock(shelf), data.groceryName).Count() >= maxCount)
                         {
-                            Group3d.Notifications.Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "You cannot add more of this product"));
+                            Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "You cannot add more of this product"));
                             return;
                         }
                         if (shelf.IsFull())
                         {
-                            Group3d.Notifications.Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Shelf Full"));
+                            Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Shelf Full"));
                             return;
                         }
                         bool added = false;
@@ -365,7 +366,7 @@ public class ShelfPanel : MonoBehaviour
                                             if (stock[j].boxes[index].amount <= 1)
                                             {
                                                 stock[j].boxes[index].amount = 0;
-                                                GameObject.Destroy(stock[j].boxes[index].gameObject);
+                                                Destroy(stock[j].boxes[index].gameObject);
                                                 break;
                                             }
                                             else
