@@ -22,7 +22,7 @@ public class AutoLight : MonoBehaviour, IInteractable
     private void Start()
     {
         lightComponent = GetComponentInChildren<Light>();
-        if ((bool)lightComponent)
+        if (lightComponent)
         {
             baseIntensity = lightComponent.intensity;
             // The dimmer range is the starting intensity plus or minus 20, e.g. 30 gives 10 to 50.
@@ -52,10 +52,10 @@ public class AutoLight : MonoBehaviour, IInteractable
 
     private void OnDayTime()
     {
-        if ((bool)lightComponent)
+        if (lightComponent)
         {
             lightComponent.enabled = false;
-            if ((bool)lightComponent.transform.Find("Lens Flare"))
+            if (lightComponent.transform.Find("Lens Flare"))
             {
                 lightComponent.transform.Find("Lens Flare").gameObject.SetActive(false);
             }
@@ -64,10 +64,10 @@ public class AutoLight : MonoBehaviour, IInteractable
 
     private void OnNightTime()
     {
-        if ((bool)lightComponent)
+        if (lightComponent)
         {
             lightComponent.enabled = true;
-            if ((bool)lightComponent.transform.Find("Lens Flare"))
+            if (lightComponent.transform.Find("Lens Flare"))
             {
                 lightComponent.transform.Find("Lens Flare").gameObject.SetActive(true);
             }
@@ -100,7 +100,7 @@ public class AutoLight : MonoBehaviour, IInteractable
     {
         UIManager.instance.interactionSlider.minValue = minIntensity;
         UIManager.instance.interactionSlider.maxValue = maxIntensity;
-        while (Input.GetKey(InteractKey()) && (bool)lightComponent)
+        while (Input.GetKey(InteractKey()) && lightComponent)
         {
             UIManager.instance.interactionSlider.value = lightComponent.intensity;
             // Mouse vertical movement scales by 250 per fixed step while the key is held, then

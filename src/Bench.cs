@@ -22,7 +22,7 @@ public class Bench : MonoBehaviour
         {
             // Picks a random free bench within 100 units, spreading customers instead of always
             // the nearest.
-            if ((bool)benches[i] && Vector3.Distance(benches[i].referencePosition.position, pos) < 100f && (Object)benches[i].customer == (Object)null)
+            if (benches[i] && Vector3.Distance(benches[i].referencePosition.position, pos) < 100f && benches[i].customer == null)
             {
                 list.Add(benches[i]);
             }
@@ -48,7 +48,7 @@ public class Bench : MonoBehaviour
     private IEnumerator Start()
     {
         // Waits until the build system reports the part as placed before it can be used.
-        yield return new WaitUntil(() => (bool)GetComponent<BuildingPart>() && GetComponent<BuildingPart>().State == BuildingPart.StateType.PLACED);
+        yield return new WaitUntil(() => GetComponent<BuildingPart>() && GetComponent<BuildingPart>().State == BuildingPart.StateType.PLACED);
         benches.Add(this);
     }
 

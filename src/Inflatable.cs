@@ -49,20 +49,20 @@ public class Inflatable : MonoBehaviour, SUPERCharacter.IInteractable
     private void Update()
     {
         // Only active while the car awaits inflating.
-        if (!(bool)stationCar || stationCar.stationCarStatus != StationCarStatus.Inflate)
+        if (!stationCar || stationCar.stationCarStatus != StationCarStatus.Inflate)
         {
             return;
         }
-        outlinable.enabled = ((isDamaged || (bool)inflateHand) && Vector3.Distance(Camera.main.transform.position, base.transform.position) < 50f);
-        if ((bool)col)
+        outlinable.enabled = ((isDamaged || inflateHand) && Vector3.Distance(Camera.main.transform.position, transform.position) < 50f);
+        if (col)
         {
             col.enabled = outlinable.enabled;
         }
-        if ((bool)wheelCollider)
+        if (wheelCollider)
         {
             wheelCollider.radius = (isDamaged ? Mathf.Lerp(halfRadius, baseWheelRadius, repairAmount * 0.01f) : baseWheelRadius);
         }
-        if (isDamaged && (bool)inflateHand)
+        if (isDamaged && inflateHand)
         {
             // Fills at 2 percent per second times the tool multiplier; at 1, a flat tyre takes 50
             // s.
@@ -95,7 +95,7 @@ public class Inflatable : MonoBehaviour, SUPERCharacter.IInteractable
         {
             return true;
         }
-        if ((bool)inflateHand && repairAmount >= 100f)
+        if (inflateHand && repairAmount >= 100f)
         {
             return true;
         }
@@ -146,12 +146,12 @@ public class Inflatable : MonoBehaviour, SUPERCharacter.IInteractable
         {
             yield break;
         }
-        if ((bool)inflateHand)
+        if (inflateHand)
         {
             inflateHand.Take();
             inflateHand = null;
         }
-        else if ((bool)InflateHand.current)
+        else if (InflateHand.current)
         {
             inflateHand = InflateHand.current;
             InflateHand.current.OnActived(base.transform, this);
@@ -162,7 +162,7 @@ public class Inflatable : MonoBehaviour, SUPERCharacter.IInteractable
     {
         if (CanTake())
         {
-            if ((bool)inflateHand)
+            if (inflateHand)
             {
                 UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Hold to Take"), InteractKey());
             }
