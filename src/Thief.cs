@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.AI;
 using TMPro;
 using ValneTix.ModernMenu;
-using UnityEngine.Localization.Tables;
 using UnityEngine.Localization.Settings;
 using Group3d.Notifications;
 
@@ -68,11 +67,11 @@ public class Thief : MonoBehaviour
             // the generic message.
             if(nameText.text.Length > 0)
             {
-                Notifications.Send(string.Format(LocalizationSettings.StringDatabase.GetLocalizedString(new TableReference("UI"), new TableEntryReference("You got viewer!", "")), nameText.text));
+                Notifications.Send(string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "You got viewer!"), nameText.text));
             }
             else
             {
-                Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString(new TableReference("UI"), new TableEntryReference("You got thief!", "")));
+                Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "You got thief!"));
             }
         };
     }
@@ -157,22 +156,22 @@ public class Thief : MonoBehaviour
                             {
                                 if (nameText.text.Length > 0)
                                 {
-                                    Notifications.Send(string.Format(LocalizationSettings.StringDatabase.GetLocalizedString(new TableReference("UI"), new TableEntryReference("Thief viewer stole an item", "")), nameText.text, LocalizationSettings.StringDatabase.GetLocalizedString(new TableReference("Items"), new TableEntryReference(itemOrder.order.name, ""))));
+                                    Notifications.Send(string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Thief viewer stole an item"), nameText.text, LocalizationSettings.StringDatabase.GetLocalizedString("Items", itemOrder.order.name)));
                                 }
                                 else
                                 {
-                                    Notifications.Send(string.Format(LocalizationSettings.StringDatabase.GetLocalizedString(new TableReference("UI"), new TableEntryReference("The thief stole an item", "")), LocalizationSettings.StringDatabase.GetLocalizedString(new TableReference("Items"), new TableEntryReference(itemOrder.order.name, ""))));
+                                    Notifications.Send(string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "The thief stole an item"), LocalizationSettings.StringDatabase.GetLocalizedString("Items", itemOrder.order.name)));
                                 }
                             }
                             else
                             {
                                 if (nameText.text.Length > 0)
                                 {
-                                    Notifications.Send(string.Format(LocalizationSettings.StringDatabase.GetLocalizedString(new TableReference("UI"), new TableEntryReference("Thief viewer stole an item", "")), nameText.text, takenBox.name));
+                                    Notifications.Send(string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Thief viewer stole an item"), nameText.text, takenBox.name));
                                 }
                                 else
                                 {
-                                    Notifications.Send(string.Format(LocalizationSettings.StringDatabase.GetLocalizedString(new TableReference("UI"), new TableEntryReference("The thief stole an item", "")), takenBox.name));
+                                    Notifications.Send(string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "The thief stole an item"), takenBox.name));
                                 }
                             }
 
