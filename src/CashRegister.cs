@@ -8,6 +8,7 @@ using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.Events;
 using UnityEngine.Localization.Settings;
+using EPOOutline;
 
 /// <summary>
 /// Checkout counter for one station: queues customers in groceryLines, where index 0 is always the
@@ -130,7 +131,7 @@ public class CashRegister : MonoBehaviour, IInteractable, NPCIInteractable
         return total;
     }
 
-    public EPOOutline.Outlinable outlinable;
+    public Outlinable outlinable;
     void Start()
     {
         // A register with no station within 200 units destroys itself, so it never runs without a
@@ -405,12 +406,12 @@ public class CashRegister : MonoBehaviour, IInteractable, NPCIInteractable
         {
             foreach (Rigidbody grocery in spawnedGroceries)
             {
-                if (grocery && grocery.GetComponent<EPOOutline.Outlinable>())
+                if (grocery && grocery.GetComponent<Outlinable>())
                 {
                     // Scanned items have mass 31 (see Register), so the mass < 10 test outlines
                     // only unscanned items, and only when no worker is handling the counter and
                     // the camera is within 8 units.
-                    grocery.GetComponent<EPOOutline.Outlinable>().enabled = grocery.mass < 10 && !IsWorkerHere() && Vector3.Distance(Camera.main.transform.position, transform.position) < 8;
+                    grocery.GetComponent<Outlinable>().enabled = grocery.mass < 10 && !IsWorkerHere() && Vector3.Distance(Camera.main.transform.position, transform.position) < 8;
                 }
             }
         }

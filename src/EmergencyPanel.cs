@@ -22,13 +22,13 @@ public class EmergencyPanel : MonoBehaviour
         // placed inside the ground.
         SUPERCharacterAIO.instance.transform.position = StationManager.stationManagers[0].customerSpawnPointReference.position + Vector3.up;
         SUPERCharacterAIO.instance.GetComponent<CharacterController>().enabled = true;
-        Group3d.Notifications.Notifications.Send("Position Resetted");
+        Notifications.Send("Position Resetted");
     }
     public void OnClickToResetTraffic()
     {
         ResetTraffic();
         AchievementManager.instance.SetAchievement("Reset Traffic");
-        Group3d.Notifications.Notifications.Send("Traffic Resetted");
+        Notifications.Send("Traffic Resetted");
     }
     public static void ResetTraffic()
     {
@@ -192,6 +192,6 @@ public class EmergencyPanel : MonoBehaviour
                 }
             }
         }
-        Group3d.Notifications.Notifications.Send("Cars sent to home");
+        Notifications.Send("Cars sent to home");
     }
 }

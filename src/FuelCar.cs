@@ -10,7 +10,7 @@ using EPOOutline;
 /// The fuel delivery vehicle; when unloaded by the player or a worker it adds orderAmount to the
 /// station's fuel and leaves.
 /// </summary>
-public class FuelCar : Car, IInteractable, SUPERCharacter.NPCIInteractable
+public class FuelCar : Car, IInteractable, NPCIInteractable
 {
     public StationManager stationManager;
     public float orderAmount;

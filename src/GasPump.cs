@@ -6,6 +6,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Localization.Settings;
 using SUPERCharacter;
+using EasyBuildSystem.Features.Runtime.Buildings.Part;
 
 [System.Serializable]
 public class Pump
@@ -121,9 +122,9 @@ public class GasPump : MonoBehaviour, IInteractable
         audioSource = GetComponent<AudioSource>();
         // A dispenser placed by the build system waits until it is placed before it takes any
         // pumps.
-        if (GetComponentInParent<EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart>())
+        if (GetComponentInParent<BuildingPart>())
         {
-            yield return new WaitUntil(() => GetComponentInParent<EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart>().State == EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart.StateType.PLACED);
+            yield return new WaitUntil(() => GetComponentInParent<BuildingPart>().State == BuildingPart.StateType.PLACED);
         }
         if (isUnlocked)
         {

@@ -5,12 +5,13 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Localization.Settings;
 using UnityEngine.Localization.Tables;
+using SUPERCharacter;
 
 /// <summary>
 /// Tyre on a station car that may be flat; the player attaches the inflate hand, waits for it to
 /// fill, then takes the hand back.
 /// </summary>
-public class Inflatable : MonoBehaviour, SUPERCharacter.IInteractable
+public class Inflatable : MonoBehaviour, IInteractable
 {
     public bool isDamaged;
 

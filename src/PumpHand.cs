@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
+using SUPERCharacter;
+using EPOOutline;
 
-public class PumpHand : MonoBehaviour, SUPERCharacter.IInteractable
+public class PumpHand : MonoBehaviour, IInteractable
 {
     /// <summary>
     /// Rest pose and parent of the nozzle on the pump, taken in Start; OnDeactived puts it back
@@ -111,7 +113,7 @@ public class PumpHand : MonoBehaviour, SUPERCharacter.IInteractable
         baseNozzlePos = transform.position;
         baseNozzleRot = transform.rotation;
         baseNozzleParent = transform.parent;
-        outlinable = GetComponent<EPOOutline.Outlinable>();
+        outlinable = GetComponent<Outlinable>();
         outlinable.enabled = false;
 
         gasPump = GetComponentInParent<GasPump>();
@@ -148,12 +150,12 @@ public class PumpHand : MonoBehaviour, SUPERCharacter.IInteractable
 
     void OnTutorialStart()
     {
-        GetComponent<EPOOutline.Outlinable>().enabled = true;
+        GetComponent<Outlinable>().enabled = true;
 
     }
     void OnTutorialComplete()
     {
-        GetComponent<EPOOutline.Outlinable>().enabled = false;
+        GetComponent<Outlinable>().enabled = false;
     }
     private void OnDestroy()
     {
@@ -164,7 +166,7 @@ public class PumpHand : MonoBehaviour, SUPERCharacter.IInteractable
         }
     }
 
-    EPOOutline.Outlinable outlinable;
+    Outlinable outlinable;
 
     float t = 0;
     public KeyCode InteractKey()
@@ -234,7 +236,7 @@ public class PumpHand : MonoBehaviour, SUPERCharacter.IInteractable
     {
         UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Hold to Take"), InteractKey().ToString());
 
-        GetComponent<EPOOutline.Outlinable>().enabled = true;
+        GetComponent<Outlinable>().enabled = true;
         // Show is called every frame while aimed at; the 0.1 s Hide is pushed back each time, so
         // the outline and text clear soon after the player looks away.
         if (IsInvoking("Hide")) CancelInvoke("Hide");
@@ -245,7 +247,7 @@ public class PumpHand : MonoBehaviour, SUPERCharacter.IInteractable
     {
 
         UIManager.instance.interactText.text = "";
-        GetComponent<EPOOutline.Outlinable>().enabled = false;
+        GetComponent<Outlinable>().enabled = false;
     }
     #endregion
 }

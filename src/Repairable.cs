@@ -3,6 +3,7 @@ using SUPERCharacter;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Localization.Settings;
 
 public class Repairable : MonoBehaviour, IInteractable
 {
@@ -340,7 +341,7 @@ public class Repairable : MonoBehaviour, IInteractable
     public void Show()
     {
         UIManager.instance.interactText.text = string.Format(
-    UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Repair"),
+    LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Repair"),
     InteractKey().ToString());
 
         if (IsInvoking("Hide")) CancelInvoke("Hide");

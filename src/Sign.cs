@@ -2,6 +2,7 @@ using UnityEngine;
 using SUPERCharacter;
 using TMPro;
 using UnityEngine.Localization.Settings;
+using EasyBuildSystem.Features.Runtime.Buildings.Part;
 
 public class Sign : MonoBehaviour, IInteractable
 {
@@ -18,7 +19,7 @@ public class Sign : MonoBehaviour, IInteractable
     /// </summary>
     public bool Usable()
     {
-        return this.enabled && !Hammer.Active() && (!this.GetComponentInParent<EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart>() || this.GetComponentInParent<EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart>().State == EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart.StateType.PLACED);
+        return this.enabled && !Hammer.Active() && (!this.GetComponentInParent<BuildingPart>() || this.GetComponentInParent<BuildingPart>().State == BuildingPart.StateType.PLACED);
     }
 
     public void Interact()

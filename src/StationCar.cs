@@ -32,7 +32,7 @@ public class StationCar : MonoBehaviour, IInteractable, NPCIInteractable
     public float slowMotorTorque = 30f;
     public float brakeTorque = 1000f;
     public float maxSteeringAngle;
-    MibeRia.VehicleLightsComponent lightsComponent;
+    VehicleLightsComponent lightsComponent;
     bool brake;
     Rigidbody rb;
     public Transform targetTransform;

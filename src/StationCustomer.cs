@@ -8,8 +8,9 @@ using UnityEngine.Events;
 using UnityEngine.Localization.Settings;
 using UnityEngine.Rendering;
 using UnityEngine.UI;
+using SUPERCharacter;
 
-public class StationCustomer : MonoBehaviour, SUPERCharacter.IInteractable, SUPERCharacter.NPCIInteractable
+public class StationCustomer : MonoBehaviour, IInteractable, NPCIInteractable
 {
     public StationCustomerStatus stationCustomerStatus;
     Animator animator;

@@ -2,6 +2,7 @@ using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
 using SUPERCharacter;
+using UnityEngine.Localization.Settings;
 
 public class StationSign : MonoBehaviour, IInteractable
 {
@@ -28,7 +29,7 @@ public class StationSign : MonoBehaviour, IInteractable
 
     public void Show()
     {
-        UIManager.instance.interactText.text = string.Format(UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Use"), InteractKey().ToString());
+        UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Use"), InteractKey().ToString());
 
         // Show is called repeatedly while the sign is looked at; restarting the 0.1 s timer keeps
         // the prompt up until the calls stop.

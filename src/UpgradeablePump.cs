@@ -9,6 +9,8 @@ using EasyBuildSystem.Features.Runtime.Bases;
 using System.Linq;
 using SUPERCharacter;
 using EasyBuildSystem.Examples.Bases.Scripts.FirstPerson;
+using Group3d.Notifications;
+using UnityEngine.Localization.Settings;
 
 /// <summary>
 /// A repairable and upgradeable station building, such as a pump, market, roof or toilet, that the
@@ -210,9 +212,9 @@ public class UpgradeablePump : MonoBehaviour, IInteractable
             }
             else
             {
-                Group3d.Notifications.Notifications.Send
-                    (UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Not Enough Money")
-                    , Group3d.Notifications.NotificationType.Info
+                Notifications.Send
+                    (LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Not Enough Money")
+                    , NotificationType.Info
                     , null);
             }
         }
@@ -222,9 +224,9 @@ public class UpgradeablePump : MonoBehaviour, IInteractable
             if (Time.time > lastNotifyTime + 15)
             {
                 lastNotifyTime = Time.time;
-                Group3d.Notifications.Notifications.Send
-                    (UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "You need Hammer")
-                    , Group3d.Notifications.NotificationType.Info
+                Notifications.Send
+                    (LocalizationSettings.StringDatabase.GetLocalizedString("UI", "You need Hammer")
+                    , NotificationType.Info
                     , null);
             }
         }
@@ -448,7 +450,7 @@ public class UpgradeablePump : MonoBehaviour, IInteractable
         {
             if (Hammer.Active())
             {
-                UIManager.instance.interactText.text = UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "You need to complete tutorial first");
+                UIManager.instance.interactText.text = LocalizationSettings.StringDatabase.GetLocalizedString("UI", "You need to complete tutorial first");
                 // Each Show call pushes the Hide timer back by 0.1 seconds, so the text stays
                 // visible only while Show keeps being called every frame.
                 if (IsInvoking("Hide"))
@@ -461,7 +463,7 @@ public class UpgradeablePump : MonoBehaviour, IInteractable
         {
             if (Occupied())
             {
-                UIManager.instance.interactText.text = UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Not upgradeable while occupied by customer");
+                UIManager.instance.interactText.text = LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Not upgradeable while occupied by customer");
                 if (IsInvoking("Hide"))
                     CancelInvoke("Hide");
                 Invoke("Hide", .1f);
@@ -470,11 +472,11 @@ public class UpgradeablePump : MonoBehaviour, IInteractable
 
             if (currentUpgrade <= 0 && firstIsRepair)
             {
-                UIManager.instance.interactText.text = string.Format(UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Hold to Repair"), InteractKey().ToString()) + string.Format("\n{0}$", GetPrice());
+                UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Hold to Repair"), InteractKey().ToString()) + string.Format("\n{0}$", GetPrice());
             }
 
             else
-                UIManager.instance.interactText.text = string.Format(UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Hold to Upgrade"), InteractKey().ToString()) + string.Format("\n{0}$", GetPrice());
+                UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Hold to Upgrade"), InteractKey().ToString()) + string.Format("\n{0}$", GetPrice());
 
             if (IsInvoking("Hide"))
                 CancelInvoke("Hide");
@@ -482,7 +484,7 @@ public class UpgradeablePump : MonoBehaviour, IInteractable
         }
         else if (currentUpgrade <= 0 && firstIsRepair && Pickable.current == null)
         {
-            UIManager.instance.interactText.text = UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "You need Hammer");
+            UIManager.instance.interactText.text = LocalizationSettings.StringDatabase.GetLocalizedString("UI", "You need Hammer");
             if (IsInvoking("Hide"))
                 CancelInvoke("Hide");
             Invoke("Hide", .1f);
@@ -491,7 +493,7 @@ public class UpgradeablePump : MonoBehaviour, IInteractable
         {
             if (canTakeFuel())
             {
-                UIManager.instance.interactText.text = string.Format(UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Fill"), InteractKey().ToString());
+                UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Fill"), InteractKey().ToString());
             }
             else
             {

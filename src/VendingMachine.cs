@@ -6,6 +6,7 @@ using EasyBuildSystem.Features.Runtime.Buildings.Part;
 using SUPERCharacter;
 using EasyBuildSystem.Features.Runtime.Bases;
 using EasyBuildSystem.Features.Runtime.Buildings.Manager;
+using UnityEngine.Localization.Settings;
 
 /// <summary>
 /// A building that holds item names. The player or a worker stocks it, and a customer takes items
@@ -131,7 +132,7 @@ public class VendingMachine : MonoBehaviour, IInteractable, NPCIInteractable
     {
         if (CanAdd())
         {
-            UIManager.instance.interactText.text = string.Format(UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Add"), InteractKey().ToString()) + string.Format("\n{0}/{1}", itemsInside.Count, MaxCount());
+            UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Add"), InteractKey().ToString()) + string.Format("\n{0}/{1}", itemsInside.Count, MaxCount());
         }
         else
         {
