@@ -270,8 +270,7 @@ public class CashRegister : MonoBehaviour, IInteractable, NPCIInteractable
             if(Time.time > lastAwayCheckTime + 500 * 0.001f)
             {
                 lastAwayCheckTime = Time.time;
-                float dis = Vector3.Distance(Camera.main.transform.position, transform.position);
-                _isAwayFromPlayer = dis > 10;
+                _isAwayFromPlayer = Vector3.Distance(Camera.main.transform.position, transform.position) > 10;
                 
             }
             return _isAwayFromPlayer;

@@ -177,8 +177,7 @@ public class FuelCar : Car, IInteractable, NPCIInteractable
     public override void OnEnterComplete()
     {
         base.OnEnterComplete();
-        string s = LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Fuel Tank Reached To Station");
-        Notifications.Send(s);
+        Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Fuel Tank Reached To Station"));
         GetComponent<Outlinable>().enabled = true;
     }
 

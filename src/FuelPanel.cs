@@ -86,7 +86,7 @@ public class FuelPanel : MonoBehaviour
         } else
         {
             // Shown whenever free space is 15 or less, even if the tank is not completely full.
-            priceText.text = LocalizationSettings.StringDatabase.GetLocalizedString("Menu", "Tank is already full"); ;
+            priceText.text = LocalizationSettings.StringDatabase.GetLocalizedString("Menu", "Tank is already full");
         }
         
     }

@@ -31,7 +31,7 @@ public class UpgradeUI : MonoBehaviour
                 var isMax = upgrade.level >= upgrade.maxLevel;
                 
                 var uiObject = Instantiate(this.uiObject, content);
-                uiObject.GetComponent<UIContent>().nameText.text = LocalizationSettings.StringDatabase.GetLocalizedString("UI", upgrade.name);;
+                uiObject.GetComponent<UIContent>().nameText.text = LocalizationSettings.StringDatabase.GetLocalizedString("UI", upgrade.name);
                 uiObject.GetComponent<UIContent>().secondNameText.text = string.Format("{0}/{1}", upgrade.level, upgrade.maxLevel);
                 // The price grows linearly with the level; at price 500 and level 2 the next step
                 // costs 1500.

@@ -164,9 +164,7 @@ public class UpgradeablePump : MonoBehaviour, IInteractable
     }
     public bool Usable()
     {
-        bool _canTakeFuel = showFuel && canTakeFuel();
-
-        return _canTakeFuel || !Pickable.current && (canUse() || GetComponentInChildren<GasPump>());
+        return showFuel && canTakeFuel() || !Pickable.current && (canUse() || GetComponentInChildren<GasPump>());
     }
     bool Occupied()
     {
