@@ -69,7 +69,7 @@ public class Repairable : MonoBehaviour, IInteractable
     
     MeshRenderer[] meshRenderers;
 
-    Inflatable ınflatable;
+    Inflatable inflatable;
     Coroutine onCompleteCoroutine;
 
     /// <summary>
@@ -101,7 +101,7 @@ public class Repairable : MonoBehaviour, IInteractable
         outlinable = GetComponent<Outlinable>();
         outlinable.enabled = false;
 
-        ınflatable = GetComponent<Inflatable>();
+        inflatable = GetComponent<Inflatable>();
 
         stationCar = GetComponentInParent<StationCar>();
 

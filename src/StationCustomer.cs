@@ -2433,11 +2433,11 @@ public class StationCustomer : MonoBehaviour, IInteractable, NPCIInteractable
 
             // The chatter is looked up by rating amount before the Twitch check, so the lookup
             // runs even when Twitch is off. Its result is only used inside the branch.
-            Chatter ctter = ExampleIRCListener.instance ? ExampleIRCListener.instance.GetRandomChatter(r.ratingAmount) : null;
-            if (ValneTix.ModernMenu.UISettingsManager.twitchActive && ExampleIRCListener.instance && ctter != null)
+            Chatter chatter = ExampleIRCListener.instance ? ExampleIRCListener.instance.GetRandomChatter(r.ratingAmount) : null;
+            if (ValneTix.ModernMenu.UISettingsManager.twitchActive && ExampleIRCListener.instance && chatter != null)
             {
-                r.from = ctter.tags.displayName;
-                string[] split = ctter.message.Split(' ');
+                r.from = chatter.tags.displayName;
+                string[] split = chatter.message.Split(' ');
                 string join = "";
 
                 // The chat message is split on spaces and its first word is always dropped. If the

@@ -274,15 +274,15 @@ public class StationManager : MonoBehaviour, IInteractable
             return null;
         }
 
-        Shelf[] containigGroceries = availables.Where(x => x.groceryObjects.Count > 0).ToArray();
+        Shelf[] containingGroceries = availables.Where(x => x.groceryObjects.Count > 0).ToArray();
 
         int randomIndex = Random.Range(0, availables.Length);
         Shelf chosenOne = availables[randomIndex];
 
-        if (containigGroceries.Length > 0)
+        if (containingGroceries.Length > 0)
         {
-            randomIndex = Random.Range(0, containigGroceries.Length);
-            chosenOne = containigGroceries[randomIndex];
+            randomIndex = Random.Range(0, containingGroceries.Length);
+            chosenOne = containingGroceries[randomIndex];
         }
 
         return chosenOne;
@@ -305,11 +305,11 @@ public class StationManager : MonoBehaviour, IInteractable
         {
             for (int i = 0; i < count; i++)
             {
-                List<string> graceryObjects = shelf.groceryObjects.ToList().Shuffle().ToList();
-                if (graceryObjects.Count > 0)
+                List<string> shuffledGroceries = shelf.groceryObjects.ToList().Shuffle().ToList();
+                if (shuffledGroceries.Count > 0)
                 {
-                    groceries.Add(graceryObjects[0]);
-                    shelf.groceryObjects.Remove(graceryObjects[0]);
+                    groceries.Add(shuffledGroceries[0]);
+                    shelf.groceryObjects.Remove(shuffledGroceries[0]);
                     shelf.UpdateVisuals();
                 }
             }
@@ -621,14 +621,14 @@ public class StationManager : MonoBehaviour, IInteractable
         }
 
         // Hireable workers become available again each in-game day.
-        EnviroSkyMgr.instance.OnDayPassed += İnstance_OnDayPassed;
+        EnviroSkyMgr.instance.OnDayPassed += Instance_OnDayPassed;
 
         SaveManager.OnSave += OnSave;
         SaveManager.OnLoad += OnLoad;
         stationLoaded = false;
     }
 
-    private void İnstance_OnDayPassed()
+    private void Instance_OnDayPassed()
     {
         ResetHireableWorkers();
     }
@@ -782,7 +782,7 @@ public class StationManager : MonoBehaviour, IInteractable
         SaveManager.OnSave -= OnSave;
         SaveManager.OnLoad -= OnLoad;
         if (EnviroSkyMgr.instance)
-            EnviroSkyMgr.instance.OnDayPassed -= İnstance_OnDayPassed;
+            EnviroSkyMgr.instance.OnDayPassed -= Instance_OnDayPassed;
     }
 
     public bool stationLoaded = false;
