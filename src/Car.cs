@@ -85,7 +85,7 @@ public class Car : MonoBehaviour
             return;
         }
         this.CheckTarget();
-        float fixedDeltaTime;
+        float lerpSpeed;
         if (this.targetTransform)
         {
             float magnitude = (this.rb.position - this.targetTransform.position).magnitude;
@@ -93,24 +93,24 @@ public class Car : MonoBehaviour
             // Steering eases faster far from the target: 11 above 9 units, 6 above 4, 3 otherwise.
             if (magnitude > 9f)
             {
-                fixedDeltaTime = 11f;
+                lerpSpeed = 11f;
             }
             else if (magnitude > 4f)
             {
-                fixedDeltaTime = 6f;
+                lerpSpeed = 6f;
             }
             else
             {
-                fixedDeltaTime = 3f;
+                lerpSpeed = 3f;
             }
         }
         else
         {
-            fixedDeltaTime = 3f;
+            lerpSpeed = 3f;
         }
         // Eases the wheels toward the target angle rather than snapping. A factor of 6 at a 0.02 s
         // step moves 12 percent of the gap per step.
-        this.curSteering = Mathf.Lerp(this.curSteering, this.steering, Time.fixedDeltaTime * fixedDeltaTime);
+        this.curSteering = Mathf.Lerp(this.curSteering, this.steering, Time.fixedDeltaTime * lerpSpeed);
 
         foreach (AxleInfo axleInfo in this.axleInfos)
         {

@@ -34,12 +34,12 @@ public class EmergencyPanel : MonoBehaviour
     {
         try
         {
-            foreach (StationCar obj in FindObjectsOfType<StationCar>())
+            foreach (StationCar stationCar in FindObjectsOfType<StationCar>())
             {
                 // Idle station cars are kept; every car in another state is removed.
-                if (obj.stationCarStatus != StationCarStatus.Idle)
+                if (stationCar.stationCarStatus != StationCarStatus.Idle)
                 {
-                    Destroy(obj.gameObject);
+                    Destroy(stationCar.gameObject);
                 }
             }
             foreach (Car item in FindObjectsOfType<Car>())
@@ -166,29 +166,29 @@ public class EmergencyPanel : MonoBehaviour
         
     }
     public static void ResetMyCars() {
-        CarStatus[] go = FindObjectsOfType<CarStatus>();
-        // q walks the home slots in order and wraps to 0, so with more owned cars than slots some
+        CarStatus[] carStatuses = FindObjectsOfType<CarStatus>();
+        // slot walks the home slots in turn and wraps to 0, so with more owned cars than slots some
         // share a position.
-        int q = 0;
-        foreach (CarStatus rb in go)
+        int slot = 0;
+        foreach (CarStatus car in carStatuses)
         {
-            if (rb.ownedByPlayer)
+            if (car.ownedByPlayer)
             {
-                rb.transform.position = GameManager.instance.carPositionReferences[q].position;
-                rb.transform.rotation = GameManager.instance.carPositionReferences[q].rotation;
+                car.transform.position = GameManager.instance.carPositionReferences[slot].position;
+                car.transform.rotation = GameManager.instance.carPositionReferences[slot].rotation;
                     // The Rigidbody is set too, with velocity cleared, so physics does not carry
                     // the car away from its new pose.
-                    if (rb.GetComponent<Rigidbody>())
+                    if (car.GetComponent<Rigidbody>())
                     {
-                        rb.GetComponent<Rigidbody>().velocity = Vector3.zero;
-                        rb.GetComponent<Rigidbody>().angularVelocity = Vector3.zero;
-                        rb.GetComponent<Rigidbody>().position = GameManager.instance.carPositionReferences[q].position;
-                        rb.GetComponent<Rigidbody>().rotation = GameManager.instance.carPositionReferences[q].rotation;
+                        car.GetComponent<Rigidbody>().velocity = Vector3.zero;
+                        car.GetComponent<Rigidbody>().angularVelocity = Vector3.zero;
+                        car.GetComponent<Rigidbody>().position = GameManager.instance.carPositionReferences[slot].position;
+                        car.GetComponent<Rigidbody>().rotation = GameManager.instance.carPositionReferences[slot].rotation;
                     }
-                q++;
-                if (q >= GameManager.instance.carPositionReferences.Length)
+                slot++;
+                if (slot >= GameManager.instance.carPositionReferences.Length)
                 {
-                    q = 0;
+                    slot = 0;
                 }
             }
         }

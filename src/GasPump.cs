@@ -186,7 +186,7 @@ public class GasPump : MonoBehaviour, IInteractable
             
             if (pumps[i] != null)
             {
-                var t = GetText(pumps[i]);
+                var infoText = GetText(pumps[i]);
                 if (pumps[i].currentCar)
                 {
                     if (pumps[i].currentCar.stationCarStatus == StationCarStatus.Idle)
@@ -196,17 +196,17 @@ public class GasPump : MonoBehaviour, IInteractable
                         {
                             if (pumps[i].currentCar.filling)
                                 sounded = true;
-                            t.text = "%" + pumps[i].currentCar.GetPercentage().ToString("F1") + "\n" + pumps[i].currentCar.payout.ToString("F2") + "$";
+                            infoText.text = "%" + pumps[i].currentCar.GetPercentage().ToString("F1") + "\n" + pumps[i].currentCar.payout.ToString("F2") + "$";
                         }
                         else
                         {
-                            t.text = "%100\n" + pumps[i].currentCar.payout.ToString("F2") + "$";
+                            infoText.text = "%100\n" + pumps[i].currentCar.payout.ToString("F2") + "$";
                         }
 
                     }
                     else
                     {
-                        t.text = "-";
+                        infoText.text = "-";
                     }
                 }
             }

@@ -62,7 +62,7 @@ public class Repairable : MonoBehaviour, IInteractable
 
     StationCar stationCar;
     Outlinable outlinable;
-    SphereCollider meshCollider;
+    SphereCollider sphereCollider;
     public Transform cameraPositionReference;
 
     public Screw[] screws;
@@ -95,8 +95,8 @@ public class Repairable : MonoBehaviour, IInteractable
 
     private void Start()
     {
-        meshCollider = GetComponent<SphereCollider>();
-        meshCollider.enabled = false;
+        sphereCollider = GetComponent<SphereCollider>();
+        sphereCollider.enabled = false;
 
         outlinable = GetComponent<Outlinable>();
         outlinable.enabled = false;
@@ -118,11 +118,11 @@ public class Repairable : MonoBehaviour, IInteractable
 
     public void OnReset()
     {
-        if(!meshCollider) meshCollider = GetComponent<SphereCollider>();
+        if(!sphereCollider) sphereCollider = GetComponent<SphereCollider>();
 
         // About half the tires start already repaired; tires with no screws or no collider are
         // always completed.
-        completed = Random.Range(0, 100) > 50 || screws.Length == 0 || meshCollider == null;
+        completed = Random.Range(0, 100) > 50 || screws.Length == 0 || sphereCollider == null;
         remove = true;
         onCompleteCoroutine = null;
 
@@ -158,9 +158,9 @@ public class Repairable : MonoBehaviour, IInteractable
             // Outline and collider only turn on while the car is being repaired and the camera is
             // within 50 units.
             outlinable.enabled = Usable() && Vector3.Distance(Camera.main.transform.position, transform.position) < 50;
-            if (meshCollider)
+            if (sphereCollider)
             {
-                meshCollider.enabled = outlinable.enabled;
+                sphereCollider.enabled = outlinable.enabled;
             }
         }
 

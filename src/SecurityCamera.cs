@@ -16,18 +16,18 @@ public class SecurityCamera : MonoBehaviour
     public static SecurityCamera GetNearest(Vector3 p, float tolerance)
     {
         float nearest = tolerance;
-        SecurityCamera nPlayer = null;
+        SecurityCamera nearestCamera = null;
         for (int i = 0; i < Cameras.Count; i++)
         {
-            var player = Cameras[i];
-            float distance = Vector3.Distance(p, player.transform.position);
+            var securityCamera = Cameras[i];
+            float distance = Vector3.Distance(p, securityCamera.transform.position);
             if (distance < nearest)
             {
                 nearest = distance;
-                nPlayer = player;
+                nearestCamera = securityCamera;
             }
         }
-        return nPlayer;
+        return nearestCamera;
     }
 
     private void Start()

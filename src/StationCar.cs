@@ -1160,10 +1160,10 @@ public class StationCar : MonoBehaviour, IInteractable, NPCIInteractable
     {
         // Player interaction is refused while the held hand belongs to a different pump's gas
         // pump, or while this car already has an active hand.
-        bool attachedToAnotherCar = PumpHand.current && curPumpHand && curPumpHand.activated;
-        bool attachableToThisCar = PumpHand.current && PumpHand.current.gasPump && curPump != null && curPump.gasPump && PumpHand.current.gasPump != curPump.gasPump;
+        bool alreadyHasActiveHand = PumpHand.current && curPumpHand && curPumpHand.activated;
+        bool heldHandFromOtherPump = PumpHand.current && PumpHand.current.gasPump && curPump != null && curPump.gasPump && PumpHand.current.gasPump != curPump.gasPump;
 
-        return enabled && stationCarStatus == StationCarStatus.Idle && !attachedToAnotherCar && !attachableToThisCar && (canTake() || canPut(true));
+        return enabled && stationCarStatus == StationCarStatus.Idle && !alreadyHasActiveHand && !heldHandFromOtherPump && (canTake() || canPut(true));
     }
 
     public void Interact()

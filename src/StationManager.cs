@@ -86,13 +86,13 @@ public class StationManager : MonoBehaviour, IInteractable
     {
         StationManager nearest = null;
         float minimumDist = maxDistance;
-        foreach (StationManager f in stationManagers)
+        foreach (StationManager station in stationManagers)
         {
-            float dist = Vector3.Distance(p, f.transform.position);
+            float dist = Vector3.Distance(p, station.transform.position);
             if (dist < minimumDist)
             {
                 minimumDist = dist;
-                nearest = f;
+                nearest = station;
             }
         }
 
@@ -398,13 +398,13 @@ public class StationManager : MonoBehaviour, IInteractable
 
     public RepairingPoint GetRepairingPoint()
     {
-        foreach (RepairingPoint clearingPoint in repairingPoints)
+        foreach (RepairingPoint repairingPoint in repairingPoints)
         {
-            if (clearingPoint.current == null && clearingPoint.upgradeablePump.currentUpgrade > 0)
+            if (repairingPoint.current == null && repairingPoint.upgradeablePump.currentUpgrade > 0)
             {
-                if (!clearingPoint.disableable || !clearingPoint.disableable.isDisabled)
+                if (!repairingPoint.disableable || !repairingPoint.disableable.isDisabled)
                 {
-                    return clearingPoint;
+                    return repairingPoint;
                 }
             }
         }
@@ -417,13 +417,13 @@ public class StationManager : MonoBehaviour, IInteractable
     /// </summary>
     public InflatePoint GetInflatePoint()
     {
-        foreach (InflatePoint clearingPoint in inflatePoints)
+        foreach (InflatePoint inflatePoint in inflatePoints)
         {
-            if (clearingPoint.current == null && clearingPoint.inflateTool)
+            if (inflatePoint.current == null && inflatePoint.inflateTool)
             {
-                if (!clearingPoint.inflateTool.disableable || !clearingPoint.inflateTool.disableable.isDisabled)
+                if (!inflatePoint.inflateTool.disableable || !inflatePoint.inflateTool.disableable.isDisabled)
                 {
-                    return clearingPoint;
+                    return inflatePoint;
                 }
             }
         }
@@ -1023,11 +1023,11 @@ public class StationManager : MonoBehaviour, IInteractable
         }
 
         fuelCarPending = false;
-        FuelCar f = Instantiate(fuelCar, carSpawnPointReference.position,
+        FuelCar spawnedFuelCar = Instantiate(fuelCar, carSpawnPointReference.position,
             carSpawnPointReference.rotation).GetComponent<FuelCar>();
-        if (f)
+        if (spawnedFuelCar)
         {
-            f.Initialize(this, amount);
+            spawnedFuelCar.Initialize(this, amount);
         }
     }
 
@@ -1070,11 +1070,11 @@ public class StationManager : MonoBehaviour, IInteractable
             yield return new WaitForSeconds(0.5f);
         }
 
-        TrashCar t = Instantiate(trashCar, carSpawnPointReference.position,
+        TrashCar spawnedTrashCar = Instantiate(trashCar, carSpawnPointReference.position,
             carSpawnPointReference.rotation).GetComponent<TrashCar>();
-        if (t)
+        if (spawnedTrashCar)
         {
-            t.Initialize(this, trashCan);
+            spawnedTrashCar.Initialize(this, trashCan);
         }
     }
 

@@ -153,14 +153,14 @@ public class VendingMachine : MonoBehaviour, IInteractable, NPCIInteractable
         // copied first.
         GameManager.instance.StartCoroutine(DropAllAsync(itemsInside.ToArray(), transform.position, transform.forward));
     }
-    IEnumerator DropAllAsync(string[] go, Vector3 pos, Vector3 right)
+    IEnumerator DropAllAsync(string[] itemNames, Vector3 pos, Vector3 forward)
     {
-        for (int i = 0; i < go.Length; i++)
+        for (int i = 0; i < itemNames.Length; i++)
         {
-            Shelf.GroceryData d = GroceryManager.instance.GetGroceryData(go[i]);
+            Shelf.GroceryData d = GroceryManager.instance.GetGroceryData(itemNames[i]);
             if (d != null)
             {
-                Instantiate(d.spawnObject, pos + Vector3.up + right, Quaternion.identity);
+                Instantiate(d.spawnObject, pos + Vector3.up + forward, Quaternion.identity);
                 yield return new WaitForSeconds(.1f);
             }
         }
