@@ -197,23 +197,23 @@ public class CashRegister : MonoBehaviour, IInteractable, NPCIInteractable
                 StationCustomer stationCustomer = groceryLines[i].stationCustomer;
                 if(groceryLines[i].stationCustomer && Vector3.Distance(groceryLines[0].waitPositionReference.position, stationCustomer.transform.position) < 3)
                 {
-                    StationCustomer a = groceryLines[0].stationCustomer;
+                    StationCustomer previousFront = groceryLines[0].stationCustomer;
                     groceryLines[0].stationCustomer = stationCustomer;
-                    groceryLines[i].stationCustomer = a;
+                    groceryLines[i].stationCustomer = previousFront;
 
                     stationCustomer.groceryLine = groceryLines[0];
-                    a.groceryLine = groceryLines[i];
+                    previousFront.groceryLine = groceryLines[i];
 
                     // When the served customer is swapped back, an added fuel payout is taken back
                     // out of the bill and the remaining currentPrice is stored as that car's
                     // payout, so the money follows the car. Example: currentPrice 30 with payout
                     // 20 gives 30-20=10 stored back as payout, and the register restarts at 0.
-                    if(a.stationCar && a.stationCar.payoutAdded)
+                    if(previousFront.stationCar && previousFront.stationCar.payoutAdded)
                     {
-                        this.currentPrice -= a.stationCar.payout;
-                        a.stationCar.payout = currentPrice;
+                        this.currentPrice -= previousFront.stationCar.payout;
+                        previousFront.stationCar.payout = currentPrice;
                         currentPrice = 0;
-                        a.stationCar.payoutAdded = false;
+                        previousFront.stationCar.payoutAdded = false;
                     }
                     
                     OnNewCustomer();
@@ -234,25 +234,25 @@ public class CashRegister : MonoBehaviour, IInteractable, NPCIInteractable
                 if(groceryLines[i].stationCustomer && Vector3.Distance(groceryLines[i].waitPositionReference.position, groceryLines[i].stationCustomer.transform.position) < 4)
                 {
                     int j = i;
-                    StationCustomer a = groceryLines[0].stationCustomer;
+                    StationCustomer previousFront = groceryLines[0].stationCustomer;
                     StationCustomer stationCustomer = groceryLines[j].stationCustomer;
                     groceryLines[0].stationCustomer = stationCustomer;
-                    groceryLines[j].stationCustomer = a;
+                    groceryLines[j].stationCustomer = previousFront;
 
                     stationCustomer.groceryLine = groceryLines[0];
-                    a.groceryLine = groceryLines[j];
+                    previousFront.groceryLine = groceryLines[j];
 
                     // A swapped-out customer without a car has no payout to move, so the bill
                     // stays as it is.
-                    if(!a.stationCar)
+                    if(!previousFront.stationCar)
                     {
                         break;
                     }
 
-                    currentPrice -= a.stationCar.payout;
-                    a.stationCar.payout = currentPrice;
+                    currentPrice -= previousFront.stationCar.payout;
+                    previousFront.stationCar.payout = currentPrice;
                     currentPrice = 0;
-                    a.stationCar.payoutAdded = false;
+                    previousFront.stationCar.payoutAdded = false;
                     break;
                 }
             }

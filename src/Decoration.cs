@@ -14,20 +14,20 @@ public class Decoration : MonoBehaviour
     /// </summary>
     public static Decoration GetNearest(Vector3 p, float tolerance)
     {
-        float f = tolerance;
-        Decoration gr = null;
+        float nearestDistance = tolerance;
+        Decoration nearest = null;
         for (int i = 0; i < decorations.Count; i++)
         {
-            Decoration r2 = decorations[i];
+            Decoration decoration = decorations[i];
             // Entries are removed in OnDestroy, so the list is expected to hold only live objects.
-            float fs = Vector3.Distance(p, r2.transform.position);
-            if (fs < f)
+            float distance = Vector3.Distance(p, decoration.transform.position);
+            if (distance < nearestDistance)
             {
-                f = fs;
-                gr = r2;
+                nearestDistance = distance;
+                nearest = decoration;
             }
         }
-        return gr;
+        return nearest;
     }
     private void Start()
     {

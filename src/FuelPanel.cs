@@ -48,21 +48,21 @@ public class FuelPanel : MonoBehaviour
         fuelSlider.GetComponentInChildren<TextMeshProUGUI>().text = "%" + station.fuel.ToString("F2") + " / %" + fuelSlider.maxValue.ToString("F2");
         // Fuel 40 with the slider at 100 orders 60.
         orderedAmount = fuelSlider.value - station.fuel;
-        float val = station.fuelPricePerGallonForOrder;
+        float unitPrice = station.fuelPricePerGallonForOrder;
         eventText.text = "";
         // Discount is checked first, so if both events are active only the discount applies.
         if (EventManager.instance.IsEventActive(EventManager.EventType.GasolinePriceDiscount))
         {
-            val = EventManager.instance.GetMultipliedValue(val);
+            unitPrice = EventManager.instance.GetMultipliedValue(unitPrice);
             eventText.text = "%" + EventManager.instance.currentEvent.floatData.ToString("F0");
             eventText.color = Color.green;
         } else if(EventManager.instance.IsEventActive(EventManager.EventType.GasolinePriceIncrease)) {
-            val = EventManager.instance.GetMultipliedValue(val, true);
+            unitPrice = EventManager.instance.GetMultipliedValue(unitPrice, true);
             eventText.text = "%" + EventManager.instance.currentEvent.floatData.ToString("F0");
             eventText.color = Color.red;
         }
         // E.g. 60 units at 2.5 per unit costs 150.
-        price = orderedAmount * val;
+        price = orderedAmount * unitPrice;
         // While a fuel car exists, this message overrides every price display.
         if (FuelCar.instance)
         {

@@ -91,17 +91,17 @@ public class GasPump : MonoBehaviour, IInteractable
             Pump selectedPump = null;
             float distance = Mathf.Infinity;
             // Searches only the station nearest to this dispenser within 200 units.
-            foreach (var pu in StationManager.GetNearest(transform.position, 200).pumps)
+            foreach (var candidate in StationManager.GetNearest(transform.position, 200).pumps)
             {
-                float d = Vector3.Distance(transform.position, pu.pointReference.position);
-                if (pu.gasPump == null)
+                float d = Vector3.Distance(transform.position, candidate.pointReference.position);
+                if (candidate.gasPump == null)
                 {
-                    if (pu.upgradeablePump == null || pu.upgradeablePump.currentUpgrade >= pu.requiredLevel)
+                    if (candidate.upgradeablePump == null || candidate.upgradeablePump.currentUpgrade >= candidate.requiredLevel)
                     {
                         if (d < distance)
                         {
                             distance = d;
-                            selectedPump = pu;
+                            selectedPump = candidate;
                         }
                     }
                 }

@@ -143,11 +143,11 @@ public class InflateHand : MonoBehaviour, IInteractable
         // for example a vehicle.
         if (inflateTool && target.GetComponentInParent<Rigidbody>())
         {
-            Collider[] a = target.GetComponentInParent<Rigidbody>().GetComponentsInChildren<Collider>();
-            Collider[] c = inflateTool.GetComponentsInChildren<Collider>();
-            foreach (var col1 in a)
+            Collider[] bodyColliders = target.GetComponentInParent<Rigidbody>().GetComponentsInChildren<Collider>();
+            Collider[] toolColliders = inflateTool.GetComponentsInChildren<Collider>();
+            foreach (var col1 in bodyColliders)
             {
-                foreach (var col2 in c)
+                foreach (var col2 in toolColliders)
                 {
                     Physics.IgnoreCollision(col1, col2);
                 }
@@ -178,11 +178,11 @@ public class InflateHand : MonoBehaviour, IInteractable
         yield return new WaitForSeconds(2f);
         if (inflateTool && p && p.GetComponentInParent<Rigidbody>())
         {
-            Collider[] a = p.GetComponentInParent<Rigidbody>().GetComponentsInChildren<Collider>();
-            Collider[] c = inflateTool.GetComponentsInChildren<Collider>();
-            foreach (var col1 in a)
+            Collider[] bodyColliders = p.GetComponentInParent<Rigidbody>().GetComponentsInChildren<Collider>();
+            Collider[] toolColliders = inflateTool.GetComponentsInChildren<Collider>();
+            foreach (var col1 in bodyColliders)
             {
-                foreach (var col2 in c)
+                foreach (var col2 in toolColliders)
                 {
                     Physics.IgnoreCollision(col1, col2, false);
                 }

@@ -25,22 +25,22 @@ public class InflateTool : MonoBehaviour
             yield return new WaitUntil(() => GetComponentInParent<BuildingPart>().State == BuildingPart.StateType.PLACED);
         }
 
-        InflatePoint maxi = null;
+        InflatePoint nearestPoint = null;
         float dist = Mathf.Infinity;
         // The search is limited to points of the nearest station within 200 units; points already
         // holding a tool are skipped, and when none are free nothing is linked.
-        foreach(var i in StationManager.GetNearest(transform.position, 200).inflatePoints)
+        foreach(var point in StationManager.GetNearest(transform.position, 200).inflatePoints)
         {
-            float distance = Vector3.Distance(transform.position, i.positionReference.position);
-            if (!i.inflateTool && distance < dist)
+            float distance = Vector3.Distance(transform.position, point.positionReference.position);
+            if (!point.inflateTool && distance < dist)
             {
                 dist = distance;
-                maxi = i;
+                nearestPoint = point;
             }
         }
-        if (maxi != null)
+        if (nearestPoint != null)
         {
-            maxi.inflateTool = this;
+            nearestPoint.inflateTool = this;
         }
     }
 }

@@ -286,8 +286,8 @@ public class Repairable : MonoBehaviour, IInteractable
     {
         // The loose copy flies off and is destroyed after 20 s while the original stays hidden for
         // 1 s, then shows again as the new tire.
-        var gameObject = Instantiate(this.gameObject, transform.position, transform.rotation);
-        var rb = gameObject.AddComponent<Rigidbody>();
+        var looseCopy = Instantiate(this.gameObject, transform.position, transform.rotation);
+        var rb = looseCopy.AddComponent<Rigidbody>();
         rb.gameObject.layer = 23;
 
         rb.GetComponent<Collider>().enabled = true;

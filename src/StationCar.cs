@@ -428,16 +428,16 @@ public class StationCar : MonoBehaviour, IInteractable, NPCIInteractable
                 if (rb.velocity.magnitude < 0.8f)
                 {
                     cannotMoveTime += Time.fixedDeltaTime;
-                    float val = 30f;
+                    float stuckTimeout = 30f;
                     if (stationCarStatus == StationCarStatus.Entering && currentPointIndexOnManager < 2)
                     {
-                        val = 15f;
+                        stuckTimeout = 15f;
                     }
                     else if (stationCarStatus == StationCarStatus.Exiting)
                     {
-                        val = 10f;
+                        stuckTimeout = 10f;
                     }
-                    if (cannotMoveTime > val)
+                    if (cannotMoveTime > stuckTimeout)
                     {
                         gameObject.SetActive(false);
                     }
@@ -693,24 +693,24 @@ public class StationCar : MonoBehaviour, IInteractable, NPCIInteractable
                             // per metre up to 1. For example, 1 m to the side gives 0.5 ×
                             // maxSteeringAngle. Only targets more than 6 m to the right get 1.5.
                             // Offsets within ±0.25 m give no steering.
-                            float val = Mathf.Abs(inverseTransformPoint.x) * 0.5f;
+                            float steerFactor = Mathf.Abs(inverseTransformPoint.x) * 0.5f;
 
                             if (inverseTransformPoint.x > 6f)
                             {
-                                val = 1.5f;
+                                steerFactor = 1.5f;
                             }
-                            else if (val > 1f)
+                            else if (steerFactor > 1f)
                             {
-                                val = 1f;
+                                steerFactor = 1f;
                             }
                             float dead = 0.25f;
                             if (inverseTransformPoint.x < -dead)
                             {
-                                steering = -maxSteeringAngle * val;
+                                steering = -maxSteeringAngle * steerFactor;
                             }
                             else if (inverseTransformPoint.x > dead)
                             {
-                                steering = maxSteeringAngle * val;
+                                steering = maxSteeringAngle * steerFactor;
                             }
                             else
                             {
@@ -723,7 +723,7 @@ public class StationCar : MonoBehaviour, IInteractable, NPCIInteractable
                             {
                                 motor *= 2f;
                             }
-                            else if(val >= 1f)
+                            else if(steerFactor >= 1f)
                             {
                                 motor *= 2f;
                             }
@@ -1193,7 +1193,7 @@ public class StationCar : MonoBehaviour, IInteractable, NPCIInteractable
         UIManager.instance.interactionSlider.value = 0f;
         if (t >= 1)
         {
-            Transform trans = ropePositionTransforms[0];
+            Transform ropePoint = ropePositionTransforms[0];
             float minDistance = float.PositiveInfinity;
             // The rope point nearest the pump's gas pump is used. If the pump has no gasPump, the
             // first point is used.
@@ -1205,12 +1205,12 @@ public class StationCar : MonoBehaviour, IInteractable, NPCIInteractable
                     if (tempDist < minDistance)
                     {
                         minDistance = tempDist;
-                        trans = child;
+                        ropePoint = child;
                     }
                 }
             }
             curPumpHand = PumpHand.current;
-            PumpHand.current.OnActived(trans, this);
+            PumpHand.current.OnActived(ropePoint, this);
             SoundManager.instance.PlaySound(SoundManager.SoundType.Drop, 1f);
         }
         t = 0f;

@@ -1644,12 +1644,12 @@ public class StationCustomer : MonoBehaviour, IInteractable, NPCIInteractable
                         CashRegister other = station.GetCashRegister(this);
                         if (other && other != cashRegister && other.AssignedWorker)
                         {
-                            GroceryLine otherg = other.GetGroceryLine(this);
-                            if (otherg != null)
+                            GroceryLine otherLine = other.GetGroceryLine(this);
+                            if (otherLine != null)
                             {
                                 this.groceryLine.stationCustomer = null;
                                 this.cashRegister = other;
-                                this.groceryLine = otherg;
+                                this.groceryLine = otherLine;
                                 this.groceryLine.stationCustomer = this;
                                 this.stationCustomerStatus = StationCustomerStatus.ToPaying;
                                 return;
@@ -2334,10 +2334,10 @@ public class StationCustomer : MonoBehaviour, IInteractable, NPCIInteractable
             return;
         }
 
-        int m = Pickable.HasNearestTrash(transform.position);
+        int nearbyTrashCount = Pickable.HasNearestTrash(transform.position);
         // No new trash is spawned once more than 3 pieces are already near the customer. This caps
         // how much litter builds up at one spot.
-        if (m > 3)
+        if (nearbyTrashCount > 3)
             return;
 
         GameObject go = spawnableTrashes[UnityEngine.Random.Range(0, spawnableTrashes.Length)];

@@ -345,11 +345,11 @@ public class UpgradeablePump : MonoBehaviour, IInteractable
             // on. This prevents leftovers when objects are shared or when loading from a save.
             foreach (var item in pumpUpgrades)
             {
-                foreach (var item1 in item.enableObjects)
+                foreach (var enableObject in item.enableObjects)
                 {
-                    if (item1.activeSelf && i != currentUpgrade)
+                    if (enableObject.activeSelf && i != currentUpgrade)
                     {
-                        item1.SetActive(false);
+                        enableObject.SetActive(false);
                     }
                 }
                 i++;
