@@ -81,7 +81,7 @@ public class AutoLight : MonoBehaviour, IInteractable
 
     public bool Usable()
     {
-        if (base.enabled)
+        if (enabled)
         {
             // Adjusting needs empty hands; a negative current slot means nothing is equipped.
             return PlayerEquipment.instance.current < 0;

@@ -38,7 +38,7 @@ public class Bench : MonoBehaviour
     {
         // Samples up to 3 units around the spot one unit in front of the bench; Vector3.zero means
         // no navmesh was found and callers must treat it as failure.
-        if (NavMesh.SamplePosition(base.transform.position + base.transform.forward, out var hit, 3f, -1))
+        if (NavMesh.SamplePosition(transform.position + transform.forward, out var hit, 3f, -1))
         {
             return hit.position;
         }

@@ -18,16 +18,16 @@ public class Car : MonoBehaviour
 
     public virtual void Start()
     {
-        this.rb = base.GetComponent<Rigidbody>();
+        this.rb = GetComponent<Rigidbody>();
         // The center of mass is set from a marker transform; placing it low helps keep the car
         // from tipping in turns.
         this.rb.centerOfMass = this.centerOfMass.localPosition;
-        this.lightsComponent = base.gameObject.GetComponent<VehicleLightsComponent>();
+        this.lightsComponent = gameObject.GetComponent<VehicleLightsComponent>();
         this.lightsComponent.Initialize();
 
-        if (base.transform.Find("Lights"))
+        if (transform.Find("Lights"))
         {
-            base.transform.Find("Lights").gameObject.SetActive(EnviroSkyMgr.instance.IsNight());
+            transform.Find("Lights").gameObject.SetActive(EnviroSkyMgr.instance.IsNight());
         }
     }
     
@@ -201,7 +201,7 @@ public class Car : MonoBehaviour
                     {
                         if (this.obstacle)
                         {
-                            this.inverseTransformPoint = base.transform.InverseTransformPoint(this.obstacle.transform.position);
+                            this.inverseTransformPoint = transform.InverseTransformPoint(this.obstacle.transform.position);
                         }
 
                         if (this.inverseTransformPoint.x < -0.25f)
@@ -242,13 +242,13 @@ public class Car : MonoBehaviour
                 this.obstacleTime = 0f;
                 Vector3 vector = this.targetTransform.position - this.rb.position;
                 vector.y = 0f;
-                Vector3 forward = base.transform.forward;
+                Vector3 forward = transform.forward;
                 forward.y = 0f;
                 this.angleBetweenVectors = Vector3.Angle(vector.normalized, forward);
 
                 if (this.angleBetweenVectors > this.requiredAngleToTurn)
                 {
-                    this.inverseTransformPoint = base.transform.InverseTransformPoint(this.targetTransform.position);
+                    this.inverseTransformPoint = transform.InverseTransformPoint(this.targetTransform.position);
 
                     if (this.inverseTransformPoint.x < -0.25f)
                     {

@@ -115,7 +115,7 @@ public class Inflatable : MonoBehaviour, IInteractable
 
     public bool Usable()
     {
-        if (base.enabled && stationCar.stationCarStatus == StationCarStatus.Inflate)
+        if (enabled && stationCar.stationCarStatus == StationCarStatus.Inflate)
         {
             return CanTake() || CanSee();
         }
@@ -155,7 +155,7 @@ public class Inflatable : MonoBehaviour, IInteractable
         else if (InflateHand.current)
         {
             inflateHand = InflateHand.current;
-            InflateHand.current.OnActived(base.transform, this);
+            InflateHand.current.OnActived(transform, this);
         }
     }
 
