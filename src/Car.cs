@@ -18,16 +18,16 @@ public class Car : MonoBehaviour
 
     public virtual void Start()
     {
-        this.rb = base.GetComponent<Rigidbody>();
+        this.rb = GetComponent<Rigidbody>();
         // The center of mass is set from a marker transform; placing it low helps keep the car
         // from tipping in turns.
         this.rb.centerOfMass = this.centerOfMass.localPosition;
-        this.lightsComponent = base.gameObject.GetComponent<VehicleLightsComponent>();
+        this.lightsComponent = gameObject.GetComponent<VehicleLightsComponent>();
         this.lightsComponent.Initialize();
 
-        if (base.transform.Find("Lights"))
+        if (transform.Find("Lights"))
         {
-            base.transform.Find("Lights").gameObject.SetActive(EnviroSkyMgr.instance.IsNight());
+            transform.Find("Lights").gameObject.SetActive(EnviroSkyMgr.instance.IsNight());
         }
     }
     
@@ -85,7 +85,7 @@ public class Car : MonoBehaviour
             return;
         }
         this.CheckTarget();
-        float fixedDeltaTime;
+        float lerpSpeed;
         if (this.targetTransform)
         {
             float magnitude = (this.rb.position - this.targetTransform.position).magnitude;
@@ -93,24 +93,24 @@ public class Car : MonoBehaviour
             // Steering eases faster far from the target: 11 above 9 units, 6 above 4, 3 otherwise.
             if (magnitude > 9f)
             {
-                fixedDeltaTime = 11f;
+                lerpSpeed = 11f;
             }
             else if (magnitude > 4f)
             {
-                fixedDeltaTime = 6f;
+                lerpSpeed = 6f;
             }
             else
             {
-                fixedDeltaTime = 3f;
+                lerpSpeed = 3f;
             }
         }
         else
         {
-            fixedDeltaTime = 3f;
+            lerpSpeed = 3f;
         }
         // Eases the wheels toward the target angle rather than snapping. A factor of 6 at a 0.02 s
         // step moves 12 percent of the gap per step.
-        this.curSteering = Mathf.Lerp(this.curSteering, this.steering, Time.fixedDeltaTime * fixedDeltaTime);
+        this.curSteering = Mathf.Lerp(this.curSteering, this.steering, Time.fixedDeltaTime * lerpSpeed);
 
         foreach (AxleInfo axleInfo in this.axleInfos)
         {
@@ -201,7 +201,7 @@ public class Car : MonoBehaviour
                     {
                         if (this.obstacle)
                         {
-                            this.inverseTransformPoint = base.transform.InverseTransformPoint(this.obstacle.transform.position);
+                            this.inverseTransformPoint = transform.InverseTransformPoint(this.obstacle.transform.position);
                         }
 
                         if (this.inverseTransformPoint.x < -0.25f)
@@ -242,13 +242,13 @@ public class Car : MonoBehaviour
                 this.obstacleTime = 0f;
                 Vector3 vector = this.targetTransform.position - this.rb.position;
                 vector.y = 0f;
-                Vector3 forward = base.transform.forward;
+                Vector3 forward = transform.forward;
                 forward.y = 0f;
                 this.angleBetweenVectors = Vector3.Angle(vector.normalized, forward);
 
                 if (this.angleBetweenVectors > this.requiredAngleToTurn)
                 {
-                    this.inverseTransformPoint = base.transform.InverseTransformPoint(this.targetTransform.position);
+                    this.inverseTransformPoint = transform.InverseTransformPoint(this.targetTransform.position);
 
                     if (this.inverseTransformPoint.x < -0.25f)
                     {

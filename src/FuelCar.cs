@@ -10,7 +10,7 @@ using EPOOutline;
 /// The fuel delivery vehicle; when unloaded by the player or a worker it adds orderAmount to the
 /// station's fuel and leaves.
 /// </summary>
-public class FuelCar : Car, IInteractable, SUPERCharacter.NPCIInteractable
+public class FuelCar : Car, IInteractable, NPCIInteractable
 {
     public StationManager stationManager;
     public float orderAmount;
@@ -177,8 +177,7 @@ public class FuelCar : Car, IInteractable, SUPERCharacter.NPCIInteractable
     public override void OnEnterComplete()
     {
         base.OnEnterComplete();
-        string s = LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Fuel Tank Reached To Station");
-        Notifications.Send(s);
+        Notifications.Send(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Fuel Tank Reached To Station"));
         GetComponent<Outlinable>().enabled = true;
     }
 

@@ -6,6 +6,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Localization.Settings;
 using SUPERCharacter;
+using EasyBuildSystem.Features.Runtime.Buildings.Part;
 
 [System.Serializable]
 public class Pump
@@ -90,17 +91,17 @@ public class GasPump : MonoBehaviour, IInteractable
             Pump selectedPump = null;
             float distance = Mathf.Infinity;
             // Searches only the station nearest to this dispenser within 200 units.
-            foreach (var pu in StationManager.GetNearest(transform.position, 200).pumps)
+            foreach (var candidate in StationManager.GetNearest(transform.position, 200).pumps)
             {
-                float d = Vector3.Distance(transform.position, pu.pointReference.position);
-                if (pu.gasPump == null)
+                float d = Vector3.Distance(transform.position, candidate.pointReference.position);
+                if (candidate.gasPump == null)
                 {
-                    if (pu.upgradeablePump == null || pu.upgradeablePump.currentUpgrade >= pu.requiredLevel)
+                    if (candidate.upgradeablePump == null || candidate.upgradeablePump.currentUpgrade >= candidate.requiredLevel)
                     {
                         if (d < distance)
                         {
                             distance = d;
-                            selectedPump = pu;
+                            selectedPump = candidate;
                         }
                     }
                 }
@@ -121,9 +122,9 @@ public class GasPump : MonoBehaviour, IInteractable
         audioSource = GetComponent<AudioSource>();
         // A dispenser placed by the build system waits until it is placed before it takes any
         // pumps.
-        if (GetComponentInParent<EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart>())
+        if (GetComponentInParent<BuildingPart>())
         {
-            yield return new WaitUntil(() => GetComponentInParent<EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart>().State == EasyBuildSystem.Features.Runtime.Buildings.Part.BuildingPart.StateType.PLACED);
+            yield return new WaitUntil(() => GetComponentInParent<BuildingPart>().State == BuildingPart.StateType.PLACED);
         }
         if (isUnlocked)
         {
@@ -185,7 +186,7 @@ public class GasPump : MonoBehaviour, IInteractable
             
             if (pumps[i] != null)
             {
-                var t = GetText(pumps[i]);
+                var infoText = GetText(pumps[i]);
                 if (pumps[i].currentCar)
                 {
                     if (pumps[i].currentCar.stationCarStatus == StationCarStatus.Idle)
@@ -195,17 +196,17 @@ public class GasPump : MonoBehaviour, IInteractable
                         {
                             if (pumps[i].currentCar.filling)
                                 sounded = true;
-                            t.text = "%" + pumps[i].currentCar.GetPercentage().ToString("F1") + "\n" + pumps[i].currentCar.payout.ToString("F2") + "$";
+                            infoText.text = "%" + pumps[i].currentCar.GetPercentage().ToString("F1") + "\n" + pumps[i].currentCar.payout.ToString("F2") + "$";
                         }
                         else
                         {
-                            t.text = "%100\n" + pumps[i].currentCar.payout.ToString("F2") + "$";
+                            infoText.text = "%100\n" + pumps[i].currentCar.payout.ToString("F2") + "$";
                         }
 
                     }
                     else
                     {
-                        t.text = "-";
+                        infoText.text = "-";
                     }
                 }
             }

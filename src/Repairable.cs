@@ -3,6 +3,7 @@ using SUPERCharacter;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Localization.Settings;
 
 public class Repairable : MonoBehaviour, IInteractable
 {
@@ -61,14 +62,14 @@ public class Repairable : MonoBehaviour, IInteractable
 
     StationCar stationCar;
     Outlinable outlinable;
-    SphereCollider meshCollider;
+    SphereCollider sphereCollider;
     public Transform cameraPositionReference;
 
     public Screw[] screws;
     
     MeshRenderer[] meshRenderers;
 
-    Inflatable ınflatable;
+    Inflatable inflatable;
     Coroutine onCompleteCoroutine;
 
     /// <summary>
@@ -94,13 +95,13 @@ public class Repairable : MonoBehaviour, IInteractable
 
     private void Start()
     {
-        meshCollider = GetComponent<SphereCollider>();
-        meshCollider.enabled = false;
+        sphereCollider = GetComponent<SphereCollider>();
+        sphereCollider.enabled = false;
 
         outlinable = GetComponent<Outlinable>();
         outlinable.enabled = false;
 
-        ınflatable = GetComponent<Inflatable>();
+        inflatable = GetComponent<Inflatable>();
 
         stationCar = GetComponentInParent<StationCar>();
 
@@ -117,11 +118,11 @@ public class Repairable : MonoBehaviour, IInteractable
 
     public void OnReset()
     {
-        if(!meshCollider) meshCollider = GetComponent<SphereCollider>();
+        if(!sphereCollider) sphereCollider = GetComponent<SphereCollider>();
 
         // About half the tires start already repaired; tires with no screws or no collider are
         // always completed.
-        completed = Random.Range(0, 100) > 50 || screws.Length == 0 || meshCollider == null;
+        completed = Random.Range(0, 100) > 50 || screws.Length == 0 || sphereCollider == null;
         remove = true;
         onCompleteCoroutine = null;
 
@@ -157,9 +158,9 @@ public class Repairable : MonoBehaviour, IInteractable
             // Outline and collider only turn on while the car is being repaired and the camera is
             // within 50 units.
             outlinable.enabled = Usable() && Vector3.Distance(Camera.main.transform.position, transform.position) < 50;
-            if (meshCollider)
+            if (sphereCollider)
             {
-                meshCollider.enabled = outlinable.enabled;
+                sphereCollider.enabled = outlinable.enabled;
             }
         }
 
@@ -285,8 +286,8 @@ public class Repairable : MonoBehaviour, IInteractable
     {
         // The loose copy flies off and is destroyed after 20 s while the original stays hidden for
         // 1 s, then shows again as the new tire.
-        var gameObject = Instantiate(this.gameObject, transform.position, transform.rotation);
-        var rb = gameObject.AddComponent<Rigidbody>();
+        var looseCopy = Instantiate(this.gameObject, transform.position, transform.rotation);
+        var rb = looseCopy.AddComponent<Rigidbody>();
         rb.gameObject.layer = 23;
 
         rb.GetComponent<Collider>().enabled = true;
@@ -340,7 +341,7 @@ public class Repairable : MonoBehaviour, IInteractable
     public void Show()
     {
         UIManager.instance.interactText.text = string.Format(
-    UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Repair"),
+    LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Repair"),
     InteractKey().ToString());
 
         if (IsInvoking("Hide")) CancelInvoke("Hide");

@@ -8,8 +8,9 @@ using UnityEngine.Events;
 using UnityEngine.Localization.Settings;
 using UnityEngine.Rendering;
 using UnityEngine.UI;
+using SUPERCharacter;
 
-public class StationCustomer : MonoBehaviour, SUPERCharacter.IInteractable, SUPERCharacter.NPCIInteractable
+public class StationCustomer : MonoBehaviour, IInteractable, NPCIInteractable
 {
     public StationCustomerStatus stationCustomerStatus;
     Animator animator;
@@ -1643,12 +1644,12 @@ public class StationCustomer : MonoBehaviour, SUPERCharacter.IInteractable, SUPE
                         CashRegister other = station.GetCashRegister(this);
                         if (other && other != cashRegister && other.AssignedWorker)
                         {
-                            GroceryLine otherg = other.GetGroceryLine(this);
-                            if (otherg != null)
+                            GroceryLine otherLine = other.GetGroceryLine(this);
+                            if (otherLine != null)
                             {
                                 this.groceryLine.stationCustomer = null;
                                 this.cashRegister = other;
-                                this.groceryLine = otherg;
+                                this.groceryLine = otherLine;
                                 this.groceryLine.stationCustomer = this;
                                 this.stationCustomerStatus = StationCustomerStatus.ToPaying;
                                 return;
@@ -2333,10 +2334,10 @@ public class StationCustomer : MonoBehaviour, SUPERCharacter.IInteractable, SUPE
             return;
         }
 
-        int m = Pickable.HasNearestTrash(transform.position);
+        int nearbyTrashCount = Pickable.HasNearestTrash(transform.position);
         // No new trash is spawned once more than 3 pieces are already near the customer. This caps
         // how much litter builds up at one spot.
-        if (m > 3)
+        if (nearbyTrashCount > 3)
             return;
 
         GameObject go = spawnableTrashes[UnityEngine.Random.Range(0, spawnableTrashes.Length)];
@@ -2432,11 +2433,11 @@ public class StationCustomer : MonoBehaviour, SUPERCharacter.IInteractable, SUPE
 
             // The chatter is looked up by rating amount before the Twitch check, so the lookup
             // runs even when Twitch is off. Its result is only used inside the branch.
-            Chatter ctter = ExampleIRCListener.instance ? ExampleIRCListener.instance.GetRandomChatter(r.ratingAmount) : null;
-            if (SlimUI.ModernMenu.UISettingsManager.twitchActive && ExampleIRCListener.instance && ctter != null)
+            Chatter chatter = ExampleIRCListener.instance ? ExampleIRCListener.instance.GetRandomChatter(r.ratingAmount) : null;
+            if (SlimUI.ModernMenu.UISettingsManager.twitchActive && ExampleIRCListener.instance && chatter != null)
             {
-                r.from = ctter.tags.displayName;
-                string[] split = ctter.message.Split(' ');
+                r.from = chatter.tags.displayName;
+                string[] split = chatter.message.Split(' ');
                 string join = "";
 
                 // The chat message is split on spaces and its first word is always dropped. If the

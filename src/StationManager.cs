@@ -86,13 +86,13 @@ public class StationManager : MonoBehaviour, IInteractable
     {
         StationManager nearest = null;
         float minimumDist = maxDistance;
-        foreach (StationManager f in stationManagers)
+        foreach (StationManager station in stationManagers)
         {
-            float dist = Vector3.Distance(p, f.transform.position);
+            float dist = Vector3.Distance(p, station.transform.position);
             if (dist < minimumDist)
             {
                 minimumDist = dist;
-                nearest = f;
+                nearest = station;
             }
         }
 
@@ -274,15 +274,15 @@ public class StationManager : MonoBehaviour, IInteractable
             return null;
         }
 
-        Shelf[] containigGroceries = availables.Where(x => x.groceryObjects.Count > 0).ToArray();
+        Shelf[] containingGroceries = availables.Where(x => x.groceryObjects.Count > 0).ToArray();
 
         int randomIndex = Random.Range(0, availables.Length);
         Shelf chosenOne = availables[randomIndex];
 
-        if (containigGroceries.Length > 0)
+        if (containingGroceries.Length > 0)
         {
-            randomIndex = Random.Range(0, containigGroceries.Length);
-            chosenOne = containigGroceries[randomIndex];
+            randomIndex = Random.Range(0, containingGroceries.Length);
+            chosenOne = containingGroceries[randomIndex];
         }
 
         return chosenOne;
@@ -305,11 +305,11 @@ public class StationManager : MonoBehaviour, IInteractable
         {
             for (int i = 0; i < count; i++)
             {
-                List<string> graceryObjects = shelf.groceryObjects.ToList().Shuffle().ToList();
-                if (graceryObjects.Count > 0)
+                List<string> shuffledGroceries = shelf.groceryObjects.ToList().Shuffle().ToList();
+                if (shuffledGroceries.Count > 0)
                 {
-                    groceries.Add(graceryObjects[0]);
-                    shelf.groceryObjects.Remove(graceryObjects[0]);
+                    groceries.Add(shuffledGroceries[0]);
+                    shelf.groceryObjects.Remove(shuffledGroceries[0]);
                     shelf.UpdateVisuals();
                 }
             }
@@ -398,13 +398,13 @@ public class StationManager : MonoBehaviour, IInteractable
 
     public RepairingPoint GetRepairingPoint()
     {
-        foreach (RepairingPoint clearingPoint in repairingPoints)
+        foreach (RepairingPoint repairingPoint in repairingPoints)
         {
-            if (clearingPoint.current == null && clearingPoint.upgradeablePump.currentUpgrade > 0)
+            if (repairingPoint.current == null && repairingPoint.upgradeablePump.currentUpgrade > 0)
             {
-                if (!clearingPoint.disableable || !clearingPoint.disableable.isDisabled)
+                if (!repairingPoint.disableable || !repairingPoint.disableable.isDisabled)
                 {
-                    return clearingPoint;
+                    return repairingPoint;
                 }
             }
         }
@@ -417,13 +417,13 @@ public class StationManager : MonoBehaviour, IInteractable
     /// </summary>
     public InflatePoint GetInflatePoint()
     {
-        foreach (InflatePoint clearingPoint in inflatePoints)
+        foreach (InflatePoint inflatePoint in inflatePoints)
         {
-            if (clearingPoint.current == null && clearingPoint.inflateTool)
+            if (inflatePoint.current == null && inflatePoint.inflateTool)
             {
-                if (!clearingPoint.inflateTool.disableable || !clearingPoint.inflateTool.disableable.isDisabled)
+                if (!inflatePoint.inflateTool.disableable || !inflatePoint.inflateTool.disableable.isDisabled)
                 {
-                    return clearingPoint;
+                    return inflatePoint;
                 }
             }
         }
@@ -621,14 +621,14 @@ public class StationManager : MonoBehaviour, IInteractable
         }
 
         // Hireable workers become available again each in-game day.
-        EnviroSkyMgr.instance.OnDayPassed += İnstance_OnDayPassed;
+        EnviroSkyMgr.instance.OnDayPassed += Instance_OnDayPassed;
 
         SaveManager.OnSave += OnSave;
         SaveManager.OnLoad += OnLoad;
         stationLoaded = false;
     }
 
-    private void İnstance_OnDayPassed()
+    private void Instance_OnDayPassed()
     {
         ResetHireableWorkers();
     }
@@ -782,7 +782,7 @@ public class StationManager : MonoBehaviour, IInteractable
         SaveManager.OnSave -= OnSave;
         SaveManager.OnLoad -= OnLoad;
         if (EnviroSkyMgr.instance)
-            EnviroSkyMgr.instance.OnDayPassed -= İnstance_OnDayPassed;
+            EnviroSkyMgr.instance.OnDayPassed -= Instance_OnDayPassed;
     }
 
     public bool stationLoaded = false;
@@ -1023,11 +1023,11 @@ public class StationManager : MonoBehaviour, IInteractable
         }
 
         fuelCarPending = false;
-        FuelCar f = Instantiate(fuelCar, carSpawnPointReference.position,
+        FuelCar spawnedFuelCar = Instantiate(fuelCar, carSpawnPointReference.position,
             carSpawnPointReference.rotation).GetComponent<FuelCar>();
-        if (f)
+        if (spawnedFuelCar)
         {
-            f.Initialize(this, amount);
+            spawnedFuelCar.Initialize(this, amount);
         }
     }
 
@@ -1070,11 +1070,11 @@ public class StationManager : MonoBehaviour, IInteractable
             yield return new WaitForSeconds(0.5f);
         }
 
-        TrashCar t = Instantiate(trashCar, carSpawnPointReference.position,
+        TrashCar spawnedTrashCar = Instantiate(trashCar, carSpawnPointReference.position,
             carSpawnPointReference.rotation).GetComponent<TrashCar>();
-        if (t)
+        if (spawnedTrashCar)
         {
-            t.Initialize(this, trashCan);
+            spawnedTrashCar.Initialize(this, trashCan);
         }
     }
 

@@ -9,6 +9,8 @@ using EasyBuildSystem.Features.Runtime.Bases;
 using System.Linq;
 using SUPERCharacter;
 using EasyBuildSystem.Examples.Bases.Scripts.FirstPerson;
+using Group3d.Notifications;
+using UnityEngine.Localization.Settings;
 
 /// <summary>
 /// A repairable and upgradeable station building, such as a pump, market, roof or toilet, that the
@@ -162,9 +164,7 @@ public class UpgradeablePump : MonoBehaviour, IInteractable
     }
     public bool Usable()
     {
-        bool _canTakeFuel = showFuel && canTakeFuel();
-
-        return _canTakeFuel || !Pickable.current && (canUse() || GetComponentInChildren<GasPump>());
+        return showFuel && canTakeFuel() || !Pickable.current && (canUse() || GetComponentInChildren<GasPump>());
     }
     bool Occupied()
     {
@@ -210,9 +210,9 @@ public class UpgradeablePump : MonoBehaviour, IInteractable
             }
             else
             {
-                Group3d.Notifications.Notifications.Send
-                    (UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Not Enough Money")
-                    , Group3d.Notifications.NotificationType.Info
+                Notifications.Send
+                    (LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Not Enough Money")
+                    , NotificationType.Info
                     , null);
             }
         }
@@ -222,9 +222,9 @@ public class UpgradeablePump : MonoBehaviour, IInteractable
             if (Time.time > lastNotifyTime + 15)
             {
                 lastNotifyTime = Time.time;
-                Group3d.Notifications.Notifications.Send
-                    (UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "You need Hammer")
-                    , Group3d.Notifications.NotificationType.Info
+                Notifications.Send
+                    (LocalizationSettings.StringDatabase.GetLocalizedString("UI", "You need Hammer")
+                    , NotificationType.Info
                     , null);
             }
         }
@@ -345,11 +345,11 @@ public class UpgradeablePump : MonoBehaviour, IInteractable
             // on. This prevents leftovers when objects are shared or when loading from a save.
             foreach (var item in pumpUpgrades)
             {
-                foreach (var item1 in item.enableObjects)
+                foreach (var enableObject in item.enableObjects)
                 {
-                    if (item1.activeSelf && i != currentUpgrade)
+                    if (enableObject.activeSelf && i != currentUpgrade)
                     {
-                        item1.SetActive(false);
+                        enableObject.SetActive(false);
                     }
                 }
                 i++;
@@ -448,7 +448,7 @@ public class UpgradeablePump : MonoBehaviour, IInteractable
         {
             if (Hammer.Active())
             {
-                UIManager.instance.interactText.text = UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "You need to complete tutorial first");
+                UIManager.instance.interactText.text = LocalizationSettings.StringDatabase.GetLocalizedString("UI", "You need to complete tutorial first");
                 // Each Show call pushes the Hide timer back by 0.1 seconds, so the text stays
                 // visible only while Show keeps being called every frame.
                 if (IsInvoking("Hide"))
@@ -461,7 +461,7 @@ public class UpgradeablePump : MonoBehaviour, IInteractable
         {
             if (Occupied())
             {
-                UIManager.instance.interactText.text = UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Not upgradeable while occupied by customer");
+                UIManager.instance.interactText.text = LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Not upgradeable while occupied by customer");
                 if (IsInvoking("Hide"))
                     CancelInvoke("Hide");
                 Invoke("Hide", .1f);
@@ -470,11 +470,11 @@ public class UpgradeablePump : MonoBehaviour, IInteractable
 
             if (currentUpgrade <= 0 && firstIsRepair)
             {
-                UIManager.instance.interactText.text = string.Format(UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Hold to Repair"), InteractKey().ToString()) + string.Format("\n{0}$", GetPrice());
+                UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Hold to Repair"), InteractKey().ToString()) + string.Format("\n{0}$", GetPrice());
             }
 
             else
-                UIManager.instance.interactText.text = string.Format(UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Hold to Upgrade"), InteractKey().ToString()) + string.Format("\n{0}$", GetPrice());
+                UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Hold to Upgrade"), InteractKey().ToString()) + string.Format("\n{0}$", GetPrice());
 
             if (IsInvoking("Hide"))
                 CancelInvoke("Hide");
@@ -482,7 +482,7 @@ public class UpgradeablePump : MonoBehaviour, IInteractable
         }
         else if (currentUpgrade <= 0 && firstIsRepair && Pickable.current == null)
         {
-            UIManager.instance.interactText.text = UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "You need Hammer");
+            UIManager.instance.interactText.text = LocalizationSettings.StringDatabase.GetLocalizedString("UI", "You need Hammer");
             if (IsInvoking("Hide"))
                 CancelInvoke("Hide");
             Invoke("Hide", .1f);
@@ -491,7 +491,7 @@ public class UpgradeablePump : MonoBehaviour, IInteractable
         {
             if (canTakeFuel())
             {
-                UIManager.instance.interactText.text = string.Format(UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Fill"), InteractKey().ToString());
+                UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Fill"), InteractKey().ToString());
             }
             else
             {

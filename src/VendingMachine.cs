@@ -6,6 +6,7 @@ using EasyBuildSystem.Features.Runtime.Buildings.Part;
 using SUPERCharacter;
 using EasyBuildSystem.Features.Runtime.Bases;
 using EasyBuildSystem.Features.Runtime.Buildings.Manager;
+using UnityEngine.Localization.Settings;
 
 /// <summary>
 /// A building that holds item names. The player or a worker stocks it, and a customer takes items
@@ -131,7 +132,7 @@ public class VendingMachine : MonoBehaviour, IInteractable, NPCIInteractable
     {
         if (CanAdd())
         {
-            UIManager.instance.interactText.text = string.Format(UnityEngine.Localization.Settings.LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Add"), InteractKey().ToString()) + string.Format("\n{0}/{1}", itemsInside.Count, MaxCount());
+            UIManager.instance.interactText.text = string.Format(LocalizationSettings.StringDatabase.GetLocalizedString("UI", "Press to Add"), InteractKey().ToString()) + string.Format("\n{0}/{1}", itemsInside.Count, MaxCount());
         }
         else
         {
@@ -152,14 +153,14 @@ public class VendingMachine : MonoBehaviour, IInteractable, NPCIInteractable
         // copied first.
         GameManager.instance.StartCoroutine(DropAllAsync(itemsInside.ToArray(), transform.position, transform.forward));
     }
-    IEnumerator DropAllAsync(string[] go, Vector3 pos, Vector3 right)
+    IEnumerator DropAllAsync(string[] itemNames, Vector3 pos, Vector3 forward)
     {
-        for (int i = 0; i < go.Length; i++)
+        for (int i = 0; i < itemNames.Length; i++)
         {
-            Shelf.GroceryData d = GroceryManager.instance.GetGroceryData(go[i]);
+            Shelf.GroceryData d = GroceryManager.instance.GetGroceryData(itemNames[i]);
             if (d != null)
             {
-                Instantiate(d.spawnObject, pos + Vector3.up + right, Quaternion.identity);
+                Instantiate(d.spawnObject, pos + Vector3.up + forward, Quaternion.identity);
                 yield return new WaitForSeconds(.1f);
             }
         }
