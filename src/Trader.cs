@@ -19,11 +19,11 @@ public class Trader : MonoBehaviour, SUPERCharacter.IInteractable
 
     private void Start()
     {
-        EnviroSkyMgr.instance.OnDayPassed += OnDayPassed;
+        EnviroSkyMgr.instance.OnDayPassed += Instance_OnDayPassed;
         animator = GetComponent<Animator>();
     }
 
-    private void OnDayPassed()
+    private void Instance_OnDayPassed()
     {
         saleCount = 0;
     }

@@ -853,14 +853,14 @@ public class Worker : MonoBehaviour, IInteractable
         CanDoList = canDoList;
         // This is subscribed here and removed in OnDestroy. Calling Initialize twice would
         // subscribe twice and charge twice a night.
-        EnviroSkyMgr.instance.OnNightTime += İnstance_OnNightTime;
+        EnviroSkyMgr.instance.OnNightTime += Instance_OnNightTime;
         animator.Play("Idle");
         animator.SetBool("Idle", false);
         navMeshAgent.enabled = true;
         Wander();
     }
 
-    private void İnstance_OnNightTime()
+    private void Instance_OnNightTime()
     {
         // The salary is taken at nightfall from the money UI total, or from the till cash if that
         // alone covers it. The two sources are never combined. If neither is enough, the worker
@@ -891,7 +891,7 @@ public class Worker : MonoBehaviour, IInteractable
         {
             // The sky manager may already be gone during scene teardown, hence the null check
             // before unsubscribing.
-            EnviroSkyMgr.instance.OnNightTime -= İnstance_OnNightTime;
+            EnviroSkyMgr.instance.OnNightTime -= Instance_OnNightTime;
         }
     }
 
