@@ -92,7 +92,7 @@ public class GameManager : MonoBehaviour
         if (MusicPlayer.instance)
             MusicPlayer.instance.Stop();
 
-        // The handler is added here and never removed in the code shown.
+        // The handler is added here and never removed.
         EnviroSkyMgr.instance.OnNightTime += OnNightTime;
     }
 
